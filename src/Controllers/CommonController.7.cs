@@ -1,0 +1,721 @@
+#region Namespaces
+using SyneLin.Filters;
+using paytm;
+using SSDal;
+using System;
+using System.Configuration;
+using System.Collections.Generic;
+using System.Data;
+using System.Net;
+using System.Net.Http;
+using System.Web.Http;
+
+#endregion Namespaces
+namespace SyneLin.Controllers
+{
+    public partial class CommonController : ApiController
+    {
+        [HttpPost]
+        [Route("UpdateFBOPaymentGateway")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult UpdateFBOPaymentGateway(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.UpdateFBOPaymentGateway(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+
+        [HttpPost]
+        [Route("MobGetFiltersCategory")]
+        [AccessTokenAuthorization(true)]
+        public MobGetFiltersCategoryop MobGetFiltersCategory()
+        {
+            MobGetFiltersCategoryop ds = new MobGetFiltersCategoryop();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersCategory(GetEnvironment);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    MobGetFiltersCategory fdms = new MobGetFiltersCategory();
+                    fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
+                    fdms.Name = fvdr["Name"].ToString();
+                    ds.Category.Add(fdms);
+                }
+                foreach (DataRow fvdr in dss.Tables[1].Rows)
+                {
+                    MobGetFiltersCategoryopSizes fdms = new MobGetFiltersCategoryopSizes();
+                    fdms.SizesId = Convert.ToInt32(fvdr["SizesId"].ToString());
+                    fdms.SizesName = fvdr["SizesName"].ToString();
+                    ds.Sizes.Add(fdms);
+                }
+                foreach (DataRow fvdr in dss.Tables[2].Rows)
+                {
+                    MobGetFiltersCat fdms = new MobGetFiltersCat();
+                    fdms.subcatId = Convert.ToInt32(fvdr["Id"].ToString());
+                    fdms.subcatName = fvdr["Name"].ToString();
+                    fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
+                    fdms.CatName = fvdr["CatName"].ToString();
+                    ds.CategorysubCategory.Add(fdms);
+                }
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobLaunchDatacattag")]
+        [AccessTokenAuthorization(true)]
+        public MobCatTagProdcuts MobLaunchDatacattag(MobLaunchDataIn obj)
+        {
+            MobCatTagProdcuts svc = new MobCatTagProdcuts();
+            try
+            {
+                var data = SSDal.SSDal.Instance.CommonService.MobLaunchDatacattag(GetEnvironment, obj);
+                if (data.Tables.Count > 0)
+                {
+                    if (data.Tables[0].Rows.Count > 0)
+                    {
+                        foreach (DataRow row in data.Tables[0].Rows)
+                        {
+                            BestsellerProducts bp = new BestsellerProducts();
+                            bp.ProductId = row["ProductId"].ToString();
+                            bp.TradeMarks = row["TradeMarks"].ToString();
+                            bp.DisplayName = row["DisplayName"].ToString();
+                            bp.MRP = row["MRP"].ToString();
+                            bp.ImgUrl = MobGetProductListAlllocation + row["ImgUrl"].ToString();
+                            bp.MasterSKU = row["MasterSKU"].ToString();
+                            bp.Rating = row["Rating"].ToString();
+                            bp.IsFav = row["IsFav"].ToString();
+                            bp.IsStockAvail = row["IsStockAvail"].ToString();
+                            bp.StockMsg = row["StockMsg"].ToString();
+                            bp.AvailQty = row["AvailQty"].ToString();
+                            bp.CategoryId = row["CategoryId"].ToString();
+                            bp.SubCatId = row["SubCatId"].ToString();
+
+                            svc.CatTagProdcuts.Add(bp);
+                        }
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                BestsellerProducts bp = new BestsellerProducts();
+                bp.DisplayName = ex.Message;
+                bp.MRP = "";
+                bp.ImgUrl = "";
+                bp.MasterSKU = "";
+                bp.Rating = "";
+                bp.IsFav = "";
+                bp.IsStockAvail = "";
+                bp.StockMsg = "";
+                svc.CatTagProdcuts.Add(bp);
+            }
+            return svc;
+        }
+
+        [HttpPost]
+        [Route("MobGetFiltersSubCategory")]
+        [AccessTokenAuthorization(true)]
+        public MobGetFiltersSubCategoryop MobGetFiltersSubCategory(MobGetFiltersSubCategoryin obj)
+        {
+            MobGetFiltersSubCategoryop ds = new MobGetFiltersSubCategoryop();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersSubCategory(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    MobGetFiltersSubCategory fdms = new MobGetFiltersSubCategory();
+                    fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
+                    fdms.Name = fvdr["Name"].ToString();
+                    fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
+                    fdms.CatName = fvdr["CatName"].ToString();
+                    ds.SubCategory.Add(fdms);
+                }
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobSponsorCheck")]
+        [AccessTokenAuthorization(true)]
+        public MobSponsorCheckoutput MobSponsorCheck(MobSponsorCheckInput obj)
+        {
+            MobSponsorCheckoutput ds = new MobSponsorCheckoutput();
+            try
+            {
+                DataTable dss = SSDal.SSDal.Instance.CommonService.MobSponsorCheck(GetEnvironment, obj);
+                if (dss.Rows.Count > 0)
+                {
+                    ds.Res = dss.Rows[0]["Res"].ToString();
+                    ds.Msg = dss.Rows[0]["Msg"].ToString();
+                    ds.FBOId = Convert.ToInt32(dss.Rows[0]["FBOId"].ToString());
+                    ds.FBONo = dss.Rows[0]["FBONo"].ToString();
+                    ds.Name = dss.Rows[0]["Name"].ToString();
+                }
+            }
+            catch (Exception e)
+            {
+                ds.Msg = "Error occured" + e.Message;
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobFLPWalletDeskTop")]
+        [AccessTokenAuthorization(true)]
+        public MobFLPWalletDeskTopoutput MobFLPWalletDeskTop(MobFLPWalletDeskTopInput obj)
+        {
+            MobFLPWalletDeskTopoutput ds = new MobFLPWalletDeskTopoutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPWalletDeskTop(GetEnvironment, obj);
+            if (dss.Tables.Count > 0)
+            {
+                if (dss.Tables[0].Rows.Count > 0)
+                {
+                    foreach (DataRow item in dss.Tables[0].Rows)
+                    {
+                        ds.DId = item["DId"].ToString();
+                        ds.AvlAmount = item["AvlAmount"].ToString();
+                        ds.OTP = item["OTP"].ToString();
+                        ds.DFBOId = item["DFBOId"].ToString();
+                        ds.NineMonthsAvl = item["NineMonthsAvl"].ToString();
+                        ds.TotalBal = item["TotalBal"].ToString();
+                    }
+                }
+                else
+                {
+                    ds.DId = "";
+                    ds.AvlAmount = "0.00";
+                    ds.OTP = "";
+                    ds.DFBOId = "";
+                    ds.NineMonthsAvl = "";
+                    ds.TotalBal = "0.00";
+                }
+            }
+            else
+            {
+                ds.DId = "";
+                ds.AvlAmount = "0.00";
+                ds.OTP = "";
+                ds.DFBOId = "";
+                ds.NineMonthsAvl = "";
+                ds.TotalBal = "0.00";
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobFLPWalletDeskTopROTP")]
+        [AccessTokenAuthorization(true)]
+        public MobFLPWalletDeskTopROTPoutput MobFLPWalletDeskTopROTP(MobFLPWalletDeskTopROTPInput obj)
+        {
+            MobFLPWalletDeskTopROTPoutput ds = new MobFLPWalletDeskTopROTPoutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPWalletDeskTopROTP(GetEnvironment, obj);
+            if (dss.Tables.Count > 0)
+            {
+                if (dss.Tables[0].Rows.Count > 0)
+                {
+                    foreach (DataRow row in dss.Tables[0].Rows)
+                    {
+                        ds.DId = row["DId"].ToString();
+                        ds.AvlAmount = row["AvlAmount"].ToString();
+                        ds.OTP = row["OTP"].ToString();
+                        ds.DFBOId = row["DFBOId"].ToString();
+                        ds.MobileNo = row["MobileNo"].ToString();
+                        ds.SmsSts = row["SmsSts"].ToString();
+
+                        string UserName = dss.Tables[0].Rows[0]["DName"].ToString();
+                        string OTP = dss.Tables[0].Rows[0]["OTP"].ToString();
+                        string EmailId = dss.Tables[0].Rows[0]["Email"].ToString();
+                        DynamicResendOTP(UserName, OTP, EmailId);
+                    }
+                }
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobGetPostalCodes")]
+        [AccessTokenAuthorization(true)]
+        public GetPostalCodes MobGetPostalCodes(MobGetPostalCodes_Inputs obj)
+        {
+            GetPostalCodes ds = new GetPostalCodes();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetPostalCodes(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+
+                    MobGetPostalCodes_output fdms = new MobGetPostalCodes_output();
+                    fdms.Text = fvdr["Text"].ToString();
+                    fdms.Value = fvdr["Value"].ToString();
+                    ds.MobGetPostalCodesoutput.Add(fdms);
+                }
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("FLPFavorites")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult FLPFavorites(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.FLPFavorites(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+        [HttpPost]
+        [Route("StpPOSGetCommonDropDowns")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult StpPOSGetCommonDropDowns(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.StpPOSGetCommonDropDowns(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+
+        [HttpPost]
+        [Route("FLPWalletDeskTop")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult FLPWalletDeskTop(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.FLPWalletDeskTop(GetEnvironment, encInfo);
+                    if (_responseencInfos.Tables.Count > 0)
+                    {
+                        if (_responseencInfos.Tables[0].Rows.Count > 0)
+                        {
+                            string UserName = _responseencInfos.Tables[0].Rows[0]["DName"].ToString();
+                            string OTP = _responseencInfos.Tables[0].Rows[0]["OTP"].ToString();
+                            string EmailId = _responseencInfos.Tables[0].Rows[0]["Email"].ToString();
+                            DynamicResendOTP(UserName, OTP, EmailId);
+                        }
+                    }
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+
+        [HttpPost]
+        [Route("MOBStpPOSGetCommonDropDowns")]
+        [AccessTokenAuthorization(true)]
+        public MOBStpPOSGetCommonDropDownsot MOBStpPOSGetCommonDropDowns(MOBStpPOSGetCommonDropDownsin obj)
+        {
+            MOBStpPOSGetCommonDropDownsot svc = new MOBStpPOSGetCommonDropDownsot();
+            DataSet ds = SSDal.SSDal.Instance.CommonService.MOBStpPOSGetCommonDropDowns(GetEnvironment, obj);
+            if (ds.Tables.Count > 0)
+            {
+                if (ds.Tables[0].Rows.Count > 0)
+                {
+                    foreach (DataRow Resultdr in ds.Tables[0].Rows)
+                    {
+                        MOBStpPOSGetCommonDropDown sc = new MOBStpPOSGetCommonDropDown();
+                        sc.Value = Resultdr["Value"].ToString();
+                        sc.Text = Resultdr["Text"].ToString();
+                        svc.Dropdownoutput.Add(sc);
+                    }
+                }
+            }
+            return svc;
+        }
+        [HttpPost]
+        [Route("MobGetFBOInvList")]
+        [AccessTokenAuthorization(true)]
+        public MobGetFBOInvList_output MobGetFBOInvList(MobGetFBOInvList_inputs obj)
+        {
+            MobGetFBOInvList_output svc = new MobGetFBOInvList_output();
+            DataSet ds = SSDal.SSDal.Instance.CommonService.MobGetFBOInvList(GetEnvironment, obj);
+            if (ds.Tables.Count > 0)
+            {
+                if (ds.Tables[0].Rows.Count > 0)
+                {
+                    foreach (DataRow Resultdr in ds.Tables[0].Rows)
+                    {
+                        MobGetFBOInvList sc = new MobGetFBOInvList();
+                        sc.OrderNo = Resultdr["OrderNo"].ToString();
+                        sc.VoucherNo = Resultdr["VoucherNo"].ToString();
+                        sc.InvDate = Resultdr["InvDate"].ToString();
+                        sc.BranchName = Resultdr["BranchName"].ToString();
+                        sc.TotQty = Resultdr["TotQty"].ToString();
+                        sc.TotItemsCC = Resultdr["TotItemsCC"].ToString();
+                        sc.DeliveryCharges = Resultdr["DeliveryCharges"].ToString();
+                        sc.NetAmt = Resultdr["NetAmt"].ToString();
+                        sc.InvPriceType = Resultdr["InvPriceType"].ToString();
+                        sc.InvDeliveryType = Resultdr["InvDeliveryType"].ToString();
+                        sc.InvDeliveryStatus = Resultdr["InvDeliveryStatus"].ToString();
+                        sc.PaymentStatusResult = Resultdr["PaymentStatusResult"].ToString();
+                        sc.DeliveryPatner = Resultdr["CourierName"].ToString();
+                        sc.TrackNo = Resultdr["ReferenceNo"].ToString();
+                        sc.InvId = Resultdr["InvId"].ToString();
+                        sc.EncryInvId = Resultdr["EncryInvId"].ToString();            
+                        svc.MobGetFBOInvList.Add(sc);
+                    }
+                }
+            }
+            return svc;
+        }
+        
+        [HttpPost]
+        [Route("GetRDOAddress")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult GetRDOAddress(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetRDOAddress(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+        [HttpPost]
+        [Route("GetTorviRioPolicies")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult GetTorviRioPolicies(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetTorviRioPolicies(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+        [HttpPost]
+        [Route("MobFavoritesAddandDelete")]
+        [AccessTokenAuthorization(true)]
+        public MobFavoritesAddandDeleteoutput MobFavoritesAddandDelete(MobFavoritesAddandDeleteInput obj)
+        {
+            MobFavoritesAddandDeleteoutput ds = new MobFavoritesAddandDeleteoutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow row in dss.Tables[0].Rows)
+                {
+                    ds.Message = row["Message"].ToString();
+                    ds.Status = row["Status"].ToString();
+                }
+            }
+            return ds;
+        }
+        [HttpPost]
+        [Route("Mobchecksum")]
+        [AccessTokenAuthorization(true)]
+        public Mobchecksumout Mobchecksum(MobchecksumIn obj)
+        {
+            Mobchecksumout ds = new Mobchecksumout();
+            Dictionary<string, string> paytmParams = new Dictionary<string, string>();
+            string PaytmMerchantid = ConfigurationManager.AppSettings["PaytmMerchantid"].ToString();
+            string PaytmMerchantKey = ConfigurationManager.AppSettings["PaytmMerchantKey"].ToString();
+            string PaytmCHANNEL_ID = ConfigurationManager.AppSettings["PaytmCHANNEL_ID"].ToString();
+            string PaytmINDUSTRY_TYPE_ID = ConfigurationManager.AppSettings["PaytmINDUSTRY_TYPE_ID"].ToString();
+            string PaytmWEBSITE = ConfigurationManager.AppSettings["PaytmWEBSITE"].ToString();
+
+            string apiurl = ConfigurationManager.AppSettings["redirect_PGW_API_url"].ToString();
+            string paytmCALLBACK_URL = apiurl + "PaymentGateway/ReturnResponsePAYTM";
+
+            paytmParams.Add("MID", PaytmMerchantid);
+            paytmParams.Add("ORDER_ID", Convert.ToString(obj.OrderNo));
+            paytmParams.Add("CUST_ID", Convert.ToString(obj.CustID));
+            paytmParams.Add("TXN_AMOUNT", Convert.ToString(obj.BalPmtAmt));
+            paytmParams.Add("CHANNEL_ID", PaytmCHANNEL_ID);
+            paytmParams.Add("INDUSTRY_TYPE_ID", PaytmINDUSTRY_TYPE_ID);
+            paytmParams.Add("WEBSITE", PaytmWEBSITE);
+            paytmParams.Add("CALLBACK_URL", paytmCALLBACK_URL);
+            ds.checksum = CheckSum.generateCheckSum(PaytmMerchantKey, paytmParams);
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobFavoritesgetall")]
+        [AccessTokenAuthorization(true)]
+        public MobFavoritesgetall MobFavoritesgetall(MobFavoritesAddandDeleteInput obj)
+        {
+            MobFavoritesgetall ds = new MobFavoritesgetall();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    MobFavoritesgetalloutput fdms = new MobFavoritesgetalloutput();
+                    fdms.TradeMarks = fvdr["TradeMarks"].ToString();
+                    fdms.DisplayName = fvdr["DisplayName"].ToString();
+                    fdms.MRP = fvdr["MRP"].ToString();
+                    fdms.ImgUrl = fvdr["ImgUrl"].ToString();
+                    fdms.MasterSKU = fvdr["MasterSKU"].ToString();
+                    fdms.CaseCreditsPerUnit = fvdr["CaseCreditsPerUnit"].ToString();
+                    fdms.Rating = fvdr["Rating"].ToString();
+                    fdms.IsFav = fvdr["IsFav"].ToString();
+                    ds.NewArrivalproducts.Add(fdms);
+                }
+            }
+            return ds;
+        }
+
+
+
+        [HttpPost]
+        [Route("MobFLPReview")]
+        [AccessTokenAuthorization(true)]
+        public MobFLPReviewoutput MobFLPReview(MobFLPReviewinput obj)
+        {
+            MobFLPReviewoutput ds = new MobFLPReviewoutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPReview(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    ds.result = fvdr["result"].ToString();
+                    ds.status = fvdr["status"].ToString();
+                }
+            }
+            return ds;
+        }
+
+
+
+        [HttpPost]
+        [Route("MobRatingslist")]
+        [AccessTokenAuthorization(true)]
+        public MobRatingslistoutput MobRatingslist(MobRatingslistinput obj)
+        {
+            MobRatingslistoutput ds = new MobRatingslistoutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobRatingslist(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    MobRatingslist fdms = new MobRatingslist();
+                    fdms.Ratings = fvdr["Ratings"].ToString();
+                    fdms.Reviews = fvdr["Reviews"].ToString();
+                    fdms.Comments = fvdr["Comments"].ToString();
+                    fdms.overAllAverage = fvdr["overAllAverage"].ToString();
+                    fdms.ReviewDate = fvdr["ReviewDate"].ToString();
+                    fdms.FirstName = fvdr["FirstName"].ToString();
+                    ds.MobRatingslist.Add(fdms);
+                }
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobShippingAddress")]
+        [AccessTokenAuthorization(true)]
+        public MobShippingAddressOutput MobShippingAddress(MobShippingAddressIn obj)
+        {
+            MobShippingAddressOutput ds = new MobShippingAddressOutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobShippingAddress(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    MobShippingAddress fdms = new MobShippingAddress();
+                    fdms.MSG = fvdr["MSG"].ToString();
+                    fdms.ID = fvdr["ID"].ToString();
+                    ds.MobShippingAddin.Add(fdms);
+                }
+            }
+            return ds;
+        }
+
+        [HttpPost]
+        [Route("MobgetFBODetails")]
+        [AccessTokenAuthorization(true)]
+        public MobgetFBODetailsoutput MobgetFBODetails(MobgetFBODetailsIn obj)
+        {
+            MobgetFBODetailsoutput ds = new MobgetFBODetailsoutput();
+            DataSet dss = SSDal.SSDal.Instance.CommonService.MobgetFBODetails(GetEnvironment, obj);
+            if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                {
+                    MobgetFBODetails svc = new MobgetFBODetails();
+                    svc.FBoId = fvdr["FBoId"].ToString();
+                    svc.FirstName = fvdr["FirstName"].ToString();
+                    svc.Email = fvdr["Email"].ToString();
+                    svc.Mobile1 = fvdr["Mobile1"].ToString();
+                    svc.Mobile2 = fvdr["Mobile2"].ToString();
+                    svc.Address1 = fvdr["Address1"].ToString();
+                    svc.Address2 = fvdr["Address2"].ToString();
+                    svc.Pincode = fvdr["Pincode"].ToString();
+                    svc.StateId = fvdr["StateId"].ToString();
+                    svc.CountryId = fvdr["CountryId"].ToString();
+                    svc.CityId = fvdr["CityId"].ToString();
+                    svc.CountryName = fvdr["CountryName"].ToString();
+                    svc.StateName = fvdr["StateName"].ToString();
+                    svc.CityName = fvdr["CityName"].ToString();
+                    svc.Level = fvdr["Level"].ToString();
+                    svc.PANNo = fvdr["PANNo"].ToString();
+                    svc.DateOfBirth = fvdr["DateOfBirth"].ToString();
+                    svc.DateOfJoin = fvdr["DateOfJoin"].ToString();
+                    svc.FBOAvalBal = fvdr["FBOAvalBal"].ToString();
+                    svc.AAdharCardNo = fvdr["AAdharCardNo"].ToString();
+                    svc.KYCStatus = fvdr["KYCStatus"].ToString();
+                    svc.ProfPic = fvdr["ProfPic"].ToString();
+                    svc.FullAddress = fvdr["FullAddress"].ToString();
+                    ds.getFBODetails.Add(svc);
+                }
+            }
+            return ds;
+        }
+        [HttpPost]
+        [Route("GetFBOInvList")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult GetFBOInvList(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.GetFBOInvList(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+        [HttpPost]
+        [Route("GetBulkApproval")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult GetBulkApproval(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.GetBulkApproval(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+        [HttpPost]
+        [Route("GetFBOOrders")]
+        [AccessTokenAuthorization(true)]
+        public IHttpActionResult GetFBOOrders(EncParam encInfo)
+        {
+            try
+            {
+                if (!string.IsNullOrEmpty(encInfo.Info))
+                {
+                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetFBOOrders(GetEnvironment, encInfo);
+                    return Ok(_responseencInfos);
+                }
+                else
+                    return NotFound();
+            }
+            catch (Exception ex)
+            {
+                var message = new HttpResponseMessage
+                {
+                    StatusCode = System.Net.HttpStatusCode.InternalServerError,
+                    ReasonPhrase = ex.Message
+                };
+                return Ok(message);
+            }
+        }
+    }
+}
