@@ -1,0 +1,69 @@
+using System;
+using System.Configuration;
+using System.Data;
+using MySqlConnector;
+
+namespace SSDal
+{
+    /// <summary>The data layer's entry point: the services the controllers call.</summary>
+    public sealed class SSDal
+    {
+        public static SSDal Instance { get; } = new SSDal();
+
+        public CommonService CommonService { get; } = new CommonService();
+        public ShoppingCartService ShoppingCartService { get; } = new ShoppingCartService();
+        public StoresService StoresService { get; } = new StoresService();
+    }
+
+    /// <summary>Runs SQL against the MariaDB database named by an environment's connection string.
+    /// Parameters come as name/value pairs: "@name", value, ...</summary>
+    public static class Db
+    {
+        public static MySqlConnection Open(string environment)
+        {
+            var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings[environment].ConnectionString);
+            connection.Open();
+            return connection;
+        }
+
+        static MySqlCommand Command(MySqlConnection connection, string sql, object[] parameters)
+        {
+            var command = new MySqlCommand(sql, connection);
+            for (int i = 0; i + 1 < parameters.Length; i += 2)
+                command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1] ?? DBNull.Value);
+            return command;
+        }
+
+        public static DataSet DataSet(string environment, string sql, params object[] parameters)
+        {
+            using (var connection = Open(environment))
+            using (var adapter = new MySqlDataAdapter(Command(connection, sql, parameters)))
+            {
+                var ds = new DataSet();
+                adapter.Fill(ds);
+                return ds;
+            }
+        }
+
+        public static DataTable Table(string environment, string sql, params object[] parameters)
+        {
+            var ds = DataSet(environment, sql, parameters);
+            return ds.Tables.Count > 0 ? ds.Tables[0] : new DataTable();
+        }
+
+        public static object Scalar(string environment, string sql, params object[] parameters)
+        {
+            using (var connection = Open(environment))
+            {
+                var value = Command(connection, sql, parameters).ExecuteScalar();
+                return value == DBNull.Value ? null : value;
+            }
+        }
+
+        public static int Execute(string environment, string sql, params object[] parameters)
+        {
+            using (var connection = Open(environment))
+                return Command(connection, sql, parameters).ExecuteNonQuery();
+        }
+    }
+}
