@@ -1,5 +1,58 @@
 -- Schema and seed data of the shop's database (MariaDB).
+-- Core tables shared by all areas first; then one section per area.
 
+-- ===== Core =====
+CREATE TABLE Countries (CountryId INT PRIMARY KEY, CountryName VARCHAR(100) NOT NULL);
+CREATE TABLE States (StateId INT PRIMARY KEY, StateName VARCHAR(100) NOT NULL, CountryId INT NOT NULL DEFAULT 1);
+CREATE TABLE Cities (CityId INT PRIMARY KEY, CityName VARCHAR(100) NOT NULL, StateId INT NOT NULL);
+CREATE TABLE Pincodes (
+    PinId INT PRIMARY KEY, Pincode VARCHAR(10) NOT NULL, PostOffice VARCHAR(100) NOT NULL,
+    CityId INT NOT NULL, StateId INT NOT NULL
+);
+
+-- Members (FBOs) and customers: UserType 'FBO' or 'Customer'.
+CREATE TABLE Members (
+    FBONo VARCHAR(20) PRIMARY KEY,
+    UserType VARCHAR(20) NOT NULL DEFAULT 'FBO',
+    Password VARCHAR(100) NOT NULL DEFAULT '',
+    Salutation VARCHAR(10) NOT NULL DEFAULT '',
+    FirstName VARCHAR(100) NOT NULL DEFAULT '',
+    LastName VARCHAR(100) NOT NULL DEFAULT '',
+    MotherMaidenName VARCHAR(100) NOT NULL DEFAULT '',
+    DateOfBirth DATE NULL,
+    MaritalStatus INT NOT NULL DEFAULT 0,
+    Email VARCHAR(150) NOT NULL DEFAULT '',
+    Mobile1 VARCHAR(20) NOT NULL DEFAULT '',
+    Mobile2 VARCHAR(20) NOT NULL DEFAULT '',
+    Address1 VARCHAR(200) NOT NULL DEFAULT '',
+    Address2 VARCHAR(200) NOT NULL DEFAULT '',
+    Address3 VARCHAR(200) NOT NULL DEFAULT '',
+    Address4 VARCHAR(200) NOT NULL DEFAULT '',
+    PinId INT NULL,
+    PANNo VARCHAR(20) NOT NULL DEFAULT '',
+    AadharNo VARCHAR(20) NOT NULL DEFAULT '',
+    SponsorNo VARCHAR(20) NULL,
+    KYCStatus VARCHAR(20) NOT NULL DEFAULT 'Pending',
+    Level VARCHAR(50) NOT NULL DEFAULT 'Assistant Supervisor',
+    ProfilePic VARCHAR(200) NOT NULL DEFAULT '',
+    StoreId INT NULL,
+    PGType VARCHAR(5) NOT NULL DEFAULT '2',
+    Status VARCHAR(20) NOT NULL DEFAULT 'Active',
+    DateOfJoin DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- One-time passwords, by user and purpose (login, registration, wallet, ...).
+CREATE TABLE Otps (
+    Id INT AUTO_INCREMENT PRIMARY KEY,
+    UserId VARCHAR(150) NOT NULL,
+    Purpose VARCHAR(30) NOT NULL,
+    Otp VARCHAR(10) NOT NULL,
+    ExpiresOn DATETIME NOT NULL,
+    Used TINYINT NOT NULL DEFAULT 0,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- Login sessions: the JWT signature given at login is the session token.
 CREATE TABLE UserSessions (
     UserId VARCHAR(50) NOT NULL,
     IpAddress VARCHAR(64) NOT NULL,
@@ -9,3 +62,167 @@ CREATE TABLE UserSessions (
     CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
     PRIMARY KEY (UserId, IpAddress, LoginAs)
 );
+
+CREATE TABLE Categories (
+    CategoryId INT PRIMARY KEY, CategoryName VARCHAR(100) NOT NULL,
+    ParentId INT NULL, Image VARCHAR(200) NOT NULL DEFAULT '', SortOrder INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Products (
+    ProductId INT PRIMARY KEY,
+    MasterSKU VARCHAR(30) NOT NULL,
+    DisplayName VARCHAR(150) NOT NULL,
+    CategoryId INT NOT NULL,
+    SubCatId INT NULL,
+    ProductTypeName VARCHAR(50) NOT NULL DEFAULT 'PRODUCT',
+    Description TEXT,
+    ImgUrl VARCHAR(200) NOT NULL DEFAULT '',
+    MRP DECIMAL(12,2) NOT NULL,
+    Price DECIMAL(12,2) NOT NULL,
+    CaseCreditsPerUnit DECIMAL(10,3) NOT NULL DEFAULT 0,
+    Tag VARCHAR(50) NOT NULL DEFAULT '',
+    TradeMarks VARCHAR(100) NOT NULL DEFAULT '',
+    IsBestSeller TINYINT NOT NULL DEFAULT 0,
+    IsActive TINYINT NOT NULL DEFAULT 1
+);
+
+-- Stores: counters and regional distribution offices (RDOs).
+CREATE TABLE Stores (
+    StoreId INT PRIMARY KEY, StoreName VARCHAR(100) NOT NULL, Address VARCHAR(250) NOT NULL,
+    PinId INT NULL, Mobile VARCHAR(20) NOT NULL DEFAULT '', Email VARCHAR(150) NOT NULL DEFAULT '',
+    IsRDO TINYINT NOT NULL DEFAULT 1, IsActive TINYINT NOT NULL DEFAULT 1
+);
+
+-- Stock per store; BlockedQty is held for carts being paid.
+CREATE TABLE Stock (
+    StoreId INT NOT NULL, ProductId INT NOT NULL, Qty INT NOT NULL DEFAULT 0, BlockedQty INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (StoreId, ProductId)
+);
+
+CREATE TABLE ShippingAddresses (
+    ShipID INT AUTO_INCREMENT PRIMARY KEY, FBONo VARCHAR(20) NOT NULL, Name VARCHAR(150) NOT NULL,
+    Residence VARCHAR(250) NOT NULL DEFAULT '', MobileNo VARCHAR(20) NOT NULL DEFAULT '', Mobile2 VARCHAR(20) NOT NULL DEFAULT '',
+    Email VARCHAR(150) NOT NULL DEFAULT '', PinId INT NULL, GSTIN VARCHAR(20) NOT NULL DEFAULT '',
+    IsDefault TINYINT NOT NULL DEFAULT 0, IsActive TINYINT NOT NULL DEFAULT 1
+);
+
+-- Orders: Status is PENDING until paid (or at once when nothing is left to pay), then PAID; FAILED on a failed payment.
+-- MopType '0' means nothing is left for a gateway to collect; PGType '2' Paytm, '3' Billdesk.
+CREATE TABLE Orders (
+    BillID INT AUTO_INCREMENT PRIMARY KEY,
+    OrderNo VARCHAR(30) NOT NULL UNIQUE,
+    FBONo VARCHAR(20) NOT NULL,
+    CustID VARCHAR(20) NOT NULL,
+    StoreId INT NULL,
+    ShipID INT NULL,
+    OrderType INT NOT NULL DEFAULT 1,
+    OrderDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    BillAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+    WalAmt DECIMAL(12,2) NOT NULL DEFAULT 0,
+    BalPmtAmt DECIMAL(12,2) NOT NULL DEFAULT 0,
+    TotalCC DECIMAL(12,3) NOT NULL DEFAULT 0,
+    MopType VARCHAR(5) NOT NULL DEFAULT '1',
+    PGType VARCHAR(5) NOT NULL DEFAULT '2',
+    POS INT NOT NULL DEFAULT 0,
+    Status VARCHAR(20) NOT NULL DEFAULT 'PENDING',
+    PaidOn DATETIME NULL
+);
+
+CREATE TABLE OrderLines (
+    Id INT AUTO_INCREMENT PRIMARY KEY, OrderNo VARCHAR(30) NOT NULL, ProductId INT NOT NULL,
+    Qty INT NOT NULL, Price DECIMAL(12,2) NOT NULL, Amount DECIMAL(12,2) NOT NULL, CC DECIMAL(12,3) NOT NULL DEFAULT 0
+);
+
+-- Invoices raised for paid orders (and receipts for event orders).
+CREATE TABLE Invoices (
+    InvId INT AUTO_INCREMENT PRIMARY KEY, InvNo VARCHAR(30) NOT NULL UNIQUE, OrderNo VARCHAR(30) NOT NULL,
+    InvDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP, NetAmt DECIMAL(12,2) NOT NULL, ReceiptNo VARCHAR(30) NOT NULL DEFAULT '',
+    InvUrl VARCHAR(250) NOT NULL DEFAULT '', DeliveryStatus VARCHAR(30) NOT NULL DEFAULT 'Processing', TrackNo VARCHAR(50) NOT NULL DEFAULT ''
+);
+
+-- Wallet movements: the balance is the sum of the DONE rows (credits positive, debits negative).
+CREATE TABLE WalletTransactions (
+    WalletId INT AUTO_INCREMENT PRIMARY KEY, FBONo VARCHAR(20) NOT NULL, Amount DECIMAL(12,2) NOT NULL,
+    Kind VARCHAR(30) NOT NULL, Reference VARCHAR(50) NOT NULL DEFAULT '', Status VARCHAR(20) NOT NULL DEFAULT 'DONE',
+    ReceiptNo VARCHAR(30) NOT NULL DEFAULT '', CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- Payment gateway requests and results, as ShoppingCartService.PGTransLog receives them.
+CREATE TABLE PGTransactions (
+    Id INT AUTO_INCREMENT PRIMARY KEY, OrderNo VARCHAR(30) NOT NULL, MerchantId VARCHAR(50) NOT NULL DEFAULT '',
+    TxnId VARCHAR(100) NOT NULL DEFAULT '', Amount VARCHAR(30) NOT NULL DEFAULT '', PayMode VARCHAR(50) NOT NULL DEFAULT '',
+    GatewayName VARCHAR(50) NOT NULL DEFAULT '', BankTxnId VARCHAR(100) NOT NULL DEFAULT '', Status VARCHAR(30) NOT NULL DEFAULT '',
+    RespCode VARCHAR(30) NOT NULL DEFAULT '', RespMsg VARCHAR(250) NOT NULL DEFAULT '', CustID VARCHAR(20) NOT NULL DEFAULT '',
+    RequestText TEXT, Checksum TEXT, ClientInfo TEXT, ResponseText TEXT,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- SMS the data layer sends (e.g. SendWalletSMS).
+CREATE TABLE SmsOutbox (
+    Id INT AUTO_INCREMENT PRIMARY KEY, Mobile VARCHAR(20) NOT NULL, Message TEXT NOT NULL,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+INSERT INTO Countries VALUES (1, 'India');
+INSERT INTO States VALUES (1, 'Delhi', 1), (2, 'Maharashtra', 1), (3, 'Karnataka', 1);
+INSERT INTO Cities VALUES (1, 'New Delhi', 1), (2, 'Mumbai', 2), (3, 'Pune', 2), (4, 'Bengaluru', 3);
+INSERT INTO Pincodes VALUES
+    (1, '110001', 'Connaught Place', 1, 1), (2, '110017', 'Malviya Nagar', 1, 1),
+    (3, '400001', 'Fort', 2, 2), (4, '411001', 'Pune GPO', 3, 2), (5, '560001', 'Bengaluru GPO', 4, 3);
+INSERT INTO Stores VALUES
+    (1, 'Delhi RDO', '12 Barakhamba Road, New Delhi', 1, '9810000001', 'delhi.rdo@shop.test', 1, 1),
+    (2, 'Mumbai RDO', '4 Marine Drive, Mumbai', 3, '9820000002', 'mumbai.rdo@shop.test', 1, 1);
+-- Passwords are stored as given at registration (test1234 here).
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType, DateOfJoin) VALUES
+    ('910000000001', 'FBO', 'test1234', 'Mr', 'Ravi', 'Kumar', '1980-05-01', 'ravi@shop.test', '9876543210', '1 Janpath', 'New Delhi', 1, 'ABCDE1234F', '123456789012', NULL, 'Approved', 1, '2', '2020-01-15'),
+    ('910000000002', 'FBO', 'test1234', 'Ms', 'Asha', 'Rao', '1985-08-20', 'asha@shop.test', '9876500002', '7 MG Road', 'Pune', 4, 'PQRSX6789K', '210987654321', '910000000001', 'Approved', 2, '3', '2021-03-10'),
+    ('CUST00000001', 'Customer', 'test1234', 'Mr', 'Vijay', 'Singh', '1990-02-02', 'vijay@shop.test', '9876500003', '3 Park Street', 'Mumbai', 3, '', '', '910000000001', 'Pending', 2, '2', '2022-06-01');
+INSERT INTO Categories VALUES
+    (1, 'Drinks', NULL, 'drinks.png', 1), (2, 'Personal Care', NULL, 'care.png', 2), (3, 'Nutrition', NULL, 'nutrition.png', 3),
+    (4, 'Aloe Drinks', 1, 'aloe.png', 1), (5, 'Skin Care', 2, 'skin.png', 1), (6, 'Events', NULL, 'events.png', 4);
+INSERT INTO Products (ProductId, MasterSKU, DisplayName, CategoryId, SubCatId, ProductTypeName, Description, ImgUrl, MRP, Price, CaseCreditsPerUnit, Tag, TradeMarks, IsBestSeller) VALUES
+    (1, 'SKU001', 'Aloe Vera Gel 1L', 1, 4, 'PRODUCT', 'Stabilised aloe vera gel drink.', 'p1.png', 1900.00, 1750.00, 0.100, 'New', 'Aloe', 1),
+    (2, 'SKU002', 'Aloe Berry Nectar 1L', 1, 4, 'PRODUCT', 'Aloe with cranberry and apple.', 'p2.png', 1950.00, 1800.00, 0.105, 'Offer', 'Aloe', 1),
+    (3, 'SKU003', 'Aloe Moisturising Lotion', 2, 5, 'PRODUCT', 'Daily skin lotion.', 'p3.png', 1200.00, 1100.00, 0.060, '', 'Aloe', 0),
+    (4, 'SKU004', 'Protein Powder', 3, NULL, 'PRODUCT', 'Soy and whey protein.', 'p4.png', 2500.00, 2300.00, 0.130, 'New', 'Fit', 1),
+    (5, 'SKU005', 'Success Day Training', 6, NULL, 'EVENT / TRAINING', 'One-day training event.', 'p5.png', 500.00, 500.00, 0, '', '', 0);
+INSERT INTO Stock VALUES (1, 1, 100, 0), (1, 2, 50, 0), (1, 3, 5, 0), (1, 4, 0, 0), (1, 5, 200, 0),
+    (2, 1, 40, 0), (2, 2, 10, 0), (2, 3, 0, 0), (2, 4, 25, 0), (2, 5, 100, 0);
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000000001', 'Ravi Kumar', '1 Janpath, New Delhi', '9876543210', 'ravi@shop.test', 1, 1),
+    ('910000000002', 'Asha Rao', '7 MG Road, Pune', '9876500002', 'asha@shop.test', 4, 1);
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
+    ('910000000001', 5000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000001'),
+    ('910000000002', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000002');
+
+-- ===== Issue 3: CommonController.cs, .8, .12, .13, .15 =====
+
+-- ===== end of issue 3 =====
+
+-- ===== Issue 4: CommonController.2, .17 =====
+
+-- ===== end of issue 4 =====
+
+-- ===== Issue 5: CommonController.3 =====
+
+-- ===== end of issue 5 =====
+
+-- ===== Issue 6: CommonController.4, .5, .9, .10 =====
+
+-- ===== end of issue 6 =====
+
+-- ===== Issue 7: CommonController.6, .16 =====
+
+-- ===== end of issue 7 =====
+
+-- ===== Issue 8: CommonController.7 =====
+
+-- ===== end of issue 8 =====
+
+-- ===== Issues 9 and 10: CommonController.11, .14 =====
+
+-- ===== end of issues 9 and 10 =====
+
+-- ===== Issue 11: PaymentGatewayController =====
+
+-- ===== end of issue 11 =====

@@ -24,7 +24,7 @@ namespace SyneLin.Controllers
     {
         [System.Web.Http.HttpPost]
         [System.Web.Http.Route("MOBPancheck")]
-        [AccessTokenAuthorization(isSourceRequire: true)]
+        [AccessTokenAuthorization(true)]
         public MOBPancheckOP MOBPancheck(MOBPancheck obj)
         {
             MOBPancheckOP outPut = new MOBPancheckOP();
@@ -164,7 +164,7 @@ namespace SyneLin.Controllers
 
         [System.Web.Http.HttpPost]
         [System.Web.Http.Route("MOBNoPancheck")]
-        [AccessTokenAuthorization(isSourceRequire: true)]
+        [AccessTokenAuthorization(true)]
         public MOBPancheckOP MOBNoPancheck(MOBPancheck obj)
         {
             MOBPancheckOP outPut = new MOBPancheckOP();
@@ -330,7 +330,7 @@ namespace SyneLin.Controllers
         //---------------------------- Email Testing---------------------------//
         [System.Web.Http.HttpPost]
         [System.Web.Http.Route("EmailTesting")]
-        [AccessTokenAuthorization(isSourceRequire: true)]
+        [AccessTokenAuthorization(true)]
         public EmailTestingOutput EmailTesting(EmailTestinginput obj)
         {
            EmailTestingOutput outPut = new EmailTestingOutput();

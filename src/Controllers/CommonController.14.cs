@@ -1,7 +1,6 @@
 namespace SyneLin.Controllers
 {
     using SyneLin.Models;
-    using CCA.Util;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using SSDal;
@@ -18,7 +17,6 @@ namespace SyneLin.Controllers
     using System.Xml.Linq;
     using System.Net.Http.Headers;
     using SyneLin.Filters;
-    using SyneLin.PaytmAppInvoke;
     using Paytm;
 
     public partial class CommonController : ApiController

@@ -29,7 +29,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("GenerateOrder")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult GenerateOrder(EncParam encInfo)
         {
             try
@@ -546,7 +546,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("Getfilters")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult Getfilters(EncParam encInfo)
         {
             try
@@ -574,7 +574,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("GetShippingDetails")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult GetShippingDetails(EncParam encInfo)
         {
             try
@@ -604,7 +604,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("GetBannerDisplay")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult GetBannerDisplay(EncParam encInfo)
         {
             try
@@ -635,7 +635,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("SOLSANIXReviewDetails")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult SOLSANIXReviewDetails(EncParam encInfo)
         {
             try
@@ -666,7 +666,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("SOLSANIXGetReviewDetailsByID")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult SOLSANIXGetReviewDetailsByID(EncParam encInfo)
         {
             try
@@ -698,7 +698,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("GetFBOInvPrint")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult  GetFBOInvPrint(EncParam encInfo)
         {
             try
@@ -728,7 +728,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("getFBODetails")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult getFBODetails(EncParam encInfo)
         {
             try
@@ -759,7 +759,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("UpdateFBODetails")]
-        [AccessTokenAuthorization(isAuthorizationRequired: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult UpdateFBODetails(EncParam encInfo)
         {
             try

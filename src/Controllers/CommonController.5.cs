@@ -275,7 +275,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("MobInsUpdFBOAddressProof")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public MobInsUpdFBOInAddressProofName MobInsUpdFBOAddressProof(MobInsUpdFBOInAddressProof obj) 
         {
              
@@ -336,7 +336,7 @@ namespace SyneLin.Controllers
          
         [HttpPost]
         [Route("GetNCPInvCC")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult GetNCPInvCC(EncParam encInfo)
         {
             try
@@ -365,7 +365,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("InvoicePrintOrder")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult InvoicePrintOrder(EncParam encInfo)
         {
             try
@@ -393,7 +393,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("GetPincodes")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult GetPincodes(EncParam encInfo)
         {
             try
@@ -422,7 +422,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("GetPostalCodes")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult GetPostalCodes(EncParam encInfo)
         {
             try
@@ -451,7 +451,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("ShippingAddress")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult ShippingAddress(EncParam encInfo)
         {
             try
@@ -480,7 +480,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("EmailSubscription")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public IHttpActionResult EmailSubscription(EncParam encInfo)
         {
             try
@@ -510,7 +510,7 @@ namespace SyneLin.Controllers
 
         [HttpPost]
         [Route("MobGetShippingDetails")]
-        [AccessTokenAuthorization(isFBO: true)]
+        [AccessTokenAuthorization(true)]
         public List<MobGetShippingDetailsOutput> MobGetShippingDetails(MobGetShippingDetailsIn obj)
         {
             List<MobGetShippingDetailsOutput> lst = new List<MobGetShippingDetailsOutput>();

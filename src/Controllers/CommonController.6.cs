@@ -34,7 +34,7 @@ namespace SyneLin.Controllers
         /// </summary>
         [HttpPost]
         [Route("MobGenerateOrder")]
-        [AccessTokenAuthorization(authorize: true)]
+        [AccessTokenAuthorization(true)]
         public MobGenerateOrderop MobGenerateOrder(MobGenerateOrderIn obj)
         {
             MobGenerateOrderop objresponse = new MobGenerateOrderop();

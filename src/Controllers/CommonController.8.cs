@@ -24,15 +24,9 @@ namespace SyneLin.Controllers
     /// <summary>
     /// A CommonController which is used to access Common Module services from Database.
     /// </summary>
-    [RoutePrefix("api/Common")]
-    public class CommonController : ApiController
+    public partial class CommonController : ApiController
 {
    
-
-        /// <summary>
-        /// Get Environment
-        /// </summary>
-        public string GetEnvironment { get; set; }
 
         /// <summary>
         /// MobGetBulkApproval
@@ -438,11 +432,11 @@ namespace SyneLin.Controllers
             SMTPSettings objEmailSettings = new SMTPSettings();
             objEmailSettings.Username = "<SMTP_USERNAME>";
             objEmailSettings.password = "<SMTP_PASSWORD>";
-            objEmailSettings.SMTPServer = "smtp-api.infobip.com";
-            objEmailSettings.Port = "587";
+            objEmailSettings.SMTPServer = ConfigurationManager.AppSettings["SMTPServer"];
+            objEmailSettings.Port = ConfigurationManager.AppSettings["SMTPPort"];
             objEmailSettings.FromEmailAddress = "Sample Shop <noreply@sampleshop.example>";
             objEmailSettings.ReplyTo = "Northwind Commerce <support@northwind.example>";
-            objEmailSettings.EnableSSL = true;
+            objEmailSettings.EnableSSL = Convert.ToBoolean(ConfigurationManager.AppSettings["SMTPEnableSSL"]);
             return objEmailSettings;
         }
 
@@ -454,11 +448,11 @@ namespace SyneLin.Controllers
             SMTPSettings objEmailSettings = new SMTPSettings();
             objEmailSettings.Username = "<SMTP_USERNAME>";
             objEmailSettings.password = "<SMTP_PASSWORD>";
-            objEmailSettings.SMTPServer = "smtp-api.infobip.com";
-            objEmailSettings.Port = "587";
+            objEmailSettings.SMTPServer = ConfigurationManager.AppSettings["SMTPServer"];
+            objEmailSettings.Port = ConfigurationManager.AppSettings["SMTPPort"];
             objEmailSettings.FromEmailAddress = "noreply@northwind-global.example";
             objEmailSettings.ReplyTo = "Northwind Support <support@northwind.example>";
-            objEmailSettings.EnableSSL = true;
+            objEmailSettings.EnableSSL = Convert.ToBoolean(ConfigurationManager.AppSettings["SMTPEnableSSL"]);
             return objEmailSettings;
         }
 
@@ -470,11 +464,11 @@ namespace SyneLin.Controllers
             SMTPSettings objEmailSettings = new SMTPSettings();
             objEmailSettings.Username = "<SMTP_USERNAME>";
             objEmailSettings.password = "<SMTP_PASSWORD>";
-            objEmailSettings.SMTPServer = "smtp-api.infobip.com";
-            objEmailSettings.Port = "587";
+            objEmailSettings.SMTPServer = ConfigurationManager.AppSettings["SMTPServer"];
+            objEmailSettings.Port = ConfigurationManager.AppSettings["SMTPPort"];
             objEmailSettings.FromEmailAddress = "noreply@northwind-global.example";
             objEmailSettings.ReplyTo = "Northwind Support <support@northwind.example>";
-            objEmailSettings.EnableSSL = true;
+            objEmailSettings.EnableSSL = Convert.ToBoolean(ConfigurationManager.AppSettings["SMTPEnableSSL"]);
             return objEmailSettings;
         }
 
@@ -487,11 +481,11 @@ namespace SyneLin.Controllers
             SMTPSettings objEmailSettings = new SMTPSettings();
             objEmailSettings.Username = "<SMTP_USERNAME>";
             objEmailSettings.password = "<SMTP_PASSWORD>";
-            objEmailSettings.SMTPServer = "smtp-api.infobip.com";
-            objEmailSettings.Port = "587";
+            objEmailSettings.SMTPServer = ConfigurationManager.AppSettings["SMTPServer"];
+            objEmailSettings.Port = ConfigurationManager.AppSettings["SMTPPort"];
             objEmailSettings.FromEmailAddress = "Sample Shop <noreply@sampleshop.example>";
             objEmailSettings.ReplyTo = "Northwind Commerce <support@northwind.example>";
-            objEmailSettings.EnableSSL = true;
+            objEmailSettings.EnableSSL = Convert.ToBoolean(ConfigurationManager.AppSettings["SMTPEnableSSL"]);
             return objEmailSettings;
         }
 
@@ -503,11 +497,11 @@ namespace SyneLin.Controllers
             SMTPSettings objEmailSettings = new SMTPSettings();
             objEmailSettings.Username = "<SMTP_USERNAME>";
             objEmailSettings.password = "<SMTP_PASSWORD>";
-            objEmailSettings.SMTPServer = "smtp.mailhost.example";
-            objEmailSettings.Port = "2700";
+            objEmailSettings.SMTPServer = ConfigurationManager.AppSettings["SMTPServer"];
+            objEmailSettings.Port = ConfigurationManager.AppSettings["SMTPPort"];
             objEmailSettings.FromEmailAddress = "Northwind Group <noreply@northwind.example>";
             objEmailSettings.ReplyTo = "Northwind Group <support@northwind.example>";
-            objEmailSettings.EnableSSL = false;
+            objEmailSettings.EnableSSL = Convert.ToBoolean(ConfigurationManager.AppSettings["SMTPEnableSSL"]);
             return objEmailSettings;
         }
 
@@ -519,11 +513,11 @@ namespace SyneLin.Controllers
             SMTPSettings objEmailSettings = new SMTPSettings();
             objEmailSettings.Username = "<SMTP_USERNAME>";
             objEmailSettings.password = "<SMTP_PASSWORD>";
-            objEmailSettings.SMTPServer = "smtp-api.infobip.com";
-            objEmailSettings.Port = "587";
+            objEmailSettings.SMTPServer = ConfigurationManager.AppSettings["SMTPServer"];
+            objEmailSettings.Port = ConfigurationManager.AppSettings["SMTPPort"];
             objEmailSettings.FromEmailAddress = "Northwind Group <noreply@northwind-in.example>";
             objEmailSettings.ReplyTo = "Northwind Group <support@northwind.example>";
-            objEmailSettings.EnableSSL = true;
+            objEmailSettings.EnableSSL = Convert.ToBoolean(ConfigurationManager.AppSettings["SMTPEnableSSL"]);
             return objEmailSettings;
         }
 

@@ -22,7 +22,6 @@ using System.Net.Http.Formatting;
 using System.Net.Http.Headers;
 using Newtonsoft.Json;
 using paytm;
-using PaytmChecksum;
 using iTextSharp.text.pdf;
 using iTextSharp.text;
 namespace SyneLin.Controllers

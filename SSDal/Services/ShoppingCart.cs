@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+
+namespace SSDal
+{
+    public partial class ShoppingCartService
+    {
+        /// <summary>Records a gateway request or result. A result whose status is TXN_SUCCESS marks the order
+        /// paid and raises its invoice; TXN_FAILURE marks it failed. Answers the order's state.</summary>
+        public List<PGProcessOrderResult> PGTransLog(string environment, string PaytmChecksum = "", string OrderNo = "",
+            string txn_id = "", string bank_name = "", string txn_amount = "", string card_name = "", string status_code = "",
+            string mopType = "", string currency = "", string PayMode = "", string resp_code = "", string resp_desc = "",
+            string bank_txn_id = "", string txn_date = "", string status = "", string param17 = "", string CustID = "",
+            string param19 = "", string trans_order_id = "", string post_url = "", string param22 = "", string param23 = "",
+            string param24 = "", string response_code = "", string response_msg = "", string BClientInfo = "",
+            string BTinyBdOrderid = "", string response_text = "", string remarks = "", string billing_email = "",
+            string discount_value = "", string mer_amount = "")
+        {
+            Db.Execute(environment,
+                @"INSERT INTO PGTransactions (OrderNo, MerchantId, TxnId, Amount, PayMode, GatewayName, BankTxnId, Status,
+                      RespCode, RespMsg, CustID, RequestText, Checksum, ClientInfo, ResponseText)
+                  VALUES (@order, @mid, @txn, @amount, @mode, @gateway, @banktxn, @status, @code, @msg, @cust, @request,
+                      @checksum, @client, @response)",
+                "@order", OrderNo, "@mid", PaytmChecksum, "@txn", txn_id, "@amount", txn_amount, "@mode", mopType,
+                "@gateway", PayMode, "@banktxn", bank_txn_id, "@status", status, "@code", response_code != "" ? response_code : resp_code,
+                "@msg", response_msg != "" ? response_msg : resp_desc, "@cust", CustID, "@request", post_url,
+                "@checksum", BTinyBdOrderid != "" ? BTinyBdOrderid : BClientInfo, "@client", BClientInfo, "@response", response_text);
+            if (status == "TXN_SUCCESS")
+                Orders.MarkPaid(environment, OrderNo);
+            else if (status == "TXN_FAILURE")
+                Db.Execute(environment, "UPDATE Orders SET Status = 'FAILED' WHERE OrderNo = @order AND Status = 'PENDING'", "@order", OrderNo);
+            return Orders.Result(environment, OrderNo, response_msg != "" ? response_msg : resp_desc);
+        }
+    }
+
+    /// <summary>Order steps shared by the areas that take and settle orders.</summary>
+    public static class Orders
+    {
+        /// <summary>Marks a pending order paid and raises its invoice (and receipt number).</summary>
+        public static void MarkPaid(string environment, string orderNo)
+        {
+            if (Db.Execute(environment, "UPDATE Orders SET Status = 'PAID', PaidOn = NOW() WHERE OrderNo = @order AND Status <> 'PAID'",
+                    "@order", orderNo) == 0)
+                return;
+            Db.Execute(environment,
+                @"INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl)
+                  SELECT CONCAT('INV', LPAD(BillID, 7, '0')), OrderNo, BillAmount, CONCAT('RC', LPAD(BillID, 7, '0')),
+                         CONCAT('Invoice/', LPAD(BillID, 7, '0'))
+                  FROM Orders WHERE OrderNo = @order",
+                "@order", orderNo);
+        }
+
+        /// <summary>The order's state as the payment pages report it.</summary>
+        public static List<PGProcessOrderResult> Result(string environment, string orderNo, string message)
+        {
+            var result = new List<PGProcessOrderResult>();
+            foreach (DataRow row in Db.Table(environment, "SELECT BillID, OrderType, Status FROM Orders WHERE OrderNo = @order",
+                         "@order", orderNo).Rows)
+            {
+                string status = Convert.ToString(row["Status"]);
+                result.Add(new PGProcessOrderResult
+                {
+                    BillID = Convert.ToString(row["BillID"]),
+                    OrderType = Convert.ToString(row["OrderType"]),
+                    Status = status == "PAID" ? "SUCCESS" : status,
+                    Msg = status == "PAID" ? "Payment received, order confirmed" : message
+                });
+            }
+            if (result.Count == 0)
+                result.Add(new PGProcessOrderResult { BillID = "0", OrderType = "0", Status = "FAILED", Msg = "Order not found" });
+            return result;
+        }
+    }
+}
