@@ -195,9 +195,13 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000001', 5000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000001'),
     ('910000000002', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000002');
 
--- ===== Issue 3: CommonController.cs, .8, .12, .13, .15 =====
+-- ===== Issue 3a: CommonController.cs, .8, .15 =====
 
--- ===== end of issue 3 =====
+-- ===== end of issue 3a =====
+
+-- ===== Issue 3b: CommonController.12, .13 =====
+
+-- ===== end of issue 3b =====
 
 -- ===== Issue 4: CommonController.2, .17 =====
 
@@ -219,9 +223,13 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 
 -- ===== end of issue 8 =====
 
--- ===== Issues 9 and 10: CommonController.11, .14 =====
+-- ===== Issue 9: CommonController.11 =====
 
--- ===== end of issues 9 and 10 =====
+-- ===== end of issue 9 =====
+
+-- ===== Issue 10: CommonController.14 =====
+
+-- ===== end of issue 10 =====
 
 -- ===== Issue 11: PaymentGatewayController =====
 

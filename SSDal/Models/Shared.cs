@@ -114,7 +114,7 @@ namespace SSDal
 
     public class MobCustLoginResult
     {
-        public string Id { get; set; }
+        public int Id { get; set; }
         public string Res { get; set; }
         public string Msg { get; set; }
         public string UserNo { get; set; }

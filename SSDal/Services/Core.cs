@@ -20,3 +20,24 @@ namespace SSDal
     {
     }
 }
+
+namespace SSDal
+{
+    /// <summary>Login sessions: the token given at login is stored per user, address (a device id for the app) and login kind.</summary>
+    public static class Sessions
+    {
+        public static void Store(string environment, string userId, string ipAddress, string loginAs, string token) =>
+            Db.Execute(environment,
+                "REPLACE INTO UserSessions (UserId, IpAddress, LoginAs, Token, IsActive) VALUES (@userId, @ip, @loginAs, @token, 1)",
+                "@userId", userId, "@ip", ipAddress, "@loginAs", loginAs, "@token", token);
+
+        /// <summary>The calling client's address, as the controllers put it into the token.</summary>
+        public static string ClientAddress()
+        {
+            var request = System.Web.HttpContext.Current?.Request;
+            if (request == null) return "";
+            string address = request.ServerVariables["HTTP_X_FORWARDED_FOR"];
+            return string.IsNullOrEmpty(address) ? request.ServerVariables["REMOTE_ADDR"] : address;
+        }
+    }
+}
