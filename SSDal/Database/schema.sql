@@ -233,4 +233,16 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 
 -- ===== Issue 11: PaymentGatewayController =====
 
+-- Free-gift promotion: an FBO's paid order of at least MinCC case credits earns a free gift (FreeGiftEmail).
+CREATE TABLE FreeGiftPromotions (PromoId INT PRIMARY KEY, MinCC DECIMAL(12,3) NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1);
+-- Stockists' payment requests paid through Paytm (CRReturnResponsePAYTM): OrderType 1 super-stockist e-wallet,
+-- 2 stockist e-wallet, 3 stockist security deposit.
+CREATE TABLE StoreRequests (
+    BillID INT AUTO_INCREMENT PRIMARY KEY, OrderNo VARCHAR(30) NOT NULL UNIQUE, StoreId INT NOT NULL, OrderType INT NOT NULL,
+    Amount DECIMAL(12,2) NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'PENDING', PaidOn DATETIME NULL
+);
+INSERT INTO FreeGiftPromotions VALUES (1, 0.300, 1), (2, 1.000, 0);
+INSERT INTO StoreRequests (OrderNo, StoreId, OrderType, Amount) VALUES
+    ('SR0000001', 1, 1, 25000.00), ('SR0000002', 2, 2, 10000.00), ('SR0000003', 2, 3, 50000.00), ('SR0000004', 1, 2, 5000.00);
+
 -- ===== end of issue 11 =====

@@ -860,7 +860,7 @@ namespace SyneLin.Controllers
                                             foreach (DataRow dr in NewPrdOrder_ds.Tables[2].Rows)
                                             {
                                                 // Create a request for the URL. 
-                                                var webRequest = (HttpWebRequest)WebRequest.Create("https://api.rebrandly.com/v1/links");
+                                                var webRequest = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["RebrandlyURL"] + "/v1/links");
                                                 webRequest.ContentType = "application/json";
                                                 webRequest.Method = "POST";
                                                 webRequest.Headers.Add("apikey", "YOUR_REBRANDLY_API_KEY");
@@ -1336,12 +1336,12 @@ namespace SyneLin.Controllers
             if (PGWconnectionType == "Staging")
             {
                 // uat
-                url = "https://securegw-stage.paytm.in/v3/order/status";
+                url = ConfigurationManager.AppSettings["PaytmStagingURL"] + "/v3/order/status";
             }
             else if (PGWconnectionType == "Live")
             {
                 // production
-                url = "https://secure.paytmpayments.com/v3/order/status";
+                url = ConfigurationManager.AppSettings["PaytmLiveURL"] + "/v3/order/status";
             }
 
             var webRequest = (HttpWebRequest)WebRequest.Create(url);
@@ -1887,11 +1887,11 @@ namespace SyneLin.Controllers
                 string url = "";
                 if (PGWconnectionType == "Staging")
                 {
-                    url = "https://uat1.billdesk.com/u2/payments/ve1_2/transactions/get";
+                    url = ConfigurationManager.AppSettings["BilldeskStagingURL"] + "/u2/payments/ve1_2/transactions/get";
                 }
                 else if (PGWconnectionType == "Live")
                 {
-                    url = "https://api.billdesk.com/payments/ve1_2/transactions/get";
+                    url = ConfigurationManager.AppSettings["BilldeskLiveURL"] + "/payments/ve1_2/transactions/get";
                 }
                 
                 DateTime TransDate = DateTime.Parse(DateTime.Now.ToString());
