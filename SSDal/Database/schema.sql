@@ -244,5 +244,13 @@ CREATE TABLE StoreRequests (
 INSERT INTO FreeGiftPromotions VALUES (1, 0.300, 1), (2, 1.000, 0);
 INSERT INTO StoreRequests (OrderNo, StoreId, OrderType, Amount) VALUES
     ('SR0000001', 1, 1, 25000.00), ('SR0000002', 2, 2, 10000.00), ('SR0000003', 2, 3, 50000.00), ('SR0000004', 1, 2, 5000.00);
+-- Members for the payment-result tests: 910000000111 (Delhi RDO, Paytm, wallet 3000), 910000000112 (Mumbai RDO, Billdesk).
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, Email, Mobile1, Address1, Address2, PinId, KYCStatus, StoreId, PGType) VALUES
+    ('910000000111', 'FBO', 'test1234', 'Ms', 'Meera', 'Iyer', 'meera@shop.test', '9876500111', '21 Lodhi Road', 'New Delhi', 2, 'Approved', 1, '2'),
+    ('910000000112', 'FBO', 'test1234', 'Mr', 'Kiran', 'Shah', 'kiran@shop.test', '9876500112', '9 Hill Road', 'Mumbai', 3, 'Approved', 2, '3');
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000000111', 'Meera Iyer', '21 Lodhi Road, New Delhi', '9876500111', 'meera@shop.test', 2, 1),
+    ('910000000112', 'Kiran Shah', '9 Hill Road, Mumbai', '9876500112', 'kiran@shop.test', 3, 1);
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES ('910000000111', 3000.00, 'TOPUP', 'SEED', 'DONE', '');
 
 -- ===== end of issue 11 =====
