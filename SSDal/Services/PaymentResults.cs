@@ -85,7 +85,7 @@ namespace SSDal
                          o.OrderNo, o.FBONo, o.TotalCC AS FBOOrderElgCC, m.Email, o.WalAmt,
                          CASE WHEN o.POS > 0 THEN st.Address ELSE COALESCE(sh.Residence, CONCAT_WS(', ', m.Address1, m.Address2)) END AS Address,
                          (SELECT COALESCE(SUM(w.Amount), 0) FROM WalletTransactions w WHERE w.FBONo = o.FBONo AND w.Status = 'DONE') AS NewWalletBalance,
-                         (SELECT t.Otp FROM Otps t WHERE t.UserId = o.FBONo AND t.Purpose = 'Wallet' ORDER BY t.Id DESC LIMIT 1) AS OTP
+                         (SELECT t.Otp FROM Otps t WHERE t.UserId = o.FBONo AND t.Purpose = 'WALLET' ORDER BY t.Id DESC LIMIT 1) AS OTP
                   FROM (SELECT 1) one
                   LEFT JOIN Orders o ON o.OrderNo = @order
                   LEFT JOIN Members m ON m.FBONo = o.FBONo
