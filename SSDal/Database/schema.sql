@@ -196,6 +196,55 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000002', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000002');
 
 -- ===== Issue 3a: CommonController.cs, .8, .15 =====
+-- Where a registration was made from (the application form prints it).
+ALTER TABLE Members ADD COLUMN IF NOT EXISTS Latitude VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS Longitude VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS IpAddress VARCHAR(64) NOT NULL DEFAULT '';
+
+-- Requests of FBOs to buy more than the usual limits, with the shop's answer.
+CREATE TABLE BulkApprovals (
+    Id INT AUTO_INCREMENT PRIMARY KEY, RequestNo VARCHAR(20) NOT NULL, FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL,
+    Qty INT NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'Pending', Remarks VARCHAR(250) NOT NULL DEFAULT '',
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- The shop's policies by user type (FBO, Customer or All).
+CREATE TABLE Policies (
+    Pid INT PRIMARY KEY, PolicyTypeName VARCHAR(100) NOT NULL, UserType VARCHAR(20) NOT NULL,
+    PolicyDescription TEXT NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1
+);
+
+-- Released versions of the apps and sites (GetSystemVersion answers the newest active one).
+CREATE TABLE AppVersions (
+    RowId INT AUTO_INCREMENT PRIMARY KEY, IOS VARCHAR(20) NOT NULL, Android VARCHAR(20) NOT NULL, PelleNix VARCHAR(20) NOT NULL,
+    ERP VARCHAR(20) NOT NULL, POS VARCHAR(20) NOT NULL, ReleaseDate DATE NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'Active',
+    IOSMessage VARCHAR(250) NOT NULL DEFAULT '', AndroidMessage VARCHAR(250) NOT NULL DEFAULT ''
+);
+
+-- Courier statuses pushed by ShipWay's webhook.
+CREATE TABLE CourierWebhooks (
+    Id INT AUTO_INCREMENT PRIMARY KEY, OrderNo VARCHAR(30) NOT NULL, Awbno VARCHAR(50) NOT NULL DEFAULT '',
+    Carrier VARCHAR(50) NOT NULL DEFAULT '', CurrentStatus VARCHAR(50) NOT NULL DEFAULT '', Payload TEXT,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+INSERT INTO BulkApprovals (RequestNo, FBONo, ProductId, Qty, Status, Remarks) VALUES
+    ('BA0000001', '910000000001', 1, 60, 'Approved', 'Event stock'), ('BA0000002', '910000000001', 4, 40, 'Pending', ''),
+    ('BA0000003', '910000000002', 2, 30, 'Rejected', 'Limit exceeded');
+INSERT INTO Policies VALUES
+    (1, 'Return Policy', 'All', 'Unopened products can be returned within 30 days of the invoice.', 1),
+    (2, 'Shipping Policy', 'All', 'Orders are shipped from the nearest RDO within 2 working days.', 1),
+    (3, 'Privacy Policy', 'All', 'Personal data is used only to serve your orders and account.', 1),
+    (4, 'Buy-Back Policy', 'FBO', 'FBOs may return saleable stock bought in the last 12 months.', 1),
+    (5, 'Customer Pricing', 'Customer', 'Customers buy at MRP; discounts apply through the sponsoring FBO.', 1);
+INSERT INTO AppVersions (IOS, Android, PelleNix, ERP, POS, ReleaseDate, Status, IOSMessage, AndroidMessage) VALUES
+    ('2.0.1', '2.0.3', '1.8.0', '3.1.0', '1.4.2', '2023-01-10', 'Inactive', '', ''),
+    ('2.1.0', '2.1.2', '1.9.0', '3.2.0', '1.5.0', '2023-06-01', 'Active', 'Please update to iOS version 2.1.0', 'Please update to Android version 2.1.2');
+-- A bill whose payment failed.
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderDate, BillAmount, BalPmtAmt, TotalCC, Status) VALUES
+    ('ORDF0000001', '910000000002', '910000000002', 2, '2023-05-02 10:00:00', 3650.00, 3650.00, 0.205, 'FAILED');
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORDF0000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORDF0000001', 2, 1, 1800.00, 1800.00, 0.105);
 
 -- ===== end of issue 3a =====
 

@@ -8,13 +8,35 @@ namespace SSDal
     {
         public string UserId { get; set; }
         public string Password { get; set; }
+        public string NewPassword { get; set; }
         public string OTP { get; set; }
         public int Type { get; set; }
+        public string AppNotification { get; set; }
+    }
+
+    public class CustRegister_Input
+    {
         public string FirstName { get; set; }
         public string LastName { get; set; }
         public string Email { get; set; }
         public string Mobile { get; set; }
-        public string AppNotification { get; set; }
+        public string Password { get; set; }
+        public string Pincode { get; set; }
+        public string SponsorNo { get; set; }
+    }
+
+    public class FBOInput
+    {
+        public string FBONo { get; set; }
+    }
+
+    public class GetProducts_Input
+    {
+        public string FBONo { get; set; }
+        public string CategoryId { get; set; }
+        public string SubCatId { get; set; }
+        public string ProductId { get; set; }
+        public string SearchText { get; set; }
     }
 
     public class GetCommonDropDownsFilter_Input
@@ -77,7 +99,6 @@ namespace SSDal
     public class MobStoreNameinput
     {
         public string FBONo { get; set; }
-        public string StoreName { get; set; }
     }
 
     public class MobStoreNameoutput

@@ -32,13 +32,13 @@ namespace SyneLin.Controllers
         private readonly CommonUtility _commonUtiltiy;
         private readonly JwtTokenGenerator _jwtTokenGenerator;
         public string GetEnvironment { get; set; }
-        public string profilepiclocation = "https://erp.example/FBO_Documents/ProfilePic/";
-        public string MobGetProductListAlllocation = "https://erp.example/FBO_Documents/ProductImages/";
-        public string Regpdfimageslocation = "https://shop.example/EmailImages/";
-        public string MobGetBannerImages = "https://erp.example/FBO_Documents/BannerImages/";
-        public string KYCfileupload = @"D:\Inetpub\vhosts\erp.example\erp.example\FBO_Documents\KYC\";
-        public string pdfTemplate = @"https://shop.example/EmailImages/FBO Application F&B_Online_18_12_2020_Final.pdf";
-        public string newFile = @"D:\Inetpub\vhosts\erp.example\shop.example\EmailImages\SOLSANIX_Registration.pdf";
+        public string profilepiclocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProfilePic/";
+        public string MobGetProductListAlllocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
+        public string Regpdfimageslocation = ConfigurationManager.AppSettings["ShopFilesURL"];
+        public string MobGetBannerImages = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
+        public string KYCfileupload = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
+        public string pdfTemplate = ConfigurationManager.AppSettings["ShopFilesURL"] + "FBO Application F&B_Online_18_12_2020_Final.pdf";
+        public string newFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
         public CommonController()
         {
             GetEnvironment = System.Configuration.ConfigurationManager.AppSettings["Environment"].ToString();

@@ -25,9 +25,9 @@ namespace SyneLin.Models
 
         public string RespHashKey => "STAGING_RESP_HASH_KEY_PLACEHOLDER";
 
-        public string ATOM_BASE_URL => "https://paynetzuat.atomtech.in/paynetz/epi/fts"; //epi/fts
+        public string ATOM_BASE_URL => System.Configuration.ConfigurationManager.AppSettings["AtomStagingURL"] + "/paynetz/epi/fts"; //epi/fts
 
-        public string ATOM_STATUS_URL => "https://paynetzuat.atomtech.in/paynetz/vfts"; //vfts
+        public string ATOM_STATUS_URL => System.Configuration.ConfigurationManager.AppSettings["AtomStagingURL"] + "/paynetz/vfts"; //vfts
 
         #endregion
     }
@@ -55,9 +55,9 @@ namespace SyneLin.Models
 
         public string RespHashKey => "LIVE_RESP_HASH_KEY_PLACEHOLDER";
 
-        public string ATOM_BASE_URL => "https://payment.atomtech.in/paynetz/epi/fts";
+        public string ATOM_BASE_URL => System.Configuration.ConfigurationManager.AppSettings["AtomLiveURL"] + "/paynetz/epi/fts";
 
-        public string ATOM_STATUS_URL => "https://payment.atomtech.in/paynetz/vfts";
+        public string ATOM_STATUS_URL => System.Configuration.ConfigurationManager.AppSettings["AtomLiveURL"] + "/paynetz/vfts";
 
         #endregion
     }
