@@ -240,11 +240,13 @@ INSERT INTO Policies VALUES
 INSERT INTO AppVersions (IOS, Android, PelleNix, ERP, POS, ReleaseDate, Status, IOSMessage, AndroidMessage) VALUES
     ('2.0.1', '2.0.3', '1.8.0', '3.1.0', '1.4.2', '2023-01-10', 'Inactive', '', ''),
     ('2.1.0', '2.1.2', '1.9.0', '3.2.0', '1.5.0', '2023-06-01', 'Active', 'Please update to iOS version 2.1.0', 'Please update to Android version 2.1.2');
--- A bill whose payment failed.
-INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderDate, BillAmount, BalPmtAmt, TotalCC, Status) VALUES
-    ('ORDF0000001', '910000000002', '910000000002', 2, '2023-05-02 10:00:00', 3650.00, 3650.00, 0.205, 'FAILED');
+-- A bill whose payment failed, and one paid through Atom whose result has not come back.
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderDate, BillAmount, BalPmtAmt, TotalCC, PGType, Status) VALUES
+    ('ORDF0000001', '910000000002', '910000000002', 2, '2023-05-02 10:00:00', 3650.00, 3650.00, 0.205, '2', 'FAILED'),
+    ('ORDA0000001', '910000000001', '910000000001', 1, '2023-05-03 11:00:00', 1750.00, 1750.00, 0.100, '4', 'PENDING');
 INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
-    ('ORDF0000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORDF0000001', 2, 1, 1800.00, 1800.00, 0.105);
+    ('ORDF0000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORDF0000001', 2, 1, 1800.00, 1800.00, 0.105),
+    ('ORDA0000001', 1, 1, 1750.00, 1750.00, 0.100);
 
 -- ===== end of issue 3a =====
 

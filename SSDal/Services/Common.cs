@@ -155,7 +155,7 @@ namespace SSDal
                          IF(IFNULL(s.AvailQty, 0) > 0, '1', '0') AS IsStockAvail,
                          IF(IFNULL(s.AvailQty, 0) > 0, 'In Stock', 'Out of Stock') AS StockMsg
                   FROM Products p
-                  LEFT JOIN (SELECT ProductId, SUM(Qty - BlockedQty) AS AvailQty FROM Stock
+                  LEFT JOIN (SELECT ProductId, CAST(SUM(Qty - BlockedQty) AS SIGNED) AS AvailQty FROM Stock
                              WHERE StoreId = IFNULL((SELECT StoreId FROM Members WHERE FBONo = @fbo), StoreId)
                              GROUP BY ProductId) s ON s.ProductId = p.ProductId
                   WHERE p.IsActive = 1 AND (@cat IS NULL OR p.CategoryId = @cat OR p.SubCatId = @cat)
