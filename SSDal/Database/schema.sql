@@ -200,6 +200,39 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 -- ===== end of issue 3a =====
 
 -- ===== Issue 3b: CommonController.12, .13 =====
+-- Documents accepted as proof of address and/or age (Type 'Address', 'Age' or 'Both').
+CREATE TABLE ProofTypes (ProofId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL, Type VARCHAR(10) NOT NULL);
+-- KYC documents an FBO uploaded: TypeId 1 address proof, 2 age proof, 3 scan copy of the signed form;
+-- StatusId 1 submitted, 2 approved, 3 rejected.
+CREATE TABLE KYCDocuments (
+    FBONo VARCHAR(20) NOT NULL, TypeId INT NOT NULL, ProofId INT NULL,
+    FrontFile VARCHAR(100) NOT NULL DEFAULT '', BackFile VARCHAR(100) NOT NULL DEFAULT '',
+    StatusId INT NOT NULL DEFAULT 1, Remarks VARCHAR(250) NOT NULL DEFAULT '',
+    PRIMARY KEY (FBONo, TypeId)
+);
+CREATE TABLE MemberSecurityAnswers (
+    FBONo VARCHAR(20) PRIMARY KEY, QuestionId INT NOT NULL, Question VARCHAR(200) NOT NULL, Answer VARCHAR(100) NOT NULL
+);
+CREATE TABLE RegistrationTerms (TermsId INT PRIMARY KEY, PolicyDescription TEXT NOT NULL);
+-- Devices that receive the app's notifications, by user.
+CREATE TABLE AppNotificationDevices (
+    UserId VARCHAR(50) NOT NULL, DeviceId VARCHAR(200) NOT NULL, UpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    PRIMARY KEY (UserId, DeviceId)
+);
+INSERT INTO ProofTypes VALUES
+    (1, 'Aadhaar Card', 'Both'), (2, 'Passport', 'Both'), (3, 'Voter ID Card', 'Both'), (4, 'Driving Licence', 'Both'),
+    (5, 'Electricity Bill', 'Address'), (6, 'Bank Passbook', 'Address'), (7, 'PAN Card', 'Age'), (8, 'Birth Certificate', 'Age');
+INSERT INTO KYCDocuments (FBONo, TypeId, ProofId, FrontFile, BackFile, StatusId) VALUES
+    ('910000000002', 1, 1, 'Addrprf00000000001.jpg', 'AddrprfBack0000001.jpg', 2),
+    ('910000000002', 2, 7, 'Ageprf_00000000001.jpg', '', 2);
+INSERT INTO MemberSecurityAnswers VALUES
+    ('910000000001', 1, 'What is the name of your first school?', 'Modern School'),
+    ('910000000002', 3, 'In which city were you born?', 'Pune');
+INSERT INTO RegistrationTerms VALUES
+    (1, 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.');
+-- A counter kept for the stock tests (inactive: no list shows it).
+INSERT INTO Stores VALUES (31, 'Stock Test Counter', '31 Test Lane, New Delhi', 1, '', '', 0, 0);
+INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4, 3, 0);
 
 -- ===== end of issue 3b =====
 

@@ -134,7 +134,6 @@ namespace SSDal
 
     public class GetAddressProofinput
     {
-        public string Type { get; set; }
     }
 
     public class GetAddressProofOP

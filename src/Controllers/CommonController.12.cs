@@ -132,7 +132,7 @@ namespace SyneLin.Controllers
 
                         if (!string.IsNullOrEmpty(obj.Email))
                         {
-                            var httpRequest = (HttpWebRequest)WebRequest.Create("https://YOUR_BASE_URL.api.infobip.com/email/2/validation");
+                            var httpRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["InfobipURL"] + "/email/2/validation");
                             httpRequest.ContentType = "application/json";
                             httpRequest.Method = "POST";
                             httpRequest.Headers.Add("Authorization", "App YOUR_INFOBIP_API_KEY");
@@ -657,7 +657,7 @@ namespace SyneLin.Controllers
             try
             {
                 MemoryStream ms = new MemoryStream(Doc);
-                FileStream fs = new FileStream(@"D:\Inetpub\vhosts\erp.shop.example\httpdocs\FBO_Documents\KYC\" + filename, FileMode.Create);
+                FileStream fs = new FileStream(Path.Combine(HostingEnvironment.MapPath("~/" + System.Configuration.ConfigurationManager.AppSettings["KYCFolder"]), filename), FileMode.Create);
                 ms.WriteTo(fs);
                 ms.Close();
                 fs.Close();

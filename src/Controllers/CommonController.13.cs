@@ -601,7 +601,7 @@ namespace SyneLin.Controllers
             requestBody.Add("head", head);
             string post_data = JsonConvert.SerializeObject(requestBody);
             // for Staging
-            string url = "https://securegw-stage.paytm.in/theia/api/v1/initiateTransaction?mid=YOUR_STAGING_MID&orderId=" + encInfo.OrderID;
+            string url = System.Configuration.ConfigurationManager.AppSettings["PaytmStagingURL"] + "/theia/api/v1/initiateTransaction?mid=YOUR_STAGING_MID&orderId=" + encInfo.OrderID;
 
 
 
@@ -660,7 +660,7 @@ namespace SyneLin.Controllers
             string post_data = JsonConvert.SerializeObject(requestBody);
 
             // for Production 
-             string url = "https://secure.paytmpayments.com/theia/api/v1/initiateTransaction?mid=YOUR_PRODUCTION_MID&orderId=" + encInfo.OrderID;
+             string url = System.Configuration.ConfigurationManager.AppSettings["PaytmLiveURL"] + "/theia/api/v1/initiateTransaction?mid=YOUR_PRODUCTION_MID&orderId=" + encInfo.OrderID;
 
 
 
@@ -778,7 +778,7 @@ namespace SyneLin.Controllers
                         {
                             MemoryStream ms = new MemoryStream(imageBytes);
                             FileStream fs = new FileStream
-                           ("D:\\Inetpub\\vhosts\\portal.example\\httpdocs\\FBO_Documents\\ProfilePic\\" + obj.ImageData, FileMode.Create);
+                           (Path.Combine(HostingEnvironment.MapPath("~/" + System.Configuration.ConfigurationManager.AppSettings["ProfilePicFolder"]), obj.ImageData), FileMode.Create);
                             ms.WriteTo(fs);
                             ms.Close();
                             fs.Close();
