@@ -230,6 +230,9 @@ INSERT INTO MemberSecurityAnswers VALUES
     ('910000000002', 3, 'In which city were you born?', 'Pune');
 INSERT INTO RegistrationTerms VALUES
     (1, 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.');
+-- A member for the KYC and profile-picture tests.
+INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
+    ('910000000031', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9876500031', 2, 1);
 -- A counter kept for the stock tests (inactive: no list shows it).
 INSERT INTO Stores VALUES (31, 'Stock Test Counter', '31 Test Lane, New Delhi', 1, '', '', 0, 0);
 INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4, 3, 0);
