@@ -1,8 +1,8 @@
 // Stand-in for Paytm's v3 order-status API (PaytmStagingURL / PaytmLiveURL + "/v3/order/status"). It checks the
 // request's head.signature over the body JSON with the merchant's key, then answers TXN_SUCCESS only for an order a
-// test marked paid (State.Paid), PENDING otherwise; the answer's body is signed the same way.
+// test marked paid (State.Paid), PENDING otherwise; the answer's body is signed the same way. Merchants and the
+// amounts of initiated transactions are those PaytmInitiate holds.
 using System;
-using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -10,9 +10,6 @@ namespace OutsideServices
 {
     public static class PaytmStatus
     {
-        /// <summary>The merchants this gateway knows: MID -> merchant key.</summary>
-        static readonly Dictionary<string, string> MerchantKeys = new Dictionary<string, string> { ["LOCALMID0000001"] = "localmerchantkey" };
-
         public static void Map(Routes routes)
         {
             routes["POST /paytm-stage/v3/order/status"] = Status;
@@ -25,14 +22,14 @@ namespace OutsideServices
             string body = request["body"].ToString(Formatting.None);
             string mid = (string)request["body"]["mid"], orderId = (string)request["body"]["orderId"];
             object result;
-            if (!MerchantKeys.TryGetValue(mid ?? "", out var key) ||
+            if (!PaytmInitiate.MerchantKeys.TryGetValue(mid ?? "", out var key) ||
                 !Paytm.Checksum.verifySignature(body, key, (string)request["head"]?["signature"]))
                 result = new { resultInfo = Info("F", "2005", "Checksum provided is invalid") };
             else if (orderId != null && State.Paid.ContainsKey(orderId))
                 result = new
                 {
                     resultInfo = Info("TXN_SUCCESS", "01", "Txn Success"), txnId = "PT" + TxnIds.Hash(orderId), bankTxnId = "BK" + TxnIds.Hash("bank" + orderId),
-                    orderId, mid, txnType = "SALE", gatewayName = "HDFC", bankName = "HDFC Bank", paymentMode = "NB", refundAmt = "0.00",
+                    orderId, mid, txnAmount = PaytmInitiate.Transactions.TryGetValue(mid + "|" + orderId, out var txn) ? txn.Amount : null, txnType = "SALE", gatewayName = "HDFC", bankName = "HDFC Bank", paymentMode = "NB", refundAmt = "0.00",
                     txnDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.f")
                 };
             else
