@@ -264,11 +264,9 @@ CREATE TABLE KYCDocuments (
 CREATE TABLE MemberSecurityAnswers (
     FBONo VARCHAR(20) PRIMARY KEY, QuestionId INT NOT NULL, Question VARCHAR(200) NOT NULL, Answer VARCHAR(100) NOT NULL
 );
-CREATE TABLE RegistrationTerms (TermsId INT PRIMARY KEY, PolicyDescription TEXT NOT NULL);
--- Devices that receive the app's notifications, by user.
-CREATE TABLE AppNotificationDevices (
-    UserId VARCHAR(50) NOT NULL, DeviceId VARCHAR(200) NOT NULL, UpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
-    PRIMARY KEY (UserId, DeviceId)
+-- The app's notification setting (e.g. the device's push token) by user.
+CREATE TABLE AppNotifications (
+    UserId VARCHAR(50) PRIMARY KEY, AppNotification VARCHAR(250) NOT NULL, UpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 INSERT INTO ProofTypes VALUES
     (1, 'Aadhaar Card', 'Both'), (2, 'Passport', 'Both'), (3, 'Voter ID Card', 'Both'), (4, 'Driving Licence', 'Both'),
@@ -279,8 +277,9 @@ INSERT INTO KYCDocuments (FBONo, TypeId, ProofId, FrontFile, BackFile, StatusId)
 INSERT INTO MemberSecurityAnswers VALUES
     ('910000000001', 1, 'What is the name of your first school?', 'Modern School'),
     ('910000000002', 3, 'In which city were you born?', 'Pune');
-INSERT INTO RegistrationTerms VALUES
-    (1, 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.');
+-- The terms an applicant accepts when joining through the app (MObAleoStrPolicie), beside issue 3a's policies.
+INSERT INTO Policies VALUES
+    (31, 'Joining Terms and Conditions', 'FBO', 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.', 1);
 -- A member for the KYC and profile-picture tests.
 INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
     ('910000000031', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9876500031', 2, 1);

@@ -151,7 +151,7 @@ namespace SSDal
                 "@fbo", input.FBONo ?? "");
 
         public DataTable MObAleoStrPolicie(string environment) =>
-            Db.Table(environment, "SELECT PolicyDescription FROM RegistrationTerms ORDER BY TermsId");
+            Db.Table(environment, "SELECT PolicyDescription FROM Policies WHERE PolicyTypeName = 'Joining Terms and Conditions' AND IsActive = 1");
 
         public DataTable MobSecuAnswer(string environment, MobSecuAnswer input)
         {
@@ -164,6 +164,16 @@ namespace SSDal
             Db.Execute(environment, "UPDATE Members SET ProfilePic = @pic WHERE FBONo = @fbo", "@pic", input.ImageData, "@fbo", input.FBONo) > 0
                 ? R.Row("Result", "SUCCESS", "Message", "Profile picture updated")
                 : R.Row("Result", "FAILED", "Message", "Invalid FBO number");
+
+        /// <summary>Stores the user's app-notification setting.</summary>
+        public DataTable MobUpdateAppNot(string environment, CustLogin_Input input)
+        {
+            if (Db.Scalar(environment, "SELECT FBONo FROM Members WHERE FBONo = @user", "@user", input.UserId) == null)
+                return R.Row("Result", "FAILED", "Msg", "Invalid user");
+            Db.Execute(environment, "REPLACE INTO AppNotifications (UserId, AppNotification) VALUES (@user, @value)",
+                "@user", input.UserId, "@value", input.AppNotification ?? "");
+            return R.Row("Result", "SUCCESS", "Msg", "App notification updated");
+        }
 
         /// <summary>Ends the user's app session on the device.</summary>
         public DataTable MobCustLogout(string environment, MobCustLogoutIn input) =>

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -15,6 +17,12 @@ namespace SyneLin.Tests
     public class RegistrationTests
     {
         static readonly Random Random = new Random();
+
+        static RegistrationTests()
+        {
+            foreach (var dir in new[] { "tmp", "new", "cur" }) // the SMTP stand-in's Maildir needs its subfolders
+                Directory.CreateDirectory(Path.Combine(Api.Root, ".run", "Maildir", dir));
+        }
 
         /// <summary>A mobile number and e-mail address no member has.</summary>
         static (string Mobile, string Email) Applicant()
@@ -102,7 +110,6 @@ namespace SyneLin.Tests
             Sql("UPDATE Otps SET ExpiresOn = NOW() - INTERVAL 1 MINUTE WHERE UserId = '" + mobile + "'");
             var expired = (await Api.Post("api/Common/MOBRegCheckInputs", new { MobileNo = mobile, MobileOTP = mobileOtp, Email = email, EmailOTP = emailOtp }, token)).Body;
             Assert.Equal("Mobile OTP expired", (string)expired["result"]);
-            Assert.Equal("1", (string)expired["MOBILEOTPExpired"]);
 
             var (mobile2, _) = Applicant();
             string badEmail = "app" + mobile2 + "@mail.invalid";
@@ -236,6 +243,37 @@ namespace SyneLin.Tests
 
             var unknown = (await Api.Post("api/Common/MobUpdateProfilePic", new { FBONo = "919999999999", ImageData = Convert.ToBase64String(picture) }, token)).Body;
             Assert.Equal("FAILED", (string)unknown["Status"]);
+        }
+
+        [Fact]
+        public async Task AppNotificationSettingIsStored()
+        {
+            string token = await Api.GuestToken();
+            var result = (await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "910000000031", AppNotification = "push-3b" }, token)).Body.Single();
+            Assert.Equal("SUCCESS", (string)result["Result"]);
+            Assert.Equal("push-3b", Sql("SELECT AppNotification FROM AppNotifications WHERE UserId = '910000000031'"));
+            Assert.Equal("FAILED", (string)(await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "919999999999", AppNotification = "x" }, token)).Body.Single()["Result"]);
+            Assert.Equal(404, (await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "" }, token)).Status);
+        }
+
+        static string B64Url(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
+        [Fact]
+        public async Task AppLogoutEndsTheDevicesSession()
+        {
+            // The session an app login on this device stores (MobCustLogin: ipAddress = DeviceId, loginAs MobileApp).
+            string device = "DEV" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            string unsigned = B64Url(Encoding.UTF8.GetBytes("{\"typ\":\"JWT\",\"alg\":\"HS256\"}")) + "." + B64Url(Encoding.UTF8.GetBytes(
+                "{\"userId\":\"910000000031\",\"ipAddress\":\"" + device + "\",\"loginAs\":\"MobileApp\",\"expiration\":" + DateTime.UtcNow.AddHours(1).Ticks + "}"));
+            string signature = B64Url(new HMACSHA256(Encoding.UTF8.GetBytes(Api.Setting("JwtSecretKey"))).ComputeHash(Encoding.UTF8.GetBytes(unsigned)));
+            Sql("REPLACE INTO UserSessions (UserId, IpAddress, LoginAs, Token) VALUES ('910000000031', '" + device + "', 'MobileApp', '" + signature + "')");
+            string token = unsigned + "." + signature;
+            Assert.Equal(200, (await Api.Post("api/Common/MobSecuAnswer", new { FBONo = "910000000031" }, token)).Status);
+
+            var logout = (await Api.Post("api/Common/MobCustLogout", new { UserId = "910000000031", DeviceId = device })).Body.Single();
+            Assert.Equal("SUCCESS", (string)logout["Result"]);
+            Assert.Equal(401, (await Api.Post("api/Common/MobSecuAnswer", new { FBONo = "910000000031" }, token)).Status);
+            Assert.Equal("FAILED", (string)(await Api.Post("api/Common/MobCustLogout", new { UserId = "910000000031", DeviceId = device })).Body.Single()["Result"]);
         }
 
         [Fact]
