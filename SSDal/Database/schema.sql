@@ -220,6 +220,45 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 -- ===== end of issue 7 =====
 
 -- ===== Issue 8: CommonController.7 =====
+-- A numeric id per member (FBOId, DId, fboid in the answers).
+ALTER TABLE Members ADD COLUMN IF NOT EXISTS MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
+-- Favourites (the launch screens of issue 5 read the same table).
+CREATE TABLE IF NOT EXISTS Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
+CREATE TABLE ProductSizes (SizesId INT PRIMARY KEY, SizesName VARCHAR(50) NOT NULL);
+-- One rating (1 to 5) and review per member and product.
+CREATE TABLE ProductReviews (
+    ReviewId INT AUTO_INCREMENT PRIMARY KEY, ProductId INT NOT NULL, FBONo VARCHAR(20) NOT NULL, Ratings INT NOT NULL,
+    Reviews VARCHAR(150) NOT NULL DEFAULT '', Comments TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    UNIQUE KEY (ProductId, FBONo)
+);
+CREATE TABLE StorePolicies (Pid INT PRIMARY KEY, PolicyTypeName VARCHAR(100) NOT NULL, UserType VARCHAR(20) NOT NULL, PolicyDescription TEXT NOT NULL);
+-- Requests to buy more of a product than its monthly limit (ProductQtyLimits); APPROVED ones raise the limit.
+CREATE TABLE FBOBulkApprovals (
+    ApprovalId INT AUTO_INCREMENT PRIMARY KEY, FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, ApprovedQty INT NOT NULL,
+    Status VARCHAR(20) NOT NULL DEFAULT 'PENDING', BulkApprovalResponse VARCHAR(250) NOT NULL DEFAULT '',
+    RequestedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+INSERT INTO ProductSizes VALUES (1, '100 ml'), (2, '500 ml'), (3, '1 L'), (4, '500 g');
+INSERT INTO StorePolicies VALUES
+    (1, 'Return Policy', 'All', 'Unopened products may be returned within 30 days of the invoice date.'),
+    (2, 'Shipping Policy', 'All', 'Orders are shipped from the member''s RDO within 3 working days.'),
+    (3, 'Privacy Policy', 'All', 'Member data is used only to serve orders and is never sold.'),
+    (4, 'Business Policy', 'FBO', 'FBOs may not resell products on online market places.');
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
+    ('910000000801', 'FBO', 'Leaf#Green9', 'Mr', 'Mohan', 'Das', '1979-11-11', 'mohan@shop.test', '9876500801', '8 Lodhi Road', 'New Delhi', 2, 'MOHAN8001D', '801801801801', '910000000001', 'Approved', 1, '2');
+INSERT INTO ProductReviews (ProductId, FBONo, Ratings, Reviews, Comments) VALUES
+    (2, '910000000001', 5, 'Great taste', 'My family loves it.'), (2, '910000000002', 4, 'Good', 'A bit sweet.');
+INSERT INTO FBOBulkApprovals (FBONo, ProductId, ApprovedQty, Status, BulkApprovalResponse) VALUES
+    ('910000000801', 1, 20, 'APPROVED', 'Approved for a training event'), ('910000000801', 2, 10, 'PENDING', 'Awaiting approval');
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD8000001', '910000000801', '910000000801', 1, 1, 3550.00, 3550.00, 0.205, 'PAID', NOW());
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD8000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORD8000001', 2, 1, 1800.00, 1800.00, 0.105);
+INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl, DeliveryStatus, TrackNo) VALUES
+    ('INV8000001', 'ORD8000001', 3550.00, 'RC8000001', 'Invoice/8000001', 'Shipped', 'AWB8000001');
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo, CreatedOn) VALUES
+    ('910000000801', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR8000001', NOW() - INTERVAL 1 YEAR),
+    ('910000000801', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR8000002', NOW());
 
 -- ===== end of issue 8 =====
 
@@ -228,6 +267,33 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 -- ===== end of issue 9 =====
 
 -- ===== Issue 10: CommonController.14 =====
+CREATE TABLE QueryTypes (QueryTypeId INT PRIMARY KEY, QueryType VARCHAR(100) NOT NULL, ParentId INT NULL);
+CREATE TABLE DocumentList (DocumentId INT PRIMARY KEY, DocumentName VARCHAR(100) NOT NULL, IsMandatory TINYINT NOT NULL DEFAULT 0);
+CREATE TABLE CustomerTickets (
+    CustomerTicketID INT AUTO_INCREMENT PRIMARY KEY, TicketNumber VARCHAR(20) NOT NULL DEFAULT '', FBONumber VARCHAR(20) NULL,
+    Name VARCHAR(150) NOT NULL, EmailId VARCHAR(150) NOT NULL, MobileNumber VARCHAR(20) NOT NULL, QueryTypeId INT NOT NULL,
+    SubQueryId INT NOT NULL, Description TEXT NOT NULL, EmailSent TINYINT NOT NULL DEFAULT 0,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+-- What a member may buy of a product per month (MaxAllowedQty, paid and unpaid orders together) and hold in unpaid orders.
+CREATE TABLE ProductQtyLimits (ProductId INT PRIMARY KEY, MaxAllowedQty INT NOT NULL, MaxReservedQty INT NOT NULL);
+INSERT INTO QueryTypes VALUES
+    (1, 'Orders', NULL), (2, 'Wallet', NULL), (3, 'Registration', NULL),
+    (11, 'Order not delivered', 1), (12, 'Wrong product received', 1), (21, 'Wallet refund', 2), (22, 'Wallet top-up failed', 2),
+    (31, 'KYC documents', 3);
+INSERT INTO DocumentList VALUES (1, 'PAN Card', 1), (2, 'Aadhaar Card', 1), (3, 'Passport', 0), (4, 'Voter ID', 0), (5, 'Bank Passbook', 0);
+INSERT INTO ProductQtyLimits VALUES (1, 10, 4), (2, 6, 3), (4, 4, 2);
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
+    ('910000001001', 'FBO', 'Sun#Rise75', 'Ms', 'Meera', 'Iyer', '1988-04-04', 'meera@shop.test', '9876501001', '5 Brigade Road', 'Bengaluru', 5, 'MEERA1001K', '100110011001', '910000000002', 'Approved', 2, '2'),
+    ('910000001002', 'FBO', 'Meera@2024', 'Mr', 'Karan', 'Meera', '1990-01-01', 'karan@shop.test', '9876501002', '6 Brigade Road', 'Bengaluru', 5, '', '', '910000000002', 'Pending', 2, '2');
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000001001', 'Meera Iyer', '5 Brigade Road, Bengaluru', '9876501001', 'meera@shop.test', 5, 1);
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD1000001', '910000001001', '910000001001', 2, 1, 5250.00, 5250.00, 0.300, 'PAID', NOW()),
+    ('ORD1000002', '910000001001', '910000001001', 2, 1, 3500.00, 3500.00, 0.200, 'PENDING', NULL);
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD1000001', 1, 3, 1750.00, 5250.00, 0.300), ('ORD1000002', 1, 2, 1750.00, 3500.00, 0.200);
+INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl) VALUES ('INV1000001', 'ORD1000001', 5250.00, 'RC1000001', 'Invoice/1000001');
 
 -- ===== end of issue 10 =====
 
