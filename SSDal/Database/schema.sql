@@ -196,10 +196,97 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000002', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000002');
 
 -- ===== Issue 3a: CommonController.cs, .8, .15 =====
+-- Where a registration was made from (the application form prints it).
+ALTER TABLE Members ADD COLUMN IF NOT EXISTS Latitude VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS Longitude VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS IpAddress VARCHAR(64) NOT NULL DEFAULT '';
+
+-- Requests of FBOs to buy more than the usual limits, with the shop's answer.
+CREATE TABLE BulkApprovals (
+    Id INT AUTO_INCREMENT PRIMARY KEY, RequestNo VARCHAR(20) NOT NULL, FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL,
+    Qty INT NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'Pending', Remarks VARCHAR(250) NOT NULL DEFAULT '',
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- The shop's policies by user type (FBO, Customer or All).
+CREATE TABLE Policies (
+    Pid INT PRIMARY KEY, PolicyTypeName VARCHAR(100) NOT NULL, UserType VARCHAR(20) NOT NULL,
+    PolicyDescription TEXT NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1
+);
+
+-- Released versions of the apps and sites (GetSystemVersion answers the newest active one).
+CREATE TABLE AppVersions (
+    RowId INT AUTO_INCREMENT PRIMARY KEY, IOS VARCHAR(20) NOT NULL, Android VARCHAR(20) NOT NULL, PelleNix VARCHAR(20) NOT NULL,
+    ERP VARCHAR(20) NOT NULL, POS VARCHAR(20) NOT NULL, ReleaseDate DATE NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'Active',
+    IOSMessage VARCHAR(250) NOT NULL DEFAULT '', AndroidMessage VARCHAR(250) NOT NULL DEFAULT ''
+);
+
+-- Courier statuses pushed by ShipWay's webhook.
+CREATE TABLE CourierWebhooks (
+    Id INT AUTO_INCREMENT PRIMARY KEY, OrderNo VARCHAR(30) NOT NULL, Awbno VARCHAR(50) NOT NULL DEFAULT '',
+    Carrier VARCHAR(50) NOT NULL DEFAULT '', CurrentStatus VARCHAR(50) NOT NULL DEFAULT '', Payload TEXT,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+INSERT INTO BulkApprovals (RequestNo, FBONo, ProductId, Qty, Status, Remarks) VALUES
+    ('BA0000001', '910000000001', 1, 60, 'Approved', 'Event stock'), ('BA0000002', '910000000001', 4, 40, 'Pending', ''),
+    ('BA0000003', '910000000002', 2, 30, 'Rejected', 'Limit exceeded');
+INSERT INTO Policies VALUES
+    (1, 'Return Policy', 'All', 'Unopened products can be returned within 30 days of the invoice.', 1),
+    (2, 'Shipping Policy', 'All', 'Orders are shipped from the nearest RDO within 2 working days.', 1),
+    (3, 'Privacy Policy', 'All', 'Personal data is used only to serve your orders and account.', 1),
+    (4, 'Buy-Back Policy', 'FBO', 'FBOs may return saleable stock bought in the last 12 months.', 1),
+    (5, 'Customer Pricing', 'Customer', 'Customers buy at MRP; discounts apply through the sponsoring FBO.', 1);
+INSERT INTO AppVersions (IOS, Android, PelleNix, ERP, POS, ReleaseDate, Status, IOSMessage, AndroidMessage) VALUES
+    ('2.0.1', '2.0.3', '1.8.0', '3.1.0', '1.4.2', '2023-01-10', 'Inactive', '', ''),
+    ('2.1.0', '2.1.2', '1.9.0', '3.2.0', '1.5.0', '2023-06-01', 'Active', 'Please update to iOS version 2.1.0', 'Please update to Android version 2.1.2');
+-- A bill whose payment failed, and one paid through Atom whose result has not come back.
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderDate, BillAmount, BalPmtAmt, TotalCC, PGType, Status) VALUES
+    ('ORDF0000001', '910000000002', '910000000002', 2, '2023-05-02 10:00:00', 3650.00, 3650.00, 0.205, '2', 'FAILED'),
+    ('ORDA0000001', '910000000001', '910000000001', 1, '2023-05-03 11:00:00', 1750.00, 1750.00, 0.100, '4', 'PENDING');
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORDF0000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORDF0000001', 2, 1, 1800.00, 1800.00, 0.105),
+    ('ORDA0000001', 1, 1, 1750.00, 1750.00, 0.100);
 
 -- ===== end of issue 3a =====
 
 -- ===== Issue 3b: CommonController.12, .13 =====
+-- Documents accepted as proof of address and/or age (Type 'Address', 'Age' or 'Both').
+CREATE TABLE ProofTypes (ProofId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL, Type VARCHAR(10) NOT NULL);
+-- KYC documents an FBO uploaded: TypeId 1 address proof, 2 age proof, 3 scan copy of the signed form;
+-- StatusId 1 submitted, 2 approved, 3 rejected.
+CREATE TABLE KYCDocuments (
+    FBONo VARCHAR(20) NOT NULL, TypeId INT NOT NULL, ProofId INT NULL,
+    FrontFile VARCHAR(100) NOT NULL DEFAULT '', BackFile VARCHAR(100) NOT NULL DEFAULT '',
+    StatusId INT NOT NULL DEFAULT 1, Remarks VARCHAR(250) NOT NULL DEFAULT '',
+    PRIMARY KEY (FBONo, TypeId)
+);
+CREATE TABLE MemberSecurityAnswers (
+    FBONo VARCHAR(20) PRIMARY KEY, QuestionId INT NOT NULL, Question VARCHAR(200) NOT NULL, Answer VARCHAR(100) NOT NULL
+);
+CREATE TABLE RegistrationTerms (TermsId INT PRIMARY KEY, PolicyDescription TEXT NOT NULL);
+-- Devices that receive the app's notifications, by user.
+CREATE TABLE AppNotificationDevices (
+    UserId VARCHAR(50) NOT NULL, DeviceId VARCHAR(200) NOT NULL, UpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    PRIMARY KEY (UserId, DeviceId)
+);
+INSERT INTO ProofTypes VALUES
+    (1, 'Aadhaar Card', 'Both'), (2, 'Passport', 'Both'), (3, 'Voter ID Card', 'Both'), (4, 'Driving Licence', 'Both'),
+    (5, 'Electricity Bill', 'Address'), (6, 'Bank Passbook', 'Address'), (7, 'PAN Card', 'Age'), (8, 'Birth Certificate', 'Age');
+INSERT INTO KYCDocuments (FBONo, TypeId, ProofId, FrontFile, BackFile, StatusId) VALUES
+    ('910000000002', 1, 1, 'Addrprf00000000001.jpg', 'AddrprfBack0000001.jpg', 2),
+    ('910000000002', 2, 7, 'Ageprf_00000000001.jpg', '', 2);
+INSERT INTO MemberSecurityAnswers VALUES
+    ('910000000001', 1, 'What is the name of your first school?', 'Modern School'),
+    ('910000000002', 3, 'In which city were you born?', 'Pune');
+INSERT INTO RegistrationTerms VALUES
+    (1, 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.');
+-- A member for the KYC and profile-picture tests.
+INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
+    ('910000000031', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9876500031', 2, 1);
+-- A counter kept for the stock tests (inactive: no list shows it).
+INSERT INTO Stores VALUES (31, 'Stock Test Counter', '31 Test Lane, New Delhi', 1, '', '', 0, 0);
+INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4, 3, 0);
 
 -- ===== end of issue 3b =====
 
@@ -298,5 +385,25 @@ INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl) VALUES ('INV100
 -- ===== end of issue 10 =====
 
 -- ===== Issue 11: PaymentGatewayController =====
+
+-- Free-gift promotion: an FBO's paid order of at least MinCC case credits earns a free gift (FreeGiftEmail).
+CREATE TABLE FreeGiftPromotions (PromoId INT PRIMARY KEY, MinCC DECIMAL(12,3) NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1);
+-- Stockists' payment requests paid through Paytm (CRReturnResponsePAYTM): OrderType 1 super-stockist e-wallet,
+-- 2 stockist e-wallet, 3 stockist security deposit.
+CREATE TABLE StoreRequests (
+    BillID INT AUTO_INCREMENT PRIMARY KEY, OrderNo VARCHAR(30) NOT NULL UNIQUE, StoreId INT NOT NULL, OrderType INT NOT NULL,
+    Amount DECIMAL(12,2) NOT NULL, Status VARCHAR(20) NOT NULL DEFAULT 'PENDING', PaidOn DATETIME NULL
+);
+INSERT INTO FreeGiftPromotions VALUES (1, 0.300, 1), (2, 1.000, 0);
+INSERT INTO StoreRequests (OrderNo, StoreId, OrderType, Amount) VALUES
+    ('SR0000001', 1, 1, 25000.00), ('SR0000002', 2, 2, 10000.00), ('SR0000003', 2, 3, 50000.00), ('SR0000004', 1, 2, 5000.00);
+-- Members for the payment-result tests: 910000000111 (Delhi RDO, Paytm, wallet 3000), 910000000112 (Mumbai RDO, Billdesk).
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, Email, Mobile1, Address1, Address2, PinId, KYCStatus, StoreId, PGType) VALUES
+    ('910000000111', 'FBO', 'test1234', 'Ms', 'Meera', 'Iyer', 'meera@shop.test', '9876500111', '21 Lodhi Road', 'New Delhi', 2, 'Approved', 1, '2'),
+    ('910000000112', 'FBO', 'test1234', 'Mr', 'Kiran', 'Shah', 'kiran@shop.test', '9876500112', '9 Hill Road', 'Mumbai', 3, 'Approved', 2, '3');
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000000111', 'Meera Iyer', '21 Lodhi Road, New Delhi', '9876500111', 'meera@shop.test', 2, 1),
+    ('910000000112', 'Kiran Shah', '9 Hill Road, Mumbai', '9876500112', 'kiran@shop.test', 3, 1);
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES ('910000000111', 3000.00, 'TOPUP', 'SEED', 'DONE', '');
 
 -- ===== end of issue 11 =====
