@@ -318,25 +318,13 @@ CREATE TABLE ProductReviews (
     Reviews VARCHAR(150) NOT NULL DEFAULT '', Comments TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
     UNIQUE KEY (ProductId, FBONo)
 );
-CREATE TABLE StorePolicies (Pid INT PRIMARY KEY, PolicyTypeName VARCHAR(100) NOT NULL, UserType VARCHAR(20) NOT NULL, PolicyDescription TEXT NOT NULL);
--- Requests to buy more of a product than its monthly limit (ProductQtyLimits); APPROVED ones raise the limit.
-CREATE TABLE FBOBulkApprovals (
-    ApprovalId INT AUTO_INCREMENT PRIMARY KEY, FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, ApprovedQty INT NOT NULL,
-    Status VARCHAR(20) NOT NULL DEFAULT 'PENDING', BulkApprovalResponse VARCHAR(250) NOT NULL DEFAULT '',
-    RequestedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
 INSERT INTO ProductSizes VALUES (1, '100 ml'), (2, '500 ml'), (3, '1 L'), (4, '500 g');
-INSERT INTO StorePolicies VALUES
-    (1, 'Return Policy', 'All', 'Unopened products may be returned within 30 days of the invoice date.'),
-    (2, 'Shipping Policy', 'All', 'Orders are shipped from the member''s RDO within 3 working days.'),
-    (3, 'Privacy Policy', 'All', 'Member data is used only to serve orders and is never sold.'),
-    (4, 'Business Policy', 'FBO', 'FBOs may not resell products on online market places.');
 INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
     ('910000000801', 'FBO', 'Leaf#Green9', 'Mr', 'Mohan', 'Das', '1979-11-11', 'mohan@shop.test', '9876500801', '8 Lodhi Road', 'New Delhi', 2, 'MOHAN8001D', '801801801801', '910000000001', 'Approved', 1, '2');
 INSERT INTO ProductReviews (ProductId, FBONo, Ratings, Reviews, Comments) VALUES
     (2, '910000000001', 5, 'Great taste', 'My family loves it.'), (2, '910000000002', 4, 'Good', 'A bit sweet.');
-INSERT INTO FBOBulkApprovals (FBONo, ProductId, ApprovedQty, Status, BulkApprovalResponse) VALUES
-    ('910000000801', 1, 20, 'APPROVED', 'Approved for a training event'), ('910000000801', 2, 10, 'PENDING', 'Awaiting approval');
+INSERT INTO BulkApprovals (RequestNo, FBONo, ProductId, Qty, Status, Remarks) VALUES
+    ('BA8000001', '910000000801', 1, 20, 'Approved', 'Training event'), ('BA8000002', '910000000801', 2, 10, 'Pending', '');
 INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
     ('ORD8000001', '910000000801', '910000000801', 1, 1, 3550.00, 3550.00, 0.205, 'PAID', NOW());
 INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
@@ -362,7 +350,8 @@ CREATE TABLE CustomerTickets (
     SubQueryId INT NOT NULL, Description TEXT NOT NULL, EmailSent TINYINT NOT NULL DEFAULT 0,
     CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
--- What a member may buy of a product per month (MaxAllowedQty, paid and unpaid orders together) and hold in unpaid orders.
+-- What a member may buy of a product per month (MaxAllowedQty, paid and unpaid orders together; Approved BulkApprovals
+-- add to it) and hold in unpaid orders.
 CREATE TABLE ProductQtyLimits (ProductId INT PRIMARY KEY, MaxAllowedQty INT NOT NULL, MaxReservedQty INT NOT NULL);
 INSERT INTO QueryTypes VALUES
     (1, 'Orders', NULL), (2, 'Wallet', NULL), (3, 'Registration', NULL),

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Security.Cryptography;
 
 namespace SSDal
 {
@@ -70,18 +69,6 @@ namespace SSDal
             Db.Scalar(environment, "SELECT 1 FROM Members WHERE (FBONo = @no OR Mobile1 = @no) AND BINARY Password = @pwd",
                 "@no", no ?? "", "@pwd", password ?? "") != null;
 
-        /// <summary>A new random six-digit OTP for the user and purpose, stored with a ten-minute expiry.</summary>
-        public static string NewOtp(string environment, string userId, string purpose)
-        {
-            var bytes = new byte[4];
-            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
-            string otp = (BitConverter.ToUInt32(bytes, 0) % 900000 + 100000).ToString();
-            Db.Execute(environment,
-                "INSERT INTO Otps (UserId, Purpose, Otp, ExpiresOn) VALUES (@user, @purpose, @otp, NOW() + INTERVAL 10 MINUTE)",
-                "@user", userId, "@purpose", purpose, "@otp", otp);
-            return otp;
-        }
-
         public static void Sms(string environment, string mobile, string message) =>
             Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)", "@mobile", mobile, "@message", message);
 
@@ -148,7 +135,7 @@ namespace SSDal
                 "@fbo", fbo ?? "");
             foreach (DataRow row in ds.Tables[0].Rows)
             {
-                row["OTP"] = MobileLists.NewOtp(environment, fbo, "WALLET");
+                row["OTP"] = NewOtp(environment, fbo, "WALLET");
                 MobileLists.Sms(environment, row["MobileNo"].ToString(), "Your wallet OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
                 row["SmsSts"] = "SENT";
             }
@@ -210,8 +197,8 @@ namespace SSDal
 
         public DataTable GetTorviRioPolicies(string environment, EncParam encInfo) =>
             Db.Table(environment,
-                @"SELECT Pid, PolicyTypeName, UserType, PolicyDescription FROM StorePolicies
-                  WHERE @type = '' OR UserType = @type OR UserType = 'All' ORDER BY Pid",
+                @"SELECT Pid, PolicyTypeName, UserType, PolicyDescription FROM Policies
+                  WHERE IsActive = 1 AND (@type = '' OR UserType IN (@type, 'All')) ORDER BY Pid",
                 "@type", Util.GetObject<FBOInfoIn>(encInfo).UserType ?? "");
 
         public DataSet MobFavoritesAddandDelete(string environment, MobFavoritesAddandDeleteInput obj)
@@ -299,9 +286,9 @@ namespace SSDal
         /// <summary>The member's bulk-quantity approval requests and their answers.</summary>
         public DataSet GetBulkApproval(string environment, EncParam encInfo) =>
             Db.DataSet(environment,
-                @"SELECT b.ApprovalId, b.ProductId, p.MasterSKU, p.DisplayName, b.ApprovedQty, b.Status, b.BulkApprovalResponse,
-                    DATE_FORMAT(b.RequestedOn, '%d-%m-%Y') AS RequestedOn
-                  FROM FBOBulkApprovals b JOIN Products p ON p.ProductId = b.ProductId WHERE b.FBONo = @fbo ORDER BY b.ApprovalId DESC",
+                @"SELECT b.Id AS ApprovalId, b.RequestNo, b.ProductId, p.MasterSKU, p.DisplayName, b.Qty, b.Status,
+                    b.Remarks AS BulkApprovalResponse, DATE_FORMAT(b.CreatedOn, '%d-%m-%Y') AS RequestedOn
+                  FROM BulkApprovals b JOIN Products p ON p.ProductId = b.ProductId WHERE b.FBONo = @fbo ORDER BY b.Id DESC",
                 "@fbo", Util.GetObject<FBOInfoIn>(encInfo).FBONo ?? "");
 
         public DataTable GetFBOOrders(string environment, EncParam encInfo)

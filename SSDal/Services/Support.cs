@@ -72,7 +72,7 @@ namespace SSDal
             string otp = "", sms = "";
             if (obj.Type == 1 || obj.Type == 5)
             {
-                otp = MobileLists.NewOtp(environment, row["UserNo"].ToString(), "LOGIN");
+                otp = NewOtp(environment, row["UserNo"].ToString(), "LOGIN");
                 sms = "Your login OTP is " + otp + ". It is valid for 10 minutes.";
                 MobileLists.Sms(environment, row["MobileNo"].ToString(), sms);
             }
@@ -151,8 +151,8 @@ namespace SSDal
                     GREATEST(maxallowedquantity - quantity - reservedquantity, 0) AS availablemaxquantity,
                     GREATEST(maxreserved - reservedquantity, 0) AS availablereservedquantity
                   FROM (SELECT m.MemberId AS fboid, l.ProductId AS productid, l.MaxReservedQty AS maxreserved,
-                      CAST(l.MaxAllowedQty + IFNULL((SELECT SUM(b.ApprovedQty) FROM FBOBulkApprovals b
-                          WHERE b.FBONo = m.FBONo AND b.ProductId = l.ProductId AND b.Status = 'APPROVED'), 0) AS SIGNED) AS maxallowedquantity,
+                      CAST(l.MaxAllowedQty + IFNULL((SELECT SUM(b.Qty) FROM BulkApprovals b
+                          WHERE b.FBONo = m.FBONo AND b.ProductId = l.ProductId AND b.Status = 'Approved'), 0) AS SIGNED) AS maxallowedquantity,
                       CAST(IFNULL(SUM(IF(o.Status = 'PAID', ol.Qty, 0)), 0) AS SIGNED) AS quantity,
                       CAST(IFNULL(SUM(IF(o.Status = 'PENDING', ol.Qty, 0)), 0) AS SIGNED) AS reservedquantity
                     FROM ProductQtyLimits l JOIN Members m ON m.FBONo = @fbo

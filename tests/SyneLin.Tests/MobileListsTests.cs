@@ -153,7 +153,7 @@ namespace SyneLin.Tests
             Assert.Equal("ORD8000001", (string)(await Call("GetFBOInvList", Api.Enc(new { FBONo = Fbo })))["Table"].Single()["OrderNo"]);
 
             var approvals = (await Call("GetBulkApproval", Api.Enc(new { FBONo = Fbo })))["Table"];
-            Assert.Equal(new[] { "PENDING", "APPROVED" }, approvals.Select(a => (string)a["Status"]));
+            Assert.Equal(new[] { "Pending", "Approved" }, approvals.Select(a => (string)a["Status"]));
             var orders = await Call("GetFBOOrders", Api.Enc(new { FBONo = Fbo }));
             Assert.Equal("INV8000001", (string)orders.Single()["InvNo"]);
         }
