@@ -360,10 +360,10 @@ INSERT INTO QueryTypes VALUES
 INSERT INTO DocumentList VALUES (1, 'PAN Card', 1), (2, 'Aadhaar Card', 1), (3, 'Passport', 0), (4, 'Voter ID', 0), (5, 'Bank Passbook', 0);
 INSERT INTO ProductQtyLimits VALUES (1, 10, 4), (2, 6, 3), (4, 4, 2);
 INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
-    ('910000001001', 'FBO', 'Sun#Rise75', 'Ms', 'Meera', 'Iyer', '1988-04-04', 'meera@shop.test', '9876501001', '5 Brigade Road', 'Bengaluru', 5, 'MEERA1001K', '100110011001', '910000000002', 'Approved', 2, '2'),
-    ('910000001002', 'FBO', 'Meera@2024', 'Mr', 'Karan', 'Meera', '1990-01-01', 'karan@shop.test', '9876501002', '6 Brigade Road', 'Bengaluru', 5, '', '', '910000000002', 'Pending', 2, '2');
+    ('910000001001', 'FBO', 'Sun#Rise75', 'Ms', 'Lata', 'Menon', '1988-04-04', 'lata@shop.test', '9876501001', '5 Brigade Road', 'Bengaluru', 5, 'LATAM1001K', '100110011001', '910000000002', 'Approved', 2, '2'),
+    ('910000001002', 'FBO', 'Menon@2024', 'Mr', 'Karan', 'Menon', '1990-01-01', 'karan@shop.test', '9876501002', '6 Brigade Road', 'Bengaluru', 5, '', '', '910000000002', 'Pending', 2, '2');
 INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
-    ('910000001001', 'Meera Iyer', '5 Brigade Road, Bengaluru', '9876501001', 'meera@shop.test', 5, 1);
+    ('910000001001', 'Lata Menon', '5 Brigade Road, Bengaluru', '9876501001', 'lata@shop.test', 5, 1);
 INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
     ('ORD1000001', '910000001001', '910000001001', 2, 1, 5250.00, 5250.00, 0.300, 'PAID', NOW()),
     ('ORD1000002', '910000001001', '910000001001', 2, 1, 3500.00, 3500.00, 0.200, 'PENDING', NULL);

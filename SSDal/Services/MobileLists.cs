@@ -43,9 +43,9 @@ namespace SSDal
             WHERE (m.FBONo = @no OR m.Mobile1 = @no)";
 
         /// <summary>The invoices of the orders a member (@fbo) placed or sponsored, between @from and @to (yyyy-MM-dd, '' for open).</summary>
-        public static DataTable Invoices(string environment, MobGetFBOInvList_inputs obj)
+        public static DataSet Invoices(string environment, MobGetFBOInvList_inputs obj)
         {
-            var table = Db.Table(environment,
+            var ds = Db.DataSet(environment,
                 @"SELECT o.OrderNo, i.InvNo AS VoucherNo, DATE_FORMAT(i.InvDate, '%d-%m-%Y') AS InvDate, IFNULL(st.StoreName, '') AS BranchName,
                     (SELECT IFNULL(SUM(Qty), 0) FROM OrderLines WHERE OrderNo = o.OrderNo) AS TotQty,
                     (SELECT IFNULL(SUM(CC), 0) FROM OrderLines WHERE OrderNo = o.OrderNo) AS TotItemsCC,
@@ -59,9 +59,9 @@ namespace SSDal
                   WHERE (o.CustID = @fbo OR o.FBONo = @fbo) AND (@from = '' OR i.InvDate >= @from) AND (@to = '' OR i.InvDate < @to + INTERVAL 1 DAY)
                   ORDER BY i.InvDate DESC, i.InvId DESC",
                 "@fbo", obj.FBONo ?? "", "@from", obj.FromDate ?? "", "@to", obj.ToDate ?? "");
-            foreach (DataRow row in table.Rows)
+            foreach (DataRow row in ds.Tables[0].Rows)
                 row["EncryInvId"] = AESEncrytDecry.Encrypt(row["InvId"].ToString());
-            return table;
+            return ds;
         }
 
         /// <summary>Whether @no (FBO number or mobile number) has this password (compared case-sensitively).</summary>
@@ -177,12 +177,8 @@ namespace SSDal
             return Db.DataSet(environment, sql, "@id", obj?.Id ?? "");
         }
 
-        public DataSet MobGetFBOInvList(string environment, MobGetFBOInvList_inputs obj)
-        {
-            var ds = new DataSet();
-            ds.Tables.Add(MobileLists.Invoices(environment, obj ?? new MobGetFBOInvList_inputs()));
-            return ds;
-        }
+        public DataSet MobGetFBOInvList(string environment, MobGetFBOInvList_inputs obj) =>
+            MobileLists.Invoices(environment, obj ?? new MobGetFBOInvList_inputs());
 
         public DataTable GetRDOAddress(string environment, EncParam encInfo)
         {
@@ -276,12 +272,8 @@ namespace SSDal
         public DataSet MobgetFBODetails(string environment, MobgetFBODetailsIn obj) =>
             Db.DataSet(environment, MobileLists.FBODetails, "@no", obj?.FBONo ?? "");
 
-        public DataSet GetFBOInvList(string environment, EncParam encInfo)
-        {
-            var ds = new DataSet();
-            ds.Tables.Add(MobileLists.Invoices(environment, Util.GetObject<MobGetFBOInvList_inputs>(encInfo)));
-            return ds;
-        }
+        public DataSet GetFBOInvList(string environment, EncParam encInfo) =>
+            MobileLists.Invoices(environment, Util.GetObject<MobGetFBOInvList_inputs>(encInfo));
 
         /// <summary>The member's bulk-quantity approval requests and their answers.</summary>
         public DataSet GetBulkApproval(string environment, EncParam encInfo) =>

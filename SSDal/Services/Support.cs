@@ -39,7 +39,7 @@ namespace SSDal
                 "@fbo", obj?.FBONo ?? "", "@pwd", obj?.Password ?? "");
 
         public DataTable MobGetFBOInvListPwd(string environment, MobGetFBOInvList_inputs obj) =>
-            obj != null && MobileLists.PasswordOk(environment, obj.FBONo, obj.Password) ? MobileLists.Invoices(environment, obj) : new DataTable();
+            obj != null && MobileLists.PasswordOk(environment, obj.FBONo, obj.Password) ? MobileLists.Invoices(environment, obj).Tables[0] : new DataTable();
 
         /// <summary>Login by user id (FBO number, mobile or e-mail) and password. A password that breaks the password rules
         /// (it holds the first or last name, or three ascending digits) must be updated first; Type 1 and 5 also get a login OTP by SMS.</summary>

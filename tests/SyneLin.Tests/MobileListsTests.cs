@@ -81,7 +81,7 @@ namespace SyneLin.Tests
         public async Task WalletDeskGivesTheBalanceAndMailsAFreshOtp()
         {
             var web = (await Call("FLPWalletDeskTop", Api.Enc(new { FBONo = Fbo })))["Table"].Single();
-            Assert.Equal("2500.00", (string)web["AvlAmount"]);
+            Assert.Equal(2500m, (decimal)web["AvlAmount"]);
             Assert.NotNull(await Api.Mail("mohan@shop.test", (string)web["OTP"]));
 
             var app = await Call("MobFLPWalletDeskTop", new { FBONo = Fbo });

@@ -6,7 +6,7 @@ using Xunit;
 namespace SyneLin.Tests
 {
     /// <summary>CommonController.14.cs: JSON launch data, password-checked reads, support tickets, seller search, stock
-    /// and receipts. Seeded members 910000001001 (Meera Iyer, store 2) and 910000001002 belong to these tests.</summary>
+    /// and receipts. Seeded members 910000001001 (Lata Menon, store 2) and 910000001002 belong to these tests.</summary>
     public class SupportTests
     {
         const string Fbo = "910000001001", Password = "Sun#Rise75";
@@ -39,7 +39,7 @@ namespace SyneLin.Tests
         public async Task MemberReadsNeedTheRightPassword()
         {
             var details = (await Call("MobgetFBODetailsPwd", new { FBONo = Fbo, Password }))["getFBODetails"].Single();
-            Assert.Equal("Meera", (string)details["FirstName"]);
+            Assert.Equal("Lata", (string)details["FirstName"]);
             Assert.Equal("Bengaluru", (string)details["CityName"]);
             var shipping = await Call("MobGetShippingDetailsPwd", new { FBONo = Fbo, Password });
             Assert.Equal("560001", (string)shipping.Single()["Pincode"]);
@@ -72,7 +72,7 @@ namespace SyneLin.Tests
             Assert.Equal("FAILED", (string)wrong["Res"]);
             Assert.Null((string)wrong["UserNo"]);
 
-            var weak = await Call("MobCustLoginPwd", new { UserId = "910000001002", Password = "Meera@2024", Type = 2 });
+            var weak = await Call("MobCustLoginPwd", new { UserId = "910000001002", Password = "Menon@2024", Type = 2 });
             Assert.Equal("UPDATEPASSWORD", (string)weak["Res"]);
             Assert.Equal("1", (string)weak["isLastName"]);
             Assert.Equal("0", (string)weak["isFirstName"]);
@@ -88,7 +88,7 @@ namespace SyneLin.Tests
 
             var ticket = (await Call("SaveCustomerTicket", Api.Enc(new
             {
-                FBONumber = Fbo, Name = "Meera Iyer", EmailId = "meera@shop.test", MobileNumber = "9876501001",
+                FBONumber = Fbo, Name = "Lata Menon", EmailId = "lata@shop.test", MobileNumber = "9876501001",
                 QueryTypeId = 2, SubQueryId = 21, Description = "Refund for wallet top-up 4711 please"
             }))).Single();
             string number = (string)ticket["TicketNumber"];
@@ -96,7 +96,7 @@ namespace SyneLin.Tests
             Assert.Equal("Wallet refund", (string)ticket["SubQuery"]);
             string mail = await Api.Mail(number, "admin@shop.test", "Refund for wallet top-up 4711 please");
             Assert.NotNull(mail);
-            Assert.Contains("meera@shop.test", mail);
+            Assert.Contains("lata@shop.test", mail);
 
             var (status, documents) = await Api.Get("api/Common/GetDocumentList", await Api.GuestToken());
             Assert.Equal(200, status);
@@ -107,11 +107,11 @@ namespace SyneLin.Tests
         [Fact]
         public async Task SellersAreFoundByNameAndPlace()
         {
-            var web = await Call("GetSearchDirectSellar", Api.Enc(new { SearchText = "Meera" }));
+            var web = await Call("GetSearchDirectSellar", Api.Enc(new { SearchText = "Menon" }));
             Assert.Equal(new[] { "910000001002", "910000001001" }, web.Select(s => (string)s["FBONo"]));
-            var app = (await Call("MobGetSearchDirectSellar", new { SearchText = "Iyer", Pincode = "560001" }))["MobFBOSearchList"];
+            var app = (await Call("MobGetSearchDirectSellar", new { SearchText = "Lata", Pincode = "560001" }))["MobFBOSearchList"];
             Assert.Equal("Bengaluru", (string)app.Single()["City"]);
-            Assert.Empty((await Call("MobGetSearchDirectSellar", new { SearchText = "Meera", StateId = "1" }))["MobFBOSearchList"]);
+            Assert.Empty((await Call("MobGetSearchDirectSellar", new { SearchText = "Menon", StateId = "1" }))["MobFBOSearchList"]);
             Assert.Equal(404, (await Api.Post("api/Common/GetSearchDirectSellar", new { Info = "" }, await Api.GuestToken())).Status);
         }
 
