@@ -307,6 +307,33 @@ INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4,
 -- ===== end of issue 7 =====
 
 -- ===== Issue 8: CommonController.7 =====
+-- A numeric id per member (FBOId, DId, fboid in the answers).
+ALTER TABLE Members ADD COLUMN IF NOT EXISTS MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
+-- Favourites (the launch screens of issue 5 read the same table).
+CREATE TABLE IF NOT EXISTS Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
+CREATE TABLE ProductSizes (SizesId INT PRIMARY KEY, SizesName VARCHAR(50) NOT NULL);
+-- One rating (1 to 5) and review per member and product.
+CREATE TABLE ProductReviews (
+    ReviewId INT AUTO_INCREMENT PRIMARY KEY, ProductId INT NOT NULL, FBONo VARCHAR(20) NOT NULL, Ratings INT NOT NULL,
+    Reviews VARCHAR(150) NOT NULL DEFAULT '', Comments TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    UNIQUE KEY (ProductId, FBONo)
+);
+INSERT INTO ProductSizes VALUES (1, '100 ml'), (2, '500 ml'), (3, '1 L'), (4, '500 g');
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
+    ('910000000801', 'FBO', 'Leaf#Green9', 'Mr', 'Mohan', 'Das', '1979-11-11', 'mohan@shop.test', '9876500801', '8 Lodhi Road', 'New Delhi', 2, 'MOHAN8001D', '801801801801', '910000000001', 'Approved', 1, '2');
+INSERT INTO ProductReviews (ProductId, FBONo, Ratings, Reviews, Comments) VALUES
+    (2, '910000000001', 5, 'Great taste', 'My family loves it.'), (2, '910000000002', 4, 'Good', 'A bit sweet.');
+INSERT INTO BulkApprovals (RequestNo, FBONo, ProductId, Qty, Status, Remarks) VALUES
+    ('BA8000001', '910000000801', 1, 20, 'Approved', 'Training event'), ('BA8000002', '910000000801', 2, 10, 'Pending', '');
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD8000001', '910000000801', '910000000801', 1, 1, 3550.00, 3550.00, 0.205, 'PAID', NOW());
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD8000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORD8000001', 2, 1, 1800.00, 1800.00, 0.105);
+INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl, DeliveryStatus, TrackNo) VALUES
+    ('INV8000001', 'ORD8000001', 3550.00, 'RC8000001', 'Invoice/8000001', 'Shipped', 'AWB8000001');
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo, CreatedOn) VALUES
+    ('910000000801', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR8000001', NOW() - INTERVAL 1 YEAR),
+    ('910000000801', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR8000002', NOW());
 
 -- ===== end of issue 8 =====
 
@@ -315,6 +342,34 @@ INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4,
 -- ===== end of issue 9 =====
 
 -- ===== Issue 10: CommonController.14 =====
+CREATE TABLE QueryTypes (QueryTypeId INT PRIMARY KEY, QueryType VARCHAR(100) NOT NULL, ParentId INT NULL);
+CREATE TABLE DocumentList (DocumentId INT PRIMARY KEY, DocumentName VARCHAR(100) NOT NULL, IsMandatory TINYINT NOT NULL DEFAULT 0);
+CREATE TABLE CustomerTickets (
+    CustomerTicketID INT AUTO_INCREMENT PRIMARY KEY, TicketNumber VARCHAR(20) NOT NULL DEFAULT '', FBONumber VARCHAR(20) NULL,
+    Name VARCHAR(150) NOT NULL, EmailId VARCHAR(150) NOT NULL, MobileNumber VARCHAR(20) NOT NULL, QueryTypeId INT NOT NULL,
+    SubQueryId INT NOT NULL, Description TEXT NOT NULL, EmailSent TINYINT NOT NULL DEFAULT 0,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+-- What a member may buy of a product per month (MaxAllowedQty, paid and unpaid orders together; Approved BulkApprovals
+-- add to it) and hold in unpaid orders.
+CREATE TABLE ProductQtyLimits (ProductId INT PRIMARY KEY, MaxAllowedQty INT NOT NULL, MaxReservedQty INT NOT NULL);
+INSERT INTO QueryTypes VALUES
+    (1, 'Orders', NULL), (2, 'Wallet', NULL), (3, 'Registration', NULL),
+    (11, 'Order not delivered', 1), (12, 'Wrong product received', 1), (21, 'Wallet refund', 2), (22, 'Wallet top-up failed', 2),
+    (31, 'KYC documents', 3);
+INSERT INTO DocumentList VALUES (1, 'PAN Card', 1), (2, 'Aadhaar Card', 1), (3, 'Passport', 0), (4, 'Voter ID', 0), (5, 'Bank Passbook', 0);
+INSERT INTO ProductQtyLimits VALUES (1, 10, 4), (2, 6, 3), (4, 4, 2);
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
+    ('910000001001', 'FBO', 'Sun#Rise75', 'Ms', 'Lata', 'Menon', '1988-04-04', 'lata@shop.test', '9876501001', '5 Brigade Road', 'Bengaluru', 5, 'LATAM1001K', '100110011001', '910000000002', 'Approved', 2, '2'),
+    ('910000001002', 'FBO', 'Menon@2024', 'Mr', 'Karan', 'Menon', '1990-01-01', 'karan@shop.test', '9876501002', '6 Brigade Road', 'Bengaluru', 5, '', '', '910000000002', 'Pending', 2, '2');
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000001001', 'Lata Menon', '5 Brigade Road, Bengaluru', '9876501001', 'lata@shop.test', 5, 1);
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD1000001', '910000001001', '910000001001', 2, 1, 5250.00, 5250.00, 0.300, 'PAID', NOW()),
+    ('ORD1000002', '910000001001', '910000001001', 2, 1, 3500.00, 3500.00, 0.200, 'PENDING', NULL);
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD1000001', 1, 3, 1750.00, 5250.00, 0.300), ('ORD1000002', 1, 2, 1750.00, 3500.00, 0.200);
+INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl) VALUES ('INV1000001', 'ORD1000001', 5250.00, 'RC1000001', 'Invoice/1000001');
 
 -- ===== end of issue 10 =====
 
