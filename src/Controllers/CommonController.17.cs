@@ -93,11 +93,11 @@ namespace SyneLin.Controllers
 
                 if (PGWConnectionType == "Staging")
                 {
-                    requestUrl = "https://uat1.billdesk.com/u2/payments/ve1_2/orders/create";
+                    requestUrl = ConfigurationManager.AppSettings["BilldeskStagingURL"] + "/u2/payments/ve1_2/orders/create";
                 }
                 else if (PGWConnectionType == "Live")
                 {
-                    requestUrl = "https://api.billdesk.com/payments/ve1_2/orders/create";
+                    requestUrl = ConfigurationManager.AppSettings["BilldeskLiveURL"] + "/payments/ve1_2/orders/create";
                 }
 
                 DateTime dateTimeOffset = DateTime.Parse(DateTime.Now.ToString());
