@@ -205,6 +205,33 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 
 -- ===== Issue 4: CommonController.2, .17 =====
 
+-- Banners of the web shop's pages, shown between FromDate and ToDate.
+CREATE TABLE WebBanners (
+    BannerId INT AUTO_INCREMENT PRIMARY KEY, Page VARCHAR(30) NOT NULL, Title VARCHAR(150) NOT NULL, BannerImage VARCHAR(200) NOT NULL,
+    LinkUrl VARCHAR(250) NOT NULL DEFAULT '', SortOrder INT NOT NULL DEFAULT 0, FromDate DATE NOT NULL, ToDate DATE NOT NULL,
+    IsActive TINYINT NOT NULL DEFAULT 1
+);
+-- Members' reviews of products.
+CREATE TABLE ProductReviews (
+    ReviewId INT AUTO_INCREMENT PRIMARY KEY, ProductId INT NOT NULL, FBONo VARCHAR(20) NOT NULL, Rating TINYINT NOT NULL,
+    Title VARCHAR(150) NOT NULL DEFAULT '', Review TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+INSERT INTO WebBanners (Page, Title, BannerImage, LinkUrl, SortOrder, FromDate, ToDate, IsActive) VALUES
+    ('Home', 'Aloe drinks week', 'banner-aloe.jpg', 'products?cat=4', 1, '2020-01-01', '2099-12-31', 1),
+    ('Home', 'New protein powder', 'banner-protein.jpg', 'product?id=4', 2, '2020-01-01', '2099-12-31', 1),
+    ('Home', 'Last year''s sale', 'banner-sale.jpg', 'products', 3, '2020-01-01', '2020-12-31', 1),
+    ('Products', 'Skin care', 'banner-skin.jpg', 'products?cat=5', 1, '2020-01-01', '2099-12-31', 1);
+-- Members for the web order and profile tests (passwords test1234).
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, KYCStatus, StoreId, PGType) VALUES
+    ('910000000041', 'FBO', 'test1234', 'Mr', 'Karan', 'Mehta', '1982-11-03', 'karan@shop.test', '9876500041', '9 Linking Road', 'Mumbai', 3, 'Approved', 2, '2'),
+    ('910000000042', 'FBO', 'test1234', 'Ms', 'Nisha', 'Iyer', '1988-04-12', 'nisha@shop.test', '9876500042', '22 Brigade Road', 'Bengaluru', 5, 'Approved', 1, '3');
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000000041', 'Karan Mehta', '9 Linking Road, Mumbai', '9876500041', 'karan@shop.test', 3, 1);
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
+    ('910000000041', 20000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000041');
+INSERT INTO ProductReviews (ProductId, FBONo, Rating, Title, Review) VALUES
+    (2, '910000000001', 5, 'Tasty', 'The whole family drinks it.'), (2, '910000000002', 4, 'Good', 'A little sweet.');
+
 -- ===== end of issue 4 =====
 
 -- ===== Issue 5: CommonController.3 =====

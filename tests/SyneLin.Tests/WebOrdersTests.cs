@@ -1,0 +1,153 @@
+using System;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace SyneLin.Tests
+{
+    /// <summary>Web orders (Paytm, Billdesk, wallet), shop content, reviews and member details (issue 4).
+    /// Members 910000000041 (wallet 20000, Mumbai RDO) and 910000000042 (no wallet, Delhi RDO, Billdesk) are seeded for these tests.</summary>
+    public class WebOrdersTests
+    {
+        static async Task<JToken> Call(string action, object input)
+        {
+            var (status, body) = await Api.Post("api/Common/" + action, Api.Enc(input), await Api.GuestToken());
+            Assert.Equal(200, status);
+            return body;
+        }
+
+        static async Task<JToken> Order(object input) => (await Call("GenerateOrder", input))[0];
+
+        [Fact]
+        public async Task PaytmOrderUsesPartOfTheWalletAndIsSignedForTheGateway()
+        {
+            var order = await Order(new { FBONo = "910000000041", POS = 0, PGType = "2", WalAmt = 250, Items = new[] { new { ProductId = 1, Qty = 1 } } });
+            Assert.Equal("SUCCESS", (string)order["Status"]);
+            Assert.Equal("1", (string)order["MopType"]);
+            Assert.Equal("1500.00", (string)order["BalPmtAmt"]);
+            Assert.StartsWith("WEB", (string)order["OrderNo"]);
+            Assert.Equal("", (string)order["BDOrderNo"]);
+
+            // The checksum is Paytm's: a 4-character salt, then HMAC-SHA256 (merchant key) over the sorted values and the salt.
+            string checksum = (string)order["PostMsg"], salt = checksum.Substring(0, 4);
+            var values = new[]
+            {
+                ("CALLBACK_URL", Api.Setting("redirect_PGW_API_url") + "PaymentGateway/ReturnResponsePAYTM"), ("CHANNEL_ID", Api.Setting("PaytmCHANNEL_ID")),
+                ("CUST_ID", "910000000041"), ("EMAIL", (string)order["EMail"]), ("INDUSTRY_TYPE_ID", Api.Setting("PaytmINDUSTRY_TYPE_ID")),
+                ("MID", Api.Setting("PaytmMerchantid")), ("MOBILE_NO", (string)order["Mobile"]), ("ORDER_ID", (string)order["OrderNo"]),
+                ("TXN_AMOUNT", "1500.00"), ("WEBSITE", Api.Setting("PaytmWEBSITE"))
+            };
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes(Api.Setting("PaytmMerchantKey"))))
+                Assert.Equal(checksum, salt + Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(
+                    string.Join("|", values.Select(v => v.Item2)) + "|" + salt))));
+            Assert.Equal("9876500041", (string)order["Mobile"]);
+        }
+
+        [Fact]
+        public async Task BilldeskOrderCarriesTheGatewaysOrder()
+        {
+            var order = await Order(new { FBONo = "910000000042", POS = 1, Items = new[] { new { ProductId = 2, Qty = 2 } } });
+            Assert.Equal("SUCCESS", (string)order["Status"]);
+            Assert.Equal("3600.00", (string)order["BalPmtAmt"]);
+            Assert.StartsWith("BD", (string)order["BDOrderNo"]);
+            Assert.False(string.IsNullOrEmpty((string)order["PostMsg"]));
+            var log = JArray.Parse(await Api.Client.GetStringAsync(Api.OutsideUrl + "_test/log")).Select(e => (string)e);
+            Assert.Contains(log, e => e.StartsWith("POST /billdesk-uat/u2/payments/ve1_2/orders/create "));
+        }
+
+        [Fact]
+        public async Task WalletOrdersArePaidAtOnceInvoicedAndMailed()
+        {
+            var order = await Order(new { FBONo = "910000000041", POS = 1, WalAmt = 1800, OTP = "4321", Items = new[] { new { ProductId = 2, Qty = 1 } } });
+            Assert.Equal("SUCCESS", (string)order["Status"]);
+            Assert.Equal("0", (string)order["MopType"]);
+            Assert.Equal("0.00", (string)order["BalPmtAmt"]);
+            string orderNo = (string)order["OrderNo"], invNo = "INV" + ((string)order["BillID"]).PadLeft(7, '0');
+            Assert.NotNull(await Api.Mail("Your Aloe Store Order: " + orderNo + " (Pick Up at Counter)", invNo, "4 Marine Drive"));
+            Assert.NotNull(await Api.Mail("Your SOLSANIX Wallet has been utilized", invNo, "1800.00", "4321"));
+
+            var lines = await Call("GetFBOInvPrint", new { InvNo = invNo });
+            Assert.Equal("Aloe Berry Nectar 1L", (string)lines.Single()["DisplayName"]);
+            Assert.Equal(1800m, (decimal)lines[0]["NetAmt"]);
+            Assert.Equal(orderNo, (string)lines[0]["OrderNo"]);
+
+            // An event order is mailed as a receipt, delivered orders to the member's default address.
+            var evt = await Order(new { FBONo = "910000000041", POS = 0, WalAmt = 500, Items = new[] { new { ProductId = 5, Qty = 1 } } });
+            Assert.Equal("0.00", (string)evt["BalPmtAmt"]);
+            Assert.NotNull(await Api.Mail("Your Aloe Store Order: " + (string)evt["OrderNo"] + " (Home Delivery)", "We have received 500.00"));
+        }
+
+        [Fact]
+        public async Task OrdersPastTheStockOrTheWalletAreRefused()
+        {
+            var tooMany = await Order(new { FBONo = "910000000041", POS = 1, PGType = "2", Items = new[] { new { ProductId = 1, Qty = 100000 } } });
+            Assert.Equal("FAILED", (string)tooMany["Status"]);
+            Assert.Contains("out of stock", (string)tooMany["Msg"]);
+            var noneAtStore = await Order(new { FBONo = "910000000041", POS = 1, StoreId = 2, Items = new[] { new { ProductId = 3, Qty = 1 } } });
+            Assert.Contains("out of stock", (string)noneAtStore["Msg"]);
+            var noWallet = await Order(new { FBONo = "910000000042", POS = 1, WalAmt = 100, Items = new[] { new { ProductId = 1, Qty = 1 } } });
+            Assert.Equal("FAILED", (string)noWallet["Status"]);
+            Assert.Equal("Insufficient wallet balance", (string)noWallet["Msg"]);
+            var unknown = await Order(new { FBONo = "919999999999", Items = new[] { new { ProductId = 1, Qty = 1 } } });
+            Assert.Equal("Member not found", (string)unknown["Msg"]);
+
+            var (status, _) = await Api.Post("api/Common/GenerateOrder", new { Info = "" }, await Api.GuestToken());
+            Assert.Equal(404, status);
+        }
+
+        [Fact]
+        public async Task ShopContentLists()
+        {
+            var filters = JObject.Parse((string)await Call("Getfilters", new { }));
+            Assert.Equal(6, filters["Categories"].Count());
+            Assert.Contains("New", filters["Tags"].Select(t => (string)t["Tag"]));
+            Assert.Equal(500m, (decimal)filters["PriceRange"][0]["MinPrice"]);
+
+            var banners = await Call("GetBannerDisplay", new { Page = "Home" });
+            Assert.Equal(new[] { "Aloe drinks week", "New protein powder" }, banners.Select(b => (string)b["Title"]));
+
+            var addresses = await Call("GetShippingDetails", new { FBONo = "910000000041" });
+            Assert.Equal("Mumbai", (string)addresses.Single()["CityName"]);
+            Assert.Equal("400001", (string)addresses[0]["Pincode"]);
+        }
+
+        [Fact]
+        public async Task ReviewIsStoredThenListed()
+        {
+            var list = await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 3, Rating = 4, Title = "Soft skin", Review = "Works well." });
+            Assert.Equal("Soft skin", (string)list[0]["Title"]);
+            Assert.Equal("Nisha Iyer", (string)list[0]["Name"]);
+
+            // Ratings outside 1-5 and unknown products store nothing.
+            list = await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 3, Rating = 9, Title = "Too high" });
+            Assert.DoesNotContain(list, r => (string)r["Title"] == "Too high");
+            Assert.Empty(await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 999, Rating = 3, Title = "Ghost" }));
+
+            var byId = await Call("SOLSANIXGetReviewDetailsByID", new { ProductId = 2 });
+            Assert.Equal(2, (int)byId["Table"][0]["ReviewCount"]);
+            Assert.Equal(4.5m, (decimal)byId["Table"][0]["AvgRating"]);
+            Assert.Equal(2, byId["Table1"].Count());
+        }
+
+        [Fact]
+        public async Task MemberDetailsChangeShowsOnNextRead()
+        {
+            var before = (await Call("getFBODetails", new { FBONo = "910000000042" }))[0];
+            Assert.Equal("Nisha", (string)before["FirstName"]);
+            Assert.Equal("Bengaluru", (string)before["CityName"]);
+
+            var result = JObject.Parse((string)await Call("UpdateFBODetails", new { FBONo = "910000000042", Email = "nisha.iyer@shop.test", Pincode = "110001" }));
+            Assert.Equal("SUCCESS", (string)result["Status"]);
+            var after = (await Call("getFBODetails", new { FBONo = "910000000042" }))[0];
+            Assert.Equal("nisha.iyer@shop.test", (string)after["Email"]);
+            Assert.Equal("New Delhi", (string)after["CityName"]);
+            Assert.Equal("22 Brigade Road", (string)after["Address1"]);
+
+            Assert.Equal("FAILED", (string)JObject.Parse((string)await Call("UpdateFBODetails", new { FBONo = "910000000042", Pincode = "999999" }))["Status"]);
+            Assert.Equal("Member not found", (string)JObject.Parse((string)await Call("UpdateFBODetails", new { FBONo = "919999999999", Email = "x@shop.test" }))["Msg"]);
+        }
+    }
+}
