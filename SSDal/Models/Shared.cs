@@ -74,7 +74,7 @@ namespace SSDal
 
     public class Category
     {
-        public string CategoryId { get; set; }
+        public int CategoryId { get; set; }
         public string CategoryName { get; set; }
     }
 
@@ -118,7 +118,7 @@ namespace SSDal
         public string Res { get; set; }
         public string Msg { get; set; }
         public string UserNo { get; set; }
-        public string UserType { get; set; }
+        public int UserType { get; set; }
         public string FNumber { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }
