@@ -208,6 +208,35 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 -- ===== end of issue 4 =====
 
 -- ===== Issue 5: CommonController.3 =====
+-- A member's number as the mobile app reads it (Id).
+ALTER TABLE Members ADD COLUMN MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
+ALTER TABLE Products ADD COLUMN IF NOT EXISTS Rating DECIMAL(3,1) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS NETContent VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS IsVegetarian TINYINT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS GSTPer DECIMAL(5,2) NOT NULL DEFAULT 18,
+    ADD COLUMN IF NOT EXISTS InstructionForUse TEXT NULL;
+-- Members' favourite products (also written by the favourites endpoints of CommonController.7).
+CREATE TABLE Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
+CREATE TABLE Banners (BannerId INT PRIMARY KEY, BannerImage VARCHAR(200) NOT NULL, SortOrder INT NOT NULL DEFAULT 0, IsActive TINYINT NOT NULL DEFAULT 1);
+-- Variants: the products of one GroupId are the options of one attribute (e.g. flavour).
+CREATE TABLE ProductOptions (
+    OptionID INT PRIMARY KEY, GroupId INT NOT NULL, AttributeID INT NOT NULL, AttributeCode VARCHAR(20) NOT NULL,
+    AttributeName VARCHAR(50) NOT NULL, OptionCode VARCHAR(20) NOT NULL, OptionValue VARCHAR(50) NOT NULL, ProductId INT NOT NULL
+);
+-- Documents a registering member may give as proof of address and/or age.
+CREATE TABLE RegProofTypes (ProofId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL, IsAddress TINYINT NOT NULL, IsAge TINYINT NOT NULL);
+UPDATE Products SET Rating = 4.5, NETContent = '1 L', GSTPer = 12, InstructionForUse = 'Shake well. Take 60 ml twice a day.' WHERE ProductId IN (1, 2);
+UPDATE Products SET Rating = 4.0, NETContent = '118 ml', InstructionForUse = 'Apply on clean skin.' WHERE ProductId = 3;
+UPDATE Products SET Rating = 4.2, NETContent = '300 g', GSTPer = 12 WHERE ProductId = 4;
+-- Members the mobile-login tests log in with (OTP login, change of password).
+INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
+    ('910000000051', 'FBO', 'test1234', 'Kiran', 'Mehta', 'kiran@shop.test', '9876500051', 3, 2),
+    ('910000000052', 'FBO', 'test1234', 'Nisha', 'Verma', 'nisha@shop.test', '9876500052', 1, 1);
+INSERT INTO Favorites VALUES ('910000000051', 1), ('910000000051', 3);
+INSERT INTO Banners VALUES (1, 'summer-offer.jpg', 1, 1), (2, 'new-arrivals.jpg', 2, 1), (3, 'old-campaign.jpg', 3, 0);
+INSERT INTO ProductOptions VALUES (1, 1, 1, 'FLV', 'Flavour', 'ALO', 'Aloe', 1), (2, 1, 1, 'FLV', 'Flavour', 'BER', 'Berry', 2);
+INSERT INTO RegProofTypes VALUES (1, 'Aadhaar Card', 1, 1), (2, 'Passport', 1, 1), (3, 'Voter ID', 1, 1),
+    (4, 'Electricity Bill', 1, 0), (5, 'Birth Certificate', 0, 1), (6, 'PAN Card', 0, 1);
 
 -- ===== end of issue 5 =====
 
@@ -224,6 +253,16 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 -- ===== end of issue 8 =====
 
 -- ===== Issue 9: CommonController.11 =====
+-- Lists of the registration form that MOBPancheck returns.
+CREATE TABLE FboDispatchModes (Did INT PRIMARY KEY, Name VARCHAR(100) NOT NULL);
+CREATE TABLE FboSecuQuestions (SQId INT PRIMARY KEY, Question VARCHAR(200) NOT NULL);
+CREATE TABLE Nationalities (Code VARCHAR(5) PRIMARY KEY, Name VARCHAR(100) NOT NULL);
+CREATE TABLE NationalityOthers (NOId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL);
+INSERT INTO FboDispatchModes VALUES (1, 'Courier to my address'), (2, 'Collect at the RDO');
+INSERT INTO FboSecuQuestions VALUES (1, 'What is your mother''s maiden name?'), (2, 'What was the name of your first school?'),
+    (3, 'In which city were you born?');
+INSERT INTO Nationalities VALUES ('IN', 'Indian'), ('NP', 'Nepalese'), ('OT', 'Others');
+INSERT INTO NationalityOthers VALUES (1, 'Non-Resident Indian'), (2, 'Overseas Citizen of India'), (3, 'Foreign National');
 
 -- ===== end of issue 9 =====
 

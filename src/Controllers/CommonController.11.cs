@@ -58,7 +58,7 @@ namespace SyneLin.Controllers
                         ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3 | SecurityProtocolType.Tls|SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
                         
 
-                        var httpWebRequest = (HttpWebRequest)WebRequest.Create("https://www.truthscreen.com/api/v2.2/idsearch");
+                        var httpWebRequest = (HttpWebRequest)WebRequest.Create(System.Configuration.ConfigurationManager.AppSettings["TruthScreenURL"] + "/api/v2.2/idsearch");
                         httpWebRequest.ContentType = "application/json";
                         httpWebRequest.Method = "POST";
                         httpWebRequest.Headers.Add("username"," production@shop.example");

@@ -113,6 +113,7 @@ namespace SyneLin.Controllers
 
                                 string MobileNo = myData.Tables[0].Rows[0]["MobileNo"].ToString();
                                 string SmsMessage = myData.Tables[0].Rows[0]["SMSMessage"].ToString();
+                                SmsThroughGateWay(MobileNo, SmsMessage, "");
                                 if (obj.Type == 1)
                                 {
                                     if (myData.Tables[0].Rows[0]["Email"].ToString() != "")
@@ -196,7 +197,7 @@ namespace SyneLin.Controllers
                     throw new ArgumentNullException("Message");
                 }
                 string url;
-                string BaseUrl = "http://sms6.rmlconnect.net/bulksms/bulksms?";
+                string BaseUrl = System.Configuration.ConfigurationManager.AppSettings["SmsGatewayURL"] + "/bulksms/bulksms?";
                 url = BaseUrl + "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=0&dlr=1&destination=" + Mobiles + "&message=" + Message + "&source=SENDID&tempid=" + TemplateId;
 
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
