@@ -3,8 +3,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -256,18 +254,12 @@ namespace SyneLin.Tests
             Assert.Equal(404, (await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "" }, token)).Status);
         }
 
-        static string B64Url(byte[] bytes) => Convert.ToBase64String(bytes).TrimEnd('=').Replace('+', '-').Replace('/', '_');
-
         [Fact]
         public async Task AppLogoutEndsTheDevicesSession()
         {
-            // The session an app login on this device stores (MobCustLogin: ipAddress = DeviceId, loginAs MobileApp).
-            string device = "DEV" + Guid.NewGuid().ToString("N").Substring(0, 12);
-            string unsigned = B64Url(Encoding.UTF8.GetBytes("{\"typ\":\"JWT\",\"alg\":\"HS256\"}")) + "." + B64Url(Encoding.UTF8.GetBytes(
-                "{\"userId\":\"910000000031\",\"ipAddress\":\"" + device + "\",\"loginAs\":\"MobileApp\",\"expiration\":" + DateTime.UtcNow.AddHours(1).Ticks + "}"));
-            string signature = B64Url(new HMACSHA256(Encoding.UTF8.GetBytes(Api.Setting("JwtSecretKey"))).ComputeHash(Encoding.UTF8.GetBytes(unsigned)));
-            Sql("REPLACE INTO UserSessions (UserId, IpAddress, LoginAs, Token) VALUES ('910000000031', '" + device + "', 'MobileApp', '" + signature + "')");
-            string token = unsigned + "." + signature;
+            string device = "dev-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            string token = (string)(await Api.Post("api/Common/MobCustLogin",
+                new { UserId = "910000000031", Password = "test1234", Type = 0, DeviceId = device }, await Api.GuestToken())).Body["AccessToken"];
             Assert.Equal(200, (await Api.Post("api/Common/MobSecuAnswer", new { FBONo = "910000000031" }, token)).Status);
 
             var logout = (await Api.Post("api/Common/MobCustLogout", new { UserId = "910000000031", DeviceId = device })).Body.Single();
