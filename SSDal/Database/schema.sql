@@ -277,9 +277,10 @@ INSERT INTO KYCDocuments (FBONo, TypeId, ProofId, FrontFile, BackFile, StatusId)
 INSERT INTO MemberSecurityAnswers VALUES
     ('910000000001', 1, 'What is the name of your first school?', 'Modern School'),
     ('910000000002', 3, 'In which city were you born?', 'Pune');
--- The terms an applicant accepts when joining through the app (MObAleoStrPolicie), beside issue 3a's policies.
-INSERT INTO Policies VALUES
-    (31, 'Joining Terms and Conditions', 'FBO', 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.', 1);
+-- The terms an applicant accepts when joining through the app (MObAleoStrPolicie).
+CREATE TABLE JoiningTerms (TermsId INT PRIMARY KEY, PolicyDescription TEXT NOT NULL);
+INSERT INTO JoiningTerms VALUES
+    (1, 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.');
 -- A member for the KYC and profile-picture tests.
 INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
     ('910000000031', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9876500031', 2, 1);

@@ -151,7 +151,7 @@ namespace SSDal
                 "@fbo", input.FBONo ?? "");
 
         public DataTable MObAleoStrPolicie(string environment) =>
-            Db.Table(environment, "SELECT PolicyDescription FROM Policies WHERE PolicyTypeName = 'Joining Terms and Conditions' AND IsActive = 1");
+            Db.Table(environment, "SELECT PolicyDescription FROM JoiningTerms ORDER BY TermsId");
 
         public DataTable MobSecuAnswer(string environment, MobSecuAnswer input)
         {
