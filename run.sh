@@ -44,7 +44,7 @@ start_database() { # start_database fresh|keep
 }
 
 start_standins() {
-    mkdir -p "$RUN/Maildir"
+    mkdir -p "$RUN/Maildir/tmp" "$RUN/Maildir/new" "$RUN/Maildir/cur"
     /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:2525 -c aiosmtpd.handlers.Mailbox "$RUN/Maildir" >"$RUN/smtp.log" 2>&1 &
     echo $! >"$RUN/smtp.pid"
     local outside=$ROOT/stubs/OutsideServices/bin/OutsideServices.exe
