@@ -308,10 +308,12 @@ INSERT INTO WebBanners (Page, Title, BannerImage, LinkUrl, SortOrder, FromDate, 
     ('Home', 'New protein powder', 'banner-protein.jpg', 'product?id=4', 2, '2020-01-01', '2099-12-31', 1),
     ('Home', 'Last year''s sale', 'banner-sale.jpg', 'products', 3, '2020-01-01', '2020-12-31', 1),
     ('Products', 'Skin care', 'banner-skin.jpg', 'products?cat=5', 1, '2020-01-01', '2099-12-31', 1);
--- Members for the web order and profile tests (passwords test1234).
+-- A counter, its stock and members for the web order and profile tests (passwords test1234).
+INSERT INTO Stores (StoreId, StoreName, Address, PinId, Mobile, Email, IsRDO, IsActive) VALUES (41, 'Bandra Counter', '14 Hill Road, Bandra, Mumbai', 3, '9820000041', 'bandra@shop.test', 0, 1);
+INSERT INTO Stock (StoreId, ProductId, Qty, BlockedQty) VALUES (41, 1, 20, 0), (41, 2, 20, 0), (41, 3, 0, 0), (41, 5, 50, 0);
 INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, KYCStatus, StoreId, PGType) VALUES
-    ('910000000041', 'FBO', 'test1234', 'Mr', 'Karan', 'Mehta', '1982-11-03', 'karan@shop.test', '9876500041', '9 Linking Road', 'Mumbai', 3, 'Approved', 2, '2'),
-    ('910000000042', 'FBO', 'test1234', 'Ms', 'Nisha', 'Iyer', '1988-04-12', 'nisha@shop.test', '9876500042', '22 Brigade Road', 'Bengaluru', 5, 'Approved', 1, '3');
+    ('910000000041', 'FBO', 'test1234', 'Mr', 'Karan', 'Mehta', '1982-11-03', 'karan@shop.test', '9876500041', '9 Linking Road', 'Mumbai', 3, 'Approved', 41, '2'),
+    ('910000000042', 'FBO', 'test1234', 'Ms', 'Nisha', 'Iyer', '1988-04-12', 'nisha@shop.test', '9876500042', '22 Brigade Road', 'Bengaluru', 5, 'Approved', 41, '3');
 INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
     ('910000000041', 'Karan Mehta', '9 Linking Road, Mumbai', '9876500041', 'karan@shop.test', 3, 1);
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES

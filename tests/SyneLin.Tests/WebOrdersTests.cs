@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -9,9 +10,15 @@ using Xunit;
 namespace SyneLin.Tests
 {
     /// <summary>Web orders (Paytm, Billdesk, wallet), shop content, reviews and member details (issue 4).
-    /// Members 910000000041 (wallet 20000, Mumbai RDO) and 910000000042 (no wallet, Delhi RDO, Billdesk) are seeded for these tests.</summary>
+    /// Members 910000000041 (wallet 20000) and 910000000042 (no wallet, Billdesk) of counter 41 are seeded for these tests.</summary>
     public class WebOrdersTests
     {
+        static WebOrdersTests()
+        {
+            foreach (var dir in new[] { "tmp", "new", "cur" }) // the SMTP stand-in's Maildir needs its subfolders
+                Directory.CreateDirectory(Path.Combine(Api.Root, ".run", "Maildir", dir));
+        }
+
         static async Task<JToken> Call(string action, object input)
         {
             var (status, body) = await Api.Post("api/Common/" + action, Api.Enc(input), await Api.GuestToken());
@@ -66,7 +73,7 @@ namespace SyneLin.Tests
             Assert.Equal("0", (string)order["MopType"]);
             Assert.Equal("0.00", (string)order["BalPmtAmt"]);
             string orderNo = (string)order["OrderNo"], invNo = "INV" + ((string)order["BillID"]).PadLeft(7, '0');
-            Assert.NotNull(await Api.Mail("Your Aloe Store Order: " + orderNo + " (Pick Up at Counter)", invNo, "4 Marine Drive"));
+            Assert.NotNull(await Api.Mail("Your Aloe Store Order: " + orderNo + " (Pick Up at Counter)", invNo, "14 Hill Road"));
             Assert.NotNull(await Api.Mail("Your SOLSANIX Wallet has been utilized", invNo, "1800.00", "4321"));
 
             var lines = await Call("GetFBOInvPrint", new { InvNo = invNo });
@@ -86,7 +93,7 @@ namespace SyneLin.Tests
             var tooMany = await Order(new { FBONo = "910000000041", POS = 1, PGType = "2", Items = new[] { new { ProductId = 1, Qty = 100000 } } });
             Assert.Equal("FAILED", (string)tooMany["Status"]);
             Assert.Contains("out of stock", (string)tooMany["Msg"]);
-            var noneAtStore = await Order(new { FBONo = "910000000041", POS = 1, StoreId = 2, Items = new[] { new { ProductId = 3, Qty = 1 } } });
+            var noneAtStore = await Order(new { FBONo = "910000000041", POS = 1, Items = new[] { new { ProductId = 3, Qty = 1 } } });
             Assert.Contains("out of stock", (string)noneAtStore["Msg"]);
             var noWallet = await Order(new { FBONo = "910000000042", POS = 1, WalAmt = 100, Items = new[] { new { ProductId = 1, Qty = 1 } } });
             Assert.Equal("FAILED", (string)noWallet["Status"]);
