@@ -324,6 +324,35 @@ INSERT INTO ProductReviews (ProductId, FBONo, Rating, Title, Review) VALUES
 -- ===== end of issue 4 =====
 
 -- ===== Issue 5: CommonController.3 =====
+-- A member's number as the mobile app reads it (Id).
+ALTER TABLE Members ADD COLUMN MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
+ALTER TABLE Products ADD COLUMN IF NOT EXISTS Rating DECIMAL(3,1) NOT NULL DEFAULT 0,
+    ADD COLUMN IF NOT EXISTS NETContent VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS IsVegetarian TINYINT NOT NULL DEFAULT 1,
+    ADD COLUMN IF NOT EXISTS GSTPer DECIMAL(5,2) NOT NULL DEFAULT 18,
+    ADD COLUMN IF NOT EXISTS InstructionForUse TEXT NULL;
+-- Members' favourite products (also written by the favourites endpoints of CommonController.7).
+CREATE TABLE Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
+CREATE TABLE Banners (BannerId INT PRIMARY KEY, BannerImage VARCHAR(200) NOT NULL, SortOrder INT NOT NULL DEFAULT 0, IsActive TINYINT NOT NULL DEFAULT 1);
+-- Variants: the products of one GroupId are the options of one attribute (e.g. flavour).
+CREATE TABLE ProductOptions (
+    OptionID INT PRIMARY KEY, GroupId INT NOT NULL, AttributeID INT NOT NULL, AttributeCode VARCHAR(20) NOT NULL,
+    AttributeName VARCHAR(50) NOT NULL, OptionCode VARCHAR(20) NOT NULL, OptionValue VARCHAR(50) NOT NULL, ProductId INT NOT NULL
+);
+-- Documents a registering member may give as proof of address and/or age.
+CREATE TABLE RegProofTypes (ProofId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL, IsAddress TINYINT NOT NULL, IsAge TINYINT NOT NULL);
+UPDATE Products SET Rating = 4.5, NETContent = '1 L', GSTPer = 12, InstructionForUse = 'Shake well. Take 60 ml twice a day.' WHERE ProductId IN (1, 2);
+UPDATE Products SET Rating = 4.0, NETContent = '118 ml', InstructionForUse = 'Apply on clean skin.' WHERE ProductId = 3;
+UPDATE Products SET Rating = 4.2, NETContent = '300 g', GSTPer = 12 WHERE ProductId = 4;
+-- Members the mobile-login tests log in with (OTP login, change of password).
+INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
+    ('910000000051', 'FBO', 'test1234', 'Kiran', 'Mehta', 'kiran@shop.test', '9876500051', 3, 2),
+    ('910000000052', 'FBO', 'test1234', 'Nisha', 'Verma', 'nisha@shop.test', '9876500052', 1, 1);
+INSERT INTO Favorites VALUES ('910000000051', 1), ('910000000051', 3);
+INSERT INTO Banners VALUES (1, 'summer-offer.jpg', 1, 1), (2, 'new-arrivals.jpg', 2, 1), (3, 'old-campaign.jpg', 3, 0);
+INSERT INTO ProductOptions VALUES (1, 1, 1, 'FLV', 'Flavour', 'ALO', 'Aloe', 1), (2, 1, 1, 'FLV', 'Flavour', 'BER', 'Berry', 2);
+INSERT INTO RegProofTypes VALUES (1, 'Aadhaar Card', 1, 1), (2, 'Passport', 1, 1), (3, 'Voter ID', 1, 1),
+    (4, 'Electricity Bill', 1, 0), (5, 'Birth Certificate', 0, 1), (6, 'PAN Card', 0, 1);
 
 -- ===== end of issue 5 =====
 
@@ -336,14 +365,79 @@ INSERT INTO ProductReviews (ProductId, FBONo, Rating, Title, Review) VALUES
 -- ===== end of issue 7 =====
 
 -- ===== Issue 8: CommonController.7 =====
+-- A numeric id per member (FBOId, DId, fboid in the answers).
+ALTER TABLE Members ADD COLUMN IF NOT EXISTS MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
+-- Favourites (the launch screens of issue 5 read the same table).
+CREATE TABLE IF NOT EXISTS Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
+CREATE TABLE ProductSizes (SizesId INT PRIMARY KEY, SizesName VARCHAR(50) NOT NULL);
+-- One rating (1 to 5) and review per member and product.
+CREATE TABLE ProductReviews (
+    ReviewId INT AUTO_INCREMENT PRIMARY KEY, ProductId INT NOT NULL, FBONo VARCHAR(20) NOT NULL, Ratings INT NOT NULL,
+    Reviews VARCHAR(150) NOT NULL DEFAULT '', Comments TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    UNIQUE KEY (ProductId, FBONo)
+);
+INSERT INTO ProductSizes VALUES (1, '100 ml'), (2, '500 ml'), (3, '1 L'), (4, '500 g');
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
+    ('910000000801', 'FBO', 'Leaf#Green9', 'Mr', 'Mohan', 'Das', '1979-11-11', 'mohan@shop.test', '9876500801', '8 Lodhi Road', 'New Delhi', 2, 'MOHAN8001D', '801801801801', '910000000001', 'Approved', 1, '2');
+INSERT INTO ProductReviews (ProductId, FBONo, Ratings, Reviews, Comments) VALUES
+    (2, '910000000001', 5, 'Great taste', 'My family loves it.'), (2, '910000000002', 4, 'Good', 'A bit sweet.');
+INSERT INTO BulkApprovals (RequestNo, FBONo, ProductId, Qty, Status, Remarks) VALUES
+    ('BA8000001', '910000000801', 1, 20, 'Approved', 'Training event'), ('BA8000002', '910000000801', 2, 10, 'Pending', '');
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD8000001', '910000000801', '910000000801', 1, 1, 3550.00, 3550.00, 0.205, 'PAID', NOW());
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD8000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORD8000001', 2, 1, 1800.00, 1800.00, 0.105);
+INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl, DeliveryStatus, TrackNo) VALUES
+    ('INV8000001', 'ORD8000001', 3550.00, 'RC8000001', 'Invoice/8000001', 'Shipped', 'AWB8000001');
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo, CreatedOn) VALUES
+    ('910000000801', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR8000001', NOW() - INTERVAL 1 YEAR),
+    ('910000000801', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR8000002', NOW());
 
 -- ===== end of issue 8 =====
 
 -- ===== Issue 9: CommonController.11 =====
+-- Lists of the registration form that MOBPancheck returns.
+CREATE TABLE FboDispatchModes (Did INT PRIMARY KEY, Name VARCHAR(100) NOT NULL);
+CREATE TABLE FboSecuQuestions (SQId INT PRIMARY KEY, Question VARCHAR(200) NOT NULL);
+CREATE TABLE Nationalities (Code VARCHAR(5) PRIMARY KEY, Name VARCHAR(100) NOT NULL);
+CREATE TABLE NationalityOthers (NOId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL);
+INSERT INTO FboDispatchModes VALUES (1, 'Courier to my address'), (2, 'Collect at the RDO');
+INSERT INTO FboSecuQuestions VALUES (1, 'What is your mother''s maiden name?'), (2, 'What was the name of your first school?'),
+    (3, 'In which city were you born?');
+INSERT INTO Nationalities VALUES ('IN', 'Indian'), ('NP', 'Nepalese'), ('OT', 'Others');
+INSERT INTO NationalityOthers VALUES (1, 'Non-Resident Indian'), (2, 'Overseas Citizen of India'), (3, 'Foreign National');
 
 -- ===== end of issue 9 =====
 
 -- ===== Issue 10: CommonController.14 =====
+CREATE TABLE QueryTypes (QueryTypeId INT PRIMARY KEY, QueryType VARCHAR(100) NOT NULL, ParentId INT NULL);
+CREATE TABLE DocumentList (DocumentId INT PRIMARY KEY, DocumentName VARCHAR(100) NOT NULL, IsMandatory TINYINT NOT NULL DEFAULT 0);
+CREATE TABLE CustomerTickets (
+    CustomerTicketID INT AUTO_INCREMENT PRIMARY KEY, TicketNumber VARCHAR(20) NOT NULL DEFAULT '', FBONumber VARCHAR(20) NULL,
+    Name VARCHAR(150) NOT NULL, EmailId VARCHAR(150) NOT NULL, MobileNumber VARCHAR(20) NOT NULL, QueryTypeId INT NOT NULL,
+    SubQueryId INT NOT NULL, Description TEXT NOT NULL, EmailSent TINYINT NOT NULL DEFAULT 0,
+    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+-- What a member may buy of a product per month (MaxAllowedQty, paid and unpaid orders together; Approved BulkApprovals
+-- add to it) and hold in unpaid orders.
+CREATE TABLE ProductQtyLimits (ProductId INT PRIMARY KEY, MaxAllowedQty INT NOT NULL, MaxReservedQty INT NOT NULL);
+INSERT INTO QueryTypes VALUES
+    (1, 'Orders', NULL), (2, 'Wallet', NULL), (3, 'Registration', NULL),
+    (11, 'Order not delivered', 1), (12, 'Wrong product received', 1), (21, 'Wallet refund', 2), (22, 'Wallet top-up failed', 2),
+    (31, 'KYC documents', 3);
+INSERT INTO DocumentList VALUES (1, 'PAN Card', 1), (2, 'Aadhaar Card', 1), (3, 'Passport', 0), (4, 'Voter ID', 0), (5, 'Bank Passbook', 0);
+INSERT INTO ProductQtyLimits VALUES (1, 10, 4), (2, 6, 3), (4, 4, 2);
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, StoreId, PGType) VALUES
+    ('910000001001', 'FBO', 'Sun#Rise75', 'Ms', 'Lata', 'Menon', '1988-04-04', 'lata@shop.test', '9876501001', '5 Brigade Road', 'Bengaluru', 5, 'LATAM1001K', '100110011001', '910000000002', 'Approved', 2, '2'),
+    ('910000001002', 'FBO', 'Menon@2024', 'Mr', 'Karan', 'Menon', '1990-01-01', 'karan@shop.test', '9876501002', '6 Brigade Road', 'Bengaluru', 5, '', '', '910000000002', 'Pending', 2, '2');
+INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
+    ('910000001001', 'Lata Menon', '5 Brigade Road, Bengaluru', '9876501001', 'lata@shop.test', 5, 1);
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderType, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD1000001', '910000001001', '910000001001', 2, 1, 5250.00, 5250.00, 0.300, 'PAID', NOW()),
+    ('ORD1000002', '910000001001', '910000001001', 2, 1, 3500.00, 3500.00, 0.200, 'PENDING', NULL);
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD1000001', 1, 3, 1750.00, 5250.00, 0.300), ('ORD1000002', 1, 2, 1750.00, 3500.00, 0.200);
+INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl) VALUES ('INV1000001', 'ORD1000001', 5250.00, 'RC1000001', 'Invoice/1000001');
 
 -- ===== end of issue 10 =====
 
