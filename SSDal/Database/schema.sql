@@ -298,11 +298,6 @@ CREATE TABLE WebBanners (
     LinkUrl VARCHAR(250) NOT NULL DEFAULT '', SortOrder INT NOT NULL DEFAULT 0, FromDate DATE NOT NULL, ToDate DATE NOT NULL,
     IsActive TINYINT NOT NULL DEFAULT 1
 );
--- Members' reviews of products.
-CREATE TABLE ProductReviews (
-    ReviewId INT AUTO_INCREMENT PRIMARY KEY, ProductId INT NOT NULL, FBONo VARCHAR(20) NOT NULL, Rating TINYINT NOT NULL,
-    Title VARCHAR(150) NOT NULL DEFAULT '', Review TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
 INSERT INTO WebBanners (Page, Title, BannerImage, LinkUrl, SortOrder, FromDate, ToDate, IsActive) VALUES
     ('Home', 'Aloe drinks week', 'banner-aloe.jpg', 'products?cat=4', 1, '2020-01-01', '2099-12-31', 1),
     ('Home', 'New protein powder', 'banner-protein.jpg', 'product?id=4', 2, '2020-01-01', '2099-12-31', 1),
@@ -318,8 +313,6 @@ INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, I
     ('910000000041', 'Karan Mehta', '9 Linking Road, Mumbai', '9876500041', 'karan@shop.test', 3, 1);
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
     ('910000000041', 20000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000041');
-INSERT INTO ProductReviews (ProductId, FBONo, Rating, Title, Review) VALUES
-    (2, '910000000001', 5, 'Tasty', 'The whole family drinks it.'), (2, '910000000002', 4, 'Good', 'A little sweet.');
 
 -- ===== end of issue 4 =====
 

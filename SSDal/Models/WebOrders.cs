@@ -51,16 +51,6 @@ namespace SSDal
         public int Qty { get; set; }
     }
 
-    /// <summary>A member's review of a product (SOLSANIXReviewDetails) or the product asked for (SOLSANIXGetReviewDetailsByID).</summary>
-    public class ReviewIn
-    {
-        public string FBONo { get; set; }
-        public int ProductId { get; set; }
-        public int Rating { get; set; }
-        public string Title { get; set; }
-        public string Review { get; set; }
-    }
-
     /// <summary>What the member pages send: the member, the banner page, the invoice, and the contact details to change.</summary>
     public class FBODetailsIn
     {

@@ -149,30 +149,32 @@ namespace SSDal
                   WHERE IsActive = 1 AND (@page = '' OR Page = @page) AND CURDATE() BETWEEN FromDate AND ToDate ORDER BY Page, SortOrder",
                 "@page", Util.GetObject<FBODetailsIn>(encInfo).Page ?? "");
 
+        // Reviews live in ProductReviews (issue 8's table, one per member and product), read with the app's review input.
         const string ReviewList =
-            @"SELECT r.ReviewId, r.ProductId, r.FBONo, CONCAT(m.FirstName, ' ', m.LastName) AS Name, r.Rating, r.Title, r.Review, r.ReviewDate
-              FROM ProductReviews r JOIN Members m ON m.FBONo = r.FBONo WHERE r.ProductId = @p ORDER BY r.ReviewId DESC";
+            @"SELECT r.ReviewId, r.ProductId, r.FBONo, CONCAT(m.FirstName, ' ', m.LastName) AS Name, r.Ratings, r.Reviews, r.Comments, r.ReviewDate
+              FROM ProductReviews r JOIN Members m ON m.FBONo = r.FBONo WHERE r.ProductId = @p ORDER BY r.ReviewDate DESC, r.ReviewId DESC";
 
-        /// <summary>Stores a member's review of a product (a rating of 1 to 5 from a known member on a known product) and
-        /// answers the product's reviews, newest first.</summary>
+        /// <summary>Stores a member's review of a product (a rating of 1 to 5 from a known member on a known product; a second
+        /// review replaces the first) and answers the product's reviews, newest first.</summary>
         public DataTable SOLSANIXReviewDetails(string environment, EncParam encInfo)
         {
-            var review = Util.GetObject<ReviewIn>(encInfo);
-            if (review.Rating >= 1 && review.Rating <= 5)
+            var review = Util.GetObject<MobFLPReviewinput>(encInfo);
+            if (review.Ratings >= 1 && review.Ratings <= 5)
                 Db.Execute(environment,
-                    @"INSERT INTO ProductReviews (ProductId, FBONo, Rating, Title, Review)
-                      SELECT p.ProductId, m.FBONo, @rating, @title, @review FROM Products p JOIN Members m ON m.FBONo = @f WHERE p.ProductId = @p",
-                    "@p", review.ProductId, "@f", review.FBONo, "@rating", review.Rating, "@title", review.Title ?? "", "@review", review.Review ?? "");
+                    @"INSERT INTO ProductReviews (ProductId, FBONo, Ratings, Reviews, Comments)
+                      SELECT p.ProductId, m.FBONo, @rating, @reviews, @comments FROM Products p JOIN Members m ON m.FBONo = @f WHERE p.ProductId = @p
+                      ON DUPLICATE KEY UPDATE Ratings = VALUES(Ratings), Reviews = VALUES(Reviews), Comments = VALUES(Comments), ReviewDate = NOW()",
+                    "@p", review.ProductId, "@f", review.FBONo, "@rating", review.Ratings, "@reviews", review.Reviews ?? "", "@comments", review.Comments ?? "");
             return Db.Table(environment, ReviewList, "@p", review.ProductId);
         }
 
         /// <summary>A product's review summary (Tables[0]) and its reviews (Tables[1]).</summary>
         public DataSet SOLSANIXGetReviewDetailsByID(string environment, EncParam encInfo) =>
             Db.DataSet(environment,
-                @"SELECT p.ProductId, p.DisplayName, COUNT(r.ReviewId) AS ReviewCount, COALESCE(ROUND(AVG(r.Rating), 1), 0) AS AvgRating
+                @"SELECT p.ProductId, p.DisplayName, COUNT(r.ReviewId) AS ReviewCount, COALESCE(ROUND(AVG(r.Ratings), 1), 0) AS AvgRating
                   FROM Products p LEFT JOIN ProductReviews r ON r.ProductId = p.ProductId WHERE p.ProductId = @p GROUP BY p.ProductId, p.DisplayName;
                   " + ReviewList,
-                "@p", Util.GetObject<ReviewIn>(encInfo).ProductId);
+                "@p", Util.GetObject<MobRatingslistinput>(encInfo).ProductId);
 
         /// <summary>An invoice as printed: one row per order line with the invoice, member and delivery details.</summary>
         public DataTable GetFBOInvPrint(string environment, EncParam encInfo) =>

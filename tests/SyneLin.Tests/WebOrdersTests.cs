@@ -124,14 +124,14 @@ namespace SyneLin.Tests
         [Fact]
         public async Task ReviewIsStoredThenListed()
         {
-            var list = await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 3, Rating = 4, Title = "Soft skin", Review = "Works well." });
-            Assert.Equal("Soft skin", (string)list[0]["Title"]);
+            var list = await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 3, Ratings = 4, Reviews = "Soft skin", Comments = "Works well." });
+            Assert.Equal("Soft skin", (string)list[0]["Reviews"]);
             Assert.Equal("Nisha Iyer", (string)list[0]["Name"]);
 
             // Ratings outside 1-5 and unknown products store nothing.
-            list = await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 3, Rating = 9, Title = "Too high" });
-            Assert.DoesNotContain(list, r => (string)r["Title"] == "Too high");
-            Assert.Empty(await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 999, Rating = 3, Title = "Ghost" }));
+            list = await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 3, Ratings = 9, Reviews = "Too high" });
+            Assert.DoesNotContain(list, r => (string)r["Reviews"] == "Too high");
+            Assert.Empty(await Call("SOLSANIXReviewDetails", new { FBONo = "910000000042", ProductId = 999, Ratings = 3, Reviews = "Ghost" }));
 
             var byId = await Call("SOLSANIXGetReviewDetailsByID", new { ProductId = 2 });
             Assert.Equal(2, (int)byId["Table"][0]["ReviewCount"]);
