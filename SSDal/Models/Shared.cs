@@ -118,7 +118,7 @@ namespace SSDal
         public string Res { get; set; }
         public string Msg { get; set; }
         public string UserNo { get; set; }
-        public string UserType { get; set; }
+        public int UserType { get; set; }
         public string FNumber { get; set; }
         public string FirstName { get; set; }
         public string LastName { get; set; }

@@ -332,9 +332,9 @@ namespace SyneLin.Controllers
                 string post_data = JsonConvert.SerializeObject(requestBody);
 
                 if (connectionType == "Staging")
-                { url = "https://securegw-stage.paytm.in/theia/api/v1/initiateTransaction?mid=" + merchantId + "&orderId=" + orderId; }
+                { url = System.Configuration.ConfigurationManager.AppSettings["PaytmStagingURL"] + "/theia/api/v1/initiateTransaction?mid=" + merchantId + "&orderId=" + orderId; }
                 else if (connectionType == "Live")
-                { url = "https://secure.paytmpayments.com/theia/api/v1/initiateTransaction?mid=" + merchantId + "&orderId=" + orderId; }
+                { url = System.Configuration.ConfigurationManager.AppSettings["PaytmLiveURL"] + "/theia/api/v1/initiateTransaction?mid=" + merchantId + "&orderId=" + orderId; }
 
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = "POST";

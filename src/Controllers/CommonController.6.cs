@@ -94,11 +94,11 @@ namespace SyneLin.Controllers
                                     // catch, which leaves PostMsg empty.
                                     if (PGWConnectionTypePAYTM == "Staging")
                                     {
-                                        Paytmcallbackurl = "https://securegw-stage.paytm.in/theia/api/v1/initiateTransaction";
+                                        Paytmcallbackurl = ConfigurationManager.AppSettings["PaytmStagingURL"] + "/theia/api/v1/initiateTransaction";
                                     }
                                     else if (PGWConnectionTypePAYTM == "Live")
                                     {
-                                        Paytmcallbackurl = "https://secure.paytmpayments.com/theia/api/v1/initiateTransaction";
+                                        Paytmcallbackurl = ConfigurationManager.AppSettings["PaytmLiveURL"] + "/theia/api/v1/initiateTransaction";
                                     }
 
                                     // PGAPIURLTemp is built but not sent in the request.
