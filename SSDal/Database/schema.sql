@@ -217,6 +217,44 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 
 -- ===== Issue 7: CommonController.6, .16 =====
 
+-- Settings of the shop's branch (wallet limits, fee, the app's wallet messages), by name.
+CREATE TABLE BranchSettings (SettingName VARCHAR(60) PRIMARY KEY, SettingValue VARCHAR(250) NOT NULL);
+-- Gateways the app offers (PGType as in Orders).
+CREATE TABLE PaymentGateways (
+    PGType VARCHAR(5) PRIMARY KEY, PGName VARCHAR(50) NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1, SortOrder INT NOT NULL DEFAULT 0
+);
+-- The app's feature switches (StatusId 1 on, 0 off).
+CREATE TABLE Features (FeatureName VARCHAR(50) PRIMARY KEY, StatusId INT NOT NULL DEFAULT 1);
+
+INSERT INTO BranchSettings VALUES
+    ('CompanyId', '1'), ('WalletMaximumValue', '50000'), ('WalletMinimumValue', '100'), ('ConvenienceFeePer', '0'),
+    ('MaxLimitAlreadyReachedMsg', 'Your wallet already holds the maximum amount.'),
+    ('MaxLimitReachedMsg', 'This amount would take your wallet past its maximum.'),
+    ('MinLimitMsg', 'Please add at least the minimum amount.'),
+    ('EmptyAmountMsg', 'Please enter an amount.'),
+    ('MaxRefundAmountMsg', 'The refund cannot exceed your wallet balance.'),
+    ('OtpExpiredMsg', 'The OTP has expired, please ask for a new one.'),
+    ('TimeOutOtpMsg', 'The OTP is valid for 10 minutes.'),
+    ('ReqRefundMsg', 'Your refund request has been registered.'),
+    ('RefundModesMsg', 'Refunds are paid into your bank account.');
+INSERT INTO PaymentGateways VALUES ('2', 'Paytm', 1, 1), ('3', 'Billdesk', 1, 2), ('4', 'Atom', 0, 3);
+INSERT INTO Features VALUES ('Wallet', 1), ('WalletRefund', 1), ('Paytm', 1), ('Billdesk', 1), ('Events', 1), ('QuickOrder', 0);
+-- Members and wallets the tests of issue 7 use.
+INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, Address1, Address2, PinId, StoreId, PGType) VALUES
+    ('917000000001', 'FBO', 'test1234', 'Meena', 'Iyer', 'meena@shop.test', '9870000001', '5 Lodhi Road', 'New Delhi', 2, 1, '2'),
+    ('917000000002', 'FBO', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9870000002', '9 Link Road', 'Mumbai', 3, 1, '3'),
+    ('917000000003', 'FBO', 'test1234', 'Arjun', 'Mehta', 'arjun@shop.test', '9870000003', '2 FC Road', 'Pune', 4, 1, '2'),
+    ('917000000004', 'FBO', 'test1234', 'Lata', 'Nair', 'lata@shop.test', '9870000004', '8 Residency Road', 'Bengaluru', 5, 1, '2'),
+    ('917000000005', 'FBO', 'test1234', 'Sunil', 'Joshi', 'sunil@shop.test', '9870000005', '4 Janpath', 'New Delhi', 1, 1, '2'),
+    ('917000000006', 'FBO', 'test1234', 'Rekha', 'Pillai', 'rekha@shop.test', '9870000006', '6 Park Road', 'Mumbai', 3, 1, '2'),
+    ('917000000007', 'FBO', 'test1234', 'Vikram', 'Shah', 'vikram@shop.test', '9870000007', '3 Ring Road', 'New Delhi', 1, 1, '2');
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
+    ('917000000003', 3000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000003'),
+    ('917000000004', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000004'),
+    ('917000000005', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000005'),
+    ('917000000006', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR7000006'),
+    ('917000000007', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000007');
+
 -- ===== end of issue 7 =====
 
 -- ===== Issue 8: CommonController.7 =====
