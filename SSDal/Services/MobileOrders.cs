@@ -53,7 +53,7 @@ namespace SSDal
                 int shipId = obj.ShipDetails?.ShipID ?? 0;
                 var insert = OrderCommand(c, t,
                     @"INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, ShipID, BillAmount, WalAmt, BalPmtAmt, MopType, PGType, POS)
-                      VALUES (UUID(), @fbo, @cust, @store, @ship, @bill, @wal, @bal, @mop, @pg, @pos)",
+                      VALUES (UUID_SHORT(), @fbo, @cust, @store, @ship, @bill, @wal, @bal, @mop, @pg, @pos)",
                     "@fbo", obj.FBONo, "@cust", custId, "@store", storeId, "@ship", shipId > 0 ? (object)shipId : null, "@bill", bill,
                     "@wal", walAmt, "@bal", balPmt, "@mop", mopType, "@pg", pgType, "@pos", obj.POS);
                 insert.ExecuteNonQuery();
