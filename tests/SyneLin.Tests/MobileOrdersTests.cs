@@ -126,7 +126,7 @@ namespace SyneLin.Tests
         {
             var web = await Call("InsertWalletRefunds", Api.Enc(new { FBONumber = "917000000005", FBOName = "Sunil Joshi", RefundAmount = 100 }));
             Assert.Equal("SUCCESS", (string)web[0]["Result"]);
-            Assert.NotNull(await Api.Mail("Refund request for wallet money", "sunil@shop.test"));
+            Assert.NotNull(await Api.Mail("Refund request for wallet money", "Rs. 100.00 from the wallet of FBO ID 917000000005"));
             Assert.Contains("Rs. 100, FBO ID 917000000005", Outbox("9870000005"));
 
             var app = await Call("MobInsertWalletRefunds", new { FBONumber = "917000000005", FBOName = "Sunil Joshi", RefundAmount = 200 });
