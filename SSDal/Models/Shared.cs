@@ -74,7 +74,7 @@ namespace SSDal
 
     public class Category
     {
-        public string CategoryId { get; set; }
+        public int CategoryId { get; set; }
         public string CategoryName { get; set; }
     }
 
