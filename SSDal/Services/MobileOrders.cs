@@ -15,13 +15,13 @@ namespace SSDal
         {
             string custId = obj.CustID.ToString(), orderNo, mopType, otp = "";
             if (obj.Products == null || obj.Products.Count == 0)
-                return OrderFailed("No products in the order", custId);
+                return MobOrderFailed("No products in the order", custId);
             using (var c = Db.Open(environment))
             using (var t = c.BeginTransaction())
             {
                 var member = OrderFill(c, t, "SELECT StoreId, PGType FROM Members WHERE FBONo = @fbo FOR UPDATE", "@fbo", obj.FBONo);
                 if (member.Rows.Count == 0)
-                    return OrderFailed("Invalid FBO ID", custId);
+                    return MobOrderFailed("Invalid FBO ID", custId);
                 int storeId = obj.StoreId > 0 ? obj.StoreId : member.Rows[0]["StoreId"] as int? ?? 0;
                 decimal bill = 0;
                 foreach (var item in obj.Products)
@@ -32,19 +32,19 @@ namespace SSDal
                           WHERE p.ProductId = @id AND p.IsActive = 1 FOR UPDATE",
                         "@store", storeId, "@id", item.ProductId);
                     if (product.Rows.Count == 0 || item.Qty <= 0)
-                        return OrderFailed("Invalid product or quantity", custId);
+                        return MobOrderFailed("Invalid product or quantity", custId);
                     if (Convert.ToInt32(product.Rows[0]["AvlQty"]) < item.Qty)
-                        return OrderFailed("Out of stock: " + product.Rows[0]["DisplayName"], custId);
+                        return MobOrderFailed("Out of stock: " + product.Rows[0]["DisplayName"], custId);
                     bill += Convert.ToDecimal(product.Rows[0]["Price"]) * item.Qty;
                 }
                 decimal walAmt = Math.Max(0, Math.Min(obj.WalAmt, bill));
                 if (walAmt > 0)
                 {
                     if (WalletBalance(c, t, obj.FBONo) < walAmt)
-                        return OrderFailed("Insufficient wallet balance", custId);
+                        return MobOrderFailed("Insufficient wallet balance", custId);
                     if (OrderCommand(c, t, @"UPDATE Otps SET Used = 1 WHERE UserId = @fbo AND Purpose = 'WALLET' AND Otp = @otp AND Used = 0
                                     AND ExpiresOn > NOW()", "@fbo", obj.FBONo, "@otp", obj.WalletOTP).ExecuteNonQuery() == 0)
-                        return OrderFailed("Invalid or expired wallet OTP", custId);
+                        return MobOrderFailed("Invalid or expired wallet OTP", custId);
                     otp = obj.WalletOTP;
                 }
                 decimal balPmt = bill - walAmt;
@@ -251,7 +251,7 @@ namespace SSDal
             return dt;
         }
 
-        internal static DataSet OrderFailed(string message, string custId)
+        internal static DataSet MobOrderFailed(string message, string custId)
         {
             var ds = new DataSet();
             ds.Tables.Add(TextRow("Status", "FAILED", "Msg", message, "BillID", "", "OrderNo", "", "BalPmtAmt", "", "OrderDate", "",
