@@ -387,7 +387,7 @@ INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobi
     ('917000000001', 'FBO', 'test1234', 'Meena', 'Iyer', 'meena@shop.test', '9870000001', '5 Lodhi Road', 'New Delhi', 2, 1, '2'),
     ('917000000002', 'FBO', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9870000002', '9 Link Road', 'Mumbai', 3, 1, '3'),
     ('917000000003', 'FBO', 'test1234', 'Arjun', 'Mehta', 'arjun@shop.test', '9870000003', '2 FC Road', 'Pune', 4, 1, '2'),
-    ('917000000004', 'FBO', 'test1234', 'Lata', 'Nair', 'lata@shop.test', '9870000004', '8 Residency Road', 'Bengaluru', 5, 1, '2'),
+    ('917000000004', 'FBO', 'test1234', 'Hema', 'Nair', 'hema@shop.test', '9870000004', '8 Residency Road', 'Bengaluru', 5, 1, '2'),
     ('917000000005', 'FBO', 'test1234', 'Sunil', 'Joshi', 'sunil@shop.test', '9870000005', '4 Janpath', 'New Delhi', 1, 1, '2'),
     ('917000000006', 'FBO', 'test1234', 'Rekha', 'Pillai', 'rekha@shop.test', '9870000006', '6 Park Road', 'Mumbai', 3, 1, '2'),
     ('917000000007', 'FBO', 'test1234', 'Vikram', 'Shah', 'vikram@shop.test', '9870000007', '3 Ring Road', 'New Delhi', 1, 1, '2');

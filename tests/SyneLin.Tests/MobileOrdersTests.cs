@@ -106,12 +106,12 @@ namespace SyneLin.Tests
         public async Task TopUpGetsAGatewayTokenAndStaysPendingUntilPaid()
         {
             var paytm = await Call("MobAddingAmountInWallet",
-                new { DepositedBy = "917000000004", DepositedByName = "Lata Nair", TotalAmount = 500, MobileNo = "9870000004", PGType = 1 });
+                new { DepositedBy = "917000000004", DepositedByName = "Hema Nair", TotalAmount = 500, MobileNo = "9870000004", PGType = 1 });
             Assert.StartsWith("WAL", (string)paytm["OrderId"]);
             Assert.NotEmpty((string)paytm["TxnToken"]);
 
             var billdesk = await Call("MobAddingAmountInWallet",
-                new { DepositedBy = "917000000004", DepositedByName = "Lata Nair", TotalAmount = 300, MobileNo = "9870000004", PGType = 3 });
+                new { DepositedBy = "917000000004", DepositedByName = "Hema Nair", TotalAmount = 300, MobileNo = "9870000004", PGType = 3 });
             Assert.NotEmpty((string)billdesk["TxnToken"]);
             Assert.NotEmpty((string)billdesk["BDOrderId"]);
 
