@@ -237,6 +237,7 @@ namespace SyneLin.Controllers
                                     string strInvNos = string.Empty;
                                     foreach (XCData property in propertynode)
                                     {
+                                        strInvNos = string.Empty;
                                         if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["FBOName"]); }
                                         if (property.ToString() == "<![CDATA[@WalAmt]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["WalAmt"])).ToString(); }
                                         if (property.ToString() == "<![CDATA[@NewWalletBalance]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["NewWalletBalance"])).ToString(); }
@@ -503,6 +504,7 @@ namespace SyneLin.Controllers
                                     string strInvNos = string.Empty;
                                     foreach (XCData property in propertynode)
                                     {
+                                        strInvNos = string.Empty;
                                         if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["FBOName"]); }
                                         if (property.ToString() == "<![CDATA[@WalAmt]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["WalAmt"])).ToString(); }
                                         if (property.ToString() == "<![CDATA[@NewWalletBalance]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["NewWalletBalance"])).ToString(); }
@@ -923,6 +925,7 @@ namespace SyneLin.Controllers
                                     string strInvNos = string.Empty;
                                     foreach (XCData property in propertynode)
                                     {
+                                        strInvNos = string.Empty;
                                         if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["FBOName"]); }
                                         if (property.ToString() == "<![CDATA[@WalAmt]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["WalAmt"])).ToString(); }
                                         if (property.ToString() == "<![CDATA[@NewWalletBalance]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["NewWalletBalance"])).ToString(); }
@@ -1535,6 +1538,7 @@ namespace SyneLin.Controllers
                                     string strInvNos = string.Empty;
                                     foreach (XCData property in propertynode)
                                     {
+                                        strInvNos = string.Empty;
                                         if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["FBOName"]); }
                                         if (property.ToString() == "<![CDATA[@WalAmt]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["WalAmt"])).ToString(); }
                                         if (property.ToString() == "<![CDATA[@NewWalletBalance]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["NewWalletBalance"])).ToString(); }
@@ -1801,6 +1805,7 @@ namespace SyneLin.Controllers
                                 string strInvNos = string.Empty;
                                 foreach (XCData property in propertynode)
                                 {
+                                    strInvNos = string.Empty;
                                     if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["FBOName"]); }
                                     if (property.ToString() == "<![CDATA[@WalAmt]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["WalAmt"])).ToString(); }
                                     if (property.ToString() == "<![CDATA[@NewWalletBalance]]>") { property.Value = Convert.ToDecimal(string.Format("{0:0.00}", NewPrdOrder_ds.Tables[0].Rows[0]["NewWalletBalance"])).ToString(); }
