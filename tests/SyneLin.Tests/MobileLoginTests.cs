@@ -15,10 +15,8 @@ namespace SyneLin.Tests
         static string Device() => "dev-" + Guid.NewGuid().ToString("N").Substring(0, 12);
 
         // The last login OTP the SMS stand-in received for a mobile number.
-        static async Task<string> SmsOtp(string mobile)
-        {
-            return Regex.Match((string)(await Sent(mobile)).Last()["message"], @"\b\d{6}\b").Value;
-        }
+        static async Task<string> SmsOtp(string mobile) =>
+            Regex.Match((string)(await Sent(mobile)).Last()["message"], @"\b\d{6}\b").Value;
 
         static async Task<JArray> Sent(string mobile) =>
             JArray.Parse(await Api.Client.GetStringAsync(Api.OutsideUrl + "sms/sent?destination=" + mobile));
