@@ -8,8 +8,8 @@ namespace SSDal
 {
     public partial class CommonService
     {
-        /// <summary>Places an app order: checks the store's stock, takes WalAmt from the wallet (with the wallet OTP),
-        /// stores the order with its lines and lowers the stock; an order with nothing left to pay is paid at once.
+        /// <summary>Places an app order: takes the lines from the store's free stock and WalAmt from the wallet (with the
+        /// wallet OTP), stores the order with its lines; an order with nothing left to pay is paid at once.
         /// Tables: [0] the order, [1] its lines' product types, [2] its invoices.</summary>
         public DataSet MobGenerateOrder(string environment, MobGenerateOrderIn obj)
         {
@@ -26,14 +26,12 @@ namespace SSDal
                 decimal bill = 0;
                 foreach (var item in obj.Products)
                 {
-                    var product = OrderFill(c, t,
-                        @"SELECT p.DisplayName, p.Price, IFNULL(s.Qty - s.BlockedQty, 0) AS AvlQty FROM Products p
-                          LEFT JOIN Stock s ON s.ProductId = p.ProductId AND s.StoreId = @store
-                          WHERE p.ProductId = @id AND p.IsActive = 1 FOR UPDATE",
-                        "@store", storeId, "@id", item.ProductId);
+                    var product = OrderFill(c, t, "SELECT DisplayName, Price FROM Products WHERE ProductId = @id AND IsActive = 1",
+                        "@id", item.ProductId);
                     if (product.Rows.Count == 0 || item.Qty <= 0)
                         return MobOrderFailed("Invalid product or quantity", custId);
-                    if (Convert.ToInt32(product.Rows[0]["AvlQty"]) < item.Qty)
+                    if (OrderCommand(c, t, "UPDATE Stock SET Qty = Qty - @qty WHERE StoreId = @store AND ProductId = @id AND Qty - BlockedQty >= @qty",
+                            "@qty", item.Qty, "@store", storeId, "@id", item.ProductId).ExecuteNonQuery() == 0)
                         return MobOrderFailed("Out of stock: " + product.Rows[0]["DisplayName"], custId);
                     bill += Convert.ToDecimal(product.Rows[0]["Price"]) * item.Qty;
                 }
@@ -62,9 +60,8 @@ namespace SSDal
                 foreach (var item in obj.Products)
                     OrderCommand(c, t,
                         @"INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC)
-                          SELECT @no, ProductId, @qty, Price, Price * @qty, CaseCreditsPerUnit * @qty FROM Products WHERE ProductId = @id;
-                          UPDATE Stock SET Qty = Qty - @qty WHERE StoreId = @store AND ProductId = @id",
-                        "@no", orderNo, "@qty", item.Qty, "@id", item.ProductId, "@store", storeId).ExecuteNonQuery();
+                          SELECT @no, ProductId, @qty, Price, Price * @qty, CaseCreditsPerUnit * @qty FROM Products WHERE ProductId = @id",
+                        "@no", orderNo, "@qty", item.Qty, "@id", item.ProductId).ExecuteNonQuery();
                 OrderCommand(c, t, "UPDATE Orders SET TotalCC = (SELECT SUM(CC) FROM OrderLines WHERE OrderNo = @no) WHERE OrderNo = @no",
                     "@no", orderNo).ExecuteNonQuery();
                 if (walAmt > 0)

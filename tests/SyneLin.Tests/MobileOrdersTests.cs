@@ -153,6 +153,8 @@ namespace SyneLin.Tests
             Assert.Equal("Invalid or expired wallet OTP", (string)(await Order(fbo, "2", 500, "000000x"))["Msg"]);
             Assert.Equal("Insufficient wallet balance", (string)(await Order(fbo, "2", 2500, await Otp(fbo), qty: 2))["Msg"]);
             Assert.StartsWith("Out of stock", (string)(await Order(fbo, "2", productId: 4))["Msg"]);
+            var twice = new { ProductId = 3, Qty = 3 };
+            Assert.StartsWith("Out of stock", (string)(await Call("MobGenerateOrder", new { FBONo = fbo, PGType = "2", Products = new[] { twice, twice } }))["Msg"]);
             Assert.Equal(2000m, await Balance(fbo));
 
             string otp = await Otp(fbo);
