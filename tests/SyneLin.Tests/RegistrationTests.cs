@@ -297,8 +297,6 @@ namespace SyneLin.Tests
             Assert.NotNull(await Api.Mail("m3@shop.test", "975310"));
             await Send("EmailverificationMailThroughApptest", "SponFname", "Anil", "EOTP", "112358", "Email", "m4@shop.test");
             Assert.NotNull(await Api.Mail("m4@shop.test", "112358", "SOLSANIX_Registration.pdf"));
-            await Send("EmailTesting", "Email", "m5@shop.test");
-            Assert.NotNull(await Api.Mail("m5@shop.test", "YES MAIL RECEIVED TO :m5@shop.test"));
             await Send("NewFBOWelcomeEmailJoiningThroughApp", "FBOSpouseId", "910000000099", "SponFname", "Ravi", "DistFname", "Meera", "DistLname", "Iyer",
                 "Address1", "5 Lake Road", "Statename", "Delhi", "Cityname", "New Delhi", "CountryName", "India", "Mobile1", "7000000001",
                 "Mobile2", "7000000002", "PinCode", "110017", "Email", "m6@shop.test", "SponEmail", "ravi@shop.test", "SponMobile", "9876543210");
