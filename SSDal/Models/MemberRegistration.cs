@@ -1,0 +1,71 @@
+namespace SSDal
+{
+    // DTOs of the member registration area (CommonController.4, .5, .9, .10).
+
+    public class MobDashboardIn
+    {
+        public string FBONo { get; set; }
+    }
+
+    public class MobDashboardInResult
+    {
+        public string Msg { get; set; }
+        public string Rankname { get; set; }
+        public string LastpurchaseCC { get; set; }
+        public string InvNo { get; set; }
+        public string InvDate { get; set; }
+        public string PrevCC { get; set; }
+        public string CurrCC { get; set; }
+        public string totalCC { get; set; }
+        public string LastMonBonus { get; set; }
+        public string TotalBonus { get; set; }
+        public string SponsorCount { get; set; }
+        public string FBOAvalBal { get; set; }
+        public string SaleNCPFlag { get; set; }
+        public string ShopStatus { get; set; }
+        public string ShopMsg { get; set; }
+        public string MaxOrdLmt { get; set; }
+        public string MaxOrdLmtMsg { get; set; }
+        public string MinOrdLmtPrm { get; set; }
+        public string MinOrdLmtPrmMsg { get; set; }
+        public string MinOrdLmtSec { get; set; }
+        public string MinOrdLmtSecMsg { get; set; }
+        public string KYCStatus { get; set; }
+        public string NotSts { get; set; }
+        public string ProfPic { get; set; }
+        public string Orderstatus { get; set; }
+        public string Refcheckmsg { get; set; }
+        public string OrderNotElgMsg { get; set; }
+        public string FBOStatus { get; set; }
+        public string KYCUpload { get; set; }
+        public string PANStatus { get; set; }
+        public string FboOrderCount { get; set; }
+        public string FboOrderType { get; set; }
+        public string FboOrderElgCC { get; set; }
+        public string FboFirstOrdCC { get; set; }
+        public string FreeGiftPromotionFlag { get; set; }
+        public string HomePagemsg { get; set; }
+        public string checkoutmsg { get; set; }
+        public string cartmsg { get; set; }
+        public string categorymsg { get; set; }
+        public string QuickOrdermsg { get; set; }
+        public string productsinglemsg { get; set; }
+    }
+
+    public class MobInsUpdFBOInAddressProof
+    {
+        public string AddressProof { get; set; }
+    }
+
+    public class MobInsUpdFBOInAddressProofName
+    {
+        public string result { get; set; }
+        public string AddressProofName { get; set; }
+    }
+
+    public class Result_Output
+    {
+        public string Status { get; set; }
+        public string Msg { get; set; }
+    }
+}
