@@ -213,6 +213,54 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
 
 -- ===== Issue 6: CommonController.4, .5, .9, .10 =====
 
+-- Registration details the app sends that the core Members table has no column for.
+ALTER TABLE Members ADD COLUMN IF NOT EXISTS Latitude VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS Longitude VARCHAR(30) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS IpAddress VARCHAR(64) NOT NULL DEFAULT '',
+    ADD COLUMN IF NOT EXISTS AgeProof VARCHAR(100) NOT NULL DEFAULT '';
+-- Member numbers given to new registrations.
+CREATE SEQUENCE MemberNumbers START WITH 910000100001;
+-- The shop's figures shown on the app's dashboard and at registration (one row).
+CREATE TABLE MemberAppSettings (
+    PurchaseLimit VARCHAR(20) NOT NULL, MailerDispatch VARCHAR(30) NOT NULL, SaleNCPFlag VARCHAR(5) NOT NULL,
+    ShopStatus VARCHAR(5) NOT NULL, ShopMsg VARCHAR(250) NOT NULL, MaxOrdLmt VARCHAR(20) NOT NULL, MaxOrdLmtMsg VARCHAR(250) NOT NULL,
+    MinOrdLmtPrm VARCHAR(20) NOT NULL, MinOrdLmtPrmMsg VARCHAR(250) NOT NULL, MinOrdLmtSec VARCHAR(20) NOT NULL, MinOrdLmtSecMsg VARCHAR(250) NOT NULL,
+    FboOrderElgCC VARCHAR(20) NOT NULL, FboFirstOrdCC VARCHAR(20) NOT NULL, FreeGiftPromotionFlag VARCHAR(5) NOT NULL
+);
+-- Notices per app page: PageID 1 home, 2 checkout, 3 cart, 4 category, 5 quick order, 6 product.
+CREATE TABLE NoticeBoard (
+    NoticeId INT AUTO_INCREMENT PRIMARY KEY, PageID INT NOT NULL, Route VARCHAR(50) NOT NULL, NoticeMsg VARCHAR(500) NOT NULL,
+    IsActive TINYINT NOT NULL DEFAULT 1
+);
+CREATE TABLE EmailSubscriptions (Email VARCHAR(150) PRIMARY KEY, SubscribedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP);
+-- Members' reports of an offer missing from an order.
+CREATE TABLE OfferMissingRequests (
+    Id INT AUTO_INCREMENT PRIMARY KEY, FBONo VARCHAR(20) NOT NULL, OrderNo VARCHAR(30) NOT NULL, Remarks VARCHAR(500) NOT NULL DEFAULT '',
+    Status VARCHAR(20) NOT NULL DEFAULT 'OPEN', CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+CREATE TABLE PaymentOptions (PGType VARCHAR(5) PRIMARY KEY, PGName VARCHAR(50) NOT NULL, SortOrder INT NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1);
+
+INSERT INTO MemberAppSettings VALUES ('10000', 'E-Mail', '1', '1', 'The shop is open', '50000', 'An order may not exceed Rs. 50000',
+    '1000', 'The first order needs at least Rs. 1000', '500', 'A repeat order needs at least Rs. 500', '0.100', '1.000', '0');
+INSERT INTO NoticeBoard (PageID, Route, NoticeMsg) VALUES
+    (1, 'home', 'Welcome to the shop app'), (2, 'checkout', 'Orders placed after 6 pm ship the next day'),
+    (3, 'cart', 'Stock is held for 15 minutes while you pay'), (4, 'category', 'New products every month'),
+    (5, 'quickorder', 'Enter product codes to order quickly'), (6, 'product', 'Prices include GST');
+INSERT INTO PaymentOptions VALUES ('2', 'Paytm', 1, 1), ('3', 'Billdesk', 2, 1), ('4', 'Atom', 3, 0);
+-- Members of this area's tests: 910000060001 with orders, invoices and bonuses; 910000060002 sponsors the test registrations.
+INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, Level, StoreId, DateOfJoin) VALUES
+    ('910000060001', 'FBO', 'test1234', 'Mr', 'Kiran', 'Mehta', '1982-03-04', 'kiran@shop.test', '9876560001', '5 Fort Road', 'Mumbai', 3, 'KLMNO1234P', '345678901234', '910000000001', 'Approved', 'Supervisor', 2, '2020-06-01'),
+    ('910000060002', 'FBO', 'test1234', 'Ms', 'Neha', 'Iyer', '1988-11-12', 'neha@shop.test', '9876560002', '9 Brigade Road', 'Bengaluru', 5, 'NEHAI1234Q', '456789012345', '910000000001', 'Approved', 'Assistant Supervisor', 1, '2021-01-05');
+INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderDate, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
+    ('ORD6000001', '910000060001', '910000060001', 2, NOW() - INTERVAL 1 MONTH, 3550.00, 3550.00, 0.205, 'PAID', NOW() - INTERVAL 1 MONTH),
+    ('ORD6000002', '910000060001', '910000060001', 2, NOW(), 1750.00, 1750.00, 0.100, 'PAID', NOW());
+INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
+    ('ORD6000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORD6000001', 2, 1, 1800.00, 1800.00, 0.105), ('ORD6000002', 1, 1, 1750.00, 1750.00, 0.100);
+INSERT INTO Invoices (InvNo, OrderNo, InvDate, NetAmt) VALUES
+    ('INV6000001', 'ORD6000001', NOW() - INTERVAL 1 MONTH, 3550.00), ('INV6000002', 'ORD6000002', NOW(), 1750.00);
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, CreatedOn) VALUES
+    ('910000060001', 800.00, 'BONUS', 'BONUS-OLD', NOW() - INTERVAL 3 MONTH), ('910000060001', 1200.00, 'BONUS', 'BONUS-LAST', NOW() - INTERVAL 1 MONTH);
+
 -- ===== end of issue 6 =====
 
 -- ===== Issue 7: CommonController.6, .16 =====

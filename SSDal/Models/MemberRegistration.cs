@@ -68,4 +68,55 @@ namespace SSDal
         public string Status { get; set; }
         public string Msg { get; set; }
     }
+
+    // What the web client sends (in EncParam) to the methods below.
+
+    public class NCPInvCC_Input
+    {
+        public string FBONo { get; set; }
+        public string FromDate { get; set; }
+        public string ToDate { get; set; }
+    }
+
+    public class InvoicePrintOrder_Input
+    {
+        public string InvNo { get; set; }
+    }
+
+    public class PinCodeSearch_Input
+    {
+        public int CityId { get; set; }
+        public string Pincode { get; set; }
+    }
+
+    public class ShippingAddress_Input
+    {
+        public string FBONo { get; set; }
+        public int ShipID { get; set; }
+        public string Name { get; set; }
+        public string Residence { get; set; }
+        public string MobileNo { get; set; }
+        public string Mobile2 { get; set; }
+        public string Email { get; set; }
+        public int PostOfficeId { get; set; }
+        public string GSTIN { get; set; }
+        public int IsDefault { get; set; }
+    }
+
+    public class EmailSubscription_Input
+    {
+        public string Email { get; set; }
+    }
+
+    public class InsofferMissing_Input
+    {
+        public string FBONo { get; set; }
+        public string OrderNo { get; set; }
+        public string Remarks { get; set; }
+    }
+
+    public class NoticeBoard_Input
+    {
+        public int PageID { get; set; }
+    }
 }
