@@ -249,7 +249,7 @@ INSERT INTO NoticeBoard (PageID, Route, NoticeMsg) VALUES
 INSERT INTO PaymentOptions VALUES ('2', 'Paytm', 1, 1), ('3', 'Billdesk', 2, 1), ('4', 'Atom', 3, 0);
 -- Members of this area's tests: 910000060001 with orders, invoices and bonuses; 910000060002 sponsors the test registrations.
 INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, Level, StoreId, DateOfJoin) VALUES
-    ('910000060001', 'FBO', 'test1234', 'Mr', 'Kiran', 'Mehta', '1982-03-04', 'kiran@shop.test', '9876560001', '5 Fort Road', 'Mumbai', 3, 'KLMNO1234P', '345678901234', '910000000001', 'Approved', 'Supervisor', 2, '2020-06-01'),
+    ('910000060001', 'FBO', 'test1234', 'Mr', 'Kiran', 'Mehta', '1982-03-04', 'kiran.mehta@shop.test', '9876560001', '5 Fort Road', 'Mumbai', 3, 'KLMNO1234P', '345678901234', '910000000001', 'Approved', 'Supervisor', 2, '2020-06-01'),
     ('910000060002', 'FBO', 'test1234', 'Ms', 'Neha', 'Iyer', '1988-11-12', 'neha@shop.test', '9876560002', '9 Brigade Road', 'Bengaluru', 5, 'NEHAI1234Q', '456789012345', '910000000001', 'Approved', 'Assistant Supervisor', 1, '2021-01-05');
 INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, OrderDate, BillAmount, BalPmtAmt, TotalCC, Status, PaidOn) VALUES
     ('ORD6000001', '910000060001', '910000060001', 2, NOW() - INTERVAL 1 MONTH, 3550.00, 3550.00, 0.205, 'PAID', NOW() - INTERVAL 1 MONTH),
