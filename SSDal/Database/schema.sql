@@ -219,7 +219,7 @@ ALTER TABLE Members ADD COLUMN IF NOT EXISTS Latitude VARCHAR(30) NOT NULL DEFAU
     ADD COLUMN IF NOT EXISTS IpAddress VARCHAR(64) NOT NULL DEFAULT '',
     ADD COLUMN IF NOT EXISTS AgeProof VARCHAR(100) NOT NULL DEFAULT '';
 -- Member numbers given to new registrations.
-CREATE SEQUENCE MemberNumbers START WITH 910000100001;
+CREATE SEQUENCE MemberNumbers START WITH 910000100001 NOCACHE;
 -- The shop's figures shown on the app's dashboard and at registration (one row).
 CREATE TABLE MemberAppSettings (
     PurchaseLimit VARCHAR(20) NOT NULL, MailerDispatch VARCHAR(30) NOT NULL, SaleNCPFlag VARCHAR(5) NOT NULL,

@@ -224,7 +224,7 @@ namespace SyneLin.Controllers
                                 fields.SetField("PAN", FBOPANNo);
 
                                 stamper.AcroFields.SetFieldProperty("Applicant_F_M_Name", "textsize", 10f, null);
-                                fields.SetField("Applicant_F_M_Name", FranchiseeMName);
+                                fields.SetField("Applicant_F_M_Name", FFname);
 
                                 stamper.AcroFields.SetFieldProperty("Mobile", "textsize", 10f, null);
                                 fields.SetField("Mobile", Mobile1);

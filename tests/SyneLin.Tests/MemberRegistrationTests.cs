@@ -18,6 +18,12 @@ namespace SyneLin.Tests
         static int seq = Environment.TickCount & 0xFFFFF;
         static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
+        static MemberRegistrationTests()
+        {
+            foreach (var dir in new[] { "tmp", "new", "cur" }) // the SMTP stand-in's Maildir needs its subfolders
+                Directory.CreateDirectory(Path.Combine(Api.Root, ".run", "Maildir", dir));
+        }
+
         static object NewMember(string sponsor = Sponsor, string fboNumber = null, string mobile = null, string email = null, string lastName = "Verma")
         {
             int n = Interlocked.Increment(ref seq);
@@ -55,7 +61,7 @@ namespace SyneLin.Tests
                     using (var z = new DeflateStream(new MemoryStream(pdf, start + 2, end - start - 2), CompressionMode.Decompress))
                         text.Append(new StreamReader(z, Latin1).ReadToEnd());
                 }
-                catch (InvalidDataException) { }
+                catch (IOException) { }
                 at = end + 9;
             }
             return text.ToString();
@@ -66,8 +72,8 @@ namespace SyneLin.Tests
         {
             int name = mail.IndexOf("SOLSANIX_Registration.pdf");
             Assert.True(name > 0, "no PDF attachment");
-            int start = mail.IndexOf("\r\n\r\n", name) + 4, end = mail.IndexOf("--", start);
-            return Convert.FromBase64String(mail.Substring(start, end - start).Replace("\r\n", ""));
+            int start = mail.IndexOf("\n\n", name) + 2, end = mail.IndexOf("--", start);
+            return Convert.FromBase64String(mail.Substring(start, end - start).Replace("\n", "").Replace("\r", ""));
         }
 
         [Fact]
