@@ -264,11 +264,9 @@ CREATE TABLE KYCDocuments (
 CREATE TABLE MemberSecurityAnswers (
     FBONo VARCHAR(20) PRIMARY KEY, QuestionId INT NOT NULL, Question VARCHAR(200) NOT NULL, Answer VARCHAR(100) NOT NULL
 );
-CREATE TABLE RegistrationTerms (TermsId INT PRIMARY KEY, PolicyDescription TEXT NOT NULL);
--- Devices that receive the app's notifications, by user.
-CREATE TABLE AppNotificationDevices (
-    UserId VARCHAR(50) NOT NULL, DeviceId VARCHAR(200) NOT NULL, UpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
-    PRIMARY KEY (UserId, DeviceId)
+-- The app's notification setting (e.g. the device's push token) by user.
+CREATE TABLE AppNotifications (
+    UserId VARCHAR(50) PRIMARY KEY, AppNotification VARCHAR(250) NOT NULL, UpdatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 INSERT INTO ProofTypes VALUES
     (1, 'Aadhaar Card', 'Both'), (2, 'Passport', 'Both'), (3, 'Voter ID Card', 'Both'), (4, 'Driving Licence', 'Both'),
@@ -279,7 +277,9 @@ INSERT INTO KYCDocuments (FBONo, TypeId, ProofId, FrontFile, BackFile, StatusId)
 INSERT INTO MemberSecurityAnswers VALUES
     ('910000000001', 1, 'What is the name of your first school?', 'Modern School'),
     ('910000000002', 3, 'In which city were you born?', 'Pune');
-INSERT INTO RegistrationTerms VALUES
+-- The terms an applicant accepts when joining through the app (MObAleoStrPolicie).
+CREATE TABLE JoiningTerms (TermsId INT PRIMARY KEY, PolicyDescription TEXT NOT NULL);
+INSERT INTO JoiningTerms VALUES
     (1, 'An FBO buys for own use and for resale at the listed prices, keeps the KYC documents up to date and follows the store policies of the company.');
 -- A member for the KYC and profile-picture tests.
 INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId, StoreId) VALUES
@@ -298,26 +298,21 @@ CREATE TABLE WebBanners (
     LinkUrl VARCHAR(250) NOT NULL DEFAULT '', SortOrder INT NOT NULL DEFAULT 0, FromDate DATE NOT NULL, ToDate DATE NOT NULL,
     IsActive TINYINT NOT NULL DEFAULT 1
 );
--- Members' reviews of products.
-CREATE TABLE ProductReviews (
-    ReviewId INT AUTO_INCREMENT PRIMARY KEY, ProductId INT NOT NULL, FBONo VARCHAR(20) NOT NULL, Rating TINYINT NOT NULL,
-    Title VARCHAR(150) NOT NULL DEFAULT '', Review TEXT, ReviewDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
 INSERT INTO WebBanners (Page, Title, BannerImage, LinkUrl, SortOrder, FromDate, ToDate, IsActive) VALUES
     ('Home', 'Aloe drinks week', 'banner-aloe.jpg', 'products?cat=4', 1, '2020-01-01', '2099-12-31', 1),
     ('Home', 'New protein powder', 'banner-protein.jpg', 'product?id=4', 2, '2020-01-01', '2099-12-31', 1),
     ('Home', 'Last year''s sale', 'banner-sale.jpg', 'products', 3, '2020-01-01', '2020-12-31', 1),
     ('Products', 'Skin care', 'banner-skin.jpg', 'products?cat=5', 1, '2020-01-01', '2099-12-31', 1);
--- Members for the web order and profile tests (passwords test1234).
+-- A counter, its stock and members for the web order and profile tests (passwords test1234).
+INSERT INTO Stores (StoreId, StoreName, Address, PinId, Mobile, Email, IsRDO, IsActive) VALUES (41, 'Bandra Counter', '14 Hill Road, Bandra, Mumbai', 3, '9820000041', 'bandra@shop.test', 0, 1);
+INSERT INTO Stock (StoreId, ProductId, Qty, BlockedQty) VALUES (41, 1, 20, 0), (41, 2, 20, 0), (41, 3, 0, 0), (41, 5, 50, 0);
 INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, KYCStatus, StoreId, PGType) VALUES
-    ('910000000041', 'FBO', 'test1234', 'Mr', 'Karan', 'Mehta', '1982-11-03', 'karan@shop.test', '9876500041', '9 Linking Road', 'Mumbai', 3, 'Approved', 2, '2'),
-    ('910000000042', 'FBO', 'test1234', 'Ms', 'Nisha', 'Iyer', '1988-04-12', 'nisha@shop.test', '9876500042', '22 Brigade Road', 'Bengaluru', 5, 'Approved', 1, '3');
+    ('910000000041', 'FBO', 'test1234', 'Mr', 'Karan', 'Mehta', '1982-11-03', 'karan@shop.test', '9876500041', '9 Linking Road', 'Mumbai', 3, 'Approved', 41, '2'),
+    ('910000000042', 'FBO', 'test1234', 'Ms', 'Nisha', 'Iyer', '1988-04-12', 'nisha@shop.test', '9876500042', '22 Brigade Road', 'Bengaluru', 5, 'Approved', 41, '3');
 INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, IsDefault) VALUES
     ('910000000041', 'Karan Mehta', '9 Linking Road, Mumbai', '9876500041', 'karan@shop.test', 3, 1);
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
     ('910000000041', 20000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000041');
-INSERT INTO ProductReviews (ProductId, FBONo, Rating, Title, Review) VALUES
-    (2, '910000000001', 5, 'Tasty', 'The whole family drinks it.'), (2, '910000000002', 4, 'Good', 'A little sweet.');
 
 -- ===== end of issue 4 =====
 
@@ -407,6 +402,44 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, CreatedOn) VALUE
 -- ===== end of issue 6 =====
 
 -- ===== Issue 7: CommonController.6, .16 =====
+
+-- Settings of the shop's branch (wallet limits, fee, the app's wallet messages), by name.
+CREATE TABLE BranchSettings (SettingName VARCHAR(60) PRIMARY KEY, SettingValue VARCHAR(250) NOT NULL);
+-- Gateways the app offers (PGType as in Orders).
+CREATE TABLE PaymentGateways (
+    PGType VARCHAR(5) PRIMARY KEY, PGName VARCHAR(50) NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1, SortOrder INT NOT NULL DEFAULT 0
+);
+-- The app's feature switches (StatusId 1 on, 0 off).
+CREATE TABLE Features (FeatureName VARCHAR(50) PRIMARY KEY, StatusId INT NOT NULL DEFAULT 1);
+
+INSERT INTO BranchSettings VALUES
+    ('CompanyId', '1'), ('WalletMaximumValue', '50000'), ('WalletMinimumValue', '100'), ('ConvenienceFeePer', '0'),
+    ('MaxLimitAlreadyReachedMsg', 'Your wallet already holds the maximum amount.'),
+    ('MaxLimitReachedMsg', 'This amount would take your wallet past its maximum.'),
+    ('MinLimitMsg', 'Please add at least the minimum amount.'),
+    ('EmptyAmountMsg', 'Please enter an amount.'),
+    ('MaxRefundAmountMsg', 'The refund cannot exceed your wallet balance.'),
+    ('OtpExpiredMsg', 'The OTP has expired, please ask for a new one.'),
+    ('TimeOutOtpMsg', 'The OTP is valid for 10 minutes.'),
+    ('ReqRefundMsg', 'Your refund request has been registered.'),
+    ('RefundModesMsg', 'Refunds are paid into your bank account.');
+INSERT INTO PaymentGateways VALUES ('2', 'Paytm', 1, 1), ('3', 'Billdesk', 1, 2), ('4', 'Atom', 0, 3);
+INSERT INTO Features VALUES ('Wallet', 1), ('WalletRefund', 1), ('Paytm', 1), ('Billdesk', 1), ('Events', 1), ('QuickOrder', 0);
+-- Members and wallets the tests of issue 7 use.
+INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, Address1, Address2, PinId, StoreId, PGType) VALUES
+    ('917000000001', 'FBO', 'test1234', 'Meena', 'Iyer', 'meena@shop.test', '9870000001', '5 Lodhi Road', 'New Delhi', 2, 1, '2'),
+    ('917000000002', 'FBO', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9870000002', '9 Link Road', 'Mumbai', 3, 1, '3'),
+    ('917000000003', 'FBO', 'test1234', 'Arjun', 'Mehta', 'arjun@shop.test', '9870000003', '2 FC Road', 'Pune', 4, 1, '2'),
+    ('917000000004', 'FBO', 'test1234', 'Hema', 'Nair', 'hema@shop.test', '9870000004', '8 Residency Road', 'Bengaluru', 5, 1, '2'),
+    ('917000000005', 'FBO', 'test1234', 'Sunil', 'Joshi', 'sunil@shop.test', '9870000005', '4 Janpath', 'New Delhi', 1, 1, '2'),
+    ('917000000006', 'FBO', 'test1234', 'Rekha', 'Pillai', 'rekha@shop.test', '9870000006', '6 Park Road', 'Mumbai', 3, 1, '2'),
+    ('917000000007', 'FBO', 'test1234', 'Vikram', 'Shah', 'vikram@shop.test', '9870000007', '3 Ring Road', 'New Delhi', 1, 1, '2');
+INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
+    ('917000000003', 3000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000003'),
+    ('917000000004', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000004'),
+    ('917000000005', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000005'),
+    ('917000000006', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR7000006'),
+    ('917000000007', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000007');
 
 -- ===== end of issue 7 =====
 

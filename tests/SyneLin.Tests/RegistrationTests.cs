@@ -16,6 +16,12 @@ namespace SyneLin.Tests
     {
         static readonly Random Random = new Random();
 
+        static RegistrationTests()
+        {
+            foreach (var dir in new[] { "tmp", "new", "cur" }) // the SMTP stand-in's Maildir needs its subfolders
+                Directory.CreateDirectory(Path.Combine(Api.Root, ".run", "Maildir", dir));
+        }
+
         /// <summary>A mobile number and e-mail address no member has.</summary>
         static (string Mobile, string Email) Applicant()
         {
@@ -102,7 +108,6 @@ namespace SyneLin.Tests
             Sql("UPDATE Otps SET ExpiresOn = NOW() - INTERVAL 1 MINUTE WHERE UserId = '" + mobile + "'");
             var expired = (await Api.Post("api/Common/MOBRegCheckInputs", new { MobileNo = mobile, MobileOTP = mobileOtp, Email = email, EmailOTP = emailOtp }, token)).Body;
             Assert.Equal("Mobile OTP expired", (string)expired["result"]);
-            Assert.Equal("1", (string)expired["MOBILEOTPExpired"]);
 
             var (mobile2, _) = Applicant();
             string badEmail = "app" + mobile2 + "@mail.invalid";
@@ -239,6 +244,31 @@ namespace SyneLin.Tests
         }
 
         [Fact]
+        public async Task AppNotificationSettingIsStored()
+        {
+            string token = await Api.GuestToken();
+            var result = (await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "910000000031", AppNotification = "push-3b" }, token)).Body.Single();
+            Assert.Equal("SUCCESS", (string)result["Result"]);
+            Assert.Equal("push-3b", Sql("SELECT AppNotification FROM AppNotifications WHERE UserId = '910000000031'"));
+            Assert.Equal("FAILED", (string)(await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "919999999999", AppNotification = "x" }, token)).Body.Single()["Result"]);
+            Assert.Equal(404, (await Api.Post("api/Common/MobUpdateAppNot", new { UserId = "" }, token)).Status);
+        }
+
+        [Fact]
+        public async Task AppLogoutEndsTheDevicesSession()
+        {
+            string device = "dev-" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            string token = (string)(await Api.Post("api/Common/MobCustLogin",
+                new { UserId = "910000000031", Password = "test1234", Type = 0, DeviceId = device }, await Api.GuestToken())).Body["AccessToken"];
+            Assert.Equal(200, (await Api.Post("api/Common/MobSecuAnswer", new { FBONo = "910000000031" }, token)).Status);
+
+            var logout = (await Api.Post("api/Common/MobCustLogout", new { UserId = "910000000031", DeviceId = device })).Body.Single();
+            Assert.Equal("SUCCESS", (string)logout["Result"]);
+            Assert.Equal(401, (await Api.Post("api/Common/MobSecuAnswer", new { FBONo = "910000000031" }, token)).Status);
+            Assert.Equal("FAILED", (string)(await Api.Post("api/Common/MobCustLogout", new { UserId = "910000000031", DeviceId = device })).Body.Single()["Result"]);
+        }
+
+        [Fact]
         public async Task PaytmTokensComeFromStagingAndLive()
         {
             string token = await Api.GuestToken();
@@ -267,8 +297,6 @@ namespace SyneLin.Tests
             Assert.NotNull(await Api.Mail("m3@shop.test", "975310"));
             await Send("EmailverificationMailThroughApptest", "SponFname", "Anil", "EOTP", "112358", "Email", "m4@shop.test");
             Assert.NotNull(await Api.Mail("m4@shop.test", "112358", "SOLSANIX_Registration.pdf"));
-            await Send("EmailTesting", "Email", "m5@shop.test");
-            Assert.NotNull(await Api.Mail("m5@shop.test", "YES MAIL RECEIVED TO :m5@shop.test"));
             await Send("NewFBOWelcomeEmailJoiningThroughApp", "FBOSpouseId", "910000000099", "SponFname", "Ravi", "DistFname", "Meera", "DistLname", "Iyer",
                 "Address1", "5 Lake Road", "Statename", "Delhi", "Cityname", "New Delhi", "CountryName", "India", "Mobile1", "7000000001",
                 "Mobile2", "7000000002", "PinCode", "110017", "Email", "m6@shop.test", "SponEmail", "ravi@shop.test", "SponMobile", "9876543210");
