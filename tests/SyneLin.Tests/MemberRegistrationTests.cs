@@ -18,12 +18,6 @@ namespace SyneLin.Tests
         static int seq = Environment.TickCount & 0xFFFFF;
         static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
 
-        static MemberRegistrationTests()
-        {
-            foreach (var dir in new[] { "tmp", "new", "cur" }) // the SMTP stand-in's Maildir needs its subfolders
-                Directory.CreateDirectory(Path.Combine(Api.Root, ".run", "Maildir", dir));
-        }
-
         static object NewMember(string sponsor = Sponsor, string fboNumber = null, string mobile = null, string email = null, string lastName = "Verma")
         {
             int n = Interlocked.Increment(ref seq);
