@@ -13,6 +13,7 @@ CREATE TABLE Pincodes (
 -- Members (FBOs) and customers: UserType 'FBO' or 'Customer'.
 CREATE TABLE Members (
     FBONo VARCHAR(20) PRIMARY KEY,
+    MemberId INT NOT NULL AUTO_INCREMENT UNIQUE,
     UserType VARCHAR(20) NOT NULL DEFAULT 'FBO',
     Password VARCHAR(100) NOT NULL DEFAULT '',
     Salutation VARCHAR(10) NOT NULL DEFAULT '',
@@ -38,6 +39,10 @@ CREATE TABLE Members (
     StoreId INT NULL,
     PGType VARCHAR(5) NOT NULL DEFAULT '2',
     Status VARCHAR(20) NOT NULL DEFAULT 'Active',
+    AgeProof VARCHAR(100) NOT NULL DEFAULT '',
+    Latitude VARCHAR(30) NOT NULL DEFAULT '',
+    Longitude VARCHAR(30) NOT NULL DEFAULT '',
+    IpAddress VARCHAR(64) NOT NULL DEFAULT '',
     DateOfJoin DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
@@ -83,6 +88,11 @@ CREATE TABLE Products (
     Tag VARCHAR(50) NOT NULL DEFAULT '',
     TradeMarks VARCHAR(100) NOT NULL DEFAULT '',
     IsBestSeller TINYINT NOT NULL DEFAULT 0,
+    Rating DECIMAL(3,1) NOT NULL DEFAULT 0,
+    NETContent VARCHAR(30) NOT NULL DEFAULT '',
+    IsVegetarian TINYINT NOT NULL DEFAULT 1,
+    GSTPer DECIMAL(5,2) NOT NULL DEFAULT 18,
+    InstructionForUse TEXT NULL,
     IsActive TINYINT NOT NULL DEFAULT 1
 );
 
@@ -195,11 +205,8 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000001', 5000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000001'),
     ('910000000002', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000002');
 
--- ===== Issue 3a: CommonController.cs, .8, .15 =====
+-- ===== Logins, catalogue, stores, policies, couriers (CommonController.cs, .8, .15) =====
 -- Where a registration was made from (the application form prints it).
-ALTER TABLE Members ADD COLUMN IF NOT EXISTS Latitude VARCHAR(30) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS Longitude VARCHAR(30) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS IpAddress VARCHAR(64) NOT NULL DEFAULT '';
 
 -- Requests of FBOs to buy more than the usual limits, with the shop's answer.
 CREATE TABLE BulkApprovals (
@@ -248,9 +255,7 @@ INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
     ('ORDF0000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORDF0000001', 2, 1, 1800.00, 1800.00, 0.105),
     ('ORDA0000001', 1, 1, 1750.00, 1750.00, 0.100);
 
--- ===== end of issue 3a =====
-
--- ===== Issue 3b: CommonController.12, .13 =====
+-- ===== Registration checks, stock blocking, KYC, account (CommonController.12, .13) =====
 -- Documents accepted as proof of address and/or age (Type 'Address', 'Age' or 'Both').
 CREATE TABLE ProofTypes (ProofId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL, Type VARCHAR(10) NOT NULL);
 -- KYC documents an FBO uploaded: TypeId 1 address proof, 2 age proof, 3 scan copy of the signed form;
@@ -288,9 +293,7 @@ INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId
 INSERT INTO Stores VALUES (31, 'Stock Test Counter', '31 Test Lane, New Delhi', 1, '', '', 0, 0);
 INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4, 3, 0);
 
--- ===== end of issue 3b =====
-
--- ===== Issue 4: CommonController.2, .17 =====
+-- ===== Web orders, banners, reviews, member details (CommonController.2, .17) =====
 
 -- Banners of the web shop's pages, shown between FromDate and ToDate.
 CREATE TABLE WebBanners (
@@ -314,16 +317,7 @@ INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, I
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
     ('910000000041', 20000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000041');
 
--- ===== end of issue 4 =====
-
--- ===== Issue 5: CommonController.3 =====
--- A member's number as the mobile app reads it (Id).
-ALTER TABLE Members ADD COLUMN MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
-ALTER TABLE Products ADD COLUMN IF NOT EXISTS Rating DECIMAL(3,1) NOT NULL DEFAULT 0,
-    ADD COLUMN IF NOT EXISTS NETContent VARCHAR(30) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS IsVegetarian TINYINT NOT NULL DEFAULT 1,
-    ADD COLUMN IF NOT EXISTS GSTPer DECIMAL(5,2) NOT NULL DEFAULT 18,
-    ADD COLUMN IF NOT EXISTS InstructionForUse TEXT NULL;
+-- ===== Mobile login and launch screens (CommonController.3) =====
 -- Members' favourite products (also written by the favourites endpoints of CommonController.7).
 CREATE TABLE Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
 CREATE TABLE Banners (BannerId INT PRIMARY KEY, BannerImage VARCHAR(200) NOT NULL, SortOrder INT NOT NULL DEFAULT 0, IsActive TINYINT NOT NULL DEFAULT 1);
@@ -347,15 +341,9 @@ INSERT INTO ProductOptions VALUES (1, 1, 1, 'FLV', 'Flavour', 'ALO', 'Aloe', 1),
 INSERT INTO RegProofTypes VALUES (1, 'Aadhaar Card', 1, 1), (2, 'Passport', 1, 1), (3, 'Voter ID', 1, 1),
     (4, 'Electricity Bill', 1, 0), (5, 'Birth Certificate', 0, 1), (6, 'PAN Card', 0, 1);
 
--- ===== end of issue 5 =====
-
--- ===== Issue 6: CommonController.4, .5, .9, .10 =====
+-- ===== Member registration, dashboard, invoices, addresses (CommonController.4, .5, .9, .10) =====
 
 -- Registration details the app sends that the core Members table has no column for.
-ALTER TABLE Members ADD COLUMN IF NOT EXISTS Latitude VARCHAR(30) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS Longitude VARCHAR(30) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS IpAddress VARCHAR(64) NOT NULL DEFAULT '',
-    ADD COLUMN IF NOT EXISTS AgeProof VARCHAR(100) NOT NULL DEFAULT '';
 -- Member numbers given to new registrations.
 CREATE SEQUENCE MemberNumbers START WITH 910000100001 NOCACHE;
 -- The shop's figures shown on the app's dashboard and at registration (one row).
@@ -399,9 +387,7 @@ INSERT INTO Invoices (InvNo, OrderNo, InvDate, NetAmt) VALUES
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, CreatedOn) VALUES
     ('910000060001', 800.00, 'BONUS', 'BONUS-OLD', NOW() - INTERVAL 3 MONTH), ('910000060001', 1200.00, 'BONUS', 'BONUS-LAST', NOW() - INTERVAL 1 MONTH);
 
--- ===== end of issue 6 =====
-
--- ===== Issue 7: CommonController.6, .16 =====
+-- ===== Mobile orders, wallet, branch settings (CommonController.6, .16) =====
 
 -- Settings of the shop's branch (wallet limits, fee, the app's wallet messages), by name.
 CREATE TABLE BranchSettings (SettingName VARCHAR(60) PRIMARY KEY, SettingValue VARCHAR(250) NOT NULL);
@@ -441,13 +427,7 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('917000000006', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR7000006'),
     ('917000000007', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000007');
 
--- ===== end of issue 7 =====
-
--- ===== Issue 8: CommonController.7 =====
--- A numeric id per member (FBOId, DId, fboid in the answers).
-ALTER TABLE Members ADD COLUMN IF NOT EXISTS MemberId INT NOT NULL AUTO_INCREMENT UNIQUE;
--- Favourites (the launch screens of issue 5 read the same table).
-CREATE TABLE IF NOT EXISTS Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
+-- ===== Category filters, favourites, reviews, wallet desk, member lists (CommonController.7) =====
 CREATE TABLE ProductSizes (SizesId INT PRIMARY KEY, SizesName VARCHAR(50) NOT NULL);
 -- One rating (1 to 5) and review per member and product.
 CREATE TABLE ProductReviews (
@@ -472,9 +452,7 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000801', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR8000001', NOW() - INTERVAL 1 YEAR),
     ('910000000801', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR8000002', NOW());
 
--- ===== end of issue 8 =====
-
--- ===== Issue 9: CommonController.11 =====
+-- ===== PAN check (CommonController.11) =====
 -- Lists of the registration form that MOBPancheck returns.
 CREATE TABLE FboDispatchModes (Did INT PRIMARY KEY, Name VARCHAR(100) NOT NULL);
 CREATE TABLE FboSecuQuestions (SQId INT PRIMARY KEY, Question VARCHAR(200) NOT NULL);
@@ -486,9 +464,7 @@ INSERT INTO FboSecuQuestions VALUES (1, 'What is your mother''s maiden name?'), 
 INSERT INTO Nationalities VALUES ('IN', 'Indian'), ('NP', 'Nepalese'), ('OT', 'Others');
 INSERT INTO NationalityOthers VALUES (1, 'Non-Resident Indian'), (2, 'Overseas Citizen of India'), (3, 'Foreign National');
 
--- ===== end of issue 9 =====
-
--- ===== Issue 10: CommonController.14 =====
+-- ===== Support tickets, seller search, stock limits (CommonController.14) =====
 CREATE TABLE QueryTypes (QueryTypeId INT PRIMARY KEY, QueryType VARCHAR(100) NOT NULL, ParentId INT NULL);
 CREATE TABLE DocumentList (DocumentId INT PRIMARY KEY, DocumentName VARCHAR(100) NOT NULL, IsMandatory TINYINT NOT NULL DEFAULT 0);
 CREATE TABLE CustomerTickets (
@@ -518,9 +494,7 @@ INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
     ('ORD1000001', 1, 3, 1750.00, 5250.00, 0.300), ('ORD1000002', 1, 2, 1750.00, 3500.00, 0.200);
 INSERT INTO Invoices (InvNo, OrderNo, NetAmt, ReceiptNo, InvUrl) VALUES ('INV1000001', 'ORD1000001', 5250.00, 'RC1000001', 'Invoice/1000001');
 
--- ===== end of issue 10 =====
-
--- ===== Issue 11: PaymentGatewayController =====
+-- ===== Payment results (PaymentGatewayController) =====
 
 -- Free-gift promotion: an FBO's paid order of at least MinCC case credits earns a free gift (FreeGiftEmail).
 CREATE TABLE FreeGiftPromotions (PromoId INT PRIMARY KEY, MinCC DECIMAL(12,3) NOT NULL, IsActive TINYINT NOT NULL DEFAULT 1);
@@ -542,4 +516,3 @@ INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, I
     ('910000000112', 'Kiran Shah', '9 Hill Road, Mumbai', '9876500112', 'kiran@shop.test', 3, 1);
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES ('910000000111', 3000.00, 'TOPUP', 'SEED', 'DONE', '');
 
--- ===== end of issue 11 =====
