@@ -26,9 +26,10 @@ namespace SSDal
             return connection;
         }
 
-        static MySqlCommand Command(MySqlConnection connection, string sql, object[] parameters)
+        /// <summary>A command on an open connection (and transaction, when given) with its parameters.</summary>
+        public static MySqlCommand Command(MySqlConnection connection, MySqlTransaction transaction, string sql, params object[] parameters)
         {
-            var command = new MySqlCommand(sql, connection);
+            var command = new MySqlCommand(sql, connection, transaction);
             for (int i = 0; i + 1 < parameters.Length; i += 2)
                 command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1] ?? DBNull.Value);
             return command;
@@ -37,7 +38,7 @@ namespace SSDal
         public static DataSet DataSet(string environment, string sql, params object[] parameters)
         {
             using (var connection = Open(environment))
-            using (var adapter = new MySqlDataAdapter(Command(connection, sql, parameters)))
+            using (var adapter = new MySqlDataAdapter(Command(connection, null, sql, parameters)))
             {
                 var ds = new DataSet();
                 adapter.Fill(ds);
@@ -55,7 +56,7 @@ namespace SSDal
         {
             using (var connection = Open(environment))
             {
-                var value = Command(connection, sql, parameters).ExecuteScalar();
+                var value = Command(connection, null, sql, parameters).ExecuteScalar();
                 return value == DBNull.Value ? null : value;
             }
         }
@@ -63,7 +64,7 @@ namespace SSDal
         public static int Execute(string environment, string sql, params object[] parameters)
         {
             using (var connection = Open(environment))
-                return Command(connection, sql, parameters).ExecuteNonQuery();
+                return Command(connection, null, sql, parameters).ExecuteNonQuery();
         }
     }
 }

@@ -109,23 +109,16 @@ namespace SSDal
             using (var connection = Db.Open(environment))
             using (var tx = connection.BeginTransaction())
             {
-                var cmd = connection.CreateCommand();
-                cmd.Transaction = tx;
-                cmd.CommandText = @"SELECT CONCAT('CUST', LPAD(IFNULL(MAX(CAST(SUBSTRING(FBONo, 5) AS UNSIGNED)), 0) + 1, 8, '0'))
-                                    FROM Members WHERE FBONo LIKE 'CUST%' FOR UPDATE";
-                string custNo = (string)cmd.ExecuteScalar();
-                cmd.CommandText = @"INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, PinId, SponsorNo)
-                                    VALUES (@no, 'Customer', @pwd, @first, @last, @email, @mobile,
-                                            (SELECT PinId FROM Pincodes WHERE Pincode = @pin LIMIT 1), @sponsor)";
-                cmd.Parameters.AddWithValue("@no", custNo);
-                cmd.Parameters.AddWithValue("@pwd", input.Password);
-                cmd.Parameters.AddWithValue("@first", input.FirstName.Trim());
-                cmd.Parameters.AddWithValue("@last", input.LastName ?? "");
-                cmd.Parameters.AddWithValue("@email", input.Email ?? "");
-                cmd.Parameters.AddWithValue("@mobile", input.Mobile.Trim());
-                cmd.Parameters.AddWithValue("@pin", input.Pincode ?? "");
-                cmd.Parameters.AddWithValue("@sponsor", NullIfEmpty(input.SponsorNo) ?? DBNull.Value);
-                cmd.ExecuteNonQuery();
+                string custNo = (string)Db.Command(connection, tx,
+                    @"SELECT CONCAT('CUST', LPAD(IFNULL(MAX(CAST(SUBSTRING(FBONo, 5) AS UNSIGNED)), 0) + 1, 8, '0'))
+                      FROM Members WHERE FBONo LIKE 'CUST%' FOR UPDATE").ExecuteScalar();
+                Db.Command(connection, tx,
+                    @"INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, PinId, SponsorNo)
+                      VALUES (@no, 'Customer', @pwd, @first, @last, @email, @mobile,
+                              (SELECT PinId FROM Pincodes WHERE Pincode = @pin LIMIT 1), @sponsor)",
+                    "@no", custNo, "@pwd", input.Password, "@first", input.FirstName.Trim(), "@last", input.LastName ?? "",
+                    "@email", input.Email ?? "", "@mobile", input.Mobile.Trim(), "@pin", input.Pincode ?? "",
+                    "@sponsor", NullIfEmpty(input.SponsorNo)).ExecuteNonQuery();
                 tx.Commit();
                 var dt = Result("SUCCESS", "Registered");
                 dt.Columns.Add("UserNo");

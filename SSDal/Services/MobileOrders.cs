@@ -30,7 +30,7 @@ namespace SSDal
                         "@id", item.ProductId);
                     if (product.Rows.Count == 0 || item.Qty <= 0)
                         return MobOrderFailed("Invalid product or quantity", custId);
-                    if (OrderCommand(c, t, "UPDATE Stock SET Qty = Qty - @qty WHERE StoreId = @store AND ProductId = @id AND Qty - BlockedQty >= @qty",
+                    if (Db.Command(c, t, "UPDATE Stock SET Qty = Qty - @qty WHERE StoreId = @store AND ProductId = @id AND Qty - BlockedQty >= @qty",
                             "@qty", item.Qty, "@store", storeId, "@id", item.ProductId).ExecuteNonQuery() == 0)
                         return MobOrderFailed("Out of stock: " + product.Rows[0]["DisplayName"], custId);
                     bill += Convert.ToDecimal(product.Rows[0]["Price"]) * item.Qty;
@@ -40,7 +40,7 @@ namespace SSDal
                 {
                     if (WalletBalance(c, t, obj.FBONo) < walAmt)
                         return MobOrderFailed("Insufficient wallet balance", custId);
-                    if (OrderCommand(c, t, @"UPDATE Otps SET Used = 1 WHERE UserId = @fbo AND Purpose = 'WALLET' AND Otp = @otp AND Used = 0
+                    if (Db.Command(c, t, @"UPDATE Otps SET Used = 1 WHERE UserId = @fbo AND Purpose = 'WALLET' AND Otp = @otp AND Used = 0
                                     AND ExpiresOn > NOW()", "@fbo", obj.FBONo, "@otp", obj.WalletOTP).ExecuteNonQuery() == 0)
                         return MobOrderFailed("Invalid or expired wallet OTP", custId);
                     otp = obj.WalletOTP;
@@ -49,20 +49,20 @@ namespace SSDal
                 mopType = balPmt == 0 ? "0" : "1";
                 string pgType = balPmt == 0 ? "0" : !string.IsNullOrEmpty(obj.PGType) ? obj.PGType : Convert.ToString(member.Rows[0]["PGType"]);
                 int shipId = obj.ShipDetails?.ShipID ?? 0;
-                var insert = OrderCommand(c, t,
+                var insert = Db.Command(c, t,
                     @"INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, ShipID, BillAmount, WalAmt, BalPmtAmt, MopType, PGType, POS)
                       VALUES (UUID_SHORT(), @fbo, @cust, @store, @ship, @bill, @wal, @bal, @mop, @pg, @pos)",
                     "@fbo", obj.FBONo, "@cust", custId, "@store", storeId, "@ship", shipId > 0 ? (object)shipId : null, "@bill", bill,
                     "@wal", walAmt, "@bal", balPmt, "@mop", mopType, "@pg", pgType, "@pos", obj.POS);
                 insert.ExecuteNonQuery();
                 orderNo = "MO" + insert.LastInsertedId.ToString("D8");
-                OrderCommand(c, t, "UPDATE Orders SET OrderNo = @no WHERE BillID = @id", "@no", orderNo, "@id", insert.LastInsertedId).ExecuteNonQuery();
+                Db.Command(c, t, "UPDATE Orders SET OrderNo = @no WHERE BillID = @id", "@no", orderNo, "@id", insert.LastInsertedId).ExecuteNonQuery();
                 foreach (var item in obj.Products)
-                    OrderCommand(c, t,
+                    Db.Command(c, t,
                         @"INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC)
                           SELECT @no, ProductId, @qty, Price, Price * @qty, CaseCreditsPerUnit * @qty FROM Products WHERE ProductId = @id",
                         "@no", orderNo, "@qty", item.Qty, "@id", item.ProductId).ExecuteNonQuery();
-                OrderCommand(c, t, "UPDATE Orders SET TotalCC = (SELECT SUM(CC) FROM OrderLines WHERE OrderNo = @no) WHERE OrderNo = @no",
+                Db.Command(c, t, "UPDATE Orders SET TotalCC = (SELECT SUM(CC) FROM OrderLines WHERE OrderNo = @no) WHERE OrderNo = @no",
                     "@no", orderNo).ExecuteNonQuery();
                 if (walAmt > 0)
                     WalletRow(c, t, obj.FBONo, -walAmt, "ORDER", orderNo, "DONE");
@@ -141,7 +141,7 @@ namespace SSDal
                     if (result.OrderId == null)
                     {
                         result.OrderId = "WAL" + id.ToString("D7");
-                        OrderCommand(c, t, "UPDATE WalletTransactions SET Reference = @ref WHERE WalletId = @id", "@ref", result.OrderId, "@id", id).ExecuteNonQuery();
+                        Db.Command(c, t, "UPDATE WalletTransactions SET Reference = @ref WHERE WalletId = @id", "@ref", result.OrderId, "@id", id).ExecuteNonQuery();
                     }
                 }
                 t.Commit();
@@ -200,36 +200,28 @@ namespace SSDal
     /// <summary>SQL steps of the app's orders and of the wallet.</summary>
     static class MobileOrdersSql
     {
-        internal static MySqlCommand OrderCommand(MySqlConnection c, MySqlTransaction t, string sql, params object[] parameters)
-        {
-            var command = new MySqlCommand(sql, c, t);
-            for (int i = 0; i + 1 < parameters.Length; i += 2)
-                command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1] ?? DBNull.Value);
-            return command;
-        }
-
         internal static DataTable OrderFill(MySqlConnection c, MySqlTransaction t, string sql, params object[] parameters)
         {
             var dt = new DataTable();
-            using (var reader = OrderCommand(c, t, sql, parameters).ExecuteReader())
+            using (var reader = Db.Command(c, t, sql, parameters).ExecuteReader())
                 dt.Load(reader);
             return dt;
         }
 
         internal static decimal WalletBalance(MySqlConnection c, MySqlTransaction t, string fboNo) =>
-            Convert.ToDecimal(OrderCommand(c, t, "SELECT IFNULL(SUM(Amount), 0) FROM WalletTransactions WHERE FBONo = @fbo AND Status = 'DONE'",
+            Convert.ToDecimal(Db.Command(c, t, "SELECT IFNULL(SUM(Amount), 0) FROM WalletTransactions WHERE FBONo = @fbo AND Status = 'DONE'",
                 "@fbo", fboNo).ExecuteScalar());
 
         /// <summary>Adds a wallet movement of a known member, with its receipt number; 0 when the member is unknown.</summary>
         internal static long WalletRow(MySqlConnection c, MySqlTransaction t, string fboNo, decimal amount, string kind, string reference, string status)
         {
-            var insert = OrderCommand(c, t,
+            var insert = Db.Command(c, t,
                 @"INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status)
                   SELECT FBONo, @amount, @kind, @ref, @status FROM Members WHERE FBONo = @fbo",
                 "@fbo", fboNo, "@amount", amount, "@kind", kind, "@ref", reference, "@status", status);
             if (insert.ExecuteNonQuery() == 0)
                 return 0;
-            OrderCommand(c, t, "UPDATE WalletTransactions SET ReceiptNo = CONCAT('WR', LPAD(WalletId, 7, '0')) WHERE WalletId = @id",
+            Db.Command(c, t, "UPDATE WalletTransactions SET ReceiptNo = CONCAT('WR', LPAD(WalletId, 7, '0')) WHERE WalletId = @id",
                 "@id", insert.LastInsertedId).ExecuteNonQuery();
             return insert.LastInsertedId;
         }

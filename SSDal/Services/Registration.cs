@@ -78,7 +78,7 @@ namespace SSDal
                       VALUES (CONCAT('T', UUID_SHORT()), @fbo, @fbo, @store, @amount, @amount, @cc, 'TEMP');
                       UPDATE Orders SET OrderNo = CONCAT('TMP', LPAD(BillID, 7, '0')) WHERE BillID = LAST_INSERT_ID()",
                     "@fbo", input.FBONo ?? "", "@store", store, "@amount", amount, "@cc", cc);
-                string orderNo = Convert.ToString(new MySqlCommand("SELECT OrderNo FROM Orders WHERE BillID = LAST_INSERT_ID()", connection, tx).ExecuteScalar());
+                string orderNo = Convert.ToString(Db.Command(connection, tx, "SELECT OrderNo FROM Orders WHERE BillID = LAST_INSERT_ID()").ExecuteScalar());
                 foreach (DataRow r in rows.Rows)
                     R.Exec(connection, tx, "INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES (@order, @product, @qty, @price, @amount, @cc)",
                         "@order", orderNo, "@product", r["productId"], "@qty", r["saleQty"], "@price", r["whpPrice"], "@amount", r["netAmt"], "@cc", r["invoiceCCtotal"]);
@@ -274,7 +274,7 @@ namespace SSDal
                 parameters.AddRange(new object[] { "@p" + i, items[i].ProductId, "@q" + i, items[i].Qty });
             }
             if (lines.Count == 0) return new DataTable();
-            var command = Command(connection, tx,
+            var command = Db.Command(connection, tx,
                 @"SELECT x.*, CASE WHEN productName IS NOT NULL AND saleQty > 0 AND availQty >= saleQty THEN 'SUCCESS' ELSE 'FAILED' END AS result,
                          CASE WHEN productName IS NULL THEN 'Unknown product' WHEN saleQty <= 0 THEN 'Invalid quantity'
                               WHEN availQty >= saleQty THEN 'Available' ELSE CONCAT('Only ', availQty, ' in stock') END AS msg,
@@ -330,15 +330,7 @@ namespace SSDal
             return set;
         }
 
-        internal static MySqlCommand Command(MySqlConnection connection, MySqlTransaction tx, string sql, params object[] parameters)
-        {
-            var command = new MySqlCommand(sql, connection, tx);
-            for (int i = 0; i + 1 < parameters.Length; i += 2)
-                command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1] ?? DBNull.Value);
-            return command;
-        }
-
         internal static int Exec(MySqlConnection connection, MySqlTransaction tx, string sql, params object[] parameters) =>
-            Command(connection, tx, sql, parameters).ExecuteNonQuery();
+            Db.Command(connection, tx, sql, parameters).ExecuteNonQuery();
     }
 }

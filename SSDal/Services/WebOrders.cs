@@ -37,7 +37,7 @@ namespace SSDal
                         return OrderFailed("Product " + item.ProductId + " not found");
                     if (item.Qty <= 0)
                         return OrderFailed("Invalid quantity for " + product["DisplayName"]);
-                    if (Command(connection, tx, "UPDATE Stock SET Qty = Qty - @q WHERE StoreId = @s AND ProductId = @p AND Qty - BlockedQty >= @q",
+                    if (Db.Command(connection, tx, "UPDATE Stock SET Qty = Qty - @q WHERE StoreId = @s AND ProductId = @p AND Qty - BlockedQty >= @q",
                             "@q", item.Qty, "@s", storeId, "@p", item.ProductId).ExecuteNonQuery() == 0)
                         return OrderFailed(product["DisplayName"] + " is out of stock for the quantity ordered");
                     decimal price = Convert.ToDecimal(product["Price"]), cc = Convert.ToDecimal(product["CaseCreditsPerUnit"]) * item.Qty;
@@ -47,13 +47,13 @@ namespace SSDal
                 }
 
                 decimal walAmt = Math.Min(Math.Max(order.WalAmt, 0), billAmount);
-                decimal balance = Convert.ToDecimal(Command(connection, tx,
+                decimal balance = Convert.ToDecimal(Db.Command(connection, tx,
                     "SELECT COALESCE(SUM(Amount), 0) FROM WalletTransactions WHERE FBONo = @f AND Status = 'DONE'", "@f", order.FBONo).ExecuteScalar());
                 if (walAmt > balance)
                     return OrderFailed("Insufficient wallet balance");
                 balPmtAmt = billAmount - walAmt;
 
-                Command(connection, tx,
+                Db.Command(connection, tx,
                     @"INSERT INTO Orders (OrderNo, FBONo, CustID, StoreId, ShipID, BillAmount, WalAmt, BalPmtAmt, TotalCC, MopType, PGType, POS)
                       VALUES (CONCAT('TMP', CONNECTION_ID()), @f, @f, @store,
                               IF(@pos > 0, NULL, COALESCE(NULLIF(@ship, 0), (SELECT ShipID FROM ShippingAddresses WHERE FBONo = @f AND IsDefault = 1 AND IsActive = 1 LIMIT 1))),
@@ -62,14 +62,14 @@ namespace SSDal
                     "@cc", totalCC, "@mop", balPmtAmt == 0 ? "0" : "1",
                     "@pg", balPmtAmt == 0 ? "0" : string.IsNullOrEmpty(order.PGType) ? Convert.ToString(member["PGType"]) : order.PGType,
                     "@pos", order.POS).ExecuteNonQuery();
-                orderNo = Convert.ToString(Command(connection, tx,
+                orderNo = Convert.ToString(Db.Command(connection, tx,
                     "UPDATE Orders SET OrderNo = CONCAT('WEB', LPAD(BillID, 7, '0')) WHERE BillID = LAST_INSERT_ID(); SELECT OrderNo FROM Orders WHERE BillID = LAST_INSERT_ID()")
                     .ExecuteScalar());
                 foreach (var line in lines)
-                    Command(connection, tx, "INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES (@o, @p, @q, @price, @amount, @cc)",
+                    Db.Command(connection, tx, "INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES (@o, @p, @q, @price, @amount, @cc)",
                         "@o", orderNo, "@p", line[0], "@q", line[1], "@price", line[2], "@amount", line[3], "@cc", line[4]).ExecuteNonQuery();
                 if (walAmt > 0)
-                    Command(connection, tx, "INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference) VALUES (@f, @amount, 'ORDER', @o)",
+                    Db.Command(connection, tx, "INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference) VALUES (@f, @amount, 'ORDER', @o)",
                         "@f", order.FBONo, "@amount", -walAmt, "@o", orderNo).ExecuteNonQuery();
                 tx.Commit();
             }
@@ -102,18 +102,10 @@ namespace SSDal
             return ds;
         }
 
-        static MySqlCommand Command(MySqlConnection connection, MySqlTransaction tx, string sql, params object[] parameters)
-        {
-            var command = new MySqlCommand(sql, connection, tx);
-            for (int i = 0; i + 1 < parameters.Length; i += 2)
-                command.Parameters.AddWithValue((string)parameters[i], parameters[i + 1] ?? DBNull.Value);
-            return command;
-        }
-
         static DataRow Row(MySqlConnection connection, MySqlTransaction tx, string sql, params object[] parameters)
         {
             var table = new DataTable();
-            using (var reader = Command(connection, tx, sql, parameters).ExecuteReader())
+            using (var reader = Db.Command(connection, tx, sql, parameters).ExecuteReader())
                 table.Load(reader);
             return table.Rows.Count > 0 ? table.Rows[0] : null;
         }
