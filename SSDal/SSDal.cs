@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
 using MySqlConnector;
@@ -44,6 +45,27 @@ namespace SSDal
                 adapter.Fill(ds);
                 return ds;
             }
+        }
+
+        /// <summary>A one-row table: column name, value, ...</summary>
+        public static DataTable Row(params object[] nameValues)
+        {
+            var table = new DataTable();
+            var values = new List<object>();
+            for (int i = 0; i + 1 < nameValues.Length; i += 2)
+            {
+                table.Columns.Add((string)nameValues[i], nameValues[i + 1]?.GetType() ?? typeof(string));
+                values.Add(nameValues[i + 1]);
+            }
+            table.Rows.Add(values.ToArray());
+            return table;
+        }
+
+        public static DataSet Set(DataTable table)
+        {
+            var set = new DataSet();
+            set.Tables.Add(table);
+            return set;
         }
 
         public static DataTable Table(string environment, string sql, params object[] parameters)

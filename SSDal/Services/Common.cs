@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Security.Cryptography;
 using System.Xml.Linq;
 using Newtonsoft.Json;
 
@@ -18,19 +17,6 @@ namespace SSDal
             dt.Columns.Add("Msg");
             dt.Rows.Add(res, msg);
             return dt;
-        }
-
-        /// <summary>A random six-digit OTP, stored for the user and purpose, valid for ten minutes.</summary>
-        internal static string NewOtp(string environment, string userId, string purpose)
-        {
-            var bytes = new byte[4];
-            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
-            string otp = (100000 + BitConverter.ToUInt32(bytes, 0) % 900000).ToString();
-            Db.Execute(environment, "UPDATE Otps SET Used = 1 WHERE UserId = @user AND Purpose = @purpose AND Used = 0",
-                "@user", userId, "@purpose", purpose);
-            Db.Execute(environment, "INSERT INTO Otps (UserId, Purpose, Otp, ExpiresOn) VALUES (@user, @purpose, @otp, NOW() + INTERVAL 10 MINUTE)",
-                "@user", userId, "@purpose", purpose, "@otp", otp);
-            return otp;
         }
 
         /// <summary>Checks an unused, unexpired OTP and uses it up.</summary>
@@ -60,7 +46,7 @@ namespace SSDal
                 case 1:
                 case 6:
                     string purpose = login.Type == 1 ? "LOGIN" : "FORGOT";
-                    row["OTP"] = NewOtp(environment, fboNo, purpose);
+                    row["OTP"] = Otps.New(environment, fboNo, purpose);
                     Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)",
                         "@mobile", row["Mobile1"], "@message", "Your OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
                     ok = true; msg = "OTP sent";

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Security.Cryptography;
 
 namespace SSDal
 {
@@ -38,6 +39,26 @@ namespace SSDal
             if (request == null) return "";
             string address = request.ServerVariables["HTTP_X_FORWARDED_FOR"];
             return string.IsNullOrEmpty(address) ? request.ServerVariables["REMOTE_ADDR"] : address;
+        }
+    }
+}
+
+namespace SSDal
+{
+    /// <summary>One-time passwords, by user and purpose.</summary>
+    public static class Otps
+    {
+        /// <summary>A random six-digit OTP for the user and purpose, valid for the given minutes; it replaces any unused one.</summary>
+        public static string New(string environment, string userId, string purpose, int minutes = 10)
+        {
+            var bytes = new byte[4];
+            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
+            string otp = (BitConverter.ToUInt32(bytes, 0) % 1000000).ToString("D6");
+            Db.Execute(environment,
+                @"UPDATE Otps SET Used = 1 WHERE UserId = @user AND Purpose = @purpose AND Used = 0;
+                  INSERT INTO Otps (UserId, Purpose, Otp, ExpiresOn) VALUES (@user, @purpose, @otp, NOW() + INTERVAL @minutes MINUTE)",
+                "@user", userId ?? "", "@purpose", purpose, "@otp", otp, "@minutes", minutes);
+            return otp;
         }
     }
 }

@@ -109,16 +109,7 @@ LEFT JOIN Countries co ON co.CountryId = st.CountryId
 WHERE d.FBONo = @fbo", "@fbo", fbo);
         }
 
-        static DataSet RegistrationResult(string result)
-        {
-            var table = new DataTable();
-            table.Columns.Add("result");
-            table.Columns.Add("FBONo");
-            table.Rows.Add(result, "");
-            var ds = new DataSet();
-            ds.Tables.Add(table);
-            return ds;
-        }
+        static DataSet RegistrationResult(string result) => Db.Set(Db.Row("result", result, "FBONo", ""));
 
         static object[] Append(object[] values, params object[] more)
         {

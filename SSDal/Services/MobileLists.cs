@@ -73,20 +73,7 @@ namespace SSDal
             Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)", "@mobile", mobile, "@message", message);
 
         /// <summary>A one-row answer: column name, value, name, value, ...</summary>
-        public static DataSet Answer(params object[] columns)
-        {
-            var table = new DataTable();
-            var values = new object[columns.Length / 2];
-            for (int i = 0; i + 1 < columns.Length; i += 2)
-            {
-                table.Columns.Add((string)columns[i], columns[i + 1].GetType());
-                values[i / 2] = columns[i + 1];
-            }
-            table.Rows.Add(values);
-            var ds = new DataSet();
-            ds.Tables.Add(table);
-            return ds;
-        }
+        public static DataSet Answer(params object[] columns) => Db.Set(Db.Row(columns));
     }
 
     public partial class CommonService
@@ -135,7 +122,7 @@ namespace SSDal
                 "@fbo", fbo ?? "");
             foreach (DataRow row in ds.Tables[0].Rows)
             {
-                row["OTP"] = NewOtp(environment, fbo, "WALLET");
+                row["OTP"] = Otps.New(environment, fbo, "WALLET");
                 MobileLists.Sms(environment, row["MobileNo"].ToString(), "Your wallet OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
                 row["SmsSts"] = "SENT";
             }

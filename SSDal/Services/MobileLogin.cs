@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Security.Cryptography;
 
 namespace SSDal
 {
@@ -28,10 +27,7 @@ namespace SSDal
 
             if (obj.Type == 1 || obj.Type == 5)
             {
-                string otp = NewOtp();
-                Db.Execute(environment,
-                    "INSERT INTO Otps (UserId, Purpose, Otp, ExpiresOn) VALUES (@userId, 'MobLogin', @otp, NOW() + INTERVAL @secs SECOND)",
-                    "@userId", obj.UserId, "@otp", otp, "@secs", MobileOtpSeconds);
+                string otp = Otps.New(environment, obj.UserId, "MobLogin", MobileOtpSeconds / 60);
                 var issued = LoginResult(row, "SUCCESS", "OTP sent to your registered mobile number");
                 var r = issued.Tables[0].Rows[0];
                 r["OTP"] = otp;
@@ -82,16 +78,7 @@ namespace SSDal
             row["MOBILEOTPExpired"] = 0;
             table.Rows.Add(row);
             if (member != null) table.Columns.Remove("Password");
-            var ds = new DataSet();
-            ds.Tables.Add(table);
-            return ds;
-        }
-
-        static string NewOtp()
-        {
-            var bytes = new byte[4];
-            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
-            return (BitConverter.ToUInt32(bytes, 0) % 1000000).ToString("D6");
+            return Db.Set(table);
         }
 
         const string ProductColumns =

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Security.Cryptography;
 using MySqlConnector;
 using static SSDal.MobileOrdersSql;
 
@@ -93,9 +92,9 @@ namespace SSDal
             using (var t = c.BeginTransaction())
             {
                 if (OrderFill(c, t, "SELECT FBONo FROM Members WHERE FBONo = @fbo FOR UPDATE", "@fbo", obj.FBONumber).Rows.Count == 0)
-                    return TextRow("Result", "FAILED", "Msg", "Invalid FBO ID");
+                    return Db.Row("Result", "FAILED", "Msg", "Invalid FBO ID");
                 if (obj.RefundAmount <= 0 || obj.RefundAmount > WalletBalance(c, t, obj.FBONumber))
-                    return TextRow("Result", "FAILED", "Msg", "The refund cannot exceed your wallet balance");
+                    return Db.Row("Result", "FAILED", "Msg", "The refund cannot exceed your wallet balance");
                 walletId = WalletRow(c, t, obj.FBONumber, -obj.RefundAmount, "REFUND", "REFUND REQUEST", "DONE");
                 t.Commit();
             }
@@ -165,16 +164,9 @@ namespace SSDal
             string mobile = Convert.ToString(Db.Scalar(environment, "SELECT Mobile1 FROM Members WHERE FBONo = @id", "@id", obj.UserId));
             if (mobile == "")
             {
-                var ds = new DataSet();
-                ds.Tables.Add(TextRow("Res", "FAILED", "MSG", "Invalid FBO ID", "OTP", ""));
-                return ds;
+                return Db.Set(Db.Row("Res", "FAILED", "MSG", "Invalid FBO ID", "OTP", ""));
             }
-            byte[] random = new byte[4];
-            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(random);
-            string otp = (BitConverter.ToUInt32(random, 0) % 1000000).ToString("D6");
-            object otpId = Db.Scalar(environment,
-                @"INSERT INTO Otps (UserId, Purpose, Otp, ExpiresOn) VALUES (@id, 'WALLET', @otp, NOW() + INTERVAL 10 MINUTE);
-                  SELECT LAST_INSERT_ID()", "@id", obj.UserId, "@otp", otp);
+            string otp = Otps.New(environment, obj.UserId, "WALLET");
             SSDal.Instance.ShoppingCartService.SendWalletSMS(environment, mobile, otp + " is the OTP for your wallet, valid for 10 minutes.",
                 0, "", "", "", "", obj.UserId);
             return Db.DataSet(environment,
@@ -183,8 +175,9 @@ namespace SSDal
                          IF(m.UserType = 'FBO', 1, 2) AS UserType, IFNULL(p.Pincode, '') AS Pincode, o.Otp AS OTP,
                          IF(m.UserType = 'FBO', m.FBONo, IFNULL(m.SponsorNo, '')) AS FNumber, 0 AS MOBILEOTPExpired,
                          IFNULL(m.StoreId, '') AS StockRDOID
-                  FROM Otps o JOIN Members m ON m.FBONo = o.UserId LEFT JOIN Pincodes p ON p.PinId = m.PinId WHERE o.Id = @id",
-                "@id", otpId);
+                  FROM Otps o JOIN Members m ON m.FBONo = o.UserId LEFT JOIN Pincodes p ON p.PinId = m.PinId
+                  WHERE o.UserId = @id AND o.Purpose = 'WALLET' AND o.Otp = @otp AND o.Used = 0 ORDER BY o.Id DESC LIMIT 1",
+                "@id", obj.UserId, "@otp", otp);
         }
 
         public DataTable MobGetFeatureList(string environment, string action, MobCustLoginResult obj) =>
@@ -226,26 +219,10 @@ namespace SSDal
             return insert.LastInsertedId;
         }
 
-        /// <summary>One row of text columns: name, value, name, value, ...</summary>
-        internal static DataTable TextRow(params string[] namesAndValues)
-        {
-            var dt = new DataTable();
-            var row = new object[namesAndValues.Length / 2];
-            for (int i = 0; i < row.Length; i++)
-            {
-                dt.Columns.Add(namesAndValues[2 * i]);
-                row[i] = namesAndValues[2 * i + 1];
-            }
-            dt.Rows.Add(row);
-            return dt;
-        }
-
         internal static DataSet MobOrderFailed(string message, string custId)
         {
-            var ds = new DataSet();
-            ds.Tables.Add(TextRow("Status", "FAILED", "Msg", message, "BillID", "", "OrderNo", "", "BalPmtAmt", "", "OrderDate", "",
+            return Db.Set(Db.Row("Status", "FAILED", "Msg", message, "BillID", "", "OrderNo", "", "BalPmtAmt", "", "OrderDate", "",
                 "MopType", "", "CustID", custId));
-            return ds;
         }
     }
 

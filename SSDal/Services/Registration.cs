@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Security.Cryptography;
 using MySqlConnector;
 using R = SSDal.RegistrationHelpers;
 
@@ -16,10 +15,10 @@ namespace SSDal
         {
             string taken = R.Registered(environment, input.MobileNo, input.Email);
             if (taken != null)
-                return R.Set(R.Row("result", taken, "OTP", "", "SMSMessage", "", "MobileNo", "", "Msg", taken, "EmailOTP", ""));
+                return Db.Set(Db.Row("result", taken, "OTP", "", "SMSMessage", "", "MobileNo", "", "Msg", taken, "EmailOTP", ""));
             string sms = R.MobileOtpSms(environment, input.MobileNo, out string otp);
-            string emailOtp = R.NewOtp(environment, input.Email, "REGEMAIL");
-            return R.Set(R.Row("result", "SUCCESS", "OTP", otp, "SMSMessage", sms, "MobileNo", input.MobileNo,
+            string emailOtp = Otps.New(environment, input.Email, "REGEMAIL", R.RegistrationOtpMinutes);
+            return Db.Set(Db.Row("result", "SUCCESS", "OTP", otp, "SMSMessage", sms, "MobileNo", input.MobileNo,
                 "Msg", "OTP sent to your mobile number and e-mail", "EmailOTP", emailOtp));
         }
 
@@ -27,10 +26,10 @@ namespace SSDal
         public DataSet MOBRegistationOTPEmail(string environment, MOBRegistationOTPInput input)
         {
             if (input.Type == "Emailotp")
-                return R.Set(R.Row("result", "SUCCESS", "SMSMessage", "", "MobileNo", input.MobileNo ?? "", "Msg", "OTP sent to your e-mail",
-                    "EmailOTP", R.NewOtp(environment, input.Email, "REGEMAIL"), "OTP", ""));
+                return Db.Set(Db.Row("result", "SUCCESS", "SMSMessage", "", "MobileNo", input.MobileNo ?? "", "Msg", "OTP sent to your e-mail",
+                    "EmailOTP", Otps.New(environment, input.Email, "REGEMAIL", R.RegistrationOtpMinutes), "OTP", ""));
             string sms = R.MobileOtpSms(environment, input.MobileNo, out string otp);
-            return R.Set(R.Row("result", "SUCCESS", "SMSMessage", sms, "MobileNo", input.MobileNo, "Msg", "OTP sent to your mobile number",
+            return Db.Set(Db.Row("result", "SUCCESS", "SMSMessage", sms, "MobileNo", input.MobileNo, "Msg", "OTP sent to your mobile number",
                 "EmailOTP", "", "OTP", otp));
         }
 
@@ -45,7 +44,7 @@ namespace SSDal
                 Db.Execute(environment,
                     "UPDATE Otps SET Used = 1 WHERE Used = 0 AND ((UserId = @mobile AND Purpose = 'REGMOBILE') OR (UserId = @email AND Purpose = 'REGEMAIL'))",
                     "@mobile", input.MobileNo, "@email", input.Email);
-            return R.Row("result", result, "MOBILEOTPExpired", mobile.EndsWith("expired") ? "1" : "0",
+            return Db.Row("result", result, "MOBILEOTPExpired", mobile.EndsWith("expired") ? "1" : "0",
                 "EMAILOTPExpired", email.EndsWith("expired") ? "1" : "0", "MailingDispatch", input.MailingDispatch ?? "");
         }
 
@@ -70,7 +69,7 @@ namespace SSDal
                 var rows = R.StockRows(connection, tx, store, input.Pincode, input.Items, false);
                 var wrong = rows.Rows.Cast<DataRow>().FirstOrDefault(r => (string)r["msg"] == "Unknown product" || (string)r["msg"] == "Invalid quantity");
                 if (rows.Rows.Count == 0 || wrong != null)
-                    return R.Row("result", "FAILED", "OrderNo", "", "msg", wrong == null ? "No items" : (string)wrong["msg"]);
+                    return Db.Row("result", "FAILED", "OrderNo", "", "msg", wrong == null ? "No items" : (string)wrong["msg"]);
                 decimal amount = rows.Rows.Cast<DataRow>().Sum(r => Convert.ToDecimal(r["netAmt"]));
                 decimal cc = rows.Rows.Cast<DataRow>().Sum(r => Convert.ToDecimal(r["invoiceCCtotal"]));
                 R.Exec(connection, tx,
@@ -83,7 +82,7 @@ namespace SSDal
                     R.Exec(connection, tx, "INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES (@order, @product, @qty, @price, @amount, @cc)",
                         "@order", orderNo, "@product", r["productId"], "@qty", r["saleQty"], "@price", r["whpPrice"], "@amount", r["netAmt"], "@cc", r["invoiceCCtotal"]);
                 tx.Commit();
-                return R.Row("result", "SUCCESS", "OrderNo", orderNo, "BillAmount", amount, "TotalCC", cc, "msg", "Order created");
+                return Db.Row("result", "SUCCESS", "OrderNo", orderNo, "BillAmount", amount, "TotalCC", cc, "msg", "Order created");
             }
         }
 
@@ -99,7 +98,7 @@ namespace SSDal
             var input = Util.GetObject<MobCheckAvailStock>(encInfo);
             var order = Db.Table(environment, "SELECT StoreId FROM Orders WHERE OrderNo = @order AND Status = 'TEMP'", "@order", input.OrderNo ?? "");
             if (order.Rows.Count == 0)
-                return R.Row("result", "FAILED", "msg", "Order not found");
+                return Db.Row("result", "FAILED", "msg", "Order not found");
             var items = Db.Table(environment, "SELECT ProductId, Qty FROM OrderLines WHERE OrderNo = @order", "@order", input.OrderNo).Rows
                 .Cast<DataRow>().Select(r => new StockItem { ProductId = Convert.ToInt32(r["ProductId"]), Qty = Convert.ToInt32(r["Qty"]) }).ToList();
             return R.Block(environment, Convert.ToInt32(order.Rows[0]["StoreId"]), input.Pincode, items, input.OrderNo);
@@ -113,7 +112,7 @@ namespace SSDal
         public DataTable GetMobFBOKYC(string environment, GetMobFBOKYCIN input)
         {
             if (Db.Scalar(environment, "SELECT FBONo FROM Members WHERE FBONo = @fbo", "@fbo", input.FBOID ?? "") == null)
-                return R.Row("result", "FAILED", "Msg", "Invalid FBO number");
+                return Db.Row("result", "FAILED", "Msg", "Invalid FBO number");
             var documents = new[]
             {
                 new object[] { 1, input.AddressProofId, input.ImageAddressAliasName, input.ImageAddressAliasNameback },
@@ -126,9 +125,9 @@ namespace SSDal
                     "REPLACE INTO KYCDocuments (FBONo, TypeId, ProofId, FrontFile, BackFile, StatusId) VALUES (@fbo, @type, @proof, @front, @back, 1)",
                     "@fbo", input.FBOID, "@type", d[0], "@proof", string.IsNullOrEmpty((string)d[1]) ? null : d[1], "@front", d[2], "@back", d[3] ?? "");
             if (saved == 0)
-                return R.Row("result", "FAILED", "Msg", "No KYC document received");
+                return Db.Row("result", "FAILED", "Msg", "No KYC document received");
             Db.Execute(environment, "UPDATE Members SET KYCStatus = 'Submitted' WHERE FBONo = @fbo", "@fbo", input.FBOID);
-            return R.Row("result", "SUCCESS", "Msg", "KYC documents uploaded successfully");
+            return Db.Row("result", "SUCCESS", "Msg", "KYC documents uploaded successfully");
         }
 
         public DataTable Getstatecitypostal(string environment, GetstatecitypostalIn input) =>
@@ -157,30 +156,30 @@ namespace SSDal
         {
             var rows = Db.Table(environment,
                 "SELECT 'SUCCESS' AS result, QuestionId, Question, Answer FROM MemberSecurityAnswers WHERE FBONo = @fbo", "@fbo", input.FBONo ?? "");
-            return rows.Rows.Count > 0 ? rows : R.Row("result", "No security question found", "QuestionId", "", "Question", "", "Answer", "");
+            return rows.Rows.Count > 0 ? rows : Db.Row("result", "No security question found", "QuestionId", "", "Question", "", "Answer", "");
         }
 
         public DataTable MobUpdateProfilePic(string environment, MobProfilePic input) =>
             Db.Execute(environment, "UPDATE Members SET ProfilePic = @pic WHERE FBONo = @fbo", "@pic", input.ImageData, "@fbo", input.FBONo) > 0
-                ? R.Row("Result", "SUCCESS", "Message", "Profile picture updated")
-                : R.Row("Result", "FAILED", "Message", "Invalid FBO number");
+                ? Db.Row("Result", "SUCCESS", "Message", "Profile picture updated")
+                : Db.Row("Result", "FAILED", "Message", "Invalid FBO number");
 
         /// <summary>Stores the user's app-notification setting.</summary>
         public DataTable MobUpdateAppNot(string environment, CustLogin_Input input)
         {
             if (Db.Scalar(environment, "SELECT FBONo FROM Members WHERE FBONo = @user", "@user", input.UserId) == null)
-                return R.Row("Result", "FAILED", "Msg", "Invalid user");
+                return Db.Row("Result", "FAILED", "Msg", "Invalid user");
             Db.Execute(environment, "REPLACE INTO AppNotifications (UserId, AppNotification) VALUES (@user, @value)",
                 "@user", input.UserId, "@value", input.AppNotification ?? "");
-            return R.Row("Result", "SUCCESS", "Msg", "App notification updated");
+            return Db.Row("Result", "SUCCESS", "Msg", "App notification updated");
         }
 
         /// <summary>Ends the user's app session on the device.</summary>
         public DataTable MobCustLogout(string environment, MobCustLogoutIn input) =>
             Db.Execute(environment, "UPDATE UserSessions SET IsActive = 0 WHERE UserId = @user AND IpAddress = @device AND LoginAs = @loginAs AND IsActive = 1",
                 "@user", input.UserId ?? "", "@device", input.DeviceId ?? "", "@loginAs", input.LoginAs) > 0
-                ? R.Row("Result", "SUCCESS", "Msg", "Logged out successfully")
-                : R.Row("Result", "FAILED", "Msg", "No active session");
+                ? Db.Row("Result", "SUCCESS", "Msg", "Logged out successfully")
+                : Db.Row("Result", "FAILED", "Msg", "No active session");
     }
 
     /// <summary>Helpers of the registration, stock and KYC methods of CommonService.</summary>
@@ -197,22 +196,9 @@ namespace SSDal
                 : Convert.ToInt32(row["Emails"]) > 0 ? "E-mail already registered" : null;
         }
 
-        /// <summary>A new random OTP for the user and purpose, replacing any unused one.</summary>
-        internal static string NewOtp(string environment, string userId, string purpose)
-        {
-            var bytes = new byte[4];
-            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(bytes);
-            string otp = (BitConverter.ToUInt32(bytes, 0) % 1000000).ToString("D6");
-            Db.Execute(environment,
-                @"UPDATE Otps SET Used = 1 WHERE UserId = @user AND Purpose = @purpose AND Used = 0;
-                  INSERT INTO Otps (UserId, Purpose, Otp, ExpiresOn) VALUES (@user, @purpose, @otp, NOW() + INTERVAL @minutes MINUTE)",
-                "@user", userId ?? "", "@purpose", purpose, "@otp", otp, "@minutes", RegistrationOtpMinutes);
-            return otp;
-        }
-
         internal static string MobileOtpSms(string environment, string mobile, out string otp)
         {
-            otp = NewOtp(environment, mobile, "REGMOBILE");
+            otp = Otps.New(environment, mobile, "REGMOBILE", RegistrationOtpMinutes);
             string sms = otp + " is your OTP for FBO registration. It is valid for " + RegistrationOtpMinutes + " minutes.";
             Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)", "@mobile", mobile ?? "", "@message", sms);
             return sms;
@@ -308,27 +294,6 @@ namespace SSDal
 
         internal static string ProofSql(string type) =>
             "SELECT ProofId AS AddressProofId, Name, Type FROM ProofTypes WHERE Type IN ('" + type + "', 'Both') ORDER BY ProofId;";
-
-        /// <summary>A one-row table: column name, value, ...</summary>
-        internal static DataTable Row(params object[] nameValues)
-        {
-            var table = new DataTable();
-            var values = new List<object>();
-            for (int i = 0; i + 1 < nameValues.Length; i += 2)
-            {
-                table.Columns.Add((string)nameValues[i], nameValues[i + 1]?.GetType() ?? typeof(string));
-                values.Add(nameValues[i + 1]);
-            }
-            table.Rows.Add(values.ToArray());
-            return table;
-        }
-
-        internal static DataSet Set(DataTable table)
-        {
-            var set = new DataSet();
-            set.Tables.Add(table);
-            return set;
-        }
 
         internal static int Exec(MySqlConnection connection, MySqlTransaction tx, string sql, params object[] parameters) =>
             Db.Command(connection, tx, sql, parameters).ExecuteNonQuery();

@@ -72,7 +72,7 @@ namespace SSDal
             string otp = "", sms = "";
             if (obj.Type == 1 || obj.Type == 5)
             {
-                otp = NewOtp(environment, row["UserNo"].ToString(), "LOGIN");
+                otp = Otps.New(environment, row["UserNo"].ToString(), "LOGIN");
                 sms = "Your login OTP is " + otp + ". It is valid for 10 minutes.";
                 MobileLists.Sms(environment, row["MobileNo"].ToString(), sms);
             }

@@ -97,9 +97,7 @@ namespace SSDal
             foreach (var column in new[] { "Status", "Msg", "BillID", "OrderNo", "BalPmtAmt", "OrderDate", "MopType", "CustID", "FBONo", "PGMobile", "EMail" })
                 table.Columns.Add(column);
             table.Rows.Add("FAILED", message);
-            var ds = new DataSet();
-            ds.Tables.Add(table);
-            return ds;
+            return Db.Set(table);
         }
 
         static DataRow Row(MySqlConnection connection, MySqlTransaction tx, string sql, params object[] parameters)
