@@ -167,12 +167,6 @@ CREATE TABLE PGTransactions (
     CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
 );
 
--- SMS the data layer sends (e.g. SendWalletSMS).
-CREATE TABLE SmsOutbox (
-    Id INT AUTO_INCREMENT PRIMARY KEY, Mobile VARCHAR(20) NOT NULL, Message TEXT NOT NULL,
-    CreatedOn DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
-);
-
 INSERT INTO Countries VALUES (1, 'India');
 INSERT INTO States VALUES (1, 'Delhi', 1), (2, 'Maharashtra', 1), (3, 'Karnataka', 1);
 INSERT INTO Cities VALUES (1, 'New Delhi', 1), (2, 'Mumbai', 2), (3, 'Pune', 2), (4, 'Bengaluru', 3);
@@ -515,4 +509,7 @@ INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, I
     ('910000000111', 'Meera Iyer', '21 Lodhi Road, New Delhi', '9876500111', 'meera@shop.test', 2, 1),
     ('910000000112', 'Kiran Shah', '9 Hill Road, Mumbai', '9876500112', 'kiran@shop.test', 3, 1);
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES ('910000000111', 3000.00, 'TOPUP', 'SEED', 'DONE', '');
+-- Counter 111: stock only the failed-payment test orders from.
+INSERT INTO Stores (StoreId, StoreName, Address, PinId, Mobile, Email, IsRDO, IsActive) VALUES (111, 'Lodhi Road Counter', '21 Lodhi Road, New Delhi', 1, '', '', 0, 1);
+INSERT INTO Stock (StoreId, ProductId, Qty, BlockedQty) VALUES (111, 1, 10, 0), (111, 2, 10, 0);
 

@@ -47,8 +47,7 @@ namespace SSDal
                 case 6:
                     string purpose = login.Type == 1 ? "LOGIN" : "FORGOT";
                     row["OTP"] = Otps.New(environment, fboNo, purpose);
-                    Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)",
-                        "@mobile", row["Mobile1"], "@message", "Your OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
+                    SmsGateway.Send(Convert.ToString(row["Mobile1"]), "Your OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
                     ok = true; msg = "OTP sent";
                     break;
                 case 3:
@@ -124,13 +123,16 @@ namespace SSDal
             return dt.Rows.Count > 0 ? dt : Result("FAILED", "Invalid FBO");
         }
 
-        /// <summary>Active products with the stock available at the member's store (all stores when none is known).</summary>
+        /// <summary>Active products with their average rating, whether they are the member's favourites, and the stock
+        /// available at the member's store (all stores when none is known).</summary>
         static DataTable Products(string environment, string filter, string fboNo, object categoryId, object subCatId, object productId, object search)
         {
             return Db.Table(environment,
                 @"SELECT p.ProductId, p.MasterSKU, p.DisplayName, p.TradeMarks, p.CategoryId, IFNULL(p.SubCatId, 0) AS SubCatId,
                          p.ProductTypeName AS ProductypeName, p.Description, p.ImgUrl, p.MRP, p.Price, p.CaseCreditsPerUnit,
-                         '0' AS Rating, '0' AS IsFav, IFNULL(s.AvailQty, 0) AS AvailQty,
+                         CAST(IFNULL((SELECT ROUND(AVG(r.Ratings), 1) FROM ProductReviews r WHERE r.ProductId = p.ProductId), 0) AS CHAR) AS Rating,
+                         IF(EXISTS (SELECT 1 FROM Favorites f WHERE f.ProductId = p.ProductId AND f.FBONo = @fbo), '1', '0') AS IsFav,
+                         IFNULL(s.AvailQty, 0) AS AvailQty,
                          IF(IFNULL(s.AvailQty, 0) > 0, '1', '0') AS IsStockAvail,
                          IF(IFNULL(s.AvailQty, 0) > 0, 'In Stock', 'Out of Stock') AS StockMsg
                   FROM Products p

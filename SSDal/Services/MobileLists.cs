@@ -69,9 +69,6 @@ namespace SSDal
             Db.Scalar(environment, "SELECT 1 FROM Members WHERE (FBONo = @no OR Mobile1 = @no) AND BINARY Password = @pwd",
                 "@no", no ?? "", "@pwd", password ?? "") != null;
 
-        public static void Sms(string environment, string mobile, string message) =>
-            Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)", "@mobile", mobile, "@message", message);
-
         /// <summary>A one-row answer: column name, value, name, value, ...</summary>
         public static DataSet Answer(params object[] columns) => Db.Set(Db.Row(columns));
     }
@@ -113,7 +110,7 @@ namespace SSDal
         {
             var ds = Db.DataSet(environment,
                 @"SELECT m.MemberId AS DId, m.FBONo AS DFBOId, CONCAT_WS(' ', m.FirstName, m.LastName) AS DName, m.Email,
-                    m.Mobile1 AS MobileNo, CAST('' AS CHAR(10)) AS OTP, CAST('' AS CHAR(10)) AS SmsSts,
+                    m.Mobile1 AS MobileNo, CAST('' AS CHAR(10)) AS OTP, CAST('' AS CHAR(100)) AS SmsSts,
                     CAST(IFNULL(SUM(IF(w.Status = 'DONE', w.Amount, 0)), 0) AS DECIMAL(12,2)) AS AvlAmount,
                     CAST(LEAST(IFNULL(SUM(IF(w.Status = 'DONE', w.Amount, 0)), 0),
                         IFNULL(SUM(IF(w.Status = 'DONE' AND w.Amount > 0 AND w.CreatedOn >= NOW() - INTERVAL 9 MONTH, w.Amount, 0)), 0)) AS DECIMAL(12,2)) AS NineMonthsAvl,
@@ -123,8 +120,7 @@ namespace SSDal
             foreach (DataRow row in ds.Tables[0].Rows)
             {
                 row["OTP"] = Otps.New(environment, fbo, "WALLET");
-                MobileLists.Sms(environment, row["MobileNo"].ToString(), "Your wallet OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
-                row["SmsSts"] = "SENT";
+                row["SmsSts"] = SmsGateway.Send(row["MobileNo"].ToString(), "Your wallet OTP is " + row["OTP"] + ". It is valid for 10 minutes.");
             }
             return ds;
         }

@@ -39,8 +39,7 @@ namespace SSDal
                 {
                     if (WalletBalance(c, t, obj.FBONo) < walAmt)
                         return MobOrderFailed("Insufficient wallet balance", custId);
-                    if (Db.Command(c, t, @"UPDATE Otps SET Used = 1 WHERE UserId = @fbo AND Purpose = 'WALLET' AND Otp = @otp AND Used = 0
-                                    AND ExpiresOn > NOW()", "@fbo", obj.FBONo, "@otp", obj.WalletOTP).ExecuteNonQuery() == 0)
+                    if (!UseWalletOtp(c, t, obj.FBONo, obj.WalletOTP))
                         return MobOrderFailed("Invalid or expired wallet OTP", custId);
                     otp = obj.WalletOTP;
                 }
@@ -201,6 +200,11 @@ namespace SSDal
             return dt;
         }
 
+        /// <summary>Uses up the member's wallet OTP (GenerateWalletOTP, the wallet desk) when it is this one, unused and unexpired.</summary>
+        internal static bool UseWalletOtp(MySqlConnection c, MySqlTransaction t, string fboNo, string otp) =>
+            Db.Command(c, t, "UPDATE Otps SET Used = 1 WHERE UserId = @fbo AND Purpose = 'WALLET' AND Otp = @otp AND Used = 0 AND ExpiresOn > NOW()",
+                "@fbo", fboNo, "@otp", otp).ExecuteNonQuery() > 0;
+
         internal static decimal WalletBalance(MySqlConnection c, MySqlTransaction t, string fboNo) =>
             Convert.ToDecimal(Db.Command(c, t, "SELECT IFNULL(SUM(Amount), 0) FROM WalletTransactions WHERE FBONo = @fbo AND Status = 'DONE'",
                 "@fbo", fboNo).ExecuteScalar());
@@ -228,10 +232,9 @@ namespace SSDal
 
     public partial class ShoppingCartService
     {
-        /// <summary>Queues an SMS in the outbox (the gateway's sender id, template id and the rest are not kept).</summary>
+        /// <summary>Sends an SMS through the gateway; answers 1 when the gateway took it, else 0.</summary>
         public int SendWalletSMS(string environment, string mobileNo, string message, int smsType, string senderId,
             string templateId, string param7, string param8, string fboNo) =>
-            Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)",
-                "@mobile", mobileNo, "@message", message);
+            SmsGateway.Send(mobileNo, message, templateId, smsType, senderId).StartsWith("1701|") ? 1 : 0;
     }
 }

@@ -33,7 +33,7 @@ namespace SSDal
             if (status == BilldeskPaid)
                 Orders.MarkPaid(environment, orderNo);
             else if (BilldeskFailed(status))
-                Db.Execute(environment, "UPDATE Orders SET Status = 'FAILED' WHERE OrderNo = @order AND Status = 'PENDING'", "@order", orderNo);
+                Orders.MarkFailed(environment, orderNo);
             return OrderMailData(environment, orderNo, Orders.Result(environment, orderNo, respMsg)[0]);
         }
 

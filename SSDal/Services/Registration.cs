@@ -200,7 +200,7 @@ namespace SSDal
         {
             otp = Otps.New(environment, mobile, "REGMOBILE", RegistrationOtpMinutes);
             string sms = otp + " is your OTP for FBO registration. It is valid for " + RegistrationOtpMinutes + " minutes.";
-            Db.Execute(environment, "INSERT INTO SmsOutbox (Mobile, Message) VALUES (@mobile, @message)", "@mobile", mobile ?? "", "@message", sms);
+            SmsGateway.Send(mobile, sms);
             return sms;
         }
 
@@ -214,7 +214,7 @@ namespace SSDal
             return Convert.ToInt32(rows[0]["Expired"]) == 1 ? what + " OTP expired" : "";
         }
 
-        /// <summary>Blocks every item's quantity, or none of them when one is short.</summary>
+        /// <summary>Blocks every item's quantity, or none of them when one is short (also when lines of one product add up past its stock).</summary>
         internal static DataTable Block(string environment, int store, string pincode, List<StockItem> items, string tempOrderNo)
         {
             using (var connection = Db.Open(environment))
@@ -223,11 +223,18 @@ namespace SSDal
                 var rows = StockRows(connection, tx, store, pincode, items, true);
                 bool all = rows.Rows.Count > 0 && rows.Rows.Cast<DataRow>().All(r => (string)r["result"] == "SUCCESS");
                 foreach (DataRow r in rows.Rows)
+                    if (all && Exec(connection, tx,
+                            "UPDATE Stock SET BlockedQty = BlockedQty + @qty WHERE StoreId = @store AND ProductId = @product AND Qty - BlockedQty >= @qty",
+                            "@qty", r["saleQty"], "@store", store, "@product", r["productId"]) == 0)
+                    {
+                        all = false;
+                        r["result"] = "FAILED";
+                        r["msg"] = "Not enough stock for all the lines of this product";
+                    }
+                foreach (DataRow r in rows.Rows)
                 {
                     if (all)
                     {
-                        Exec(connection, tx, "UPDATE Stock SET BlockedQty = BlockedQty + @qty WHERE StoreId = @store AND ProductId = @product",
-                            "@qty", r["saleQty"], "@store", store, "@product", r["productId"]);
                         r["availQty"] = Convert.ToInt64(r["availQty"]) - Convert.ToInt64(r["saleQty"]);
                         r["msg"] = "Stock blocked";
                     }

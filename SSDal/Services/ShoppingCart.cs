@@ -29,7 +29,7 @@ namespace SSDal
             if (status == "TXN_SUCCESS")
                 Orders.MarkPaid(environment, OrderNo);
             else if (status == "TXN_FAILURE")
-                Db.Execute(environment, "UPDATE Orders SET Status = 'FAILED' WHERE OrderNo = @order AND Status = 'PENDING'", "@order", OrderNo);
+                Orders.MarkFailed(environment, OrderNo);
             return Orders.Result(environment, OrderNo, response_msg != "" ? response_msg : resp_desc);
         }
     }
@@ -49,6 +49,25 @@ namespace SSDal
                          CONCAT('Invoice/', LPAD(BillID, 7, '0'))
                   FROM Orders WHERE OrderNo = @order",
                 "@order", orderNo);
+        }
+
+        /// <summary>Marks a pending order failed and gives back, once, what it took: its lines' stock (the blocked stock of a
+        /// temporary order) and its wallet part.</summary>
+        public static void MarkFailed(string environment, string orderNo)
+        {
+            using (var connection = Db.Open(environment))
+            using (var tx = connection.BeginTransaction())
+            {
+                if (Db.Command(connection, tx, "UPDATE Orders SET Status = 'FAILED' WHERE OrderNo = @order AND Status = 'PENDING'",
+                        "@order", orderNo).ExecuteNonQuery() > 0)
+                    Db.Command(connection, tx,
+                        @"UPDATE Stock s JOIN Orders o ON o.OrderNo = @order AND o.StoreId = s.StoreId
+                          JOIN (SELECT ProductId, SUM(Qty) AS Qty FROM OrderLines WHERE OrderNo = @order GROUP BY ProductId) l ON l.ProductId = s.ProductId
+                          SET s.Qty = s.Qty + IF(o.OrderNo LIKE 'TMP%', 0, l.Qty), s.BlockedQty = s.BlockedQty - IF(o.OrderNo LIKE 'TMP%', l.Qty, 0);
+                          UPDATE WalletTransactions SET Status = 'FAILED' WHERE Reference = @order AND Kind = 'ORDER' AND Status = 'DONE'",
+                        "@order", orderNo).ExecuteNonQuery();
+                tx.Commit();
+            }
         }
 
         /// <summary>The order's state as the payment pages report it.</summary>

@@ -74,7 +74,7 @@ namespace SSDal
             {
                 otp = Otps.New(environment, row["UserNo"].ToString(), "LOGIN");
                 sms = "Your login OTP is " + otp + ". It is valid for 10 minutes.";
-                MobileLists.Sms(environment, row["MobileNo"].ToString(), sms);
+                SmsGateway.Send(row["MobileNo"].ToString(), sms);
             }
             return MobileLists.Answer("Res", "SUCCESS", "Msg", "Login successful", "Id", row["Id"], "UserNo", row["UserNo"],
                 "FirstName", row["FirstName"], "UserType", row["UserType"], "Pincode", row["Pincode"], "OTP", otp,

@@ -8,7 +8,7 @@ namespace SSDal
 {
     public partial class CommonService
     {
-        /// <summary>Places a web order: checks the stock of the store and the wallet balance, stores the order with its lines
+        /// <summary>Places a web order: checks the stock of the store, the wallet balance and the wallet OTP, stores the order with its lines
         /// and wallet use (an order with nothing left to pay is paid at once). Answers the order row (Tables[0]), the first
         /// line's product type (Tables[1]) and the invoices (Tables[2]); a refused order gives one row with Status FAILED.</summary>
         public DataSet GenerateOrder(string environment, EncParam encInfo)
@@ -51,6 +51,8 @@ namespace SSDal
                     "SELECT COALESCE(SUM(Amount), 0) FROM WalletTransactions WHERE FBONo = @f AND Status = 'DONE'", "@f", order.FBONo).ExecuteScalar());
                 if (walAmt > balance)
                     return OrderFailed("Insufficient wallet balance");
+                if (walAmt > 0 && !MobileOrdersSql.UseWalletOtp(connection, tx, order.FBONo, order.OTP))
+                    return OrderFailed("Invalid or expired wallet OTP");
                 balPmtAmt = billAmount - walAmt;
 
                 Db.Command(connection, tx,

@@ -620,6 +620,8 @@ namespace SyneLin.Controllers
 
             Thread thr = new Thread(() =>
             {
+                try
+                {
                 MailMessage objMsg = new MailMessage();
                 objMsg.From = new MailAddress(objEmailSettings.FromEmailAddress);
                 if (!string.IsNullOrEmpty(ObjEmailData.To))
@@ -688,8 +690,6 @@ namespace SyneLin.Controllers
                     objSmtpClient.UseDefaultCredentials = true;
                 }
 
-                try
-                {
                     objSmtpClient.SendAsync(objMsg, "");
                 }
                 catch (Exception)

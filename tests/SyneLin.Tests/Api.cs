@@ -73,6 +73,15 @@ namespace SyneLin.Tests
         /// <summary>A guest token from the service (GenerateGuestAuthToken).</summary>
         public static async Task<string> GuestToken() => (string)(await Get("api/Common/GenerateGuestAuthToken")).Body;
 
+        /// <summary>A fresh wallet OTP of the member, as the web's wallet desk (FLPWalletDeskTop) issues it.</summary>
+        public static async Task<string> WalletOtp(string fbo) =>
+            (string)(await Post("api/Common/FLPWalletDeskTop", Enc(new { FBONo = fbo }), await GuestToken())).Body["Table"][0]["OTP"];
+
+        /// <summary>The texts the SMS gateway stand-in took for a mobile number, one a line, oldest first.</summary>
+        public static string Sms(string mobile) =>
+            string.Join("\n", JArray.Parse(Client.GetStringAsync(OutsideUrl + "sms/sent?destination=" + mobile).GetAwaiter().GetResult())
+                .Select(m => (string)m["message"]));
+
         /// <summary>The mails the SMTP stand-in holds, as raw text, newest last.</summary>
         public static string[] Mails()
         {

@@ -85,7 +85,7 @@ namespace SyneLin.Tests
             Assert.Equal("10000", (string)body["PurchaseLimitFromMaster"]);
             var saved = Directory.GetFiles(Path.Combine(Api.Root, "src", "RegDocs"), "panpr_*.jpg").Except(before);
             Assert.Contains(saved, f => File.ReadAllBytes(f).SequenceEqual(proof));
-            Assert.NotNull(await Api.Mail("To: neha@shop.test", (string)body["FBONo"]));
+            Assert.NotNull(await Api.Mail("To: neha@shop.test", (string)body["FBONo"], "Dear Neha Iyer,", "<td>Arun Verma</td>"));
         }
 
         [Fact]

@@ -90,7 +90,8 @@ namespace SyneLin.Tests
             Assert.Matches("^[0-9]{6}$", (string)app["OTP"]);
 
             var resent = await Call("MobFLPWalletDeskTopROTP", new { FBONo = Fbo });
-            Assert.Equal("SENT", (string)resent["SmsSts"]);
+            Assert.StartsWith("1701|9876500801|", (string)resent["SmsSts"]);
+            Assert.Contains((string)resent["OTP"], Api.Sms("9876500801").Split('\n').Last());
             Assert.Equal("9876500801", (string)resent["MobileNo"]);
             Assert.NotNull(await Api.Mail("mohan@shop.test", (string)resent["OTP"]));
 

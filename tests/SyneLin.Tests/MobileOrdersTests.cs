@@ -1,5 +1,3 @@
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
@@ -28,19 +26,6 @@ namespace SyneLin.Tests
                 Products = new[] { new { ProductId = productId, Qty = qty } }
             });
 
-        /// <summary>The SMS queued for a mobile number (read from the database's outbox).</summary>
-        static string Outbox(string mobile)
-        {
-            var start = new ProcessStartInfo("mysql", "--socket=" + Path.Combine(Api.Root, ".run", "mysql.sock") +
-                " -uroot -N synelin -e \"SELECT Message FROM SmsOutbox WHERE Mobile = '" + mobile + "'\"")
-            { RedirectStandardOutput = true, UseShellExecute = false };
-            using (var process = Process.Start(start))
-            {
-                string output = process.StandardOutput.ReadToEnd();
-                process.WaitForExit();
-                return output;
-            }
-        }
 
         [Fact]
         public async Task OrderPaidByPaytmGetsATokenOnBothPaths()
@@ -95,7 +80,7 @@ namespace SyneLin.Tests
             var otp = await Call("GenerateWalletOTP", new { UserId = "917000000004" });
             Assert.Equal("SUCCESS", (string)otp["Res"]);
             Assert.Matches("^[0-9]{6}$", (string)otp["OTP"]);
-            Assert.Contains((string)otp["OTP"], Outbox("9870000004"));
+            Assert.Contains((string)otp["OTP"], Api.Sms("9870000004"));
 
             var unknown = await Call("GenerateWalletOTP", new { UserId = "917099999999" });
             Assert.Equal("FAILED", (string)unknown["Res"]);
@@ -127,12 +112,12 @@ namespace SyneLin.Tests
             var web = await Call("InsertWalletRefunds", Api.Enc(new { FBONumber = "917000000005", FBOName = "Sunil Joshi", RefundAmount = 100 }));
             Assert.Equal("SUCCESS", (string)web[0]["Result"]);
             Assert.NotNull(await Api.Mail("Refund request for wallet money", "Rs. 100.00 from the wallet of FBO ID 917000000005"));
-            Assert.Contains("Rs. 100, FBO ID 917000000005", Outbox("9870000005"));
+            Assert.Contains("Rs. 100, FBO ID 917000000005", Api.Sms("9870000005"));
 
             var app = await Call("MobInsertWalletRefunds", new { FBONumber = "917000000005", FBOName = "Sunil Joshi", RefundAmount = 200 });
             Assert.Equal("SUCCESS", (string)app[0]["Result"]);
             Assert.Equal(700m, (decimal)app[0]["NewWalletBalance"]);
-            Assert.Contains("Rs. 200, FBO ID 917000000005", Outbox("9870000005"));
+            Assert.Contains("Rs. 200, FBO ID 917000000005", Api.Sms("9870000005"));
         }
 
         [Fact]
@@ -143,7 +128,7 @@ namespace SyneLin.Tests
             var unknown = await Call("MobInsertWalletRefunds", new { FBONumber = "917099999999", FBOName = "Nobody", RefundAmount = 1 });
             Assert.Equal("FAILED", (string)unknown[0]["Result"]);
             Assert.Equal(500m, await Balance("917000000006"));
-            Assert.Equal("", Outbox("9870000006"));
+            Assert.Equal("", Api.Sms("9870000006"));
         }
 
         [Fact]

@@ -46,7 +46,7 @@ namespace SyneLin.Tests
         }
 
         static string SmsOtp(string mobile) =>
-            Regex.Match(Sql("SELECT Message FROM SmsOutbox WHERE Mobile = '" + mobile + "' ORDER BY Id DESC LIMIT 1"), @"^\d{6}").Value;
+            Regex.Match(Api.Sms(mobile).Split('\n').Last(), @"^\d{6}").Value;
 
         static async Task<string> MailedOtp(string email, string notOtp = null)
         {
@@ -138,6 +138,10 @@ namespace SyneLin.Tests
             var both = new { StoreId = "31", Items = new[] { new { ProductId = 1, Qty = 1 }, new { ProductId = 4, Qty = 4 } } };
             Assert.All((await Api.Post("api/Common/MobBlockAvailStock", both, token)).Body, r => Assert.Equal("FAILED", (string)r["result"]));
             Assert.Equal(6, await Available(token, 1));
+            Assert.Equal(3, await Available(token, 4));
+            // Nor do lines of one product that together pass its stock.
+            var twice = new { StoreId = "31", Items = new[] { new { ProductId = 4, Qty = 2 }, new { ProductId = 4, Qty = 2 } } };
+            Assert.All((await Api.Post("api/Common/MobBlockAvailStock", twice, token)).Body, r => Assert.Equal("FAILED", (string)r["result"]));
             Assert.Equal(3, await Available(token, 4));
         }
 
@@ -289,6 +293,8 @@ namespace SyneLin.Tests
             async Task Send(string action, params string[] pairs) => Assert.Equal(200, (await Api.Post("api/Common/" + action + "?" + string.Join("&",
                 Enumerable.Range(0, pairs.Length / 2).Select(i => pairs[2 * i] + "=" + Uri.EscapeDataString(pairs[2 * i + 1]))), null, token)).Status);
 
+            await Send("EmailverificationMailThroughApp", "SponFname", "Anil", "EOTP", "000000", "Email", "not-an-address");
+            await Task.Delay(1000); // a bad address must not end the service: the good one below still gets its mail
             await Send("EmailverificationMailThroughApp", "SponFname", "Anil", "EOTP", "481516", "Email", "m1@shop.test");
             Assert.NotNull(await Api.Mail("m1@shop.test", "481516"));
             await Send("EmailverificationMailThroughAppMobile", "SponFname", "Anil", "EOTP", "232342", "Email", "m2@shop.test", "MobileOTP", "864209");

@@ -31,7 +31,8 @@ namespace SyneLin.Tests
         [Fact]
         public async Task PaytmOrderUsesPartOfTheWalletAndIsSignedForTheGateway()
         {
-            var order = await Order(new { FBONo = "910000000041", POS = 0, PGType = "2", WalAmt = 250, Items = new[] { new { ProductId = 1, Qty = 1 } } });
+            var order = await Order(new { FBONo = "910000000041", POS = 0, PGType = "2", WalAmt = 250, OTP = await Api.WalletOtp("910000000041"),
+                Items = new[] { new { ProductId = 1, Qty = 1 } } });
             Assert.Equal("SUCCESS", (string)order["Status"]);
             Assert.Equal("1", (string)order["MopType"]);
             Assert.Equal("1500.00", (string)order["BalPmtAmt"]);
@@ -40,9 +41,11 @@ namespace SyneLin.Tests
 
             // The checksum is Paytm's: a 4-character salt, then HMAC-SHA256 (merchant key) over the sorted values and the salt.
             string checksum = (string)order["PostMsg"], salt = checksum.Substring(0, 4);
+            string callback = Api.Setting("redirect_PGW_API_url") + "PaymentGateway/ReturnResponsePAYTM";
+            Assert.NotEqual(404, await Answers(callback));
             var values = new[]
             {
-                ("CALLBACK_URL", Api.Setting("redirect_PGW_API_url") + "PaymentGateway/ReturnResponsePAYTM"), ("CHANNEL_ID", Api.Setting("PaytmCHANNEL_ID")),
+                ("CALLBACK_URL", callback), ("CHANNEL_ID", Api.Setting("PaytmCHANNEL_ID")),
                 ("CUST_ID", "910000000041"), ("EMAIL", (string)order["EMail"]), ("INDUSTRY_TYPE_ID", Api.Setting("PaytmINDUSTRY_TYPE_ID")),
                 ("MID", Api.Setting("PaytmMerchantid")), ("MOBILE_NO", (string)order["Mobile"]), ("ORDER_ID", (string)order["OrderNo"]),
                 ("TXN_AMOUNT", "1500.00"), ("WEBSITE", Api.Setting("PaytmWEBSITE"))
@@ -62,19 +65,32 @@ namespace SyneLin.Tests
             Assert.StartsWith("BD", (string)order["BDOrderNo"]);
             Assert.False(string.IsNullOrEmpty((string)order["PostMsg"]));
             var log = JArray.Parse(await Api.Client.GetStringAsync(Api.OutsideUrl + "_test/log")).Select(e => (string)e);
-            Assert.Contains(log, e => e.StartsWith("POST /billdesk-uat/u2/payments/ve1_2/orders/create "));
+            var created = log.Where(e => e.StartsWith("POST /billdesk-uat/u2/payments/ve1_2/orders/create "))
+                .Select(e => JObject.Parse(Encoding.UTF8.GetString(Base64Url(e.Split(' ')[2].Split('.')[1]))))
+                .Single(o => (string)o["orderid"] == (string)order["OrderNo"]);
+            Assert.NotEqual(404, await Answers((string)created["ru"]));
+        }
+
+        static byte[] Base64Url(string s) => Convert.FromBase64String(s.Replace('-', '+').Replace('_', '/').PadRight(s.Length + (4 - s.Length % 4) % 4, '='));
+
+        /// <summary>The status a gateway's return address answers with an empty result form (not following its redirect).</summary>
+        static async Task<int> Answers(string url)
+        {
+            using (var browser = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false }))
+                return (int)(await browser.PostAsync(url, new System.Net.Http.StringContent(""))).StatusCode;
         }
 
         [Fact]
         public async Task WalletOrdersArePaidAtOnceInvoicedAndMailed()
         {
-            var order = await Order(new { FBONo = "910000000041", POS = 1, WalAmt = 1800, OTP = "4321", Items = new[] { new { ProductId = 2, Qty = 1 } } });
+            string otp = await Api.WalletOtp("910000000041");
+            var order = await Order(new { FBONo = "910000000041", POS = 1, WalAmt = 1800, OTP = otp, Items = new[] { new { ProductId = 2, Qty = 1 } } });
             Assert.Equal("SUCCESS", (string)order["Status"]);
             Assert.Equal("0", (string)order["MopType"]);
             Assert.Equal("0.00", (string)order["BalPmtAmt"]);
             string orderNo = (string)order["OrderNo"], invNo = "INV" + ((string)order["BillID"]).PadLeft(7, '0');
             Assert.NotNull(await Api.Mail("Your Aloe Store Order: " + orderNo + " (Pick Up at Counter)", invNo, "14 Hill Road"));
-            Assert.NotNull(await Api.Mail("Your SOLSANIX Wallet has been utilized", invNo, "1800.00", "4321"));
+            Assert.NotNull(await Api.Mail("Your SOLSANIX Wallet has been utilized", invNo, "1800.00", otp));
 
             var lines = await Call("GetFBOInvPrint", new { InvNo = invNo });
             Assert.Equal("Aloe Berry Nectar 1L", (string)lines.Single()["DisplayName"]);
@@ -82,9 +98,23 @@ namespace SyneLin.Tests
             Assert.Equal(orderNo, (string)lines[0]["OrderNo"]);
 
             // An event order is mailed as a receipt, delivered orders to the member's default address.
-            var evt = await Order(new { FBONo = "910000000041", POS = 0, WalAmt = 500, Items = new[] { new { ProductId = 5, Qty = 1 } } });
+            var evt = await Order(new { FBONo = "910000000041", POS = 0, WalAmt = 500, OTP = await Api.WalletOtp("910000000041"), Items = new[] { new { ProductId = 5, Qty = 1 } } });
             Assert.Equal("0.00", (string)evt["BalPmtAmt"]);
             Assert.NotNull(await Api.Mail("Your Aloe Store Order: " + (string)evt["OrderNo"] + " (Home Delivery)", "We have received 500.00"));
+        }
+
+        [Fact]
+        public async Task TheWalletPartNeedsTheWalletOtpOnce()
+        {
+            async Task<decimal> Balance() => (decimal)(await Api.Post("api/Common/MobFboWalletDetails", new { FBOId = "910000000041" }, await Api.GuestToken())).Body["AvlAmount"];
+            decimal balance = await Balance();
+            string otp = await Api.WalletOtp("910000000041");
+            object Input(string code) => new { FBONo = "910000000041", POS = 1, WalAmt = 500, OTP = code, Items = new[] { new { ProductId = 5, Qty = 1 } } };
+            Assert.Equal("Invalid or expired wallet OTP", (string)(await Order(Input(otp == "123456" ? "654321" : "123456")))["Msg"]);
+            Assert.Equal(balance, await Balance());
+            Assert.Equal("SUCCESS", (string)(await Order(Input(otp)))["Status"]);
+            Assert.Equal(balance - 500, await Balance());
+            Assert.Equal("Invalid or expired wallet OTP", (string)(await Order(Input(otp)))["Msg"]);
         }
 
         [Fact]
