@@ -47,9 +47,7 @@ namespace SSDal
                 }
 
                 decimal walAmt = Math.Min(Math.Max(order.WalAmt, 0), billAmount);
-                decimal balance = Convert.ToDecimal(Db.Command(connection, tx,
-                    "SELECT COALESCE(SUM(Amount), 0) FROM WalletTransactions WHERE FBONo = @f AND Status = 'DONE'", "@f", order.FBONo).ExecuteScalar());
-                if (walAmt > balance)
+                if (walAmt > MobileOrdersSql.WalletBalance(connection, tx, order.FBONo))
                     return OrderFailed("Insufficient wallet balance");
                 if (walAmt > 0 && !MobileOrdersSql.UseWalletOtp(connection, tx, order.FBONo, order.OTP))
                     return OrderFailed("Invalid or expired wallet OTP");

@@ -18,6 +18,8 @@ namespace SyneLin.Tests
         public static readonly string BaseUrl = Environment.GetEnvironmentVariable("SERVICE_URL") ?? "http://127.0.0.1:8080/";
         public const string OutsideUrl = "http://127.0.0.1:8091/";
         public static readonly HttpClient Client = new HttpClient();
+        /// <summary>A client that does not follow redirects, as a test reads a gateway page's redirect.</summary>
+        public static readonly HttpClient Browser = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
         public static readonly string Root = FindRoot();
 
         static string FindRoot()
@@ -72,6 +74,10 @@ namespace SyneLin.Tests
 
         /// <summary>A guest token from the service (GenerateGuestAuthToken).</summary>
         public static async Task<string> GuestToken() => (string)(await Get("api/Common/GenerateGuestAuthToken")).Body;
+
+        /// <summary>The member's settled wallet balance (MobFboWalletDetails).</summary>
+        public static async Task<decimal> Balance(string fbo) =>
+            (decimal)(await Post("api/Common/MobFboWalletDetails", new { FBOId = fbo }, await GuestToken())).Body["AvlAmount"];
 
         /// <summary>A fresh wallet OTP of the member, as the web's wallet desk (FLPWalletDeskTop) issues it.</summary>
         public static async Task<string> WalletOtp(string fbo) =>

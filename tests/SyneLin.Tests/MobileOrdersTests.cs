@@ -13,8 +13,6 @@ namespace SyneLin.Tests
 
         static async Task<JToken> Read(string path) => (await Api.Get("api/Common/" + path, await Api.GuestToken())).Body;
 
-        static async Task<decimal> Balance(string fbo) => (decimal)(await Call("MobFboWalletDetails", new { FBOId = fbo }))["AvlAmount"];
-
         static async Task<string> Otp(string fbo) => (string)(await Call("GenerateWalletOTP", new { UserId = fbo }))["OTP"];
 
         static Task<JToken> Order(string fbo, string pgType, decimal walAmt = 0, string otp = null, string paytmType = null,
@@ -65,7 +63,7 @@ namespace SyneLin.Tests
             var receipt = (await Read("GetWalletReceiptDetailsBasedOnWalletId?ReceiptType=ORDER&WalletId=" + orderNo)).Single();
             Assert.Equal(1750m, (decimal)receipt["Amount"]);
             Assert.Equal("DONE", (string)receipt["Status"]);
-            Assert.Equal(1250m, await Balance("917000000003"));
+            Assert.Equal(1250m, await Api.Balance("917000000003"));
         }
 
         [Fact]
@@ -103,7 +101,7 @@ namespace SyneLin.Tests
             var receipt = (await Read("GetWalletReceiptDetailsBasedOnWalletId?ReceiptType=TOPUP&WalletId=" + (string)paytm["OrderId"])).Single();
             Assert.Equal(500m, (decimal)receipt["Amount"]);
             Assert.Equal("PENDING", (string)receipt["Status"]);
-            Assert.Equal(2000m, await Balance("917000000004"));
+            Assert.Equal(2000m, await Api.Balance("917000000004"));
         }
 
         [Fact]
@@ -127,7 +125,7 @@ namespace SyneLin.Tests
             Assert.Equal("FAILED", (string)past[0]["Result"]);
             var unknown = await Call("MobInsertWalletRefunds", new { FBONumber = "917099999999", FBOName = "Nobody", RefundAmount = 1 });
             Assert.Equal("FAILED", (string)unknown[0]["Result"]);
-            Assert.Equal(500m, await Balance("917000000006"));
+            Assert.Equal(500m, await Api.Balance("917000000006"));
             Assert.Equal("", Api.Sms("9870000006"));
         }
 
@@ -140,14 +138,14 @@ namespace SyneLin.Tests
             Assert.StartsWith("Out of stock", (string)(await Order(fbo, "2", productId: 4))["Msg"]);
             var twice = new { ProductId = 3, Qty = 3 };
             Assert.StartsWith("Out of stock", (string)(await Call("MobGenerateOrder", new { FBONo = fbo, PGType = "2", Products = new[] { twice, twice } }))["Msg"]);
-            Assert.Equal(2000m, await Balance(fbo));
+            Assert.Equal(2000m, await Api.Balance(fbo));
 
             string otp = await Otp(fbo);
             var order = await Order(fbo, "2", 500, otp);
             Assert.Equal("SUCCESS", (string)order["Status"]);
             Assert.Equal("1250.00", (string)order["BalPmtAmt"]);
             Assert.Equal("1", (string)order["MopType"]);
-            Assert.Equal(1500m, await Balance(fbo));
+            Assert.Equal(1500m, await Api.Balance(fbo));
             Assert.Equal("FAILED", (string)(await Order(fbo, "2", 500, otp))["Status"]);
         }
 

@@ -74,11 +74,7 @@ namespace SyneLin.Tests
         static byte[] Base64Url(string s) => Convert.FromBase64String(s.Replace('-', '+').Replace('_', '/').PadRight(s.Length + (4 - s.Length % 4) % 4, '='));
 
         /// <summary>The status a gateway's return address answers with an empty result form (not following its redirect).</summary>
-        static async Task<int> Answers(string url)
-        {
-            using (var browser = new System.Net.Http.HttpClient(new System.Net.Http.HttpClientHandler { AllowAutoRedirect = false }))
-                return (int)(await browser.PostAsync(url, new System.Net.Http.StringContent(""))).StatusCode;
-        }
+        static async Task<int> Answers(string url) => (int)(await Api.Browser.PostAsync(url, new System.Net.Http.StringContent(""))).StatusCode;
 
         [Fact]
         public async Task WalletOrdersArePaidAtOnceInvoicedAndMailed()
@@ -106,14 +102,13 @@ namespace SyneLin.Tests
         [Fact]
         public async Task TheWalletPartNeedsTheWalletOtpOnce()
         {
-            async Task<decimal> Balance() => (decimal)(await Api.Post("api/Common/MobFboWalletDetails", new { FBOId = "910000000041" }, await Api.GuestToken())).Body["AvlAmount"];
-            decimal balance = await Balance();
+            decimal balance = await Api.Balance("910000000041");
             string otp = await Api.WalletOtp("910000000041");
             object Input(string code) => new { FBONo = "910000000041", POS = 1, WalAmt = 500, OTP = code, Items = new[] { new { ProductId = 5, Qty = 1 } } };
             Assert.Equal("Invalid or expired wallet OTP", (string)(await Order(Input(otp == "123456" ? "654321" : "123456")))["Msg"]);
-            Assert.Equal(balance, await Balance());
+            Assert.Equal(balance, await Api.Balance("910000000041"));
             Assert.Equal("SUCCESS", (string)(await Order(Input(otp)))["Status"]);
-            Assert.Equal(balance - 500, await Balance());
+            Assert.Equal(balance - 500, await Api.Balance("910000000041"));
             Assert.Equal("Invalid or expired wallet OTP", (string)(await Order(Input(otp)))["Msg"]);
         }
 
