@@ -84,59 +84,59 @@ namespace SyneLin.Controllers
             {
                 if (node.ToString() == "<![CDATA[@FBOSpouseId]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(FBOSpouseId);
+                    node.Value = WebUtility.HtmlEncode(FBOSpouseId) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@SponFname]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(SponFname);
+                    node.Value = WebUtility.HtmlEncode(SponFname) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@DistFname]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(DistFname);
+                    node.Value = WebUtility.HtmlEncode(DistFname) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@Address1]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(Address1);
+                    node.Value = WebUtility.HtmlEncode(Address1) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@Statename]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(Statename);
+                    node.Value = WebUtility.HtmlEncode(Statename) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@Cityname]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(Cityname);
+                    node.Value = WebUtility.HtmlEncode(Cityname) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@CountryName]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(CountryName);
+                    node.Value = WebUtility.HtmlEncode(CountryName) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@Mobile1]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(Mobile1);
+                    node.Value = WebUtility.HtmlEncode(Mobile1) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@Mobile2]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(Mobile2);
+                    node.Value = WebUtility.HtmlEncode(Mobile2) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@PinCode]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(PinCode);
+                    node.Value = WebUtility.HtmlEncode(PinCode) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@Email]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(Email);
+                    node.Value = WebUtility.HtmlEncode(Email) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@SponEmail]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(SponEmail);
+                    node.Value = WebUtility.HtmlEncode(SponEmail) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@SponMobile]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(SponMobile);
+                    node.Value = WebUtility.HtmlEncode(SponMobile) ?? "";
                 }
                 if (node.ToString() == "<![CDATA[@FBONo]]>")
                 {
-                    node.Value = WebUtility.HtmlEncode(FBONo);
+                    node.Value = WebUtility.HtmlEncode(FBONo) ?? "";
                 }
 
             }
@@ -344,15 +344,12 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                // Failures are still sent with HTTP 200. The body is the serialized
-                // HttpResponseMessage carrying the 500 code and the exception message, so clients
-                // must inspect the body to detect the error.
                 var response = new HttpResponseMessage
                 {
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
 
@@ -383,7 +380,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
 
@@ -404,13 +401,12 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                // As above, errors come back as a 200 whose body describes a 500.
                 var response = new HttpResponseMessage
                 {
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
     }

@@ -170,6 +170,13 @@ namespace SyneLin.Controllers
                             }
                             return MRCOP;
                         }
+                        else
+                        {
+                            MRCOP.result = dt.Rows[0]["result"].ToString();
+                            MRCOP.MOBILEOTPExpired = dt.Rows[0]["MOBILEOTPExpired"].ToString();
+                            MRCOP.EMAILOTPExpired = dt.Rows[0]["EMAILOTPExpired"].ToString();
+                            MRCOP.MailingDispatch = dt.Rows[0]["MailingDispatch"].ToString();
+                        }
                     }
                     else
                     {

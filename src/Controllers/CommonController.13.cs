@@ -50,7 +50,7 @@ namespace SyneLin.Controllers
                     obj.ImageAddressAliasName = "";
                     strImagePath = null;
                 }
-                if ((obj != null) && (obj.ImageAddressAliasNameback != ""))
+                if ((obj != null) && !string.IsNullOrEmpty(obj.ImageAddressAliasNameback))
                 {
                     string guid1 = Guid.NewGuid().ToString();
                     byte[] imageBytesback = Convert.FromBase64String(obj.ImageAddressAliasNameback);
@@ -69,7 +69,7 @@ namespace SyneLin.Controllers
                     obj.ImageAddressAliasNameback = "";
                     strImagePath1 = null;
                 }
-                if (obj != null && obj.ImageAgeAliasName != "")
+                if (obj != null && !string.IsNullOrEmpty(obj.ImageAgeAliasName))
                 {
                     string guid2 = Guid.NewGuid().ToString();
                     byte[] imageBytes2 = Convert.FromBase64String(obj.ImageAgeAliasName);
@@ -87,7 +87,7 @@ namespace SyneLin.Controllers
                     obj.ImageAgeAliasName = "";
                     strImagePath2 = null;
                 }
-                if (obj != null && obj.ImageAgeAliasNameback != "")
+                if (obj != null && !string.IsNullOrEmpty(obj.ImageAgeAliasNameback))
                 {
                     string guid3 = Guid.NewGuid().ToString();
                     byte[] imageBytesage = Convert.FromBase64String(obj.ImageAgeAliasNameback);
@@ -105,7 +105,7 @@ namespace SyneLin.Controllers
                     obj.ImageAgeAliasNameback = "";
                     strImagePath3 = null;
                 }
-                if ((obj != null) && (obj.Imagescancopy != ""))
+                if ((obj != null) && !string.IsNullOrEmpty(obj.Imagescancopy))
                 {
                     string guid4 = Guid.NewGuid().ToString();
                     byte[] imageBytesscan = Convert.FromBase64String(obj.Imagescancopy);
@@ -405,55 +405,55 @@ namespace SyneLin.Controllers
             {
                 if (xData.ToString() == "<![CDATA[@FBOSpouseId]]>")
                 {
-                    xData.Value = FBOSpouseId;
+                    xData.Value = FBOSpouseId ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@SponFname]]>")
                 {
-                    xData.Value = SponFname;
+                    xData.Value = SponFname ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@DistFname]]>")
                 {
-                    xData.Value = DistFname;
+                    xData.Value = DistFname ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@Address1]]>")
                 {
-                    xData.Value = Address1;
+                    xData.Value = Address1 ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@Statename]]>")
                 {
-                    xData.Value = Statename;
+                    xData.Value = Statename ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@Cityname]]>")
                 {
-                    xData.Value = Cityname;
+                    xData.Value = Cityname ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@CountryName]]>")
                 {
-                    xData.Value = CountryName;
+                    xData.Value = CountryName ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@Mobile1]]>")
                 {
-                    xData.Value = Mobile1;
+                    xData.Value = Mobile1 ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@Mobile2]]>")
                 {
-                    xData.Value = Mobile2;
+                    xData.Value = Mobile2 ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@PinCode]]>")
                 {
-                    xData.Value = PinCode;
+                    xData.Value = PinCode ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@Email]]>")
                 {
-                    xData.Value = Email;
+                    xData.Value = Email ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@SponEmail]]>")
                 {
-                    xData.Value = SponEmail;
+                    xData.Value = SponEmail ?? "";
                 }
                 if (xData.ToString() == "<![CDATA[@SponMobile]]>")
                 {
-                    xData.Value = SponMobile;
+                    xData.Value = SponMobile ?? "";
                 }
 
             }
@@ -754,7 +754,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
         [HttpPost]

@@ -53,7 +53,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
 
 
@@ -90,7 +90,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
 
@@ -255,7 +255,6 @@ namespace SyneLin.Controllers
                         result.FirstName = ds.Tables[0].Rows[0]["FirstName"].ToString();
                         result.UserType = Convert.ToInt32(ds.Tables[0].Rows[0]["UserType"].ToString());
                         result.Pincode = ds.Tables[0].Rows[0]["Pincode"].ToString();
-                        result.OTP = ds.Tables[0].Rows[0]["OTP"].ToString();
                         result.FNumber = ds.Tables[0].Rows[0]["FNumber"].ToString();
                         result.MOBILEOTPExpired = Convert.ToInt32(ds.Tables[0].Rows[0]["MOBILEOTPExpired"].ToString());
                         result.StockRDOID = ds.Tables[0].Rows[0]["StockRDOID"].ToString();
@@ -338,7 +337,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
 
@@ -374,7 +373,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
 
@@ -405,7 +404,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
 
@@ -453,7 +452,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
         public static void SendMailToAdmin(DataTable info)
@@ -543,7 +542,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
 
@@ -572,7 +571,7 @@ namespace SyneLin.Controllers
                     ReasonPhrase = ex.Message
                 };
 
-                return Ok(httpResponseMessage);
+                return ResponseMessage(httpResponseMessage);
             }
         }
 

@@ -156,7 +156,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
 
@@ -192,7 +192,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
 
@@ -299,7 +299,8 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                objMobInsUpdFBOOutput.result = "Error occured" + ex.Message.ToString();
+                if (objMobInsUpdFBOOutput.result != "Success")
+                    objMobInsUpdFBOOutput.result = "Error occured" + ex.Message.ToString();
             }
 
             return (objMobInsUpdFBOOutput);
@@ -634,7 +635,7 @@ namespace SyneLin.Controllers
 
             catch(Exception ex)
             {
-                return Ok(ex);
+                return InternalServerError();
             }
            
         }
@@ -668,7 +669,7 @@ namespace SyneLin.Controllers
             }
             catch(Exception ex)
             {
-                return Ok(ex);
+                return InternalServerError();
             }
         }
 
@@ -695,7 +696,7 @@ namespace SyneLin.Controllers
             }
             catch(Exception ex)
             {
-                return Ok(ex);
+                return InternalServerError();
             }
         }
         private Dictionary<string, object> GetDecodedDictionary(string part)

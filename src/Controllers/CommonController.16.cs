@@ -99,7 +99,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -120,7 +120,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -190,7 +190,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -278,7 +278,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -390,7 +390,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -417,7 +417,6 @@ namespace SyneLin.Controllers
                             li.FirstName = ds.Tables[0].Rows[0]["FirstName"].ToString();
                             li.UserType = Convert.ToInt32(ds.Tables[0].Rows[0]["UserType"].ToString());
                             li.Pincode = ds.Tables[0].Rows[0]["Pincode"].ToString();
-                            li.OTP = ds.Tables[0].Rows[0]["OTP"].ToString();
                             li.FNumber = ds.Tables[0].Rows[0]["FNumber"].ToString();
                             li.MOBILEOTPExpired = Convert.ToInt32(ds.Tables[0].Rows[0]["MOBILEOTPExpired"].ToString());
                             li.StockRDOID = ds.Tables[0].Rows[0]["StockRDOID"].ToString();
@@ -495,7 +494,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
     }

@@ -121,6 +121,7 @@ namespace SyneLin.Controllers
                             }
                             catch (Exception ae)
                             {
+                                return ResponseMessage(new HttpResponseMessage { StatusCode = HttpStatusCode.InternalServerError, ReasonPhrase = ae.Message });
                             }
                         }
                         #endregion Paytm Payment Gateway
@@ -171,7 +172,7 @@ namespace SyneLin.Controllers
                                     StatusCode = HttpStatusCode.InternalServerError,
                                     ReasonPhrase = ex.Message
                                 };
-
+                                return ResponseMessage(message);
                             }
                         }
                         #endregion Billdesk Payment Gateway
@@ -356,10 +357,8 @@ namespace SyneLin.Controllers
 
                                     #region Wallet Email
                                     // The wallet email is separate from the order email and is
-                                    // sent after it. Only a positive WalAmt triggers it. If WalAmt
-                                    // is a decimal, Convert.ToInt32 rounds to the nearest integer,
-                                    // so 0.40 becomes 0 and no email is sent.
-                                    if (Convert.ToInt32(ds.Tables[0].Rows[0]["WalAmt"]) > 0)
+                                    // sent after it. Only a positive WalAmt triggers it.
+                                    if (Convert.ToDecimal(ds.Tables[0].Rows[0]["WalAmt"]) > 0)
                                     {
 
                                         string WalDescription = "";
@@ -503,7 +502,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -566,7 +565,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         /// <summary>
@@ -596,7 +595,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         /// <summary>
@@ -626,7 +625,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -657,7 +656,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -688,7 +687,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         #region PopUp Codes for Cafe
@@ -720,7 +719,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         /// <summary>
@@ -750,7 +749,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         /// <summary>
@@ -781,7 +780,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         #endregion PopUp Codes for Cafe

@@ -198,7 +198,7 @@ namespace SyneLin.Controllers
                 }
                 string url;
                 string BaseUrl = System.Configuration.ConfigurationManager.AppSettings["SmsGatewayURL"] + "/bulksms/bulksms?";
-                url = BaseUrl + "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=0&dlr=1&destination=" + Mobiles + "&message=" + Message + "&source=SENDID&tempid=" + TemplateId;
+                url = BaseUrl + "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=0&dlr=1&destination=" + Mobiles + "&message=" + Uri.EscapeDataString(Message) + "&source=SENDID&tempid=" + TemplateId;
 
                 HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
                 HttpWebResponse resp = (HttpWebResponse)req.GetResponse();

@@ -125,7 +125,7 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    objout.Msg = " FAILED";
+                    objout.Msg = "FAILED";
                 }
             }
             catch (Exception ex)
@@ -155,9 +155,7 @@ namespace SyneLin.Controllers
             {
                 string hh = "";
 
-                // A null AgeProof passes this test, and FromBase64String then throws, so the
-                // request ends in the catch with an error result.
-                if (obj.AgeProof != "")
+                if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
                     string image1 = Guid.NewGuid().ToString();
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
@@ -309,7 +307,7 @@ namespace SyneLin.Controllers
             {
                 string hh = "";
 
-                if (obj.AgeProof != "")
+                if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
                     string image1 = Guid.NewGuid().ToString();
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
@@ -482,7 +480,7 @@ namespace SyneLin.Controllers
             {
                 string hh;
 
-                if (obj.AgeProof != "")
+                if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
                     string image1 = Guid.NewGuid().ToString();
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
@@ -533,9 +531,7 @@ namespace SyneLin.Controllers
                 string FBOPANNo;
                 FBOPANNo = obj.PANNo;
 
-                // "Sucess" does not equal the "Success" the other methods return, so a client
-                // comparing against that string will not match.
-                objout.result = "Sucess";
+                objout.result = "Success";
                 objout.FBONo = "910700000311";
                 objout.PurchaseLimitFromMaster = "10cc";
                 string FBONo = "910700000311";

@@ -283,7 +283,7 @@ namespace SyneLin.Controllers
             try
             {
 
-                if (obj.AddressProof != "")
+                if (!string.IsNullOrEmpty(obj.AddressProof))
                 {
                     Guid guid = Guid.NewGuid();
                     var guidres = guid.ToString();
@@ -359,7 +359,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(statusCode);
+                return ResponseMessage(statusCode);
             }
         }
 
@@ -387,7 +387,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(statusCode);
+                return ResponseMessage(statusCode);
             }
         }
 
@@ -416,7 +416,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(statusCode);
+                return ResponseMessage(statusCode);
             }
         }
 
@@ -445,7 +445,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(statusCode);
+                return ResponseMessage(statusCode);
             }
         }
 
@@ -474,7 +474,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(statusCode);
+                return ResponseMessage(statusCode);
             }
         }
 
@@ -504,7 +504,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = e.Message
                 };
-                return Ok(statusCode);
+                return ResponseMessage(statusCode);
             }
         }
 

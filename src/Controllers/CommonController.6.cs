@@ -392,9 +392,7 @@ namespace SyneLin.Controllers
                                         SendMail_SOLSANIX(mailSettings, model);
                                     }
 
-                                    // Convert.ToInt32 rounds WalAmt, so a wallet amount below 0.5
-                                    // rounds to 0 and no wallet email is sent.
-                                    if (Convert.ToInt32(dsGenOrder.Tables[0].Rows[0]["WalAmt"]) > 0)
+                                    if (Convert.ToDecimal(dsGenOrder.Tables[0].Rows[0]["WalAmt"]) > 0)
                                     {
                                         string description = "";
                                         // This reloads the file so the wallet email starts from

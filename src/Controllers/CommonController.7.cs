@@ -37,7 +37,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -190,7 +190,6 @@ namespace SyneLin.Controllers
                     {
                         ds.DId = item["DId"].ToString();
                         ds.AvlAmount = item["AvlAmount"].ToString();
-                        ds.OTP = item["OTP"].ToString();
                         ds.DFBOId = item["DFBOId"].ToString();
                         ds.NineMonthsAvl = item["NineMonthsAvl"].ToString();
                         ds.TotalBal = item["TotalBal"].ToString();
@@ -233,7 +232,6 @@ namespace SyneLin.Controllers
                     {
                         ds.DId = row["DId"].ToString();
                         ds.AvlAmount = row["AvlAmount"].ToString();
-                        ds.OTP = row["OTP"].ToString();
                         ds.DFBOId = row["DFBOId"].ToString();
                         ds.MobileNo = row["MobileNo"].ToString();
                         ds.SmsSts = row["SmsSts"].ToString();
@@ -291,7 +289,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         [HttpPost]
@@ -316,7 +314,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -338,6 +336,7 @@ namespace SyneLin.Controllers
                             string OTP = _responseencInfos.Tables[0].Rows[0]["OTP"].ToString();
                             string EmailId = _responseencInfos.Tables[0].Rows[0]["Email"].ToString();
                             DynamicResendOTP(UserName, OTP, EmailId);
+                            _responseencInfos.Tables[0].Rows[0]["OTP"] = "";
                         }
                     }
                     return Ok(_responseencInfos);
@@ -352,7 +351,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
 
@@ -437,7 +436,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         [HttpPost]
@@ -462,7 +461,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         [HttpPost]
@@ -664,7 +663,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         [HttpPost]
@@ -689,7 +688,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
         [HttpPost]
@@ -714,7 +713,7 @@ namespace SyneLin.Controllers
                     StatusCode = System.Net.HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(message);
+                return ResponseMessage(message);
             }
         }
     }

@@ -144,7 +144,7 @@ namespace SyneLin.Controllers
             catch (Exception ex)
             {
                 HttpResponseMessage response = new HttpResponseMessage() { StatusCode = HttpStatusCode.InternalServerError, ReasonPhrase = ex.Message };
-                return Ok(response);
+                return ResponseMessage(response);
             }
         }
 
@@ -310,7 +310,7 @@ namespace SyneLin.Controllers
         /// <summary>
         /// DynamicOTPSending
         /// </summary>
-        [AccessTokenAuthorization(true)]
+        [NonAction]
         public IHttpActionResult DynamicOTPSending(string Name, string OTP, string Email)
         {
             string MailBody = "";
@@ -382,7 +382,7 @@ namespace SyneLin.Controllers
         /// <summary>
         /// DynamicResendOTP
         /// </summary>
-        [AccessTokenAuthorization(true)]
+        [NonAction]
         public IHttpActionResult DynamicResendOTP(string DName, string OTP, string Email)
         {
             string MailBody = "";
@@ -732,55 +732,55 @@ namespace SyneLin.Controllers
             {
                 if (theCData.ToString() == "<![CDATA[@FBONo]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(FBONo);
+                    theCData.Value = WebUtility.HtmlEncode(FBONo) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@SponFname]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(SponFname);
+                    theCData.Value = WebUtility.HtmlEncode(SponFname) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@SponLname]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(SponLname);
+                    theCData.Value = WebUtility.HtmlEncode(SponLname) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@DistFname]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(DistFname);
+                    theCData.Value = WebUtility.HtmlEncode(DistFname) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@DistLname]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(DistLname);
+                    theCData.Value = WebUtility.HtmlEncode(DistLname) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@Address1]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(Address1);
+                    theCData.Value = WebUtility.HtmlEncode(Address1) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@Statename]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(Statename);
+                    theCData.Value = WebUtility.HtmlEncode(Statename) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@Cityname]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(Cityname);
+                    theCData.Value = WebUtility.HtmlEncode(Cityname) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@CountryName]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(CountryName);
+                    theCData.Value = WebUtility.HtmlEncode(CountryName) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@Mobile1]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(Mobile1);
+                    theCData.Value = WebUtility.HtmlEncode(Mobile1) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@Mobile2]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(Mobile2);
+                    theCData.Value = WebUtility.HtmlEncode(Mobile2) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@PinCode]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(PinCode);
+                    theCData.Value = WebUtility.HtmlEncode(PinCode) ?? "";
                 }
                 if (theCData.ToString() == "<![CDATA[@Email]]>")
                 {
-                    theCData.Value = WebUtility.HtmlEncode(Email);
+                    theCData.Value = WebUtility.HtmlEncode(Email) ?? "";
                 }
             }
             foreach (XElement template in templates)

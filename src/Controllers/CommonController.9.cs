@@ -55,59 +55,59 @@ namespace SyneLin.Controllers
                 {
                     // Values are HTML-encoded because the description is sent as an HTML mail
                     // body. A null argument gives an empty value rather than failing.
-                    csData.Value = HttpUtility.HtmlEncode(FBOSpouseId);
+                    csData.Value = HttpUtility.HtmlEncode(FBOSpouseId) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@SponFname]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(SponFname);
+                    csData.Value = HttpUtility.HtmlEncode(SponFname) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@DistFname]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(DistFname);
+                    csData.Value = HttpUtility.HtmlEncode(DistFname) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@Address1]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(Address1);
+                    csData.Value = HttpUtility.HtmlEncode(Address1) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@Statename]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(Statename);
+                    csData.Value = HttpUtility.HtmlEncode(Statename) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@Cityname]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(Cityname);
+                    csData.Value = HttpUtility.HtmlEncode(Cityname) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@CountryName]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(CountryName);
+                    csData.Value = HttpUtility.HtmlEncode(CountryName) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@Mobile1]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(Mobile1);
+                    csData.Value = HttpUtility.HtmlEncode(Mobile1) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@Mobile2]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(Mobile2);
+                    csData.Value = HttpUtility.HtmlEncode(Mobile2) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@PinCode]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(PinCode);
+                    csData.Value = HttpUtility.HtmlEncode(PinCode) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@Email]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(Email);
+                    csData.Value = HttpUtility.HtmlEncode(Email) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@SponEmail]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(SponEmail);
+                    csData.Value = HttpUtility.HtmlEncode(SponEmail) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@SponMobile]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(SponMobile);
+                    csData.Value = HttpUtility.HtmlEncode(SponMobile) ?? "";
                 }
                 if (csData.ToString() == "<![CDATA[@FBONo]]>")
                 {
-                    csData.Value = HttpUtility.HtmlEncode(FBONo);
+                    csData.Value = HttpUtility.HtmlEncode(FBONo) ?? "";
                 }
 
             }

@@ -74,6 +74,9 @@ namespace SyneLin.Controllers
                             var dt_header = token.Split('.');
                             if (dt_header.Length == 3)
                             {
+                                byte[] signature = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["JwtSecretKey"]), Encoding.UTF8.GetBytes(dt_header[0] + "." + dt_header[1]));
+                                if (Convert.ToBase64String(_commonUtiltiy.Base64Decode(dt_header[2])) != Convert.ToBase64String(signature))
+                                    return Unauthorized();
                                 object Userid;
                                 var dicPayload = GetDecodedDictionary(dt_header[1]);
                                 if (dicPayload.TryGetValue("userId", out Userid))
@@ -102,6 +105,13 @@ namespace SyneLin.Controllers
                                 otpResult = dt.Rows[0]["OTP"].ToString();
                             }
                             dt.Rows[0]["OTP"] = "";
+                            if (otpResult != "")
+                            {
+                                if (login.Type == 6)
+                                    DynamicForgotOTPSending(name, otpResult, akEmail);
+                                else
+                                    DynamicOTPSending(name, otpResult, akEmail);
+                            }
                         }
                         if (dt != null && dt.Rows.Count > 0 && Convert.ToString(dt.Rows[0]["Res"]) == "SUCCESS" && !string.IsNullOrWhiteSpace(key))
                         {
@@ -127,13 +137,11 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
 
-        [HttpPost]
-        [Route("DynamicForgotOTPSending")]
-        [AccessTokenAuthorization(true)]
+        [NonAction]
         public IHttpActionResult DynamicForgotOTPSending(string Name, string OTP, string Email)
         {
             string msg = "";
@@ -195,7 +203,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
 
@@ -224,7 +232,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         [HttpPost]
@@ -252,7 +260,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         [HttpPost]
@@ -280,7 +288,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         [HttpPost]
@@ -308,7 +316,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         [HttpPost]
@@ -336,7 +344,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         [HttpPost]
@@ -363,7 +371,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
 
@@ -485,7 +493,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         [HttpPost]
@@ -512,7 +520,7 @@ namespace SyneLin.Controllers
                     StatusCode = HttpStatusCode.InternalServerError,
                     ReasonPhrase = ex.Message
                 };
-                return Ok(result);
+                return ResponseMessage(result);
             }
         }
         public static string byteToHexString(byte[] byData)

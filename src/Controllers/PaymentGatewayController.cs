@@ -40,6 +40,7 @@ namespace SyneLin.Controllers
         
         [HttpPost]
         [Route("EncDecValue")]
+        [SyneLin.Filters.AccessTokenAuthorization(true)]
         public string EncDecValue(EncDec_input data)
         {
             string UpdatedEncDec_Value = "";
@@ -278,7 +279,7 @@ namespace SyneLin.Controllers
                         }
                         catch (Exception E)
                         {
-                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&=" + "Msg" + E.Message;
+                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&Msg=" + E.Message;
                         }
                     }
                     else
@@ -545,7 +546,7 @@ namespace SyneLin.Controllers
                         }
                         catch (Exception E)
                         {
-                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&=" + "Msg" + E.Message;
+                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&Msg=" + E.Message;
                         }
                     }
                     else
@@ -615,6 +616,17 @@ namespace SyneLin.Controllers
                 string banktxnid = task.Result["BANKTXNID"] == null ? "" : task.Result["BANKTXNID"];
                 string bankname = task.Result["BANKNAME"] == null ? "" : task.Result["BANKNAME"];
                 string checksum = task.Result["CHECKSUMHASH"] == null ? "" : task.Result["CHECKSUMHASH"];
+                Dictionary<string, string> parameters = new Dictionary<string, string>();
+                foreach (string key in task.Result.Keys)
+                {
+                    if (!key.Equals("CHECKSUMHASH"))
+                        parameters.Add(key.Trim(), task.Result[key].Trim());
+                }
+                if (!Checksum.verifySignature(parameters, ConfigurationManager.AppSettings["PaytmMerchantKey"].ToString(), checksum))
+                {
+                    status = "PENDING";
+                    respmsg = "CheckSum Mismatched";
+                }
 
                 if (status == "TXN_SUCCESS")
                 {
@@ -772,14 +784,14 @@ namespace SyneLin.Controllers
                 parameters.Add("PAYMENTMODE", paymentmode);
                 parameters.Add("CURRENCY", currency);
                 parameters.Add("TXNDATE", txnDate);
-                parameters.Add("STATUS", status);
+                parameters.Add("STATUS", resp.STATUS);
                 parameters.Add("RESPCODE", respcode);
                 parameters.Add("RESPMSG", respmsg);
                 parameters.Add("GATEWAYNAME", gatewayname);
                 parameters.Add("BANKTXNID", banktxnid);
                 parameters.Add("BANKNAME", bankname);
 
-                string paytmChecksum = Checksum.generateSignature(parameters, merchantKey);
+                string paytmChecksum = checksum;
                 bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
 
                 if (isValideChecksum)
@@ -966,7 +978,7 @@ namespace SyneLin.Controllers
                         }
                         catch (Exception E)
                         {
-                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&=" + "Msg" + E.Message;
+                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&Msg=" + E.Message;
                             objresp.Msg = E.Message;
                         }
                     }
@@ -1122,7 +1134,7 @@ namespace SyneLin.Controllers
                     }
                     catch (Exception E)
                     {
-                        redirectURL = redirectURL + "?Status=" + "FAILED" + "&=" + "Msg" + E.Message;
+                        redirectURL = redirectURL + "?Status=" + "FAILED" + "&Msg=" + E.Message;
                         objresp.Msg = E.Message;
                     }
                 }
@@ -1209,14 +1221,14 @@ namespace SyneLin.Controllers
                 parameters.Add("PAYMENTMODE", paymentmode);
                 parameters.Add("CURRENCY", currency);
                 parameters.Add("TXNDATE", txnDate);
-                parameters.Add("STATUS", status);
+                parameters.Add("STATUS", resp.STATUS);
                 parameters.Add("RESPCODE", respcode);
                 parameters.Add("RESPMSG", respmsg);
                 parameters.Add("GATEWAYNAME", gatewayname);
                 parameters.Add("BANKTXNID", banktxnid);
                 parameters.Add("BANKNAME", bankname);
 
-                string paytmChecksum = Checksum.generateSignature(parameters, merchantKey);
+                string paytmChecksum = checksum;
                 bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
 
                 if (isValideChecksum)
@@ -1386,6 +1398,9 @@ namespace SyneLin.Controllers
                 {
                     // Payload decoding and data insert
                     string[] SplitStr = task.Result["transaction_response"].Split('.');
+                    byte[] signature = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()), Encoding.UTF8.GetBytes(SplitStr[0] + "." + SplitStr[1]));
+                    if (Convert.ToBase64String(_commonUtiltiy.Base64Decode(SplitStr[2])) != Convert.ToBase64String(signature))
+                        throw new InvalidOperationException("Invalid Request Data");
                     byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
                     
                     string payload = Encoding.UTF8.GetString(payloadencv1);
@@ -1579,7 +1594,7 @@ namespace SyneLin.Controllers
                         }
                         catch (Exception E)
                         {
-                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&=" + "Msg" + E.Message;
+                            redirectURL = redirectURL + "?Status=" + "FAILED" + "&Msg=" + E.Message;
                         }
                     }
                     else
@@ -1601,7 +1616,7 @@ namespace SyneLin.Controllers
                 }
                 catch (Exception E)
                 {
-
+                    redirectURL = redirectURL + "?Status=" + "FAILED" + "&Msg=" + E.Message;
                 }
             }
             

@@ -90,7 +90,10 @@ namespace SyneLin.Filters
                             {
                                 object exp;
                                 if (!payloadDictionary.TryGetValue("expiration", out exp) || exp == null)
+                                {
                                     HandleUnauthorized(actionContext);
+                                    return;
+                                }
                                 long ticks = Convert.ToInt64(exp);
                                 long currentTicks = DateTime.UtcNow.Ticks;
 

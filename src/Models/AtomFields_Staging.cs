@@ -17,9 +17,9 @@ namespace SyneLin.Models
 
         public string productid => "NSE";
 
-        public string ru => " https://staging.retail-portal.example/ShopApi/api/PaymentGateway/ReturnResponseAtom";
+        public string ru => "https://staging.retail-portal.example/ShopApi/api/PaymentGateway/ReturnResponseAtom";
 
-        public string Mobru => " https://staging.retail-portal.example/ShopApi/api/PaymentGateway/MobReturnResponseAtom";
+        public string Mobru => "https://staging.retail-portal.example/ShopApi/api/PaymentGateway/MobReturnResponseAtom";
 
         public string ReqHashKey => "STAGING_REQ_HASH_KEY_PLACEHOLDER";
 

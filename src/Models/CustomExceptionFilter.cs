@@ -21,7 +21,7 @@ namespace SyneLin.Models
             }
             else if (exceptionType == typeof(DivideByZeroException))
             {
-                description = actionExecutedContext.Exception.Message;
+                description = "An error occurred while processing the request.";
                 status = HttpStatusCode.InternalServerError;                
             }
             else if (exceptionType == typeof(NotImplementedException))
@@ -31,12 +31,12 @@ namespace SyneLin.Models
             }
             else if (exceptionType == typeof(System.Data.SqlClient.SqlException))
             {
-                description = actionExecutedContext.Exception.Message;
+                description = "An error occurred while processing the request.";
                 status = HttpStatusCode.InternalServerError;
             }
             else if (exceptionType == typeof(FormatException))
             {
-                description = actionExecutedContext.Exception.Message;
+                description = "An error occurred while processing the request.";
                 status = HttpStatusCode.InternalServerError;
             }
             else if (exceptionType == typeof(ArgumentOutOfRangeException))
@@ -46,8 +46,8 @@ namespace SyneLin.Models
             }
             else
             {           
-                description = actionExecutedContext.Exception.Message;
-                status = HttpStatusCode.NotFound;
+                description = "An error occurred while processing the request.";
+                status = HttpStatusCode.InternalServerError;
             }
 
             actionExecutedContext.Response = new HttpResponseMessage()

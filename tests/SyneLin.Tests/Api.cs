@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Newtonsoft.Json;
@@ -79,9 +80,12 @@ namespace SyneLin.Tests
         public static async Task<decimal> Balance(string fbo) =>
             (decimal)(await Post("api/Common/MobFboWalletDetails", new { FBOId = fbo }, await GuestToken())).Body["AvlAmount"];
 
-        /// <summary>A fresh wallet OTP of the member, as the web's wallet desk (FLPWalletDeskTop) issues it.</summary>
+        /// <summary>A fresh wallet OTP of the member, as the web's wallet desk (FLPWalletDeskTop) issues it, read from the member's SMS.</summary>
         public static async Task<string> WalletOtp(string fbo) =>
-            (string)(await Post("api/Common/FLPWalletDeskTop", Enc(new { FBONo = fbo }), await GuestToken())).Body["Table"][0]["OTP"];
+            SmsOtp((string)(await Post("api/Common/FLPWalletDeskTop", Enc(new { FBONo = fbo }), await GuestToken())).Body["Table"][0]["MobileNo"]);
+
+        /// <summary>The six-digit code in the last SMS the gateway stand-in took for a mobile number.</summary>
+        public static string SmsOtp(string mobile) => Regex.Match(Sms(mobile).Split('\n').Last(), @"\b\d{6}\b").Value;
 
         /// <summary>The texts the SMS gateway stand-in took for a mobile number, one a line, oldest first.</summary>
         public static string Sms(string mobile) =>

@@ -26,7 +26,7 @@ namespace SyneLin.Tests
                 FBoNumber = fboNumber, SponsorNo = sponsor, Salutation = "Mr", FirstName = "Arun", LastName = lastName, mothermedian = "Lata",
                 DateOfBirth = "1991-07-15", MaritalStatus = 2, Address1 = "12 Hill Road", Address2 = "Bandra", Address3 = "West", Address4 = "",
                 Pincode = "400001", Mobile1 = mobile ?? "7" + (100000000 + n).ToString().Substring(0, 9), Email = email ?? "arun" + n + "@reg.test",
-                PANNo = "ARUNV" + (n % 10000).ToString("D4") + "K", AAdharCardNo = "998877665544", AgeProof = "",
+                PANNo = "ARUNV" + (n % 10000).ToString("D4") + "K", AAdharCardNo = "998877665544",
                 Latitude = "19.05", Longitude = "72.83", IpAddress = "10.1.2.3", Password = "pass1234"
             };
         }
@@ -110,6 +110,20 @@ namespace SyneLin.Tests
 
             var unknown = await Api.Client.GetAsync(Api.Url("api/Common/MOBGETRegistationDisplaypdf?FBoNumber=919999999999"));
             Assert.Equal(400, (int)unknown.StatusCode);
+        }
+
+        [Fact]
+        public async Task TheWelcomeFormIsMailedWithoutAnAlternateMobile()
+        {
+            string query = "FBOSpouseId=&SponFname=Ravi&DistFname=Meera&DistLname=Iyer&Address1=5 Lake Road&Statename=Delhi&Cityname=Delhi&CountryName=India" +
+                "&Mobile1=7000000001&Mobile2=&PinCode=110017&Email=welcome12@reg.test&SponEmail=ravi@shop.test&SponMobile=9876543210&sFullname=Meera Iyer" +
+                "&smothermedian=Lata&SMaritalStatus=Single&sAddress1=5 Lake Road&sDateOfBirth=1990-01-02&SAAdharCardNo=998877665544&sPANNo=MEERA1234K" +
+                "&SponLname=Kumar&FBONo=910000000099&Salutations=Ms&SponSalutation=Mr&PostalOfficeName=GPO&SponMname=&DistMname=&FboAddress1=5 Lake Road" +
+                "&FboAddress2=Saket&FboAddress3=&FboAddress4=&SponAddress=Delhi&sponfirstname=Ravi&DistFirstname=Meera&MailerDispatch=1&Latitude=28.5" +
+                "&Longitude=77.2&IpAddress=10.1.2.3";
+            var (status, _) = await Api.Post("api/Common/NewFBOWelcomeEmailJoiningThroughAppwithPDF12?" + query.Replace(" ", "%20"), null, await Api.GuestToken());
+            Assert.Equal(200, status);
+            Assert.NotNull(await Api.Mail("To: welcome12@reg.test", "Mobile: 7000000001, <"));
         }
 
         [Fact]

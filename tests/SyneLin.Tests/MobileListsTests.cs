@@ -82,18 +82,20 @@ namespace SyneLin.Tests
         {
             var web = (await Call("FLPWalletDeskTop", Api.Enc(new { FBONo = Fbo })))["Table"].Single();
             Assert.Equal(2500m, (decimal)web["AvlAmount"]);
-            Assert.NotNull(await Api.Mail("mohan@shop.test", (string)web["OTP"]));
+            Assert.Equal("", (string)web["OTP"]);
+            Assert.NotNull(await Api.Mail("mohan@shop.test", Api.SmsOtp("9876500801")));
 
             var app = await Call("MobFLPWalletDeskTop", new { FBONo = Fbo });
             Assert.Equal("500.00", (string)app["NineMonthsAvl"]);
             Assert.Equal("2500.00", (string)app["TotalBal"]);
-            Assert.Matches("^[0-9]{6}$", (string)app["OTP"]);
+            Assert.Null((string)app["OTP"]);
+            Assert.Matches("^[0-9]{6}$", Api.SmsOtp("9876500801"));
 
             var resent = await Call("MobFLPWalletDeskTopROTP", new { FBONo = Fbo });
             Assert.StartsWith("1701|9876500801|", (string)resent["SmsSts"]);
-            Assert.Contains((string)resent["OTP"], Api.Sms("9876500801").Split('\n').Last());
+            Assert.Null((string)resent["OTP"]);
             Assert.Equal("9876500801", (string)resent["MobileNo"]);
-            Assert.NotNull(await Api.Mail("mohan@shop.test", (string)resent["OTP"]));
+            Assert.NotNull(await Api.Mail("mohan@shop.test", Api.SmsOtp("9876500801")));
 
             var unknown = await Call("MobFLPWalletDeskTop", new { FBONo = "919999999999" });
             Assert.Equal("0.00", (string)unknown["AvlAmount"]);

@@ -13,7 +13,11 @@ namespace SyneLin.Tests
 
         static async Task<JToken> Read(string path) => (await Api.Get("api/Common/" + path, await Api.GuestToken())).Body;
 
-        static async Task<string> Otp(string fbo) => (string)(await Call("GenerateWalletOTP", new { UserId = fbo }))["OTP"];
+        static async Task<string> Otp(string fbo)
+        {
+            await Call("GenerateWalletOTP", new { UserId = fbo });
+            return Api.SmsOtp((string)(await Call("MobFboWalletDetails", new { FBOId = fbo }))["MobileNo"]);
+        }
 
         static Task<JToken> Order(string fbo, string pgType, decimal walAmt = 0, string otp = null, string paytmType = null,
             int productId = 1, int qty = 1) =>
@@ -77,8 +81,8 @@ namespace SyneLin.Tests
 
             var otp = await Call("GenerateWalletOTP", new { UserId = "917000000004" });
             Assert.Equal("SUCCESS", (string)otp["Res"]);
-            Assert.Matches("^[0-9]{6}$", (string)otp["OTP"]);
-            Assert.Contains((string)otp["OTP"], Api.Sms("9870000004"));
+            Assert.Null((string)otp["OTP"]);
+            Assert.Matches("^[0-9]{6}$", Api.SmsOtp("9870000004"));
 
             var unknown = await Call("GenerateWalletOTP", new { UserId = "917099999999" });
             Assert.Equal("FAILED", (string)unknown["Res"]);

@@ -218,8 +218,8 @@ namespace SyneLin.Tests
             var items = (await Api.Post("api/Common/MOBGetAddressAgeProof", new { FBONo = "910000000031" }, token)).Body["KYCItemsStatusop"];
             Assert.Equal("Submitted", (string)items.Single(i => (int)i["TypeId"] == 2)["KYCItemStatus"]);
 
-            var unknown = (await Api.Post("api/Common/GetMobFBOKYCNew", new { FBOID = "919999999999",
-                ImageAddressAliasName = image, ImageAddressAliasNameback = "", ImageAgeAliasName = "", ImageAgeAliasNameback = "", Imagescancopy = "" }, token)).Body;
+            // The app leaves out the images it has none of.
+            var unknown = (await Api.Post("api/Common/GetMobFBOKYCNew", new { FBOID = "919999999999", ImageAddressAliasName = image }, token)).Body;
             Assert.Equal("FAILED", (string)unknown["result"]);
             Assert.Equal("", (string)unknown["FBOId"]);
         }

@@ -62,11 +62,12 @@ namespace SyneLin.Tests
             Assert.Equal("SUCCESS", (string)login["Res"]);
             Assert.Equal(1, (int)login["UserType"]);
             Assert.Equal("2", (string)login["StockRDOID"]);
-            Assert.Equal("", (string)login["OTP"]);
+            Assert.Null((string)login["OTP"]);
 
             var withOtp = await Call("MobCustLoginPwd", new { UserId = "9876501001", Password, Type = 1 });
             Assert.Equal("SUCCESS", (string)withOtp["Res"]);
-            Assert.Matches("^[0-9]{6}$", (string)withOtp["OTP"]);
+            Assert.Null((string)withOtp["OTP"]);
+            Assert.Matches("^[0-9]{6}$", Api.SmsOtp("9876501001"));
 
             var wrong = await Call("MobCustLoginPwd", new { UserId = Fbo, Password = "Sun#Rise76", Type = 2 });
             Assert.Equal("FAILED", (string)wrong["Res"]);
