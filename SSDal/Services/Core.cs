@@ -71,14 +71,17 @@ namespace SSDal
         /// <summary>Sends one message; answers the gateway's reply ("1701|..." when it took the message), "" when it could not be reached.</summary>
         public static string Send(string mobile, string message, string templateId = "", int smsType = 0, string senderId = "")
         {
-            string url = System.Configuration.ConfigurationManager.AppSettings["SmsGatewayURL"] + "/bulksms/bulksms?" +
-                "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=" + smsType + "&dlr=1&destination=" +
+            string url = System.Configuration.ConfigurationManager.AppSettings["SmsGatewayURL"] + "/bulksms/bulksms";
+            string data = "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=" + smsType + "&dlr=1&destination=" +
                 Uri.EscapeDataString(mobile ?? "") + "&message=" + Uri.EscapeDataString(message ?? "") + "&source=" +
                 Uri.EscapeDataString(string.IsNullOrEmpty(senderId) ? "SENDID" : senderId) + "&tempid=" + Uri.EscapeDataString(templateId ?? "");
             try
             {
                 using (var client = new System.Net.WebClient())
-                    return client.DownloadString(url);
+                {
+                    client.Headers[System.Net.HttpRequestHeader.ContentType] = "application/x-www-form-urlencoded";
+                    return client.UploadString(url, data);
+                }
             }
             catch (System.Net.WebException)
             {

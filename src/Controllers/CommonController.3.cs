@@ -196,11 +196,15 @@ namespace SyneLin.Controllers
                 {
                     throw new ArgumentNullException("Message");
                 }
-                string url;
-                string BaseUrl = System.Configuration.ConfigurationManager.AppSettings["SmsGatewayURL"] + "/bulksms/bulksms?";
-                url = BaseUrl + "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=0&dlr=1&destination=" + Mobiles + "&message=" + Uri.EscapeDataString(Message) + "&source=SENDID&tempid=" + TemplateId;
+                string data;
+                string BaseUrl = System.Configuration.ConfigurationManager.AppSettings["SmsGatewayURL"] + "/bulksms/bulksms";
+                data = "username=<SMS_GATEWAY_USERNAME>&password=<SMS_GATEWAY_PASSWORD>&type=0&dlr=1&destination=" + Mobiles + "&message=" + Uri.EscapeDataString(Message) + "&source=SENDID&tempid=" + TemplateId;
 
-                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(url);
+                HttpWebRequest req = (HttpWebRequest)WebRequest.Create(BaseUrl);
+                req.Method = "POST";
+                req.ContentType = "application/x-www-form-urlencoded";
+                using (var writer = new System.IO.StreamWriter(req.GetRequestStream()))
+                    writer.Write(data);
                 HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
                 System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream());
                 sr.ReadToEnd();

@@ -535,7 +535,7 @@ namespace SyneLin.Controllers
             {
                 if (ObjEmailData.To.Contains(';'))
                 {
-                    foreach (string str in ObjEmailData.To.Split(';'))
+                    foreach (string str in ObjEmailData.To.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         objMsg.To.Add(str);
                     }
@@ -549,7 +549,7 @@ namespace SyneLin.Controllers
             {
                 if (ObjEmailData.CC.Contains(';'))
                 {
-                    foreach (string str in ObjEmailData.CC.Split(';'))
+                    foreach (string str in ObjEmailData.CC.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         objMsg.CC.Add(str);
                     }
@@ -563,7 +563,7 @@ namespace SyneLin.Controllers
             {
                 if (ObjEmailData.BCC.Contains(';'))
                 {
-                    foreach (string str in ObjEmailData.BCC.Split(';'))
+                    foreach (string str in ObjEmailData.BCC.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         objMsg.Bcc.Add(str);
                     }
