@@ -74,8 +74,7 @@ namespace SyneLin.Controllers
                             var dt_header = token.Split('.');
                             if (dt_header.Length == 3)
                             {
-                                byte[] signature = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["JwtSecretKey"]), Encoding.UTF8.GetBytes(dt_header[0] + "." + dt_header[1]));
-                                if (Convert.ToBase64String(_commonUtiltiy.Base64Decode(dt_header[2])) != Convert.ToBase64String(signature))
+                                if (!_commonUtiltiy.HasSignature(dt_header, ConfigurationManager.AppSettings["JwtSecretKey"]))
                                     return Unauthorized();
                                 object Userid;
                                 var dicPayload = GetDecodedDictionary(dt_header[1]);

@@ -1398,8 +1398,7 @@ namespace SyneLin.Controllers
                 {
                     // Payload decoding and data insert
                     string[] SplitStr = task.Result["transaction_response"].Split('.');
-                    byte[] signature = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()), Encoding.UTF8.GetBytes(SplitStr[0] + "." + SplitStr[1]));
-                    if (Convert.ToBase64String(_commonUtiltiy.Base64Decode(SplitStr[2])) != Convert.ToBase64String(signature))
+                    if (!_commonUtiltiy.HasSignature(SplitStr, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
                         throw new InvalidOperationException("Invalid Request Data");
                     byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
                     

@@ -54,5 +54,12 @@ namespace SyneLin.Helpers
                 return sha.ComputeHash(bytesToSign);
             }
         }
+
+        /// <summary>Whether the third part of a split compact token is the HS256 signature of "first.second" under the key.</summary>
+        public bool HasSignature(string[] parts, string key)
+        {
+            byte[] signature = ComputeUsingH256Algorithm(System.Text.Encoding.UTF8.GetBytes(key), System.Text.Encoding.UTF8.GetBytes(parts[0] + "." + parts[1]));
+            return Convert.ToBase64String(Base64Decode(parts[2])) == Convert.ToBase64String(signature);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -13,10 +12,6 @@ namespace SyneLin.Tests
             (await Api.Post("api/Common/MobCustLogin", body, token ?? await Api.GuestToken())).Body;
 
         static string Device() => "dev-" + Guid.NewGuid().ToString("N").Substring(0, 12);
-
-        // The last login OTP the SMS stand-in received for a mobile number.
-        static async Task<string> SmsOtp(string mobile) =>
-            Regex.Match((string)(await Sent(mobile)).Last()["message"], @"\b\d{6}\b").Value;
 
         static async Task<JArray> Sent(string mobile) =>
             JArray.Parse(await Api.Client.GetStringAsync(Api.OutsideUrl + "sms/sent?destination=" + mobile));
@@ -39,7 +34,7 @@ namespace SyneLin.Tests
             Assert.Equal("SUCCESS", (string)issued["Res"]);
             Assert.Equal("", (string)issued["OTP"]);
             Assert.Equal(300, (int)issued["MOBILEOTPExpired"]);
-            var checkedOtp = await Login(new { UserId = "910000000051", OTP = await SmsOtp("9876500051"), Type = 2, DeviceId = device });
+            var checkedOtp = await Login(new { UserId = "910000000051", OTP = Api.SmsOtp("9876500051"), Type = 2, DeviceId = device });
             Assert.Equal("SUCCESS", (string)checkedOtp["Res"]);
             Assert.Equal(200, await LaunchWith((string)checkedOtp["AccessToken"]));
         }
@@ -70,7 +65,7 @@ namespace SyneLin.Tests
 
             var device = Device();
             await Login(new { UserId = "910000000002", Type = 1, DeviceId = device });
-            string otp = await SmsOtp("9876500002");
+            string otp = Api.SmsOtp("9876500002");
             var bad = await Login(new { UserId = "910000000002", OTP = otp == "000000" ? "111111" : "000000", Type = 2, DeviceId = device });
             Assert.Equal("Invalid OTP", (string)bad["Msg"]);
             var good = await Login(new { UserId = "910000000002", OTP = otp, Type = 2, DeviceId = device });
