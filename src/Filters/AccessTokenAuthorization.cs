@@ -18,7 +18,7 @@ namespace SyneLin.Filters
    
     public class AccessTokenAuthorization : AuthorizationFilterAttribute
     { 
-        private readonly CommonUtility _commonUtiltiy;
+        private readonly CommonUtility _commonUtility;
 
         public string GetEnvironment
         {
@@ -33,7 +33,7 @@ namespace SyneLin.Filters
             GetEnvironment = ConfigurationManager.AppSettings["Environment"].ToString();
 
             _enableAuthentication = enableAuthentication;
-            _commonUtiltiy = new CommonUtility();
+            _commonUtility = new CommonUtility();
         }
 
         public override void OnAuthorization(HttpActionContext actionContext)
@@ -60,7 +60,7 @@ namespace SyneLin.Filters
                     Dictionary<string, object> payloadDictionary = GetDecodedDictionary(parts[1]);
 
                     // Extract client signature using Base64 decoded passed in request header
-                    string clientSignature = Convert.ToBase64String(_commonUtiltiy.Base64Decode(parts[2]));
+                    string clientSignature = Convert.ToBase64String(_commonUtility.Base64Decode(parts[2]));
 
                     // Concatenate the payload (Request Header + Payload) and generate appSignature to compare with clientSignature
                     string payload = parts[0] + "." + parts[1];
@@ -68,7 +68,7 @@ namespace SyneLin.Filters
 
                     string jwtAuthSecretKey = ConfigurationManager.AppSettings["JwtSecretKey"];
 
-                    byte[] signatureBytes = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(jwtAuthSecretKey), bytesToSign);
+                    byte[] signatureBytes = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(jwtAuthSecretKey), bytesToSign);
                     string appSignature = Convert.ToBase64String(signatureBytes);
 
                     string signature = parts[2];
@@ -144,7 +144,7 @@ namespace SyneLin.Filters
         /// <returns></returns>
         private Dictionary<string, object> GetDecodedDictionary(string part)
         {
-            byte[] bytes = _commonUtiltiy.Base64Decode(part);
+            byte[] bytes = _commonUtility.Base64Decode(part);
             string decoded = Encoding.UTF8.GetString(bytes);
             return JsonConvert.DeserializeObject<Dictionary<string, object>>(decoded);
         }

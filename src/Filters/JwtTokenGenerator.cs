@@ -14,12 +14,12 @@ namespace SyneLin.Filters
         /// <summary>
         /// Access the CommonUtility class
         /// </summary>
-        private readonly CommonUtility _commonUtiltiy;
+        private readonly CommonUtility _commonUtility;
 
 
         public JwtTokenGenerator()
         {
-            _commonUtiltiy = new CommonUtility();
+            _commonUtility = new CommonUtility();
         }
 
 
@@ -71,20 +71,20 @@ namespace SyneLin.Filters
             payload.Add("expiration", DateTime.UtcNow.Ticks + expiration * 10000000L);
 
             // add header and payload format
-            byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(header));
-            byte[] payloadBytes = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(payload));
+            byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(header));
+            byte[] payloadBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(payload));
 
-            segments.Add(_commonUtiltiy.Base64Encode(headerBytes));
-            segments.Add(_commonUtiltiy.Base64Encode(payloadBytes));
+            segments.Add(_commonUtility.Base64Encode(headerBytes));
+            segments.Add(_commonUtility.Base64Encode(payloadBytes));
 
             // create string: header and payload
             string handlerAndPayload = string.Join(".", segments.ToArray());
             byte[] payloadBytesToSign = Encoding.UTF8.GetBytes(handlerAndPayload);
 
             // generate signature
-            byte[] signatureBytes = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), payloadBytesToSign);
+            byte[] signatureBytes = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), payloadBytesToSign);
 
-            segments.Add(_commonUtiltiy.Base64Encode(signatureBytes));
+            segments.Add(_commonUtility.Base64Encode(signatureBytes));
 
             return string.Join(".", segments.ToArray());
         }
