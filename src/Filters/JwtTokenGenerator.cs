@@ -78,8 +78,8 @@ namespace SyneLin.Filters
             segments.Add(_commonUtility.Base64Encode(payloadBytes));
 
             // create string: header and payload
-            string handlerAndPayload = string.Join(".", segments.ToArray());
-            byte[] payloadBytesToSign = Encoding.UTF8.GetBytes(handlerAndPayload);
+            string headerAndPayload = string.Join(".", segments.ToArray());
+            byte[] payloadBytesToSign = Encoding.UTF8.GetBytes(headerAndPayload);
 
             // generate signature
             byte[] signatureBytes = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), payloadBytesToSign);
