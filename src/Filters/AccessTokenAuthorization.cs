@@ -63,8 +63,8 @@ namespace SyneLin.Filters
                     string clientSignature = Convert.ToBase64String(_commonUtility.Base64Decode(parts[2]));
 
                     // Concatenate the payload (Request Header + Payload) and generate appSignature to compare with clientSignature
-                    string payload = parts[0] + "." + parts[1];
-                    byte[] bytesToSign = Encoding.UTF8.GetBytes(payload);
+                    string headerAndPayload = parts[0] + "." + parts[1];
+                    byte[] bytesToSign = Encoding.UTF8.GetBytes(headerAndPayload);
 
                     string jwtAuthSecretKey = ConfigurationManager.AppSettings["JwtSecretKey"];
 
