@@ -68,7 +68,7 @@ namespace SyneLin.Filters
             header.Add("alg", algorithm.ToString());
 
             // add expiration to payload
-            payload.Add("expiration", DateTime.UtcNow.Ticks + expiration * 10000000L);
+            payload.Add("expiration", DateTime.UtcNow.Ticks + expiration * TimeSpan.TicksPerSecond);
 
             // add header and payload format
             byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(header));
