@@ -65,7 +65,7 @@ namespace SyneLin.Filters
             List<string> segments = new List<string>(3);
             Dictionary<string, object> header = new Dictionary<string, object>();
             header.Add("typ", "JWT");
-            header.Add("alg", algorithm.ToString());
+            header.Add("alg", algorithm);
 
             // add expiration to payload
             payload.Add("expiration", DateTime.UtcNow.Ticks + expiration * TimeSpan.TicksPerSecond);
