@@ -75,7 +75,7 @@ namespace SyneLin.Filters
 
                     if (payloadDictionary.TryGetValue("userId", out userId) && payloadDictionary.TryGetValue("ipAddress", out ipAddress) && payloadDictionary.TryGetValue("loginAs", out loginAs))
                     {
-                        if ((string)userId != "Guest" & istokenDBCheck)
+                        if ((string)userId != Constants.LoginAs.Guest & istokenDBCheck)
                         {
                             sessionToken = SSDal.SSDal.Instance.CommonService.GetSessionToken(GetEnvironment, (string)ipAddress, (string)userId, (string)loginAs);
                         }
@@ -84,7 +84,7 @@ namespace SyneLin.Filters
                     // Ensure both the signatures are same and request passed is not tampered!
                     if (clientSignature == appSignature)
                     {
-                        if ((string)userId != "Guest")
+                        if ((string)userId != Constants.LoginAs.Guest)
                         {
                             if (istokenDBCheck?sessionToken == signature:true)
                             {
@@ -107,13 +107,13 @@ namespace SyneLin.Filters
                             }
                         }
 
-                        if ((string)userId != "Guest" & istokenDBCheck && sessionToken != signature)
+                        if ((string)userId != Constants.LoginAs.Guest & istokenDBCheck && sessionToken != signature)
                         {
                             HandleUnauthorized(actionContext, Constants.ResponseDescription.MultipleSession);
                             return;
                         }
 
-                        if ((string)userId == "Guest")
+                        if ((string)userId == Constants.LoginAs.Guest)
                         {
                             return;
                         }
