@@ -43,8 +43,7 @@ namespace SyneLin.Helpers
                     throw new System.FormatException("Illegal base64url string!");
             }
 
-            byte[] converted = Convert.FromBase64String(s);
-            return converted;
+            return Convert.FromBase64String(s);
         }
 
         public byte[] ComputeUsingH256Algorithm(byte[] key, byte[] bytesToSign)
