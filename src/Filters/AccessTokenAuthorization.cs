@@ -156,7 +156,7 @@ namespace SyneLin.Filters
         private void HandleUnauthorized(HttpActionContext actionContext, string unAuthorizedMessage = "Unauthorized")
         {
             actionContext.Response = actionContext.Request.CreateResponse(HttpStatusCode.Unauthorized, unAuthorizedMessage);
-            actionContext.Response.Headers.Add("www-Authenticate", string.Format("ValidateToken Failed", new object[0]));
+            actionContext.Response.Headers.Add("www-Authenticate", "ValidateToken Failed");
         }
 
         /// <summary>
