@@ -1,5 +1,5 @@
 -- Schema and seed data of the shop's database (MariaDB).
--- Core tables shared by all areas first; then one section per area.
+-- Core tables shared by all parts of the service first; then one section per group of controller pieces.
 
 -- ===== Core =====
 CREATE TABLE Countries (CountryId INT PRIMARY KEY, CountryName VARCHAR(100) NOT NULL);
@@ -367,7 +367,7 @@ INSERT INTO NoticeBoard (PageID, Route, NoticeMsg) VALUES
     (3, 'cart', 'Stock is held for 15 minutes while you pay'), (4, 'category', 'New products every month'),
     (5, 'quickorder', 'Enter product codes to order quickly'), (6, 'product', 'Prices include GST');
 INSERT INTO PaymentOptions VALUES ('2', 'Paytm', 1, 1), ('3', 'Billdesk', 2, 1), ('4', 'Atom', 3, 0);
--- Members of this area's tests: 910000060001 with orders, invoices and bonuses; 910000060002 sponsors the test registrations.
+-- Members of the member registration tests: 910000060001 with orders, invoices and bonuses; 910000060002 sponsors the test registrations.
 INSERT INTO Members (FBONo, UserType, Password, Salutation, FirstName, LastName, DateOfBirth, Email, Mobile1, Address1, Address2, PinId, PANNo, AadharNo, SponsorNo, KYCStatus, Level, StoreId, DateOfJoin) VALUES
     ('910000060001', 'FBO', 'test1234', 'Mr', 'Kiran', 'Mehta', '1982-03-04', 'kiran.mehta@shop.test', '9876560001', '5 Fort Road', 'Mumbai', 3, 'KLMNO1234P', '345678901234', '910000000001', 'Approved', 'Supervisor', 2, '2020-06-01'),
     ('910000060002', 'FBO', 'test1234', 'Ms', 'Neha', 'Iyer', '1988-11-12', 'neha@shop.test', '9876560002', '9 Brigade Road', 'Bengaluru', 5, 'NEHAI1234Q', '456789012345', '910000000001', 'Approved', 'Assistant Supervisor', 1, '2021-01-05');
@@ -405,7 +405,7 @@ INSERT INTO BranchSettings VALUES
     ('RefundModesMsg', 'Refunds are paid into your bank account.');
 INSERT INTO PaymentGateways VALUES ('2', 'Paytm', 1, 1), ('3', 'Billdesk', 1, 2), ('4', 'Atom', 0, 3);
 INSERT INTO Features VALUES ('Wallet', 1), ('WalletRefund', 1), ('Paytm', 1), ('Billdesk', 1), ('Events', 1), ('QuickOrder', 0);
--- Members and wallets the tests of issue 7 use.
+-- Members and wallets the mobile order tests use.
 INSERT INTO Members (FBONo, UserType, Password, FirstName, LastName, Email, Mobile1, Address1, Address2, PinId, StoreId, PGType) VALUES
     ('917000000001', 'FBO', 'test1234', 'Meena', 'Iyer', 'meena@shop.test', '9870000001', '5 Lodhi Road', 'New Delhi', 2, 1, '2'),
     ('917000000002', 'FBO', 'test1234', 'Kiran', 'Das', 'kiran@shop.test', '9870000002', '9 Link Road', 'Mumbai', 3, 1, '3'),

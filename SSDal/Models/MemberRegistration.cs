@@ -1,6 +1,6 @@
 namespace SSDal
 {
-    // DTOs of the member registration area (CommonController.4, .5, .9, .10).
+    // DTOs of member registration (CommonController.4, .5, .9, .10).
 
     public class MobDashboardIn
     {

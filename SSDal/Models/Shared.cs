@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs used by the controller pieces of more than one area.
+    // DTOs used by more than one group of controller pieces.
 
     public class PGProcessOrderResult
     {

@@ -34,7 +34,7 @@ namespace SSDal
         }
     }
 
-    /// <summary>Order steps shared by the areas that take and settle orders.</summary>
+    /// <summary>Order steps shared by the services that take and settle orders.</summary>
     public static class Orders
     {
         /// <summary>Marks a pending order paid and raises its invoice (and receipt number).</summary>

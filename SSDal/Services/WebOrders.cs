@@ -139,7 +139,7 @@ namespace SSDal
                   WHERE IsActive = 1 AND (@page = '' OR Page = @page) AND CURDATE() BETWEEN FromDate AND ToDate ORDER BY Page, SortOrder",
                 "@page", Util.GetObject<FBODetailsIn>(encInfo).Page ?? "");
 
-        // Reviews live in ProductReviews (issue 8's table, one per member and product), read with the app's review input.
+        // Reviews live in ProductReviews (the app's review table, one per member and product), read with the app's review input.
         const string ReviewList =
             @"SELECT r.ReviewId, r.ProductId, r.FBONo, CONCAT(m.FirstName, ' ', m.LastName) AS Name, r.Ratings, r.Reviews, r.Comments, r.ReviewDate
               FROM ProductReviews r JOIN Members m ON m.FBONo = r.FBONo WHERE r.ProductId = @p ORDER BY r.ReviewDate DESC, r.ReviewId DESC";

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SyneLin.Tests
 {
-    /// <summary>App orders and the wallet (issue 7). Each test uses its own seeded member 9170000000NN.</summary>
+    /// <summary>App orders and the wallet. Each test uses its own seeded member 9170000000NN.</summary>
     public class MobileOrdersTests
     {
         static async Task<JToken> Call(string path, object body) =>

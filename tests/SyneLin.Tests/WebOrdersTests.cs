@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SyneLin.Tests
 {
-    /// <summary>Web orders (Paytm, Billdesk, wallet), shop content, reviews and member details (issue 4).
+    /// <summary>Web orders (Paytm, Billdesk, wallet), shop content, reviews and member details.
     /// Members 910000000041 (wallet 20000) and 910000000042 (no wallet, Billdesk) of counter 41 are seeded for these tests.</summary>
     public class WebOrdersTests
     {
