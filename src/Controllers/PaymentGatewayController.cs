@@ -24,7 +24,7 @@ namespace SyneLin.Controllers
     [RoutePrefix("api/PaymentGateway")]
     public class PaymentGatewayController : ApiController
     {
-        private readonly CommonUtility _commonUtiltiy;
+        private readonly CommonUtility _commonUtility;
         public string GetEnvironment { get; set; }
 
         string card_name = string.Empty, status_code = string.Empty, billing_email = string.Empty,
@@ -35,7 +35,7 @@ namespace SyneLin.Controllers
         public PaymentGatewayController()
         {
            GetEnvironment = ConfigurationManager.AppSettings["Environment"].ToString();
-           _commonUtiltiy = new CommonUtility();
+           _commonUtility = new CommonUtility();
         }
         
         [HttpPost]
@@ -1398,9 +1398,9 @@ namespace SyneLin.Controllers
                 {
                     // Payload decoding and data insert
                     string[] SplitStr = task.Result["transaction_response"].Split('.');
-                    if (!_commonUtiltiy.HasSignature(SplitStr, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
+                    if (!_commonUtility.HasSignature(SplitStr, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
                         throw new InvalidOperationException("Invalid Request Data");
-                    byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
+                    byte[] payloadencv1 = _commonUtility.Base64Decode(SplitStr[1]);
                     
                     string payload = Encoding.UTF8.GetString(payloadencv1);
                     BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
@@ -1630,7 +1630,7 @@ namespace SyneLin.Controllers
             // call API and get data
             string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
             string[] SplitStr = successresponse.Split('.');
-            byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
+            byte[] payloadencv1 = _commonUtility.Base64Decode(SplitStr[1]);
 
             string payload = Encoding.UTF8.GetString(payloadencv1);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
@@ -1954,19 +1954,19 @@ namespace SyneLin.Controllers
             header.Add("alg", algorithm.ToString());
             header.Add("clientid", clientId.ToString());
 
-            byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(header));
+            byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(header));
 
-            byte[] payloadBytes = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(payload));
+            byte[] payloadBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(payload));
 
-            hash_segments.Add(_commonUtiltiy.Base64Encode(headerBytes));
-            hash_segments.Add(_commonUtiltiy.Base64Encode(payloadBytes));
+            hash_segments.Add(_commonUtility.Base64Encode(headerBytes));
+            hash_segments.Add(_commonUtility.Base64Encode(payloadBytes));
 
             string str = string.Join(".", hash_segments.ToArray());
 
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
-            byte[] signBytes = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytes);
+            byte[] signBytes = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytes);
             
-            hash_segments.Add(_commonUtiltiy.Base64Encode(signBytes));
+            hash_segments.Add(_commonUtility.Base64Encode(signBytes));
 
             return string.Join(".", hash_segments.ToArray());
 
@@ -1979,7 +1979,7 @@ namespace SyneLin.Controllers
             // call API and get data
             string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
             string[] SplitStr = successresponse.Split('.');
-            byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
+            byte[] payloadencv1 = _commonUtility.Base64Decode(SplitStr[1]);
 
             string payload = Encoding.UTF8.GetString(payloadencv1);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
