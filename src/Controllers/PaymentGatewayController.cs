@@ -128,8 +128,8 @@ namespace SyneLin.Controllers
                                     //Event Receipt
                                     if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                                   select template;
                                         IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                         string strInvLink = string.Empty;
                                         string strInvNos = string.Empty;
@@ -155,18 +155,18 @@ namespace SyneLin.Controllers
                                     {
                                         if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                       select template;
                                         }
 
                                         IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -231,8 +231,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -402,8 +402,8 @@ namespace SyneLin.Controllers
                                     //Event Receipt
                                     if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                                   select template;
                                         IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                         string strInvLink = string.Empty;
                                         string strInvNos = string.Empty;
@@ -429,13 +429,13 @@ namespace SyneLin.Controllers
                                     {
                                         if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                       select template;
                                         }
 
                                         IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -498,8 +498,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -824,18 +824,18 @@ namespace SyneLin.Controllers
                                     // SOLSANIX Member free products
                                     if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                   select template;
                                     }
 
                                     IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
@@ -930,8 +930,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -1091,8 +1091,8 @@ namespace SyneLin.Controllers
                             XDocument xDoc1 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
                             IEnumerable<XElement> emailxml = null;
 
-                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                       select haber;
+                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                       select template;
 
                             IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                             string strInvLink = string.Empty;
@@ -1261,8 +1261,8 @@ namespace SyneLin.Controllers
                                 //Aloe store email
                                 string EmailBody = "";
                                 XDocument xDoc1 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                IEnumerable<XElement> partnerxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
-                                                                   select haber;
+                                IEnumerable<XElement> partnerxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
+                                                                   select template;
                                 IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                 string strInvLink = string.Empty;
                                 foreach (XCData property in nodeproperty)
@@ -1443,8 +1443,8 @@ namespace SyneLin.Controllers
                                     //Event Receipt
                                     if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                                   select template;
                                         IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                         string strInvLink = string.Empty;
                                         string strInvNos = string.Empty;
@@ -1470,18 +1470,18 @@ namespace SyneLin.Controllers
                                     {
                                         if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                       select template;
                                         }
 
                                         IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -1545,8 +1545,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -1709,8 +1709,8 @@ namespace SyneLin.Controllers
                                 //Event Receipt
                                 if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                 {
-                                    emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                               select haber;
+                                    emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                               select template;
                                     IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                     string strInvLink = string.Empty;
                                     string strInvNos = string.Empty;
@@ -1736,18 +1736,18 @@ namespace SyneLin.Controllers
                                 {
                                     if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                   select template;
                                     }
 
                                     IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -1812,8 +1812,8 @@ namespace SyneLin.Controllers
                             {
                                 string EmailBody1 = "";
                                 XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                   select haber;
+                                IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                   select template;
                                 IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                 string strInvNos = string.Empty;
@@ -2061,8 +2061,8 @@ namespace SyneLin.Controllers
                             //Aloe store email
                             string EmailBody = "";
                             XDocument xDoc1 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                            IEnumerable<XElement> partnerxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
-                                                               select haber;
+                            IEnumerable<XElement> partnerxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
+                                                               select template;
                             IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                             string strInvLink = string.Empty;
                             foreach (XCData property in nodeproperty)
