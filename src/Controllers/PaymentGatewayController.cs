@@ -102,8 +102,8 @@ namespace SyneLin.Controllers
                         parameters.Add(key.Trim(), task.Result[key].Trim());
                     }
                 }
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
-                if (isValideChecksum)
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
@@ -376,8 +376,8 @@ namespace SyneLin.Controllers
                         parameters.Add(key.Trim(), task.Result[key].Trim());
                     }
                 }
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
-                if (isValideChecksum)
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
@@ -792,9 +792,9 @@ namespace SyneLin.Controllers
                 parameters.Add("BANKNAME", bankname);
 
                 string paytmChecksum = checksum;
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
 
-                if (isValideChecksum)
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
@@ -1229,9 +1229,9 @@ namespace SyneLin.Controllers
                 parameters.Add("BANKNAME", bankname);
 
                 string paytmChecksum = checksum;
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
 
-                if (isValideChecksum)
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
