@@ -1918,21 +1918,21 @@ namespace SyneLin.Controllers
                 string BD_traceid = System.Guid.NewGuid().ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                var protocol1 = (HttpWebRequest)WebRequest.Create(url);
-                protocol1.Method = "POST";
+                var webRequest = (HttpWebRequest)WebRequest.Create(url);
+                webRequest.Method = "POST";
 
-                protocol1.ContentType = "application/jose";
-                protocol1.Accept = "application/jose";
-                protocol1.Headers.Add("BD-Timestamp", ClientTransDate);
-                protocol1.Headers.Add("BD-Traceid", BD_traceid.Replace("-", ""));
-                protocol1.Headers.Add("Authorization", "Bearer " + token.Split('.')[1]);
+                webRequest.ContentType = "application/jose";
+                webRequest.Accept = "application/jose";
+                webRequest.Headers.Add("BD-Timestamp", ClientTransDate);
+                webRequest.Headers.Add("BD-Traceid", BD_traceid.Replace("-", ""));
+                webRequest.Headers.Add("Authorization", "Bearer " + token.Split('.')[1]);
 
-                using (var streamWriter = new StreamWriter(protocol1.GetRequestStream()))
+                using (var streamWriter = new StreamWriter(webRequest.GetRequestStream()))
                 {
                    streamWriter.Write(token);
                 }
 
-                using (StreamReader responseReader = new StreamReader(protocol1.GetResponse().GetResponseStream()))
+                using (StreamReader responseReader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
                 {
                     successresponse = responseReader.ReadToEnd();
                 }
