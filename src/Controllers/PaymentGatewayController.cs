@@ -1400,9 +1400,9 @@ namespace SyneLin.Controllers
                     string[] SplitStr = task.Result["transaction_response"].Split('.');
                     if (!_commonUtility.HasSignature(SplitStr, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
                         throw new InvalidOperationException("Invalid Request Data");
-                    byte[] payloadencv1 = _commonUtility.Base64Decode(SplitStr[1]);
+                    byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
                     
-                    string payload = Encoding.UTF8.GetString(payloadencv1);
+                    string payload = Encoding.UTF8.GetString(payloadBytes);
                     BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
 
                     string orderId = payloadval.orderid;
@@ -1630,9 +1630,9 @@ namespace SyneLin.Controllers
             // call API and get data
             string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
             string[] SplitStr = successresponse.Split('.');
-            byte[] payloadencv1 = _commonUtility.Base64Decode(SplitStr[1]);
+            byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
 
-            string payload = Encoding.UTF8.GetString(payloadencv1);
+            string payload = Encoding.UTF8.GetString(payloadBytes);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
@@ -1979,9 +1979,9 @@ namespace SyneLin.Controllers
             // call API and get data
             string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
             string[] SplitStr = successresponse.Split('.');
-            byte[] payloadencv1 = _commonUtility.Base64Decode(SplitStr[1]);
+            byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
 
-            string payload = Encoding.UTF8.GetString(payloadencv1);
+            string payload = Encoding.UTF8.GetString(payloadBytes);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
