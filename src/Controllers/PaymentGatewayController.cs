@@ -720,7 +720,7 @@ namespace SyneLin.Controllers
         {
             // call API and get data
             string successresponse = ToVerifyTransactionResponse(resp.ORDERID);
-            dynamic stuff = JObject.Parse(successresponse);
+            dynamic orderStatus = JObject.Parse(successresponse);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
             string Message = "";
@@ -764,7 +764,7 @@ namespace SyneLin.Controllers
                 string currency = resp.CURRENCY;
                 string txnDate = resp.TXNDATE;
                 // Here data baind from TRANSACTION STUAS API call
-                string status = stuff.body.resultInfo.resultStatus;
+                string status = orderStatus.body.resultInfo.resultStatus;
                 string respcode = resp.RESPCODE;
                 string respmsg = resp.RESPMSG == null ? "" : resp.RESPMSG;
 
@@ -1177,7 +1177,7 @@ namespace SyneLin.Controllers
         {
             // call API and get data
             string successresponse = ToVerifyTransactionResponse(resp.ORDERID);
-            dynamic stuff = JObject.Parse(successresponse);
+            dynamic orderStatus = JObject.Parse(successresponse);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
             string ExpiryDays = ConfigurationManager.AppSettings["ExpiryDays"].ToString();
@@ -1201,7 +1201,7 @@ namespace SyneLin.Controllers
                 string currency = resp.CURRENCY;
                 string txnDate = resp.TXNDATE;
                 // Here data baind from TRANSACTION STUAS API call
-                string status = stuff.body.resultInfo.resultStatus;
+                string status = orderStatus.body.resultInfo.resultStatus;
                 string respcode = resp.RESPCODE;
                 string respmsg = resp.RESPMSG == null ? "" : resp.RESPMSG;
 
