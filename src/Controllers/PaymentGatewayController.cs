@@ -719,8 +719,8 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponsePAYTMUPDATE(PaymentPGWResponse resp)
         {
             // call API and get data
-            string successresponse = ToVerifyTransactionResponse(resp.ORDERID);
-            dynamic orderStatus = JObject.Parse(successresponse);
+            string statusResponse = ToVerifyTransactionResponse(resp.ORDERID);
+            dynamic orderStatus = JObject.Parse(statusResponse);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
             string Message = "";
@@ -1176,8 +1176,8 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponseWalletPAYTMUPDATE(PaymentPGWResponse resp)
         {
             // call API and get data
-            string successresponse = ToVerifyTransactionResponse(resp.ORDERID);
-            dynamic orderStatus = JObject.Parse(successresponse);
+            string statusResponse = ToVerifyTransactionResponse(resp.ORDERID);
+            dynamic orderStatus = JObject.Parse(statusResponse);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
             string ExpiryDays = ConfigurationManager.AppSettings["ExpiryDays"].ToString();
@@ -1628,8 +1628,8 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponseBilldesk(BilldeskTransaction resp)
         {
             // call API and get data
-            string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
-            string[] SplitStr = successresponse.Split('.');
+            string statusResponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
+            string[] SplitStr = statusResponse.Split('.');
             byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
 
             string payload = Encoding.UTF8.GetString(payloadBytes);
@@ -1889,7 +1889,7 @@ namespace SyneLin.Controllers
 
         public string ToVerifyBDTransactionResponse(string orderId, string mercid)
         {
-            string successresponse = "";
+            string statusResponse = "";
             string bd_SecretKey = ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString();
             string bd_ClientID1 = ConfigurationManager.AppSettings["BilldeskClientid"].ToString();
             string PGWconnectionType = ConfigurationManager.AppSettings["PGWConnectionType"].ToString();
@@ -1934,15 +1934,15 @@ namespace SyneLin.Controllers
 
                 using (StreamReader responseReader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
                 {
-                    successresponse = responseReader.ReadToEnd();
+                    statusResponse = responseReader.ReadToEnd();
                 }
             }
             catch (Exception)
             {
-                successresponse = "";
+                statusResponse = "";
             }
 
-            return successresponse;
+            return statusResponse;
         }
 
 
@@ -1977,8 +1977,8 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponseWalletBilldesk(BilldeskTransaction resp)
         {
             // call API and get data
-            string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
-            string[] SplitStr = successresponse.Split('.');
+            string statusResponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
+            string[] SplitStr = statusResponse.Split('.');
             byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
 
             string payload = Encoding.UTF8.GetString(payloadBytes);
