@@ -1397,10 +1397,10 @@ namespace SyneLin.Controllers
                 try
                 {
                     // Payload decoding and data insert
-                    string[] SplitStr = task.Result["transaction_response"].Split('.');
-                    if (!_commonUtility.HasSignature(SplitStr, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
+                    string[] tokenParts = task.Result["transaction_response"].Split('.');
+                    if (!_commonUtility.HasSignature(tokenParts, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
                         throw new InvalidOperationException("Invalid Request Data");
-                    byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
+                    byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
                     
                     string payload = Encoding.UTF8.GetString(payloadBytes);
                     BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
@@ -1629,8 +1629,8 @@ namespace SyneLin.Controllers
         {
             // call API and get data
             string statusResponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
-            string[] SplitStr = statusResponse.Split('.');
-            byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
+            string[] tokenParts = statusResponse.Split('.');
+            byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
 
             string payload = Encoding.UTF8.GetString(payloadBytes);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
@@ -1978,8 +1978,8 @@ namespace SyneLin.Controllers
         {
             // call API and get data
             string statusResponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
-            string[] SplitStr = statusResponse.Split('.');
-            byte[] payloadBytes = _commonUtility.Base64Decode(SplitStr[1]);
+            string[] tokenParts = statusResponse.Split('.');
+            byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
 
             string payload = Encoding.UTF8.GetString(payloadBytes);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
