@@ -202,9 +202,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -256,9 +256,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -470,9 +470,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -523,9 +523,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -901,9 +901,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -955,9 +955,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -1111,9 +1111,9 @@ namespace SyneLin.Controllers
                                 }
                             }
 
-                            foreach (var feature1 in emailxml)
+                            foreach (var template in emailxml)
                             {
-                                EmailBody = (string)feature1.Element("description");
+                                EmailBody = (string)template.Element("description");
                             }
 
                             //Aloe store email
@@ -1273,9 +1273,9 @@ namespace SyneLin.Controllers
                                     if (property.ToString() == "<![CDATA[@DepositDate]]>") { property.Value = Convert.ToString(ExpDate); }
                                 }
 
-                                foreach (var feature1 in partnerxml)
+                                foreach (var template in partnerxml)
                                 {
-                                    EmailBody = (string)feature1.Element("description");
+                                    EmailBody = (string)template.Element("description");
                                 }
 
                                 //Partner email for adding completed SOLSANIX Wallet assigned to DO
@@ -1517,9 +1517,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -1570,9 +1570,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -1783,9 +1783,9 @@ namespace SyneLin.Controllers
                                     }
                                 }
 
-                                foreach (var feature1 in emailxml)
+                                foreach (var template in emailxml)
                                 {
-                                    EmailBody = (string)feature1.Element("description");
+                                    EmailBody = (string)template.Element("description");
                                 }
 
                                 //Aloe store email
@@ -1837,9 +1837,9 @@ namespace SyneLin.Controllers
                                     }
                                 }
 
-                                foreach (var feature3 in partnerxml)
+                                foreach (var template in partnerxml)
                                 {
-                                    EmailBody1 = (string)feature3.Element("description");
+                                    EmailBody1 = (string)template.Element("description");
                                 }
 
                                 //Aloe store email
@@ -2073,9 +2073,9 @@ namespace SyneLin.Controllers
                                 if (property.ToString() == "<![CDATA[@DepositDate]]>") { property.Value = Convert.ToString(ExpDate); }
                             }
 
-                            foreach (var feature1 in partnerxml)
+                            foreach (var template in partnerxml)
                             {
-                                EmailBody = (string)feature1.Element("description");
+                                EmailBody = (string)template.Element("description");
                             }
 
                             //Partner email for adding completed SOLSANIX Wallet assigned to DO
