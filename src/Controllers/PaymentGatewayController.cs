@@ -1101,10 +1101,10 @@ namespace SyneLin.Controllers
                             {
                                 strInvLink = string.Empty;
                                 strInvNos = string.Empty;
-                                if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString("Test User"); }
-                                if (property.ToString() == "<![CDATA[@OrderNo]]>") { property.Value = Convert.ToString("123456789"); }
-                                if (property.ToString() == "<![CDATA[@FBOID]]>") { property.Value = Convert.ToString("11223344"); }
-                                if (property.ToString() == "<![CDATA[@Address]]>") { property.Value = Convert.ToString("HYD"); }
+                                if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = "Test User"; }
+                                if (property.ToString() == "<![CDATA[@OrderNo]]>") { property.Value = "123456789"; }
+                                if (property.ToString() == "<![CDATA[@FBOID]]>") { property.Value = "11223344"; }
+                                if (property.ToString() == "<![CDATA[@Address]]>") { property.Value = "HYD"; }
                                 if (property.ToString() == "<![CDATA[@InvNos]]>")
                                 {
                                     property.Value = "123123456";
@@ -1118,8 +1118,8 @@ namespace SyneLin.Controllers
 
                             //Aloe store email
                             EmailData md = new EmailData();
-                            md.To = Convert.ToString("test.user@mail.example");
-                            md.Subject = "Your Aloe Store Order: " + Convert.ToString("456123") + " (Pick Up at Counter)";
+                            md.To = "test.user@mail.example";
+                            md.Subject = "Your Aloe Store Order: " + "456123" + " (Pick Up at Counter)";
 
                             md.MailBody = EmailBody;
 
