@@ -1000,8 +1000,8 @@ namespace SyneLin.Controllers
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + orderresult[0].Msg + "&Status=" + orderresult[0].Status;
-                            objresp.Msg = Convert.ToString(orderresult[0].Msg);
-                            objresp.Status = Convert.ToString(orderresult[0].Status);
+                            objresp.Msg = orderresult[0].Msg;
+                            objresp.Status = orderresult[0].Status;
                         }
                         catch (Exception E)
                         {
@@ -1156,8 +1156,8 @@ namespace SyneLin.Controllers
                     try
                     {
                         redirectURL = redirectURL + "?Msg=" + orderresult[0].Msg + "&Status=" + orderresult[0].Status;
-                        objresp.Msg = Convert.ToString(orderresult[0].Msg);
-                        objresp.Status = Convert.ToString(orderresult[0].Status);
+                        objresp.Msg = orderresult[0].Msg;
+                        objresp.Status = orderresult[0].Status;
                     }
                     catch (Exception E)
                     {
