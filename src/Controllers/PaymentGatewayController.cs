@@ -109,7 +109,7 @@ namespace SyneLin.Controllers
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet NewPrdOrder_ds = new DataSet();
-                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -285,7 +285,7 @@ namespace SyneLin.Controllers
                     else
                     {
                         List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -309,7 +309,7 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
@@ -383,7 +383,7 @@ namespace SyneLin.Controllers
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet NewPrdOrder_ds = new DataSet();
-                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -552,7 +552,7 @@ namespace SyneLin.Controllers
                     else
                     {
                         List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -576,7 +576,7 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
@@ -631,7 +631,7 @@ namespace SyneLin.Controllers
                 if (status == "TXN_SUCCESS")
                 {
                     List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -656,7 +656,7 @@ namespace SyneLin.Controllers
                 else
                 {
                     List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -800,7 +800,7 @@ namespace SyneLin.Controllers
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet NewPrdOrder_ds = new DataSet();
-                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -985,7 +985,7 @@ namespace SyneLin.Controllers
                     else
                     {
                         List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -1012,7 +1012,7 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
@@ -1141,7 +1141,7 @@ namespace SyneLin.Controllers
                 else
                 {
                     List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                    orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -1237,7 +1237,7 @@ namespace SyneLin.Controllers
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet WalPrdOrder_ds = new DataSet();
-                        WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -1301,7 +1301,7 @@ namespace SyneLin.Controllers
                     else
                     {
                         DataSet ErrWalPrdOrder_ds = new DataSet();
-                        ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
                                                    JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -1318,7 +1318,7 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                    resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
@@ -1688,7 +1688,7 @@ namespace SyneLin.Controllers
                 if (respmsg == "success")
                 {
                     DataSet NewPrdOrder_ds = new DataSet();
-                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -1866,7 +1866,7 @@ namespace SyneLin.Controllers
                 else
                 {
                     DataSet NewPrdOrder_ds = new DataSet();
-                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
                                                JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -2037,7 +2037,7 @@ namespace SyneLin.Controllers
                 if (respmsg == "success")
                 {
                     DataSet WalPrdOrder_ds = new DataSet();
-                    WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
                                                JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
@@ -2101,7 +2101,7 @@ namespace SyneLin.Controllers
                 else
                 {
                     DataSet ErrWalPrdOrder_ds = new DataSet();
-                    ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
                                                JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
