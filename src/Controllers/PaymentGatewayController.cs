@@ -112,7 +112,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -288,7 +288,7 @@ namespace SyneLin.Controllers
                         orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         if (status == "TXN_FAILURE")
                         {
                             Message = respmsg;
@@ -312,7 +312,7 @@ namespace SyneLin.Controllers
                     SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                     redirectURL += "?Status=" + "FAILED" + "&Msg=" + "Invalid Request Data";
                 }
             }
@@ -386,7 +386,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -555,7 +555,7 @@ namespace SyneLin.Controllers
                         orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         if (status == "TXN_FAILURE")
                         {
                             Message = respmsg;
@@ -579,7 +579,7 @@ namespace SyneLin.Controllers
                     SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                     redirectURL += "?Status=" + "FAILED" + "&Msg=" + "Invalid Request Data";
                 }
             }
@@ -634,7 +634,7 @@ namespace SyneLin.Controllers
                     orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                     if(orderresult[0].OrderType.ToString() == "1")
                     {
                         redirectToURL = RedirectUrl + "superstockists/EWalletRequest";
@@ -659,7 +659,7 @@ namespace SyneLin.Controllers
                     orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                     if (orderresult[0].OrderType.ToString() == "1")
                     {
                         redirectToURL = RedirectUrl + "superstockists/EWalletRequest";
@@ -803,7 +803,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -988,7 +988,7 @@ namespace SyneLin.Controllers
                         orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         if (status == "TXN_FAILURE")
                         {
                             Message = respmsg;
@@ -1015,7 +1015,7 @@ namespace SyneLin.Controllers
                     SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                     redirectURL += "?Status=" + "FAILED" + "&Msg=" + "Invalid Request Data";
                 }
             }
@@ -1144,7 +1144,7 @@ namespace SyneLin.Controllers
                     orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                     if (status == "TXN_FAILURE")
                     {
                         Message = respmsg;
@@ -1240,7 +1240,7 @@ namespace SyneLin.Controllers
                         WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             objresp.Msg = Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1304,7 +1304,7 @@ namespace SyneLin.Controllers
                         ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             objresp.Msg = Convert.ToString(ErrWalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1321,7 +1321,7 @@ namespace SyneLin.Controllers
                     SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                 }
             }
 
@@ -1426,7 +1426,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BilldeskTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
 
@@ -1602,7 +1602,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BilldeskTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -1691,7 +1691,7 @@ namespace SyneLin.Controllers
                     NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1869,7 +1869,7 @@ namespace SyneLin.Controllers
                     NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -2040,7 +2040,7 @@ namespace SyneLin.Controllers
                     WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -2104,7 +2104,7 @@ namespace SyneLin.Controllers
                     ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(ErrWalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
