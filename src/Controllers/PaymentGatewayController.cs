@@ -1253,7 +1253,7 @@ namespace SyneLin.Controllers
                                 string templateid = "YOUR_SMS_TEMPLATE_ID";
                                 message = "Your SOLSANIX Wallet with FBO ID " + Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]) +
                                  " has been credited with Rs " + amount + ".";
-                                var multisendsms = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
+                                SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
                                 
                                 DateTime TransactionDate = DateTime.Parse(txnDate);
                                 DateTime ExpDate = TransactionDate.AddDays(Convert.ToInt32(ExpiryDays)-1);
@@ -2053,7 +2053,7 @@ namespace SyneLin.Controllers
                             string templateid = "YOUR_SMS_TEMPLATE_ID";
                             message = "Your SOLSANIX Wallet with FBO ID " + Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]) +
                              " has been credited with Rs " + amount + ".";
-                            var multisendsms = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
+                            SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
 
                             DateTime TransactionDate = DateTime.Parse(txnDate);
                             DateTime ExpDate = TransactionDate.AddDays(Convert.ToInt32(ExpiryDays) - 1);
