@@ -221,7 +221,6 @@ namespace SyneLin.Controllers
                                     }
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -267,7 +266,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -488,7 +486,6 @@ namespace SyneLin.Controllers
                                     }
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -534,7 +531,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -920,7 +916,6 @@ namespace SyneLin.Controllers
                                    
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -966,7 +961,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -1123,7 +1117,6 @@ namespace SyneLin.Controllers
 
                             md.MailBody = EmailBody;
 
-                            CommonController objCommon = new CommonController();
                             SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                             CommonController.SendMail_SOLSANIX(objsmtp, md);
                         }
@@ -1284,7 +1277,6 @@ namespace SyneLin.Controllers
                                 md.Subject = "Your money has added to SOLSANIX Wallet";
                                 md.MailBody = EmailBody;
 
-                                CommonController objCommon = new CommonController();
                                 SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                 CommonController.SendMail_SOLSANIX(objsmtp, md);
                             }
@@ -1535,7 +1527,6 @@ namespace SyneLin.Controllers
                                     }
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -1581,7 +1572,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -1802,7 +1792,6 @@ namespace SyneLin.Controllers
 
                                 md.MailBody = EmailBody;
 
-                                CommonController objCommon = new CommonController();
                                 SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                 CommonController.SendMail_SOLSANIX(objsmtp, md);
                             }
@@ -1848,7 +1837,6 @@ namespace SyneLin.Controllers
                                 mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                 mw.MailBody = EmailBody1;
 
-                                CommonController objCommon = new CommonController();
                                 SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                 CommonController.SendMail_SOLSANIX(objsmtp, mw);
                             }
@@ -2084,7 +2072,6 @@ namespace SyneLin.Controllers
                             md.Subject = "Your money has added to SOLSANIX Wallet";
                             md.MailBody = EmailBody;
 
-                            CommonController objCommon = new CommonController();
                             SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                             CommonController.SendMail_SOLSANIX(objsmtp, md);
                         }
