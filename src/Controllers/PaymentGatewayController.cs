@@ -787,8 +787,7 @@ namespace SyneLin.Controllers
                 parameters.Add("BANKTXNID", banktxnid);
                 parameters.Add("BANKNAME", bankname);
 
-                string paytmChecksum = checksum;
-                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, checksum);
 
                 if (isValidChecksum)
                 {
@@ -1221,8 +1220,7 @@ namespace SyneLin.Controllers
                 parameters.Add("BANKTXNID", banktxnid);
                 parameters.Add("BANKNAME", bankname);
 
-                string paytmChecksum = checksum;
-                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, checksum);
 
                 if (isValidChecksum)
                 {
