@@ -24,7 +24,7 @@ namespace SyneLin.Controllers
     [RoutePrefix("api/PaymentGateway")]
     public class PaymentGatewayController : ApiController
     {
-        private readonly CommonUtility _commonUtiltiy;
+        private readonly CommonUtility _commonUtility;
         public string GetEnvironment { get; set; }
 
         string card_name = string.Empty, status_code = string.Empty, billing_email = string.Empty,
@@ -35,7 +35,7 @@ namespace SyneLin.Controllers
         public PaymentGatewayController()
         {
            GetEnvironment = ConfigurationManager.AppSettings["Environment"].ToString();
-           _commonUtiltiy = new CommonUtility();
+           _commonUtility = new CommonUtility();
         }
         
         [HttpPost]
@@ -102,17 +102,17 @@ namespace SyneLin.Controllers
                         parameters.Add(key.Trim(), task.Result[key].Trim());
                     }
                 }
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
-                if (isValideChecksum)
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet NewPrdOrder_ds = new DataSet();
-                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -128,8 +128,8 @@ namespace SyneLin.Controllers
                                     //Event Receipt
                                     if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                                   select template;
                                         IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                         string strInvLink = string.Empty;
                                         string strInvNos = string.Empty;
@@ -155,18 +155,18 @@ namespace SyneLin.Controllers
                                     {
                                         if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                       select template;
                                         }
 
                                         IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -202,9 +202,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -221,7 +221,6 @@ namespace SyneLin.Controllers
                                     }
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -231,8 +230,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -256,9 +255,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -267,7 +266,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -285,10 +283,10 @@ namespace SyneLin.Controllers
                     else
                     {
                         List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         if (status == "TXN_FAILURE")
                         {
                             Message = respmsg;
@@ -309,10 +307,10 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                     redirectURL += "?Status=" + "FAILED" + "&Msg=" + "Invalid Request Data";
                 }
             }
@@ -376,17 +374,17 @@ namespace SyneLin.Controllers
                         parameters.Add(key.Trim(), task.Result[key].Trim());
                     }
                 }
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
-                if (isValideChecksum)
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet NewPrdOrder_ds = new DataSet();
-                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -402,8 +400,8 @@ namespace SyneLin.Controllers
                                     //Event Receipt
                                     if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                                   select template;
                                         IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                         string strInvLink = string.Empty;
                                         string strInvNos = string.Empty;
@@ -429,13 +427,13 @@ namespace SyneLin.Controllers
                                     {
                                         if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                       select template;
                                         }
 
                                         IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -470,9 +468,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -488,7 +486,6 @@ namespace SyneLin.Controllers
                                     }
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -498,8 +495,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -523,9 +520,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -534,7 +531,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -552,10 +548,10 @@ namespace SyneLin.Controllers
                     else
                     {
                         List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                         if (status == "TXN_FAILURE")
                         {
                             Message = respmsg;
@@ -576,10 +572,10 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   task.Result.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                     redirectURL += "?Status=" + "FAILED" + "&Msg=" + "Invalid Request Data";
                 }
             }
@@ -631,10 +627,10 @@ namespace SyneLin.Controllers
                 if (status == "TXN_SUCCESS")
                 {
                     List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                     if(orderresult[0].OrderType.ToString() == "1")
                     {
                         redirectToURL = RedirectUrl + "superstockists/EWalletRequest";
@@ -656,10 +652,10 @@ namespace SyneLin.Controllers
                 else
                 {
                     List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    orderresult = SSDal.SSDal.Instance.StoresService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               task.Result.ToString(), respmsg, billing_email, discount_value, mer_amount);
                     if (orderresult[0].OrderType.ToString() == "1")
                     {
                         redirectToURL = RedirectUrl + "superstockists/EWalletRequest";
@@ -719,8 +715,8 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponsePAYTMUPDATE(PaymentPGWResponse resp)
         {
             // call API and get data
-            string successresponse = ToVerifyTransactionResponse(resp.ORDERID);
-            dynamic stuff = JObject.Parse(successresponse);
+            string statusResponse = ToVerifyTransactionResponse(resp.ORDERID);
+            dynamic orderStatus = JObject.Parse(statusResponse);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
             string Message = "";
@@ -764,7 +760,7 @@ namespace SyneLin.Controllers
                 string currency = resp.CURRENCY;
                 string txnDate = resp.TXNDATE;
                 // Here data baind from TRANSACTION STUAS API call
-                string status = stuff.body.resultInfo.resultStatus;
+                string status = orderStatus.body.resultInfo.resultStatus;
                 string respcode = resp.RESPCODE;
                 string respmsg = resp.RESPMSG == null ? "" : resp.RESPMSG;
 
@@ -791,19 +787,18 @@ namespace SyneLin.Controllers
                 parameters.Add("BANKTXNID", banktxnid);
                 parameters.Add("BANKNAME", bankname);
 
-                string paytmChecksum = checksum;
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, checksum);
 
-                if (isValideChecksum)
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet NewPrdOrder_ds = new DataSet();
-                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWithEmail(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -824,18 +819,18 @@ namespace SyneLin.Controllers
                                     // SOLSANIX Member free products
                                     if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                   select template;
                                     }
 
                                     IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
@@ -901,9 +896,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -920,7 +915,6 @@ namespace SyneLin.Controllers
                                    
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -930,8 +924,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -955,9 +949,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -966,7 +960,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -985,10 +978,10 @@ namespace SyneLin.Controllers
                     else
                     {
                         List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         if (status == "TXN_FAILURE")
                         {
                             Message = respmsg;
@@ -1000,8 +993,8 @@ namespace SyneLin.Controllers
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + orderresult[0].Msg + "&Status=" + orderresult[0].Status;
-                            objresp.Msg = Convert.ToString(orderresult[0].Msg);
-                            objresp.Status = Convert.ToString(orderresult[0].Status);
+                            objresp.Msg = orderresult[0].Msg;
+                            objresp.Status = orderresult[0].Status;
                         }
                         catch (Exception E)
                         {
@@ -1012,10 +1005,10 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                     redirectURL += "?Status=" + "FAILED" + "&Msg=" + "Invalid Request Data";
                 }
             }
@@ -1091,8 +1084,8 @@ namespace SyneLin.Controllers
                             XDocument xDoc1 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
                             IEnumerable<XElement> emailxml = null;
 
-                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                       select haber;
+                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                       select template;
 
                             IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                             string strInvLink = string.Empty;
@@ -1101,29 +1094,28 @@ namespace SyneLin.Controllers
                             {
                                 strInvLink = string.Empty;
                                 strInvNos = string.Empty;
-                                if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = Convert.ToString("Test User"); }
-                                if (property.ToString() == "<![CDATA[@OrderNo]]>") { property.Value = Convert.ToString("123456789"); }
-                                if (property.ToString() == "<![CDATA[@FBOID]]>") { property.Value = Convert.ToString("11223344"); }
-                                if (property.ToString() == "<![CDATA[@Address]]>") { property.Value = Convert.ToString("HYD"); }
+                                if (property.ToString() == "<![CDATA[@FBOName]]>") { property.Value = "Test User"; }
+                                if (property.ToString() == "<![CDATA[@OrderNo]]>") { property.Value = "123456789"; }
+                                if (property.ToString() == "<![CDATA[@FBOID]]>") { property.Value = "11223344"; }
+                                if (property.ToString() == "<![CDATA[@Address]]>") { property.Value = "HYD"; }
                                 if (property.ToString() == "<![CDATA[@InvNos]]>")
                                 {
                                     property.Value = "123123456";
                                 }
                             }
 
-                            foreach (var feature1 in emailxml)
+                            foreach (var template in emailxml)
                             {
-                                EmailBody = (string)feature1.Element("description");
+                                EmailBody = (string)template.Element("description");
                             }
 
                             //Aloe store email
                             EmailData md = new EmailData();
-                            md.To = Convert.ToString("test.user@mail.example");
-                            md.Subject = "Your Aloe Store Order: " + Convert.ToString("456123") + " (Pick Up at Counter)";
+                            md.To = "test.user@mail.example";
+                            md.Subject = "Your Aloe Store Order: " + "456123" + " (Pick Up at Counter)";
 
                             md.MailBody = EmailBody;
 
-                            CommonController objCommon = new CommonController();
                             SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                             CommonController.SendMail_SOLSANIX(objsmtp, md);
                         }
@@ -1141,10 +1133,10 @@ namespace SyneLin.Controllers
                 else
                 {
                     List<PGProcessOrderResult> orderresult = new List<PGProcessOrderResult>();
-                    orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    orderresult = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                     if (status == "TXN_FAILURE")
                     {
                         Message = respmsg;
@@ -1156,8 +1148,8 @@ namespace SyneLin.Controllers
                     try
                     {
                         redirectURL = redirectURL + "?Msg=" + orderresult[0].Msg + "&Status=" + orderresult[0].Status;
-                        objresp.Msg = Convert.ToString(orderresult[0].Msg);
-                        objresp.Status = Convert.ToString(orderresult[0].Status);
+                        objresp.Msg = orderresult[0].Msg;
+                        objresp.Status = orderresult[0].Status;
                     }
                     catch (Exception E)
                     {
@@ -1176,8 +1168,8 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponseWalletPAYTMUPDATE(PaymentPGWResponse resp)
         {
             // call API and get data
-            string successresponse = ToVerifyTransactionResponse(resp.ORDERID);
-            dynamic stuff = JObject.Parse(successresponse);
+            string statusResponse = ToVerifyTransactionResponse(resp.ORDERID);
+            dynamic orderStatus = JObject.Parse(statusResponse);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
             string ExpiryDays = ConfigurationManager.AppSettings["ExpiryDays"].ToString();
@@ -1201,7 +1193,7 @@ namespace SyneLin.Controllers
                 string currency = resp.CURRENCY;
                 string txnDate = resp.TXNDATE;
                 // Here data baind from TRANSACTION STUAS API call
-                string status = stuff.body.resultInfo.resultStatus;
+                string status = orderStatus.body.resultInfo.resultStatus;
                 string respcode = resp.RESPCODE;
                 string respmsg = resp.RESPMSG == null ? "" : resp.RESPMSG;
 
@@ -1228,19 +1220,18 @@ namespace SyneLin.Controllers
                 parameters.Add("BANKTXNID", banktxnid);
                 parameters.Add("BANKNAME", bankname);
 
-                string paytmChecksum = checksum;
-                bool isValideChecksum = Checksum.verifySignature(parameters, merchantKey, paytmChecksum);
+                bool isValidChecksum = Checksum.verifySignature(parameters, merchantKey, checksum);
 
-                if (isValideChecksum)
+                if (isValidChecksum)
                 {
                     // Here for Transaction Success transaction and validated by the Payment gateway after complete transactions.
                     if (status == "TXN_SUCCESS")
                     {
                         DataSet WalPrdOrder_ds = new DataSet();
-                        WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             objresp.Msg = Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1253,7 +1244,7 @@ namespace SyneLin.Controllers
                                 string templateid = "YOUR_SMS_TEMPLATE_ID";
                                 message = "Your SOLSANIX Wallet with FBO ID " + Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]) +
                                  " has been credited with Rs " + amount + ".";
-                                var multisendsms = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
+                                SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
                                 
                                 DateTime TransactionDate = DateTime.Parse(txnDate);
                                 DateTime ExpDate = TransactionDate.AddDays(Convert.ToInt32(ExpiryDays)-1);
@@ -1261,8 +1252,8 @@ namespace SyneLin.Controllers
                                 //Aloe store email
                                 string EmailBody = "";
                                 XDocument xDoc1 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                IEnumerable<XElement> partnerxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
-                                                                   select haber;
+                                IEnumerable<XElement> partnerxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
+                                                                   select template;
                                 IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                 string strInvLink = string.Empty;
                                 foreach (XCData property in nodeproperty)
@@ -1273,9 +1264,9 @@ namespace SyneLin.Controllers
                                     if (property.ToString() == "<![CDATA[@DepositDate]]>") { property.Value = Convert.ToString(ExpDate); }
                                 }
 
-                                foreach (var feature1 in partnerxml)
+                                foreach (var template in partnerxml)
                                 {
-                                    EmailBody = (string)feature1.Element("description");
+                                    EmailBody = (string)template.Element("description");
                                 }
 
                                 //Partner email for adding completed SOLSANIX Wallet assigned to DO
@@ -1284,7 +1275,6 @@ namespace SyneLin.Controllers
                                 md.Subject = "Your money has added to SOLSANIX Wallet";
                                 md.MailBody = EmailBody;
 
-                                CommonController objCommon = new CommonController();
                                 SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                 CommonController.SendMail_SOLSANIX(objsmtp, md);
                             }
@@ -1301,10 +1291,10 @@ namespace SyneLin.Controllers
                     else
                     {
                         DataSet ErrWalPrdOrder_ds = new DataSet();
-                        ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                        ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.PGTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(resp), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             objresp.Msg = Convert.ToString(ErrWalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1318,10 +1308,10 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    "PENDING", "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount.ToString());
+                                                   resp.ToString(), "CheckSum Mismatched", billing_email, discount_value, mer_amount);
                 }
             }
 
@@ -1397,12 +1387,12 @@ namespace SyneLin.Controllers
                 try
                 {
                     // Payload decoding and data insert
-                    string[] SplitStr = task.Result["transaction_response"].Split('.');
-                    if (!_commonUtiltiy.HasSignature(SplitStr, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
+                    string[] tokenParts = task.Result["transaction_response"].Split('.');
+                    if (!_commonUtility.HasSignature(tokenParts, ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString()))
                         throw new InvalidOperationException("Invalid Request Data");
-                    byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
+                    byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
                     
-                    string payload = Encoding.UTF8.GetString(payloadencv1);
+                    string payload = Encoding.UTF8.GetString(payloadBytes);
                     BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
 
                     string orderId = payloadval.orderid;
@@ -1426,7 +1416,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BilldeskTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
 
@@ -1443,8 +1433,8 @@ namespace SyneLin.Controllers
                                     //Event Receipt
                                     if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                                   select template;
                                         IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                         string strInvLink = string.Empty;
                                         string strInvNos = string.Empty;
@@ -1470,18 +1460,18 @@ namespace SyneLin.Controllers
                                     {
                                         if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                       select template;
                                         }
                                         else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                         {
-                                            emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                       select haber;
+                                            emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                       select template;
                                         }
 
                                         IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -1517,9 +1507,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature1 in emailxml)
+                                    foreach (var template in emailxml)
                                     {
-                                        EmailBody = (string)feature1.Element("description");
+                                        EmailBody = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -1535,7 +1525,6 @@ namespace SyneLin.Controllers
                                     }
                                     md.MailBody = EmailBody;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, md);
                                 }
@@ -1545,8 +1534,8 @@ namespace SyneLin.Controllers
                                 {
                                     string EmailBody1 = "";
                                     XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                    IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                       select haber;
+                                    IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                       select template;
                                     IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                     string strInvNos = string.Empty;
@@ -1570,9 +1559,9 @@ namespace SyneLin.Controllers
                                         }
                                     }
 
-                                    foreach (var feature3 in partnerxml)
+                                    foreach (var template in partnerxml)
                                     {
-                                        EmailBody1 = (string)feature3.Element("description");
+                                        EmailBody1 = (string)template.Element("description");
                                     }
 
                                     //Aloe store email
@@ -1581,7 +1570,6 @@ namespace SyneLin.Controllers
                                     mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                     mw.MailBody = EmailBody1;
 
-                                    CommonController objCommon = new CommonController();
                                     SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                     CommonController.SendMail_SOLSANIX(objsmtp, mw);
                                 }
@@ -1602,7 +1590,7 @@ namespace SyneLin.Controllers
                         NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BilldeskTransLog(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
                                                    status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                    status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                                   JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                         try
                         {
                             redirectURL = redirectURL + "?Msg=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]) + "&Status=" + Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Status"]);
@@ -1628,11 +1616,11 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponseBilldesk(BilldeskTransaction resp)
         {
             // call API and get data
-            string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
-            string[] SplitStr = successresponse.Split('.');
-            byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
+            string statusResponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
+            string[] tokenParts = statusResponse.Split('.');
+            byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
 
-            string payload = Encoding.UTF8.GetString(payloadencv1);
+            string payload = Encoding.UTF8.GetString(payloadBytes);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
@@ -1688,10 +1676,10 @@ namespace SyneLin.Controllers
                 if (respmsg == "success")
                 {
                     DataSet NewPrdOrder_ds = new DataSet();
-                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1709,8 +1697,8 @@ namespace SyneLin.Controllers
                                 //Event Receipt
                                 if (Convert.ToString(NewPrdOrder_ds.Tables[1].Rows[0]["ProductTypeName"]) == "EVENT / TRAINING")
                                 {
-                                    emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                               select haber;
+                                    emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                               select template;
                                     IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                                     string strInvLink = string.Empty;
                                     string strInvNos = string.Empty;
@@ -1736,18 +1724,18 @@ namespace SyneLin.Controllers
                                 {
                                     if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["FBOFreeProdElgFlag"]) == 1)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("FreeGiftEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) > 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("CounterEmail")
+                                                   select template;
                                     }
                                     else if (Convert.ToInt32(NewPrdOrder_ds.Tables[0].Rows[0]["POS"]) == 0)
                                     {
-                                        emailxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
-                                                   select haber;
+                                        emailxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("NonCounterEmail")
+                                                   select template;
                                     }
 
                                     IEnumerable<XCData> nodeproperty2 = xDoc1.DescendantNodes().OfType<XCData>();
@@ -1783,9 +1771,9 @@ namespace SyneLin.Controllers
                                     }
                                 }
 
-                                foreach (var feature1 in emailxml)
+                                foreach (var template in emailxml)
                                 {
-                                    EmailBody = (string)feature1.Element("description");
+                                    EmailBody = (string)template.Element("description");
                                 }
 
                                 //Aloe store email
@@ -1802,7 +1790,6 @@ namespace SyneLin.Controllers
 
                                 md.MailBody = EmailBody;
 
-                                CommonController objCommon = new CommonController();
                                 SMTPSettings objsmtp = CommonController.SetSMTPAloeSettings();
                                 CommonController.SendMail_SOLSANIX(objsmtp, md);
                             }
@@ -1812,8 +1799,8 @@ namespace SyneLin.Controllers
                             {
                                 string EmailBody1 = "";
                                 XDocument xDoc2 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                IEnumerable<XElement> partnerxml = from haber in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                                                   select haber;
+                                IEnumerable<XElement> partnerxml = from template in xDoc2.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                                                   select template;
                                 IEnumerable<XCData> propertynode = xDoc2.DescendantNodes().OfType<XCData>();
 
                                 string strInvNos = string.Empty;
@@ -1837,9 +1824,9 @@ namespace SyneLin.Controllers
                                     }
                                 }
 
-                                foreach (var feature3 in partnerxml)
+                                foreach (var template in partnerxml)
                                 {
-                                    EmailBody1 = (string)feature3.Element("description");
+                                    EmailBody1 = (string)template.Element("description");
                                 }
 
                                 //Aloe store email
@@ -1848,7 +1835,6 @@ namespace SyneLin.Controllers
                                 mw.Subject = "Your SOLSANIX Wallet has been utilized";
                                 mw.MailBody = EmailBody1;
 
-                                CommonController objCommon = new CommonController();
                                 SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                                 CommonController.SendMail_SOLSANIX(objsmtp, mw);
                             }
@@ -1866,10 +1852,10 @@ namespace SyneLin.Controllers
                 else
                 {
                     DataSet NewPrdOrder_ds = new DataSet();
-                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    NewPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogMobile(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(NewPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -1889,7 +1875,7 @@ namespace SyneLin.Controllers
 
         public string ToVerifyBDTransactionResponse(string orderId, string mercid)
         {
-            string successresponse = "";
+            string statusResponse = "";
             string bd_SecretKey = ConfigurationManager.AppSettings["BilldeskSecretkey"].ToString();
             string bd_ClientID1 = ConfigurationManager.AppSettings["BilldeskClientid"].ToString();
             string PGWconnectionType = ConfigurationManager.AppSettings["PGWConnectionType"].ToString();
@@ -1918,31 +1904,31 @@ namespace SyneLin.Controllers
                 string BD_traceid = System.Guid.NewGuid().ToString();
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
 
-                var protocol1 = (HttpWebRequest)WebRequest.Create(url);
-                protocol1.Method = "POST";
+                var webRequest = (HttpWebRequest)WebRequest.Create(url);
+                webRequest.Method = "POST";
 
-                protocol1.ContentType = "application/jose";
-                protocol1.Accept = "application/jose";
-                protocol1.Headers.Add("BD-Timestamp", ClientTransDate);
-                protocol1.Headers.Add("BD-Traceid", BD_traceid.Replace("-", ""));
-                protocol1.Headers.Add("Authorization", "Bearer " + token.Split('.')[1]);
+                webRequest.ContentType = "application/jose";
+                webRequest.Accept = "application/jose";
+                webRequest.Headers.Add("BD-Timestamp", ClientTransDate);
+                webRequest.Headers.Add("BD-Traceid", BD_traceid.Replace("-", ""));
+                webRequest.Headers.Add("Authorization", "Bearer " + token.Split('.')[1]);
 
-                using (var streamWriter = new StreamWriter(protocol1.GetRequestStream()))
+                using (var streamWriter = new StreamWriter(webRequest.GetRequestStream()))
                 {
                    streamWriter.Write(token);
                 }
 
-                using (StreamReader responseReader = new StreamReader(protocol1.GetResponse().GetResponseStream()))
+                using (StreamReader responseReader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
                 {
-                    successresponse = responseReader.ReadToEnd();
+                    statusResponse = responseReader.ReadToEnd();
                 }
             }
             catch (Exception)
             {
-                successresponse = "";
+                statusResponse = "";
             }
 
-            return successresponse;
+            return statusResponse;
         }
 
 
@@ -1954,19 +1940,19 @@ namespace SyneLin.Controllers
             header.Add("alg", algorithm.ToString());
             header.Add("clientid", clientId.ToString());
 
-            byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(header));
+            byte[] headerBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(header));
 
-            byte[] payloadBytes = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(payload));
+            byte[] payloadBytes = Encoding.UTF8.GetBytes(_commonUtility.Serializer(payload));
 
-            hash_segments.Add(_commonUtiltiy.Base64Encode(headerBytes));
-            hash_segments.Add(_commonUtiltiy.Base64Encode(payloadBytes));
+            hash_segments.Add(_commonUtility.Base64Encode(headerBytes));
+            hash_segments.Add(_commonUtility.Base64Encode(payloadBytes));
 
             string str = string.Join(".", hash_segments.ToArray());
 
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
-            byte[] signBytes = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytes);
+            byte[] signBytes = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytes);
             
-            hash_segments.Add(_commonUtiltiy.Base64Encode(signBytes));
+            hash_segments.Add(_commonUtility.Base64Encode(signBytes));
 
             return string.Join(".", hash_segments.ToArray());
 
@@ -1977,11 +1963,11 @@ namespace SyneLin.Controllers
         public PaymentPGWResponseOP MobReturnResponseWalletBilldesk(BilldeskTransaction resp)
         {
             // call API and get data
-            string successresponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
-            string[] SplitStr = successresponse.Split('.');
-            byte[] payloadencv1 = _commonUtiltiy.Base64Decode(SplitStr[1]);
+            string statusResponse = ToVerifyBDTransactionResponse(resp.orderid, resp.mercid);
+            string[] tokenParts = statusResponse.Split('.');
+            byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
 
-            string payload = Encoding.UTF8.GetString(payloadencv1);
+            string payload = Encoding.UTF8.GetString(payloadBytes);
             BilldeskTransaction payloadval = JsonConvert.DeserializeObject<BilldeskTransaction>(payload);
 
             PaymentPGWResponseOP objresp = new PaymentPGWResponseOP();
@@ -2037,10 +2023,10 @@ namespace SyneLin.Controllers
                 if (respmsg == "success")
                 {
                     DataSet WalPrdOrder_ds = new DataSet();
-                    WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    WalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", respcode, respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
@@ -2053,7 +2039,7 @@ namespace SyneLin.Controllers
                             string templateid = "YOUR_SMS_TEMPLATE_ID";
                             message = "Your SOLSANIX Wallet with FBO ID " + Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]) +
                              " has been credited with Rs " + amount + ".";
-                            var multisendsms = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
+                            SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, WalPrdOrder_ds.Tables[0].Rows[0]["MobileNo"].ToString(), message, 0, "", templateid, "", "", Convert.ToString(WalPrdOrder_ds.Tables[0].Rows[0]["FBONo"]));
 
                             DateTime TransactionDate = DateTime.Parse(txnDate);
                             DateTime ExpDate = TransactionDate.AddDays(Convert.ToInt32(ExpiryDays) - 1);
@@ -2061,8 +2047,8 @@ namespace SyneLin.Controllers
                             //Aloe store email
                             string EmailBody = "";
                             XDocument xDoc1 = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                            IEnumerable<XElement> partnerxml = from haber in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
-                                                               select haber;
+                            IEnumerable<XElement> partnerxml = from template in xDoc1.Descendants("EmailTemplates").Descendants("WalletMail")
+                                                               select template;
                             IEnumerable<XCData> nodeproperty = xDoc1.DescendantNodes().OfType<XCData>();
                             string strInvLink = string.Empty;
                             foreach (XCData property in nodeproperty)
@@ -2073,9 +2059,9 @@ namespace SyneLin.Controllers
                                 if (property.ToString() == "<![CDATA[@DepositDate]]>") { property.Value = Convert.ToString(ExpDate); }
                             }
 
-                            foreach (var feature1 in partnerxml)
+                            foreach (var template in partnerxml)
                             {
-                                EmailBody = (string)feature1.Element("description");
+                                EmailBody = (string)template.Element("description");
                             }
 
                             //Partner email for adding completed SOLSANIX Wallet assigned to DO
@@ -2084,7 +2070,6 @@ namespace SyneLin.Controllers
                             md.Subject = "Your money has added to SOLSANIX Wallet";
                             md.MailBody = EmailBody;
 
-                            CommonController objCommon = new CommonController();
                             SMTPSettings objsmtp = CommonController.SetSMTPWalSettings();
                             CommonController.SendMail_SOLSANIX(objsmtp, md);
                         }
@@ -2101,10 +2086,10 @@ namespace SyneLin.Controllers
                 else
                 {
                     DataSet ErrWalPrdOrder_ds = new DataSet();
-                    ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount.ToString(), card_name,
+                    ErrWalPrdOrder_ds = SSDal.SSDal.Instance.ShoppingCartService.BDTransLogWallet(GetEnvironment, mId, orderId, txnId, bankname, amount, card_name,
                                                status_code, paymentmode, currency, gatewayname, "NA", "NA", banktxnid, txnDate,
                                                status, "NA", merchant_param1, merchant_param2, orderId, merchant_param4, merchant_param5, "", "", "", respmsg, "", checksum,
-                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount.ToString());
+                                               JsonConvert.SerializeObject(payloadval), respmsg, billing_email, discount_value, mer_amount);
                     try
                     {
                         objresp.Msg = Convert.ToString(ErrWalPrdOrder_ds.Tables[0].Rows[0]["Msg"]);
