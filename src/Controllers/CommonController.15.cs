@@ -701,7 +701,7 @@ namespace SyneLin.Controllers
         }
         private Dictionary<string, object> GetDecodedDictionary(string part)
         {
-            byte[] dataBytes = _commonUtiltiy.Base64Decode(part);
+            byte[] dataBytes = _commonUtility.Base64Decode(part);
             string decodedString = System.Text.Encoding.UTF8.GetString(dataBytes);
 
             var tokens = JsonConvert.DeserializeObject<Dictionary<string, object>>(decodedString);

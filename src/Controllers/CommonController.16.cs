@@ -261,7 +261,7 @@ namespace SyneLin.Controllers
                 {
                     bdReturnUrl = BilldeskIntegration(obj.DepositedBy, result.OrderId, Convert.ToString(obj.TotalAmount), Convert.ToDateTime(obj.DepositedDate), 3);
                     string[] responseArray = bdReturnUrl.Split('.');
-                    byte[] data = _commonUtiltiy.Base64Decode(responseArray[1]);
+                    byte[] data = _commonUtility.Base64Decode(responseArray[1]);
                     string retValue = System.Text.Encoding.UTF8.GetString(data);
                     var bdOrderResDetails = JsonConvert.DeserializeObject<BDOrderResponseDetails>(retValue);
                     txnToken = bdOrderResDetails.links[1].headers.authorization;

@@ -141,7 +141,7 @@ namespace SyneLin.Controllers
 
                                 // The payload segment is Base64 text and is decoded with the same
                                 // utility that Encode uses to produce such segments.
-                                byte[] base64EncodedBytes = _commonUtiltiy.Base64Decode(JWStoken[1]);
+                                byte[] base64EncodedBytes = _commonUtility.Base64Decode(JWStoken[1]);
                                 string ResPayloadData = Encoding.UTF8.GetString(base64EncodedBytes);
 
                                 BDOrderResponseDetails ResPayload = JsonConvert.DeserializeObject<BDOrderResponseDetails>(ResPayloadData);
@@ -521,19 +521,19 @@ namespace SyneLin.Controllers
             jwsKeyValuePairsHeaders.Add("alg", algorithm.ToString());
             jwsKeyValuePairsHeaders.Add("clientid", clientId.ToString());
 
-            var JwsHeader = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(jwsKeyValuePairsHeaders));
-            var JwsPayload = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(payload));
+            var JwsHeader = Encoding.UTF8.GetBytes(_commonUtility.Serializer(jwsKeyValuePairsHeaders));
+            var JwsPayload = Encoding.UTF8.GetBytes(_commonUtility.Serializer(payload));
 
-            segments.Add(_commonUtiltiy.Base64Encode(JwsHeader));
-            segments.Add(_commonUtiltiy.Base64Encode(JwsPayload));
+            segments.Add(_commonUtility.Base64Encode(JwsHeader));
+            segments.Add(_commonUtility.Base64Encode(JwsPayload));
             // The signature covers exactly "header.payload" in this order, so the segments must
             // not be reordered or re-encoded after signing.
             var stringToSign = string.Join(".", segments.ToArray());
             var bytesToSign = Encoding.UTF8.GetBytes(stringToSign);
             // The secret is used as its UTF-8 bytes.
-            var signature = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytesToSign);
+            var signature = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytesToSign);
 
-            segments.Add(_commonUtiltiy.Base64Encode(signature));
+            segments.Add(_commonUtility.Base64Encode(signature));
             return string.Join(".", segments.ToArray());
         }
 

@@ -29,7 +29,7 @@ namespace SyneLin.Controllers
     [RoutePrefix("api/Common")]
     public partial class CommonController : ApiController
     {
-        private readonly CommonUtility _commonUtiltiy;
+        private readonly CommonUtility _commonUtility;
         private readonly JwtTokenGenerator _jwtTokenGenerator;
         public string GetEnvironment { get; set; }
         public string profilepiclocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProfilePic/";
@@ -43,7 +43,7 @@ namespace SyneLin.Controllers
         {
             GetEnvironment = System.Configuration.ConfigurationManager.AppSettings["Environment"].ToString();
             _jwtTokenGenerator = new JwtTokenGenerator();
-            _commonUtiltiy = new CommonUtility();
+            _commonUtility = new CommonUtility();
         }
 
         [HttpPost]
@@ -74,7 +74,7 @@ namespace SyneLin.Controllers
                             var dt_header = token.Split('.');
                             if (dt_header.Length == 3)
                             {
-                                if (!_commonUtiltiy.HasSignature(dt_header, ConfigurationManager.AppSettings["JwtSecretKey"]))
+                                if (!_commonUtility.HasSignature(dt_header, ConfigurationManager.AppSettings["JwtSecretKey"]))
                                     return Unauthorized();
                                 object Userid;
                                 var dicPayload = GetDecodedDictionary(dt_header[1]);
