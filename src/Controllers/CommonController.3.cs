@@ -287,7 +287,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
                                 objAreaOut.DisplayName = dr["DisplayName"].ToString();
                                 objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                                 objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
                                 objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
                                 objAreaOut.Rating = dr["Rating"].ToString();
@@ -330,7 +330,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
                                 objAreaOut.DisplayName = dr["DisplayName"].ToString();
                                 objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                                 objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
                                 objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
                                 objAreaOut.Rating = dr["Rating"].ToString();
@@ -385,7 +385,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
                                 objAreaOut.DisplayName = dr["DisplayName"].ToString();
                                 objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                                 objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
                                 objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
                                 objAreaOut.Rating = dr["Rating"].ToString();
@@ -432,7 +432,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
                                 objAreaOut.DisplayName = dr["DisplayName"].ToString();
                                 objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                                 objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
                                 objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
                                 objAreaOut.Rating = dr["Rating"].ToString();
@@ -477,7 +477,7 @@ namespace SyneLin.Controllers
                             {
                                 ImageUrl objAreaOut = new ImageUrl();
 
-                                objAreaOut.Image = MobGetProductListAlllocation + dr["ImageUrl"].ToString();
+                                objAreaOut.Image = productImagesUrl + dr["ImageUrl"].ToString();
 
                                 objMobStateDets.ImageUrls.Add(objAreaOut);
                             }
@@ -491,7 +491,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
                                 objAreaOut.DisplayName = dr["DisplayName"].ToString();
                                 objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                                 objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
                                 objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
                                 objAreaOut.Rating = dr["Rating"].ToString();
@@ -540,7 +540,7 @@ namespace SyneLin.Controllers
                                 objMobStateDets.ProductSubCategoryId = dr["Product.SubCategoryId"].ToString();
                                 objMobStateDets.ProductSubCategoryName = dr["Product.SubCategoryName"].ToString();
                                 objMobStateDets.MRP = dr["MRP"].ToString();
-                                objMobStateDets.ProductImgUrl = MobGetProductListAlllocation + dr["Product.ImgUrl"].ToString();
+                                objMobStateDets.ProductImgUrl = productImagesUrl + dr["Product.ImgUrl"].ToString();
                                 objMobStateDets.ProductNETContent = dr["Product.NETContent"].ToString();
                                 objMobStateDets.CaseCreditsPerUnit = dr["Product.CaseCreditsPerUnit"].ToString();
                                 objMobStateDets.ProductIsVegetarian = dr["Product.IsVegetarian"].ToString();
@@ -599,7 +599,7 @@ namespace SyneLin.Controllers
                             objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
                             objAreaOut.DisplayName = dr["DisplayName"].ToString();
                             objAreaOut.MRP = dr["MRP"].ToString();
-                            objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                            objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                             objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
                             objAreaOut.Rating = dr["Rating"].ToString();
                             objAreaOut.IsFav = dr["IsFav"].ToString();

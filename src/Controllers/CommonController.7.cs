@@ -97,7 +97,7 @@ namespace SyneLin.Controllers
                             bp.TradeMarks = row["TradeMarks"].ToString();
                             bp.DisplayName = row["DisplayName"].ToString();
                             bp.MRP = row["MRP"].ToString();
-                            bp.ImgUrl = MobGetProductListAlllocation + row["ImgUrl"].ToString();
+                            bp.ImgUrl = productImagesUrl + row["ImgUrl"].ToString();
                             bp.MasterSKU = row["MasterSKU"].ToString();
                             bp.Rating = row["Rating"].ToString();
                             bp.IsFav = row["IsFav"].ToString();

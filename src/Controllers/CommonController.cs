@@ -33,7 +33,7 @@ namespace SyneLin.Controllers
         private readonly JwtTokenGenerator _jwtTokenGenerator;
         public string GetEnvironment { get; set; }
         public string profilepiclocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProfilePic/";
-        public string MobGetProductListAlllocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
+        public string productImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
         public string Regpdfimageslocation = ConfigurationManager.AppSettings["ShopFilesURL"];
         public string MobGetBannerImages = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
         public string KYCfileupload = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
@@ -396,7 +396,7 @@ namespace SyneLin.Controllers
                             _BestsellerProducts.TradeMarks = dr["TradeMarks"].ToString();
                             _BestsellerProducts.DisplayName = dr["DisplayName"].ToString();
                             _BestsellerProducts.MRP = dr["MRP"].ToString();
-                            _BestsellerProducts.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                            _BestsellerProducts.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                             _BestsellerProducts.MasterSKU = dr["MasterSKU"].ToString();
                             _BestsellerProducts.Rating = dr["Rating"].ToString();
                             _BestsellerProducts.IsFav = dr["IsFav"].ToString();
