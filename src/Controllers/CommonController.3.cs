@@ -306,7 +306,7 @@ namespace SyneLin.Controllers
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
                                 BannerImages objAreaOut = new BannerImages();
-                                objAreaOut.BannerImage = MobGetBannerImages + dr["BannerImage"].ToString();
+                                objAreaOut.BannerImage = bannerImagesUrl + dr["BannerImage"].ToString();
                                 objMobStateDets.Bannerobj.Add(objAreaOut);
                             }
                         }

@@ -35,7 +35,7 @@ namespace SyneLin.Controllers
         public string profilepiclocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProfilePic/";
         public string productImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
         public string Regpdfimageslocation = ConfigurationManager.AppSettings["ShopFilesURL"];
-        public string MobGetBannerImages = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
+        public string bannerImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
         public string KYCfileupload = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
         public string pdfTemplate = ConfigurationManager.AppSettings["ShopFilesURL"] + "FBO Application F&B_Online_18_12_2020_Final.pdf";
         public string newFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
