@@ -36,7 +36,7 @@ namespace SyneLin.Controllers
         public string productImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
         public string Regpdfimageslocation = ConfigurationManager.AppSettings["ShopFilesURL"];
         public string bannerImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
-        public string KYCfileupload = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
+        public string kycUploadFolder = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
         public string pdfTemplate = ConfigurationManager.AppSettings["ShopFilesURL"] + "FBO Application F&B_Online_18_12_2020_Final.pdf";
         public string newFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
         public CommonController()
