@@ -38,7 +38,7 @@ namespace SyneLin.Controllers
         public string bannerImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
         public string kycUploadFolder = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
         public string pdfTemplate = ConfigurationManager.AppSettings["ShopFilesURL"] + "FBO Application F&B_Online_18_12_2020_Final.pdf";
-        public string newFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
+        public string registrationPdfFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
         public CommonController()
         {
             GetEnvironment = System.Configuration.ConfigurationManager.AppSettings["Environment"].ToString();
