@@ -71,13 +71,13 @@ namespace SyneLin.Controllers
                         var token = GetBearerToken(header);
                         if (!string.IsNullOrEmpty(token))
                         {
-                            var dt_header = token.Split('.');
-                            if (dt_header.Length == 3)
+                            var tokenParts = token.Split('.');
+                            if (tokenParts.Length == 3)
                             {
-                                if (!_commonUtility.HasSignature(dt_header, ConfigurationManager.AppSettings["JwtSecretKey"]))
+                                if (!_commonUtility.HasSignature(tokenParts, ConfigurationManager.AppSettings["JwtSecretKey"]))
                                     return Unauthorized();
                                 object Userid;
-                                var dicPayload = GetDecodedDictionary(dt_header[1]);
+                                var dicPayload = GetDecodedDictionary(tokenParts[1]);
                                 if (dicPayload.TryGetValue("userId", out Userid))
                                 {
                                     if (login.UserId != (string)Userid)
