@@ -92,14 +92,14 @@ namespace SyneLin.Controllers
                     DataTable dt = SSDal.SSDal.Instance.CommonService.CustLogin(GetEnvironment, encInfo, key.Split('.')[2]);
                     string name = "";
                     string otpResult = "";
-                    string akEmail = "";
+                    string email = "";
                     try
                     {
                         if (login.Type == 1 || login.Type == 6)
                         {
                             if (dt.Rows.Count > 0 && Convert.ToString(dt.Rows[0]["Res"]) == "SUCCESS" && Convert.ToString(dt.Rows[0]["Email"]) != "")
                             {
-                                akEmail = dt.Rows[0]["Email"].ToString();
+                                email = dt.Rows[0]["Email"].ToString();
                                 name = dt.Rows[0]["FirstName"].ToString();
                                 otpResult = dt.Rows[0]["OTP"].ToString();
                             }
@@ -107,9 +107,9 @@ namespace SyneLin.Controllers
                             if (otpResult != "")
                             {
                                 if (login.Type == 6)
-                                    DynamicForgotOTPSending(name, otpResult, akEmail);
+                                    DynamicForgotOTPSending(name, otpResult, email);
                                 else
-                                    DynamicOTPSending(name, otpResult, akEmail);
+                                    DynamicOTPSending(name, otpResult, email);
                             }
                         }
                         if (dt != null && dt.Rows.Count > 0 && Convert.ToString(dt.Rows[0]["Res"]) == "SUCCESS" && !string.IsNullOrWhiteSpace(key))
