@@ -201,8 +201,8 @@ namespace SyneLin.Controllers
                                         {
                                             emailSource =
 
-                                          from haber in xmlEmails.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                          select haber;
+                                          from template in xmlEmails.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                          select template;
 
                                             #region Replace values in Template
 
@@ -260,14 +260,14 @@ namespace SyneLin.Controllers
                                             if (Convert.ToInt32(ds.Tables[0].Rows[0]["POS"]) > 0)//For Counter 
                                             {
                                                 emailSource =
-                                                from haber in xmlEmails.Descendants("EmailTemplates").Descendants("CounterEmail")//PickUp At Counter
-                                                select haber;
+                                                from template in xmlEmails.Descendants("EmailTemplates").Descendants("CounterEmail")//PickUp At Counter
+                                                select template;
                                             }
                                             else if (Convert.ToInt32(ds.Tables[0].Rows[0]["POS"]) == 0)//For Non Counter 
                                             {
                                                 emailSource =
-                                                from haber in xmlEmails.Descendants("EmailTemplates").Descendants("NonCounterEmail")//Home Delivery
-                                                select haber;
+                                                from template in xmlEmails.Descendants("EmailTemplates").Descendants("NonCounterEmail")//Home Delivery
+                                                select template;
                                             }
 
                                             #region Replace values in Template
@@ -368,8 +368,8 @@ namespace SyneLin.Controllers
                                         // order email replaced.
                                         var xmlEmails = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
                                         IEnumerable<XElement> emailSource =
-                                            from haber in xmlEmails.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                            select haber;
+                                            from template in xmlEmails.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                            select template;
 
                                         #region Replace values in Template
 

@@ -145,8 +145,8 @@ namespace SyneLin.Controllers
         {
             string msg = "";
             var templates = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var query = from haber in templates.Descendants("EmailTemplates").Descendants("ForgotOTPEmail")
-                        select haber;
+            var query = from template in templates.Descendants("EmailTemplates").Descendants("ForgotOTPEmail")
+                        select template;
             var FallOut = templates.DescendantNodes().OfType<XCData>();
 
             foreach (var s in FallOut)
@@ -160,9 +160,9 @@ namespace SyneLin.Controllers
                     s.Value = HttpUtility.HtmlEncode(@OTP);
                 }
             }
-            foreach (var haber1 in query)
+            foreach (var template in query)
             {
-                msg = (string)haber1.Element("description");
+                msg = (string)template.Element("description");
             }
 
             EmailData email = new EmailData();
