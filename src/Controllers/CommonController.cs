@@ -147,9 +147,9 @@ namespace SyneLin.Controllers
             var templates = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             var query = from template in templates.Descendants("EmailTemplates").Descendants("ForgotOTPEmail")
                         select template;
-            var FallOut = templates.DescendantNodes().OfType<XCData>();
+            var allCdatas = templates.DescendantNodes().OfType<XCData>();
 
-            foreach (var s in FallOut)
+            foreach (var s in allCdatas)
             {
                 if (s.ToString() == "<![CDATA[@DistName]]>")
                 {
