@@ -62,7 +62,7 @@ namespace SyneLin.Controllers
                     {
                         userInfo.IpAddress = HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                     }
-                    userInfo.UserId = !string.IsNullOrWhiteSpace(login.UserId) ? Convert.ToString(login.UserId) : Convert.ToString("");
+                    userInfo.UserId = !string.IsNullOrWhiteSpace(login.UserId) ? login.UserId : "";
                     userInfo.LoginAs = "PelleNix";
                     string key = _jwtTokenGenerator.GenerateJwtToken(userInfo);
                     if (login.Type == 4)
@@ -553,7 +553,7 @@ namespace SyneLin.Controllers
             try
             {
                 EmailData email = new EmailData();
-                email.To = Convert.ToString("test.user@mail.example");
+                email.To = "test.user@mail.example";
                 email.Subject = "Your Aloe Store Order1:  (Pick Up at Counter)";
                 email.MailBody = "Test Mail Func";
 
