@@ -541,8 +541,7 @@ namespace SyneLin.Controllers
         private static string EncodeTo64UTF8(string str)
         {
             byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(str);
-            string base64 = Convert.ToBase64String(encbuff);
-            return base64;
+            return Convert.ToBase64String(encbuff);
         }
 
         [HttpPost]
