@@ -37,7 +37,7 @@ namespace SyneLin.Controllers
                 user.UserId = !string.IsNullOrWhiteSpace(obj.UserId) ? Convert.ToString(obj.UserId) : "";
 
 
-                user.LoginAs = "MobileApp";
+                user.LoginAs = Constants.LoginAs.MobileApp;
 
                 string token = _jwtTokenGenerator.GenerateJwtToken(user);
 

@@ -63,7 +63,7 @@ namespace SyneLin.Controllers
                         userInfo.IpAddress = HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                     }
                     userInfo.UserId = !string.IsNullOrWhiteSpace(login.UserId) ? login.UserId : "";
-                    userInfo.LoginAs = "PelleNix";
+                    userInfo.LoginAs = Constants.LoginAs.PelleNix;
                     string key = _jwtTokenGenerator.GenerateJwtToken(userInfo);
                     if (login.Type == 4)
                     {
