@@ -153,11 +153,11 @@ namespace SyneLin.Controllers
             {
                 if (s.ToString() == "<![CDATA[@DistName]]>")
                 {
-                    s.Value = HttpUtility.HtmlEncode(@Name);
+                    s.Value = HttpUtility.HtmlEncode(Name);
                 }
                 if (s.ToString() == "<![CDATA[@OTP]]>")
                 {
-                    s.Value = HttpUtility.HtmlEncode(@OTP);
+                    s.Value = HttpUtility.HtmlEncode(OTP);
                 }
             }
             foreach (var template in query)
@@ -166,15 +166,15 @@ namespace SyneLin.Controllers
             }
 
             EmailData email = new EmailData();
-            email.To = @Email;
+            email.To = Email;
             email.Subject = "Your Aloe Store India Password Reset";
-            email.MailBody = @msg;
+            email.MailBody = msg;
 
             SMTPSettings smtpSetting = SetSMTPAloeSettings();
 
             SendMail_SOLSANIX(smtpSetting, email);
 
-            return Ok(@msg);
+            return Ok(msg);
         }
 
         [HttpPost]
