@@ -115,7 +115,7 @@ namespace SyneLin.Controllers
                                 {
                                     lstPGTransLog = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, Merchantid, Convert.ToString(ds.Tables[0].Rows[0]["OrderNo"]), "",
                                    "", Convert.ToString(ds.Tables[0].Rows[0]["BalPmtAmt"]), "", "", Convert.ToString(ds.Tables[0].Rows[0]["MopType"]), "",
-                                   Convert.ToString(ds.Tables[0].Rows[0]["MopType"]), "NA", "NA", "", "", "", "NA", Convert.ToString(ds.Tables[0].Rows[0]["CustID"]), "", Convert.ToString(ds.Tables[0].Rows[0]["OrderNo"]), PostURL.ToString(),
+                                   Convert.ToString(ds.Tables[0].Rows[0]["MopType"]), "NA", "NA", "", "", "", "NA", Convert.ToString(ds.Tables[0].Rows[0]["CustID"]), "", Convert.ToString(ds.Tables[0].Rows[0]["OrderNo"]), PostURL,
                                    "", "", "", "", "", txtchecksum, "", "", "", "", "", "");
                                 }
                             }
@@ -154,7 +154,7 @@ namespace SyneLin.Controllers
 
                                 // bdorderid becomes BDOrderNo in the response. It stays empty for
                                 // every path except a Billdesk order that parsed without error.
-                                BDOrderNo = Convert.ToString(ResPayload.bdorderid);
+                                BDOrderNo = ResPayload.bdorderid;
 
                                 List<PGProcessOrderResult> lstPGTransLog = new List<PGProcessOrderResult>();
                                 // The Billdesk log stores the decoded payload and the raw token as
