@@ -106,7 +106,7 @@ namespace SyneLin.Controllers
                                 PostURL += ",TXN_AMOUNT=" + Convert.ToString(ds.Tables[0].Rows[0]["BalPmtAmt"]) + ",CHANNEL_ID=" + CHANNEL_ID + ",INDUSTRY_TYPE_ID=" + INDUSTRY_TYPE_ID;
                                 PostURL += ",WEBSITE=" + WEBSITE + ",CALLBACK_URL=" + CALLBACK_URL + ",MOBILE_NO=" + Convert.ToString(ds.Tables[0].Rows[0]["PGMobile"]) + ",EMAIL=" + Convert.ToString(ds.Tables[0].Rows[0]["EMail"]);
 
-                                var checksumhash = paytm.CheckSum.verifyCheckSum(MerchantKey, parameter, txtchecksum);
+                                var checksumVerified = paytm.CheckSum.verifyCheckSum(MerchantKey, parameter, txtchecksum);
                                 List<PGProcessOrderResult> lstPGTransLog = new List<PGProcessOrderResult>();
                                 // The Paytm request is logged only when MopType is not "0". An
                                 // order with MopType "0" still gets its checksum returned in
