@@ -24,7 +24,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCustLoginResult MobCustLogin(MobCustLoginIn obj)
         {
-            MobCustLoginResult objMobStateDets = new MobCustLoginResult();
+            MobCustLoginResult objout = new MobCustLoginResult();
 
             try
             {
@@ -60,12 +60,12 @@ namespace SyneLin.Controllers
                             {
                                 if (obj.UserId != (string)userid)
                                 {
-                                    return objMobStateDets;
+                                    return objout;
                                 }
                             }
                             else
                             {
-                                return objMobStateDets;
+                                return objout;
                             }
 
                         }
@@ -73,13 +73,13 @@ namespace SyneLin.Controllers
 
                         else
                         {
-                            return objMobStateDets;
+                            return objout;
                         }
 
                     }
                     else
                     {
-                        return objMobStateDets;
+                        return objout;
                     }
 
 
@@ -94,19 +94,19 @@ namespace SyneLin.Controllers
                         if (myData.Tables[0].Rows[0]["Res"].ToString() == "SUCCESS" || myData.Tables[0].Rows[0]["Res"].ToString() == "VERSIONUPDATE1")
                         {
 
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
-                            objMobStateDets.SessionValue = myData.Tables[0].Rows[0]["SessionValue"].ToString();
-                            objMobStateDets.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
-                            objMobStateDets.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
-                            objMobStateDets.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
-                            objMobStateDets.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
-                            objMobStateDets.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
-                            objMobStateDets.OTP = "";
-                            objMobStateDets.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
-                            objMobStateDets.MOBILEOTPExpired = Convert.ToInt32(myData.Tables[0].Rows[0]["MOBILEOTPExpired"].ToString());
-                            objMobStateDets.StockRDOID = myData.Tables[0].Rows[0]["StockRDOID"].ToString();
-                            objMobStateDets.AccessToken = token;
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
+                            objout.SessionValue = myData.Tables[0].Rows[0]["SessionValue"].ToString();
+                            objout.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
+                            objout.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
+                            objout.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
+                            objout.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
+                            objout.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
+                            objout.OTP = "";
+                            objout.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
+                            objout.MOBILEOTPExpired = Convert.ToInt32(myData.Tables[0].Rows[0]["MOBILEOTPExpired"].ToString());
+                            objout.StockRDOID = myData.Tables[0].Rows[0]["StockRDOID"].ToString();
+                            objout.AccessToken = token;
 
                             if (myData.Tables[0].Rows[0]["OTP"].ToString() != "")
                             {
@@ -142,50 +142,50 @@ namespace SyneLin.Controllers
                         }
                         else if(myData.Tables[0].Rows[0]["Res"].ToString() == "UPDATEPASSWORD")
                         {
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
-                            objMobStateDets.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
-                            objMobStateDets.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
-                            objMobStateDets.LastName = myData.Tables[0].Rows[0]["LastName"].ToString();
-                            objMobStateDets.ContentText = myData.Tables[0].Rows[0]["ContentText"].ToString();
-                            objMobStateDets.isFirstName = myData.Tables[0].Rows[0]["isFirstName"].ToString();
-                            objMobStateDets.isLastName = myData.Tables[0].Rows[0]["isLastName"].ToString();
-                            objMobStateDets.ContentTextMsg = myData.Tables[0].Rows[0]["ContentTextMsg"].ToString();
-                            objMobStateDets.FirstNameMsg = myData.Tables[0].Rows[0]["FirstNameMsg"].ToString();
-                            objMobStateDets.LastNameMsg = myData.Tables[0].Rows[0]["LastNameMsg"].ToString();
-                            objMobStateDets.isConsecutiveNumber = myData.Tables[0].Rows[0]["isConsecutiveNumber"].ToString();
-                            objMobStateDets.ConsecutiveMsg = myData.Tables[0].Rows[0]["ConsecutiveMsg"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
+                            objout.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
+                            objout.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
+                            objout.LastName = myData.Tables[0].Rows[0]["LastName"].ToString();
+                            objout.ContentText = myData.Tables[0].Rows[0]["ContentText"].ToString();
+                            objout.isFirstName = myData.Tables[0].Rows[0]["isFirstName"].ToString();
+                            objout.isLastName = myData.Tables[0].Rows[0]["isLastName"].ToString();
+                            objout.ContentTextMsg = myData.Tables[0].Rows[0]["ContentTextMsg"].ToString();
+                            objout.FirstNameMsg = myData.Tables[0].Rows[0]["FirstNameMsg"].ToString();
+                            objout.LastNameMsg = myData.Tables[0].Rows[0]["LastNameMsg"].ToString();
+                            objout.isConsecutiveNumber = myData.Tables[0].Rows[0]["isConsecutiveNumber"].ToString();
+                            objout.ConsecutiveMsg = myData.Tables[0].Rows[0]["ConsecutiveMsg"].ToString();
                         }
                         else
                         {
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
                             
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.OTP = myData.Tables[0].Rows[0]["OTP"].ToString();
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.OTP = myData.Tables[0].Rows[0]["OTP"].ToString();
                         }
 
                     }
                     else
                     {
-                        objMobStateDets.Res = "FAILED";
-                        objMobStateDets.Msg = "No Data Found";
+                        objout.Res = "FAILED";
+                        objout.Msg = "No Data Found";
                     }
                 }
                 else
                 {
-                    objMobStateDets.Res = "FAILED";
-                    objMobStateDets.Msg = "No Data Found";
+                    objout.Res = "FAILED";
+                    objout.Msg = "No Data Found";
                 }
 
             }
             catch (Exception ex)
             {
-                objMobStateDets.Res = "FAILED";
-                objMobStateDets.Msg = "Error occured" + ex.Message;
+                objout.Res = "FAILED";
+                objout.Msg = "Error occured" + ex.Message;
             }
 
-            return objMobStateDets;
+            return objout;
         }
 
         public void SmsThroughGateWay(string Mobiles, string Message, string TemplateId)
@@ -222,7 +222,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCustLoginResult MobCustLoginchangepassword(MobCustLoginIn obj)
         {
-            MobCustLoginResult objMobStateDets = new MobCustLoginResult();
+            MobCustLoginResult objout = new MobCustLoginResult();
             try
             {
                 DataSet myData = SSDal.SSDal.Instance.CommonService.MobCustLogin(this.GetEnvironment, obj,null);
@@ -232,36 +232,36 @@ namespace SyneLin.Controllers
                     {
                         if (myData.Tables[0].Rows[0]["Res"].ToString() == "SUCCESS")
                         {
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
-                            objMobStateDets.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
-                            objMobStateDets.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
-                            objMobStateDets.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
-                            objMobStateDets.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
-                            objMobStateDets.cc = Convert.ToDouble(myData.Tables[0].Rows[0]["cc"].ToString());
-                            objMobStateDets.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
-                            objMobStateDets.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
-                            objMobStateDets.OTP = "";
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
+                            objout.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
+                            objout.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
+                            objout.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
+                            objout.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
+                            objout.cc = Convert.ToDouble(myData.Tables[0].Rows[0]["cc"].ToString());
+                            objout.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
+                            objout.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
+                            objout.OTP = "";
                         }
                     }
                     else
                     {
-                        objMobStateDets.Res = "FAILED";
-                        objMobStateDets.Msg = "No Data Found";
+                        objout.Res = "FAILED";
+                        objout.Msg = "No Data Found";
                     }
                 }
                 else
                 {
-                    objMobStateDets.Res = "FAILED";
-                    objMobStateDets.Msg = "No Data Found";
+                    objout.Res = "FAILED";
+                    objout.Msg = "No Data Found";
                 }
             }
             catch (Exception ex)
             {
-                objMobStateDets.Res = "FAILED";
-                objMobStateDets.Msg = "Error occured" + ex.Message;
+                objout.Res = "FAILED";
+                objout.Msg = "Error occured" + ex.Message;
             }
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -269,7 +269,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobLaunchDataOP MobLaunchData(MobLaunchDataIn obj)
         {
-            MobLaunchDataOP objMobStateDets = new MobLaunchDataOP();
+            MobLaunchDataOP objout = new MobLaunchDataOP();
 
             try
             {
@@ -298,7 +298,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.CategoryId = dr["CategoryId"].ToString();
                                 objAreaOut.SubCatId = dr["SubCatId"].ToString();
                                
-                                objMobStateDets.NewArrivalproducts.Add(objAreaOut);
+                                objout.NewArrivalproducts.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[1].Rows.Count > 0)
@@ -307,7 +307,7 @@ namespace SyneLin.Controllers
                             {
                                 BannerImages objAreaOut = new BannerImages();
                                 objAreaOut.BannerImage = bannerImagesUrl + dr["BannerImage"].ToString();
-                                objMobStateDets.Bannerobj.Add(objAreaOut);
+                                objout.Bannerobj.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
@@ -317,7 +317,7 @@ namespace SyneLin.Controllers
                                 SSDal.Category objAreaOut = new SSDal.Category();
                                 objAreaOut.CategoryId = Convert.ToInt32(dr["CategoryId"].ToString());
                                 objAreaOut.CategoryName = dr["Name"].ToString();
-                                objMobStateDets.Categoryobj.Add(objAreaOut);
+                                objout.Categoryobj.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[3].Rows.Count > 0)
@@ -340,14 +340,14 @@ namespace SyneLin.Controllers
                                 objAreaOut.StockMsg = dr["StockMsg"].ToString();
                                 objAreaOut.CategoryId = dr["CategoryId"].ToString();
                                 objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objMobStateDets.MyFavorites.Add(objAreaOut);
+                                objout.MyFavorites.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[5].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[5].Rows)
                             {
-                                objMobStateDets.Orderstatus = (dr["Orderstatus"].ToString());
+                                objout.Orderstatus = (dr["Orderstatus"].ToString());
                             }
                         }
                     }
@@ -359,7 +359,7 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -367,7 +367,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobLaunchDataBestsellerOP MobLaunchDataBestseller(MobLaunchDataIn obj)
         {
-            MobLaunchDataBestsellerOP objMobStateDets = new MobLaunchDataBestsellerOP();
+            MobLaunchDataBestsellerOP objout = new MobLaunchDataBestsellerOP();
 
             try
             {
@@ -395,7 +395,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.StockMsg = dr["StockMsg"].ToString();
                                 objAreaOut.CategoryId = dr["CategoryId"].ToString();
                                 objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objMobStateDets.MobLaunchDataBestseller.Add(objAreaOut);
+                                objout.MobLaunchDataBestseller.Add(objAreaOut);
                             }
                         }
                     }
@@ -407,14 +407,14 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [Route("MobLaunchDataMyFavorites")]
         [AccessTokenAuthorization(true)]
         public MobLaunchDataMyFavoritesOP MobLaunchDataMyFavorites(MobLaunchDataIn obj)
         {
-            MobLaunchDataMyFavoritesOP objMobStateDets = new MobLaunchDataMyFavoritesOP();
+            MobLaunchDataMyFavoritesOP objout = new MobLaunchDataMyFavoritesOP();
 
             try
             {
@@ -442,7 +442,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.StockMsg = dr["StockMsg"].ToString();
                                 objAreaOut.CategoryId = dr["CategoryId"].ToString();
                                 objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objMobStateDets.MobLaunchDataMyFavorites.Add(objAreaOut);
+                                objout.MobLaunchDataMyFavorites.Add(objAreaOut);
                             }
                         }
                     }
@@ -454,7 +454,7 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -462,7 +462,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobLaunchoneDataOP MobLaunchoneData(MobLaunchDataIn obj)
         {
-            MobLaunchoneDataOP objMobStateDets = new MobLaunchoneDataOP();
+            MobLaunchoneDataOP objout = new MobLaunchoneDataOP();
 
             try
             {
@@ -479,7 +479,7 @@ namespace SyneLin.Controllers
 
                                 objAreaOut.Image = productImagesUrl + dr["ImageUrl"].ToString();
 
-                                objMobStateDets.ImageUrls.Add(objAreaOut);
+                                objout.ImageUrls.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
@@ -499,7 +499,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.availQty = dr["availQty"].ToString();
                                 objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
                                 objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objMobStateDets.Relatedproductslist.Add(objAreaOut);
+                                objout.Relatedproductslist.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[3].Rows.Count > 0)
@@ -517,7 +517,7 @@ namespace SyneLin.Controllers
                                 objAreaOut.IsSelect = dr["IsSelect"].ToString();
                                 objAreaOut.Pcode = dr["Pcode"].ToString();
                                 objAreaOut.IsDisable = dr["IsDisable"].ToString();
-                                objMobStateDets.Attributes.Add(objAreaOut);
+                                objout.Attributes.Add(objAreaOut);
                             }
                         }
                         if (myData.Tables[0].Rows.Count > 0)
@@ -526,40 +526,40 @@ namespace SyneLin.Controllers
                             {
 
 
-                                objMobStateDets.ProductName = dr["ProductName"].ToString();
-                                objMobStateDets.DisplayName = dr["DisplayName"].ToString();
-                                objMobStateDets.ShortDescription = dr["ShortDescription"].ToString();
-                                objMobStateDets.LongDescription = dr["LongDescription"].ToString();
-                                objMobStateDets.MasterSKU = dr["MasterSKU"].ToString();
-                                objMobStateDets.SubCatID = dr["SubCatID"].ToString();
-                                objMobStateDets.ProductId = dr["Product.ProductId"].ToString();
-                                objMobStateDets.ProductProductName = dr["Product.ProductName"].ToString();
-                                objMobStateDets.Code = dr["Product.Code"].ToString();
-                                objMobStateDets.CategoryId = dr["Product.CategoryId"].ToString();
-                                objMobStateDets.ProductCategoryName = dr["Product.CategoryName"].ToString();
-                                objMobStateDets.ProductSubCategoryId = dr["Product.SubCategoryId"].ToString();
-                                objMobStateDets.ProductSubCategoryName = dr["Product.SubCategoryName"].ToString();
-                                objMobStateDets.MRP = dr["MRP"].ToString();
-                                objMobStateDets.ProductImgUrl = productImagesUrl + dr["Product.ImgUrl"].ToString();
-                                objMobStateDets.ProductNETContent = dr["Product.NETContent"].ToString();
-                                objMobStateDets.CaseCreditsPerUnit = dr["Product.CaseCreditsPerUnit"].ToString();
-                                objMobStateDets.ProductIsVegetarian = dr["Product.IsVegetarian"].ToString();
-                                objMobStateDets.GSTPer = dr["GSTPer"].ToString();
-                                objMobStateDets.SKUId = dr["SKUId"].ToString();
-                                objMobStateDets.Rating = dr["Rating"].ToString();
-                                objMobStateDets.IsFav = dr["IsFav"].ToString();
-                                objMobStateDets.OptionID = dr["OptionID"].ToString();
-                                objMobStateDets.AvailQty = dr["AvailQty"].ToString();
-                                objMobStateDets.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objMobStateDets.StockMsg = dr["StockMsg"].ToString();
-                                objMobStateDets.ProductType = dr["ProductType"].ToString();
+                                objout.ProductName = dr["ProductName"].ToString();
+                                objout.DisplayName = dr["DisplayName"].ToString();
+                                objout.ShortDescription = dr["ShortDescription"].ToString();
+                                objout.LongDescription = dr["LongDescription"].ToString();
+                                objout.MasterSKU = dr["MasterSKU"].ToString();
+                                objout.SubCatID = dr["SubCatID"].ToString();
+                                objout.ProductId = dr["Product.ProductId"].ToString();
+                                objout.ProductProductName = dr["Product.ProductName"].ToString();
+                                objout.Code = dr["Product.Code"].ToString();
+                                objout.CategoryId = dr["Product.CategoryId"].ToString();
+                                objout.ProductCategoryName = dr["Product.CategoryName"].ToString();
+                                objout.ProductSubCategoryId = dr["Product.SubCategoryId"].ToString();
+                                objout.ProductSubCategoryName = dr["Product.SubCategoryName"].ToString();
+                                objout.MRP = dr["MRP"].ToString();
+                                objout.ProductImgUrl = productImagesUrl + dr["Product.ImgUrl"].ToString();
+                                objout.ProductNETContent = dr["Product.NETContent"].ToString();
+                                objout.CaseCreditsPerUnit = dr["Product.CaseCreditsPerUnit"].ToString();
+                                objout.ProductIsVegetarian = dr["Product.IsVegetarian"].ToString();
+                                objout.GSTPer = dr["GSTPer"].ToString();
+                                objout.SKUId = dr["SKUId"].ToString();
+                                objout.Rating = dr["Rating"].ToString();
+                                objout.IsFav = dr["IsFav"].ToString();
+                                objout.OptionID = dr["OptionID"].ToString();
+                                objout.AvailQty = dr["AvailQty"].ToString();
+                                objout.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objout.StockMsg = dr["StockMsg"].ToString();
+                                objout.ProductType = dr["ProductType"].ToString();
                                 if (dr["InstructionForUse"].ToString() != null)
                                 {
-                                    objMobStateDets.InstructionForUse = dr["InstructionForUse"].ToString();
+                                    objout.InstructionForUse = dr["InstructionForUse"].ToString();
                                 }
                                 else
                                 {
-                                    objMobStateDets.InstructionForUse = "";
+                                    objout.InstructionForUse = "";
                                 }
 
 
@@ -574,7 +574,7 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -582,7 +582,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCatTagProdcuts MobCatTagdata(MobLaunchDataIn obj)
         {
-            MobCatTagProdcuts objMobStateDets = new MobCatTagProdcuts();
+            MobCatTagProdcuts objout = new MobCatTagProdcuts();
 
             try
             {
@@ -610,7 +610,7 @@ namespace SyneLin.Controllers
                             objAreaOut.SubCatId = dr["SubCatId"].ToString();
                             objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
                             objAreaOut.ProductypeName = dr["ProductypeName"].ToString();
-                            objMobStateDets.CatTagProdcuts.Add(objAreaOut);
+                            objout.CatTagProdcuts.Add(objAreaOut);
                         }
                     }
 
@@ -627,10 +627,10 @@ namespace SyneLin.Controllers
                 objAreaOut.IsFav = "";
                 objAreaOut.IsStockAvail = "";
                 objAreaOut.StockMsg = "";
-                objMobStateDets.CatTagProdcuts.Add(objAreaOut);
+                objout.CatTagProdcuts.Add(objAreaOut);
             }
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
