@@ -282,65 +282,65 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[0].Rows)
                             {
-                                AllProductoutput objAreaOut = new AllProductoutput();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
+                                AllProductoutput objProduct = new AllProductoutput();
+                                objProduct.ProductId = dr["ProductId"].ToString();
+                                objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objProduct.DisplayName = dr["DisplayName"].ToString();
+                                objProduct.MRP = dr["MRP"].ToString();
+                                objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objProduct.Rating = dr["Rating"].ToString();
+                                objProduct.IsFav = dr["IsFav"].ToString();
+                                objProduct.availQty = dr["availQty"].ToString();
+                                objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objProduct.StockMsg = dr["StockMsg"].ToString();
+                                objProduct.CategoryId = dr["CategoryId"].ToString();
+                                objProduct.SubCatId = dr["SubCatId"].ToString();
                                
-                                objout.NewArrivalproducts.Add(objAreaOut);
+                                objout.NewArrivalproducts.Add(objProduct);
                             }
                         }
                         if (myData.Tables[1].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
-                                BannerImages objAreaOut = new BannerImages();
-                                objAreaOut.BannerImage = bannerImagesUrl + dr["BannerImage"].ToString();
-                                objout.Bannerobj.Add(objAreaOut);
+                                BannerImages objBanner = new BannerImages();
+                                objBanner.BannerImage = bannerImagesUrl + dr["BannerImage"].ToString();
+                                objout.Bannerobj.Add(objBanner);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[2].Rows)
                             {
-                                SSDal.Category objAreaOut = new SSDal.Category();
-                                objAreaOut.CategoryId = Convert.ToInt32(dr["CategoryId"].ToString());
-                                objAreaOut.CategoryName = dr["Name"].ToString();
-                                objout.Categoryobj.Add(objAreaOut);
+                                SSDal.Category objCategory = new SSDal.Category();
+                                objCategory.CategoryId = Convert.ToInt32(dr["CategoryId"].ToString());
+                                objCategory.CategoryName = dr["Name"].ToString();
+                                objout.Categoryobj.Add(objCategory);
                             }
                         }
                         if (myData.Tables[3].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[3].Rows)
                             {
-                                MoblanchdataMobFavorites objAreaOut = new MoblanchdataMobFavorites();
+                                MoblanchdataMobFavorites objFavorite = new MoblanchdataMobFavorites();
 
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.AvailQty = dr["AvailQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objout.MyFavorites.Add(objAreaOut);
+                                objFavorite.ProductId = dr["ProductId"].ToString();
+                                objFavorite.TradeMarks = dr["TradeMarks"].ToString();
+                                objFavorite.DisplayName = dr["DisplayName"].ToString();
+                                objFavorite.MRP = dr["MRP"].ToString();
+                                objFavorite.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objFavorite.MasterSKU = dr["MasterSKU"].ToString();
+                                objFavorite.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objFavorite.Rating = dr["Rating"].ToString();
+                                objFavorite.IsFav = dr["IsFav"].ToString();
+                                objFavorite.AvailQty = dr["AvailQty"].ToString();
+                                objFavorite.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objFavorite.StockMsg = dr["StockMsg"].ToString();
+                                objFavorite.CategoryId = dr["CategoryId"].ToString();
+                                objFavorite.SubCatId = dr["SubCatId"].ToString();
+                                objout.MyFavorites.Add(objFavorite);
                             }
                         }
                         if (myData.Tables[5].Rows.Count > 0)
@@ -380,22 +380,22 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[0].Rows)
                             {
-                                AllProductoutput objAreaOut = new AllProductoutput();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objout.MobLaunchDataBestseller.Add(objAreaOut);
+                                AllProductoutput objProduct = new AllProductoutput();
+                                objProduct.ProductId = dr["ProductId"].ToString();
+                                objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objProduct.DisplayName = dr["DisplayName"].ToString();
+                                objProduct.MRP = dr["MRP"].ToString();
+                                objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objProduct.Rating = dr["Rating"].ToString();
+                                objProduct.IsFav = dr["IsFav"].ToString();
+                                objProduct.availQty = dr["availQty"].ToString();
+                                objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objProduct.StockMsg = dr["StockMsg"].ToString();
+                                objProduct.CategoryId = dr["CategoryId"].ToString();
+                                objProduct.SubCatId = dr["SubCatId"].ToString();
+                                objout.MobLaunchDataBestseller.Add(objProduct);
                             }
                         }
                     }
@@ -427,22 +427,22 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[3].Rows)
                             {
-                                AllProductoutput objAreaOut = new AllProductoutput();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objout.MobLaunchDataMyFavorites.Add(objAreaOut);
+                                AllProductoutput objProduct = new AllProductoutput();
+                                objProduct.ProductId = dr["ProductId"].ToString();
+                                objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objProduct.DisplayName = dr["DisplayName"].ToString();
+                                objProduct.MRP = dr["MRP"].ToString();
+                                objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objProduct.Rating = dr["Rating"].ToString();
+                                objProduct.IsFav = dr["IsFav"].ToString();
+                                objProduct.availQty = dr["availQty"].ToString();
+                                objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objProduct.StockMsg = dr["StockMsg"].ToString();
+                                objProduct.CategoryId = dr["CategoryId"].ToString();
+                                objProduct.SubCatId = dr["SubCatId"].ToString();
+                                objout.MobLaunchDataMyFavorites.Add(objProduct);
                             }
                         }
                     }
@@ -475,49 +475,49 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
-                                ImageUrl objAreaOut = new ImageUrl();
+                                ImageUrl objImage = new ImageUrl();
 
-                                objAreaOut.Image = productImagesUrl + dr["ImageUrl"].ToString();
+                                objImage.Image = productImagesUrl + dr["ImageUrl"].ToString();
 
-                                objout.ImageUrls.Add(objAreaOut);
+                                objout.ImageUrls.Add(objImage);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[2].Rows)
                             {
-                                Relatedproducts objAreaOut = new Relatedproducts();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objout.Relatedproductslist.Add(objAreaOut);
+                                Relatedproducts objRelatedProduct = new Relatedproducts();
+                                objRelatedProduct.ProductId = dr["ProductId"].ToString();
+                                objRelatedProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objRelatedProduct.DisplayName = dr["DisplayName"].ToString();
+                                objRelatedProduct.MRP = dr["MRP"].ToString();
+                                objRelatedProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objRelatedProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objRelatedProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objRelatedProduct.Rating = dr["Rating"].ToString();
+                                objRelatedProduct.IsFav = dr["IsFav"].ToString();
+                                objRelatedProduct.availQty = dr["availQty"].ToString();
+                                objRelatedProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objRelatedProduct.StockMsg = dr["StockMsg"].ToString();
+                                objout.Relatedproductslist.Add(objRelatedProduct);
                             }
                         }
                         if (myData.Tables[3].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[3].Rows)
                             {
-                                Attributes objAreaOut = new Attributes();
-                                objAreaOut.AttributeID = dr["AttributeID"].ToString();
-                                objAreaOut.AttributeCode = dr["AttributeCode"].ToString();
-                                objAreaOut.AttributeName = dr["AttributeName"].ToString();
-                                objAreaOut.OptionID = dr["OptionID"].ToString();
-                                objAreaOut.OptionCode = dr["OptionCode"].ToString();
-                                objAreaOut.OptionValue = dr["OptionValue"].ToString();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.IsSelect = dr["IsSelect"].ToString();
-                                objAreaOut.Pcode = dr["Pcode"].ToString();
-                                objAreaOut.IsDisable = dr["IsDisable"].ToString();
-                                objout.Attributes.Add(objAreaOut);
+                                Attributes objAttribute = new Attributes();
+                                objAttribute.AttributeID = dr["AttributeID"].ToString();
+                                objAttribute.AttributeCode = dr["AttributeCode"].ToString();
+                                objAttribute.AttributeName = dr["AttributeName"].ToString();
+                                objAttribute.OptionID = dr["OptionID"].ToString();
+                                objAttribute.OptionCode = dr["OptionCode"].ToString();
+                                objAttribute.OptionValue = dr["OptionValue"].ToString();
+                                objAttribute.ProductId = dr["ProductId"].ToString();
+                                objAttribute.IsSelect = dr["IsSelect"].ToString();
+                                objAttribute.Pcode = dr["Pcode"].ToString();
+                                objAttribute.IsDisable = dr["IsDisable"].ToString();
+                                objout.Attributes.Add(objAttribute);
                             }
                         }
                         if (myData.Tables[0].Rows.Count > 0)
@@ -594,23 +594,23 @@ namespace SyneLin.Controllers
                     {
                         foreach (DataRow dr in myData.Tables[0].Rows)
                         {
-                            BestsellerProducts objAreaOut = new BestsellerProducts();
-                            objAreaOut.ProductId = dr["ProductId"].ToString();
-                            objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                            objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                            objAreaOut.MRP = dr["MRP"].ToString();
-                            objAreaOut.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
-                            objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                            objAreaOut.Rating = dr["Rating"].ToString();
-                            objAreaOut.IsFav = dr["IsFav"].ToString();
-                            objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                            objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                            objAreaOut.AvailQty = dr["AvailQty"].ToString();
-                            objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                            objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                            objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                            objAreaOut.ProductypeName = dr["ProductypeName"].ToString();
-                            objout.CatTagProdcuts.Add(objAreaOut);
+                            BestsellerProducts objProduct = new BestsellerProducts();
+                            objProduct.ProductId = dr["ProductId"].ToString();
+                            objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                            objProduct.DisplayName = dr["DisplayName"].ToString();
+                            objProduct.MRP = dr["MRP"].ToString();
+                            objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                            objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                            objProduct.Rating = dr["Rating"].ToString();
+                            objProduct.IsFav = dr["IsFav"].ToString();
+                            objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                            objProduct.StockMsg = dr["StockMsg"].ToString();
+                            objProduct.AvailQty = dr["AvailQty"].ToString();
+                            objProduct.CategoryId = dr["CategoryId"].ToString();
+                            objProduct.SubCatId = dr["SubCatId"].ToString();
+                            objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                            objProduct.ProductypeName = dr["ProductypeName"].ToString();
+                            objout.CatTagProdcuts.Add(objProduct);
                         }
                     }
 
@@ -618,16 +618,16 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                BestsellerProducts objAreaOut = new BestsellerProducts();
-                objAreaOut.DisplayName = ex.Message;
-                objAreaOut.MRP = "";
-                objAreaOut.ImgUrl = "";
-                objAreaOut.MasterSKU = "";
-                objAreaOut.Rating = "";
-                objAreaOut.IsFav = "";
-                objAreaOut.IsStockAvail = "";
-                objAreaOut.StockMsg = "";
-                objout.CatTagProdcuts.Add(objAreaOut);
+                BestsellerProducts objProduct = new BestsellerProducts();
+                objProduct.DisplayName = ex.Message;
+                objProduct.MRP = "";
+                objProduct.ImgUrl = "";
+                objProduct.MasterSKU = "";
+                objProduct.Rating = "";
+                objProduct.IsFav = "";
+                objProduct.IsStockAvail = "";
+                objProduct.StockMsg = "";
+                objout.CatTagProdcuts.Add(objProduct);
             }
 
             return objout;
@@ -659,20 +659,20 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
-                                MOBRegOfficeCity objAreaOut = new MOBRegOfficeCity();
-                                objAreaOut.CityId = Convert.ToInt32(dr["CityId"].ToString());
-                                objAreaOut.CityName = dr["CityName"].ToString();
-                                objMOBRegoutput.Citydata.Add(objAreaOut);
+                                MOBRegOfficeCity objCity = new MOBRegOfficeCity();
+                                objCity.CityId = Convert.ToInt32(dr["CityId"].ToString());
+                                objCity.CityName = dr["CityName"].ToString();
+                                objMOBRegoutput.Citydata.Add(objCity);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[2].Rows)
                             {
-                                MOBRegOfficeoutput objAreaOut = new MOBRegOfficeoutput();
-                                objAreaOut.OfficeId = Convert.ToInt32(dr["OfficeId"].ToString());
-                                objAreaOut.Name = dr["name"].ToString();
-                                objMOBRegoutput.MOBRegOfficeoutput.Add(objAreaOut);
+                                MOBRegOfficeoutput objOffice = new MOBRegOfficeoutput();
+                                objOffice.OfficeId = Convert.ToInt32(dr["OfficeId"].ToString());
+                                objOffice.Name = dr["name"].ToString();
+                                objMOBRegoutput.MOBRegOfficeoutput.Add(objOffice);
                             }
                         }
                     }
@@ -713,20 +713,20 @@ namespace SyneLin.Controllers
                     {
                         foreach (DataRow dr in myData.Tables[0].Rows)
                         {
-                            MOBRegAddoutput objAreaOut = new MOBRegAddoutput();
-                            objAreaOut.AddressProofId = dr["AddressProofId"].ToString();
-                            objAreaOut.AddressProofName = dr["name"].ToString();
-                            objMOBRegageAddoutput.MOBRegAddoutput.Add(objAreaOut);
+                            MOBRegAddoutput objAddressProof = new MOBRegAddoutput();
+                            objAddressProof.AddressProofId = dr["AddressProofId"].ToString();
+                            objAddressProof.AddressProofName = dr["name"].ToString();
+                            objMOBRegageAddoutput.MOBRegAddoutput.Add(objAddressProof);
                         }
                     }
                     if (myData.Tables[1].Rows.Count > 0)
                     {
                         foreach (DataRow dr in myData.Tables[1].Rows)
                         {
-                            MOBRegAgeoutput objAreaOut = new MOBRegAgeoutput();
-                            objAreaOut.AgeProofId = dr["AddressProofId"].ToString();
-                            objAreaOut.AgeProofName = dr["name"].ToString();
-                            objMOBRegageAddoutput.MOBRegAgeoutput.Add(objAreaOut);
+                            MOBRegAgeoutput objAgeProof = new MOBRegAgeoutput();
+                            objAgeProof.AgeProofId = dr["AddressProofId"].ToString();
+                            objAgeProof.AgeProofName = dr["name"].ToString();
+                            objMOBRegageAddoutput.MOBRegAgeoutput.Add(objAgeProof);
                         }
                     }
                 }
