@@ -34,7 +34,7 @@ namespace SyneLin.Controllers
 
                 user.IpAddress = obj.DeviceId;
 
-                user.UserId = !string.IsNullOrWhiteSpace(obj.UserId) ? Convert.ToString(obj.UserId) : "";
+                user.UserId = !string.IsNullOrWhiteSpace(obj.UserId) ? obj.UserId : "";
 
 
                 user.LoginAs = Constants.LoginAs.MobileApp;
