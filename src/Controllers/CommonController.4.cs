@@ -153,7 +153,7 @@ namespace SyneLin.Controllers
             MobInsUpdFBOOutput objout = new MobInsUpdFBOOutput();
             try
             {
-                string hh = "";
+                string uploadResult = "";
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
@@ -166,12 +166,12 @@ namespace SyneLin.Controllers
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
+                    uploadResult = UploadFiles(photo3, obj.AgeProof);
                     // When the upload does not report "OK", its message is returned as the result
                     // and no record is written.
-                    if (hh != "OK")
+                    if (uploadResult != "OK")
                     {
-                        objout.result = hh;
+                        objout.result = uploadResult;
                         return objout;
                     }
                 }
@@ -305,7 +305,7 @@ namespace SyneLin.Controllers
             MobInsUpdFBOOutput objout = new MobInsUpdFBOOutput();
             try
             {
-                string hh = "";
+                string uploadResult = "";
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
@@ -313,10 +313,10 @@ namespace SyneLin.Controllers
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
                     string image2 = "panpr_" + image1;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
-                    if (hh != "OK")
+                    uploadResult = UploadFiles(photo3, obj.AgeProof);
+                    if (uploadResult != "OK")
                     {
-                        objout.result = hh;
+                        objout.result = uploadResult;
                         return objout;
                     }
                 }
@@ -478,7 +478,7 @@ namespace SyneLin.Controllers
             MobInsUpdFBOOutput objout = new MobInsUpdFBOOutput();
             try
             {
-                string hh;
+                string uploadResult;
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
@@ -486,10 +486,10 @@ namespace SyneLin.Controllers
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
                     string image2 = "panpr_" + image1;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
-                    if (hh != "OK")
+                    uploadResult = UploadFiles(photo3, obj.AgeProof);
+                    if (uploadResult != "OK")
                     {
-                        objout.result = hh;
+                        objout.result = uploadResult;
                         return objout;
                     }
                 }
