@@ -158,7 +158,7 @@ namespace SyneLin.Controllers
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
                     string image1 = Guid.NewGuid().ToString();
-                    byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
+                    byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     // The file name is "panpr_" (6 chars) plus the first 12 chars of the GUID, for
                     // example "panpr_3f2a9c1e-7b4.jpg". A GUID string is always 36 chars, so
                     // Substring(0, 18) cannot run past the end.
@@ -166,7 +166,7 @@ namespace SyneLin.Controllers
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    uploadResult = UploadFiles(photo3, obj.AgeProof);
+                    uploadResult = UploadFiles(photo, obj.AgeProof);
                     // When the upload does not report "OK", its message is returned as the result
                     // and no record is written.
                     if (uploadResult != "OK")
@@ -310,10 +310,10 @@ namespace SyneLin.Controllers
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
                     string image1 = Guid.NewGuid().ToString();
-                    byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
+                    byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     string image2 = "panpr_" + image1;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    uploadResult = UploadFiles(photo3, obj.AgeProof);
+                    uploadResult = UploadFiles(photo, obj.AgeProof);
                     if (uploadResult != "OK")
                     {
                         objout.result = uploadResult;
@@ -483,10 +483,10 @@ namespace SyneLin.Controllers
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
                     string image1 = Guid.NewGuid().ToString();
-                    byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
+                    byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     string image2 = "panpr_" + image1;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    uploadResult = UploadFiles(photo3, obj.AgeProof);
+                    uploadResult = UploadFiles(photo, obj.AgeProof);
                     if (uploadResult != "OK")
                     {
                         objout.result = uploadResult;
