@@ -157,12 +157,12 @@ namespace SyneLin.Controllers
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
-                    string image1 = Guid.NewGuid().ToString();
+                    string guid = Guid.NewGuid().ToString();
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     // The file name is "panpr_" (6 chars) plus the first 12 chars of the GUID, for
                     // example "panpr_3f2a9c1e-7b4.jpg". A GUID string is always 36 chars, so
                     // Substring(0, 18) cannot run past the end.
-                    string image2 = "panpr_" + image1;
+                    string image2 = "panpr_" + guid;
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
@@ -309,9 +309,9 @@ namespace SyneLin.Controllers
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
-                    string image1 = Guid.NewGuid().ToString();
+                    string guid = Guid.NewGuid().ToString();
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
-                    string image2 = "panpr_" + image1;
+                    string image2 = "panpr_" + guid;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
                     uploadResult = UploadFiles(photo, obj.AgeProof);
                     if (uploadResult != "OK")
@@ -482,9 +482,9 @@ namespace SyneLin.Controllers
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
-                    string image1 = Guid.NewGuid().ToString();
+                    string guid = Guid.NewGuid().ToString();
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
-                    string image2 = "panpr_" + image1;
+                    string image2 = "panpr_" + guid;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
                     uploadResult = UploadFiles(photo, obj.AgeProof);
                     if (uploadResult != "OK")
