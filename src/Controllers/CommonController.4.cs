@@ -162,10 +162,10 @@ namespace SyneLin.Controllers
                     // The file name is "panpr_" (6 chars) plus the first 12 chars of the GUID, for
                     // example "panpr_3f2a9c1e-7b4.jpg". A GUID string is always 36 chars, so
                     // Substring(0, 18) cannot run past the end.
-                    string image2 = "panpr_" + guid;
+                    string fileName = "panpr_" + guid;
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
-                    obj.AgeProof = image2.Substring(0, 18) + ".jpg";
+                    obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
                     uploadResult = UploadFiles(photo, obj.AgeProof);
                     // When the upload does not report "OK", its message is returned as the result
                     // and no record is written.
@@ -311,8 +311,8 @@ namespace SyneLin.Controllers
                 {
                     string guid = Guid.NewGuid().ToString();
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
-                    string image2 = "panpr_" + guid;
-                    obj.AgeProof = image2.Substring(0, 18) + ".jpg";
+                    string fileName = "panpr_" + guid;
+                    obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
                     uploadResult = UploadFiles(photo, obj.AgeProof);
                     if (uploadResult != "OK")
                     {
@@ -484,8 +484,8 @@ namespace SyneLin.Controllers
                 {
                     string guid = Guid.NewGuid().ToString();
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
-                    string image2 = "panpr_" + guid;
-                    obj.AgeProof = image2.Substring(0, 18) + ".jpg";
+                    string fileName = "panpr_" + guid;
+                    obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
                     uploadResult = UploadFiles(photo, obj.AgeProof);
                     if (uploadResult != "OK")
                     {
