@@ -189,21 +189,21 @@ namespace SyneLin.Controllers
                 FBOSalutation = obj.Salutation;
                 string FBOMothMaidenName;
                 FBOMothMaidenName = obj.mothermedian;
-                string FBOMarritalStatus;
-                FBOMarritalStatus = "";
+                string FBOMaritalStatus;
+                FBOMaritalStatus = "";
                 // Here 1 and 2 map to Single and Married, and any other value falls back to
                 // Single. The other registration methods use 0 and 1 instead.
                 if (obj.MaritalStatus == 1)
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 else if (obj.MaritalStatus == 2)
                 {
-                    FBOMarritalStatus = "Married";
+                    FBOMaritalStatus = "Married";
                 }
                 else
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 string FBOAddress;
                 // Empty address parts still leave their commas, for example "A,,,".
@@ -334,20 +334,20 @@ namespace SyneLin.Controllers
                 FBOSalutation = obj.Salutation;
                 string FBOMothMaidenName;
                 FBOMothMaidenName = obj.mothermedian;
-                string FBOMarritalStatus;
-                FBOMarritalStatus = "";
+                string FBOMaritalStatus;
+                FBOMaritalStatus = "";
                 // This variant maps 0 and 1 to Single and Married. Any other value becomes Single.
                 if (obj.MaritalStatus == 0)
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 else if (obj.MaritalStatus == 1)
                 {
-                    FBOMarritalStatus = "Married";
+                    FBOMaritalStatus = "Married";
                 }
                 else
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 string FBOAddress;
                 FBOAddress = obj.Address1 + "," + obj.Address2 + "," + obj.Address3 + "," + obj.Address4;
@@ -507,20 +507,20 @@ namespace SyneLin.Controllers
                 FBOSalutation = obj.Salutation;
                 string FBOMothMaidenName;
                 FBOMothMaidenName = obj.mothermedian;
-                string FBOMarritalStatus;
-                FBOMarritalStatus = "";
+                string FBOMaritalStatus;
+                FBOMaritalStatus = "";
                 // This variant uses the 0 and 1 mapping, so it matches MobInsUpdFBOReg.
                 if (obj.MaritalStatus == 0)
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 else if (obj.MaritalStatus == 1)
                 {
-                    FBOMarritalStatus = "Married";
+                    FBOMaritalStatus = "Married";
                 }
                 else
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 string FBOAddress;
                 FBOAddress = obj.Address1 + "," + obj.Address2 + "," + obj.Address3 + "," + obj.Address4;
@@ -572,7 +572,7 @@ namespace SyneLin.Controllers
                 // The argument order must follow the parameter list of
                 // NewFBOWelcomeEmailJoiningThroughAppwithPDF12. Address1 is passed twice on
                 // purpose, and FboSpouse is the first argument.
-                NewFBOWelcomeEmailJoiningThroughAppwithPDF12(FboSpouse, SponFname, DistFname, DistLname, Address1, statename, cityname, countryname, mobile1, mobile2, Pin, Email, SponEmail, SponMobile, FBoFirstname, FBOMothMaidenName, FBOMarritalStatus, FBOAddress, FBODateofBirth, FBOAAdharNo, FBOPANNo, SponLname, FBONo, FBOSalutation, SponSalutation, PostalOfficeName, sponmname, Distmname, Address1, FboAddress2, FboAddress3, FboAddress4, spAddress, spFname, ddFname, FboAdminType, Latitude, Longitude, MailerDispatch);
+                NewFBOWelcomeEmailJoiningThroughAppwithPDF12(FboSpouse, SponFname, DistFname, DistLname, Address1, statename, cityname, countryname, mobile1, mobile2, Pin, Email, SponEmail, SponMobile, FBoFirstname, FBOMothMaidenName, FBOMaritalStatus, FBOAddress, FBODateofBirth, FBOAAdharNo, FBOPANNo, SponLname, FBONo, FBOSalutation, SponSalutation, PostalOfficeName, sponmname, Distmname, Address1, FboAddress2, FboAddress3, FboAddress4, spAddress, spFname, ddFname, FboAdminType, Latitude, Longitude, MailerDispatch);
             }
             catch (Exception ex)
             {
