@@ -259,8 +259,8 @@ namespace SyneLin.Controllers
                             string SponMobile = (ds.Tables[0].Rows[0]["SponMobile"].ToString());
                             string SponSalutation = (ds.Tables[0].Rows[0]["SponSalutation"].ToString());
                             string PostalOfficeName = (ds.Tables[0].Rows[0]["PostalOfficeName"].ToString());
-                            string sponmname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                            string Distmname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                            string sponmname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                            string Distmname = ds.Tables[0].Rows[0]["DistMname"].ToString();
                             string Address1 = (ds.Tables[0].Rows[0]["FboAddress1"].ToString());
                             string FboAddress2 = (ds.Tables[0].Rows[0]["FboAddress2"].ToString());
                             string FboAddress3 = (ds.Tables[0].Rows[0]["FboAddress3"].ToString());
@@ -395,8 +395,8 @@ namespace SyneLin.Controllers
                             string SponMobile = (ds.Tables[0].Rows[0]["SponMobile"].ToString());
                             string SponSalutation = (ds.Tables[0].Rows[0]["SponSalutation"].ToString());
                             string PostalOfficeName = (ds.Tables[0].Rows[0]["PostalOfficeName"].ToString());
-                            string sponmname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                            string Distmname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                            string sponmname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                            string Distmname = ds.Tables[0].Rows[0]["DistMname"].ToString();
                             string Address1 = (ds.Tables[0].Rows[0]["FboAddress1"].ToString());
                             string FboAddress2 = (ds.Tables[0].Rows[0]["FboAddress2"].ToString());
                             string FboAddress3 = (ds.Tables[0].Rows[0]["FboAddress3"].ToString());
@@ -623,8 +623,8 @@ namespace SyneLin.Controllers
                         string SponMobile = (ds.Tables[0].Rows[0]["SponMobile"].ToString());
                         string SponSalutation = (ds.Tables[0].Rows[0]["SponSalutation"].ToString());
                         string PostalOfficeName = (ds.Tables[0].Rows[0]["PostalOfficeName"].ToString());
-                        string sponmname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                        string Distmname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                        string sponmname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                        string Distmname = ds.Tables[0].Rows[0]["DistMname"].ToString();
                         string Address1 = (ds.Tables[0].Rows[0]["FboAddress1"].ToString());
                         string FboAddress2 = (ds.Tables[0].Rows[0]["FboAddress2"].ToString());
                         string FboAddress3 = (ds.Tables[0].Rows[0]["FboAddress3"].ToString());
