@@ -106,7 +106,7 @@ namespace SyneLin.Controllers
                                 PostURL += ",TXN_AMOUNT=" + Convert.ToString(ds.Tables[0].Rows[0]["BalPmtAmt"]) + ",CHANNEL_ID=" + CHANNEL_ID + ",INDUSTRY_TYPE_ID=" + INDUSTRY_TYPE_ID;
                                 PostURL += ",WEBSITE=" + WEBSITE + ",CALLBACK_URL=" + CALLBACK_URL + ",MOBILE_NO=" + Convert.ToString(ds.Tables[0].Rows[0]["PGMobile"]) + ",EMAIL=" + Convert.ToString(ds.Tables[0].Rows[0]["EMail"]);
 
-                                var checksumhash = paytm.CheckSum.verifyCheckSum(MerchantKey, parameter, txtchecksum);
+                                var checksumVerified = paytm.CheckSum.verifyCheckSum(MerchantKey, parameter, txtchecksum);
                                 List<PGProcessOrderResult> lstPGTransLog = new List<PGProcessOrderResult>();
                                 // The Paytm request is logged only when MopType is not "0". An
                                 // order with MopType "0" still gets its checksum returned in
@@ -115,7 +115,7 @@ namespace SyneLin.Controllers
                                 {
                                     lstPGTransLog = SSDal.SSDal.Instance.ShoppingCartService.PGTransLog(GetEnvironment, Merchantid, Convert.ToString(ds.Tables[0].Rows[0]["OrderNo"]), "",
                                    "", Convert.ToString(ds.Tables[0].Rows[0]["BalPmtAmt"]), "", "", Convert.ToString(ds.Tables[0].Rows[0]["MopType"]), "",
-                                   Convert.ToString(ds.Tables[0].Rows[0]["MopType"]), "NA", "NA", "", "", "", "NA", Convert.ToString(ds.Tables[0].Rows[0]["CustID"]), "", Convert.ToString(ds.Tables[0].Rows[0]["OrderNo"]), PostURL.ToString(),
+                                   Convert.ToString(ds.Tables[0].Rows[0]["MopType"]), "NA", "NA", "", "", "", "NA", Convert.ToString(ds.Tables[0].Rows[0]["CustID"]), "", Convert.ToString(ds.Tables[0].Rows[0]["OrderNo"]), PostURL,
                                    "", "", "", "", "", txtchecksum, "", "", "", "", "", "");
                                 }
                             }
@@ -141,7 +141,7 @@ namespace SyneLin.Controllers
 
                                 // The payload segment is Base64 text and is decoded with the same
                                 // utility that Encode uses to produce such segments.
-                                byte[] base64EncodedBytes = _commonUtiltiy.Base64Decode(JWStoken[1]);
+                                byte[] base64EncodedBytes = _commonUtility.Base64Decode(JWStoken[1]);
                                 string ResPayloadData = Encoding.UTF8.GetString(base64EncodedBytes);
 
                                 BDOrderResponseDetails ResPayload = JsonConvert.DeserializeObject<BDOrderResponseDetails>(ResPayloadData);
@@ -154,7 +154,7 @@ namespace SyneLin.Controllers
 
                                 // bdorderid becomes BDOrderNo in the response. It stays empty for
                                 // every path except a Billdesk order that parsed without error.
-                                BDOrderNo = Convert.ToString(ResPayload.bdorderid);
+                                BDOrderNo = ResPayload.bdorderid;
 
                                 List<PGProcessOrderResult> lstPGTransLog = new List<PGProcessOrderResult>();
                                 // The Billdesk log stores the decoded payload and the raw token as
@@ -201,8 +201,8 @@ namespace SyneLin.Controllers
                                         {
                                             emailSource =
 
-                                          from haber in xmlEmails.Descendants("EmailTemplates").Descendants("EventReceiptMail")
-                                          select haber;
+                                          from template in xmlEmails.Descendants("EmailTemplates").Descendants("EventReceiptMail")
+                                          select template;
 
                                             #region Replace values in Template
 
@@ -260,14 +260,14 @@ namespace SyneLin.Controllers
                                             if (Convert.ToInt32(ds.Tables[0].Rows[0]["POS"]) > 0)//For Counter 
                                             {
                                                 emailSource =
-                                                from haber in xmlEmails.Descendants("EmailTemplates").Descendants("CounterEmail")//PickUp At Counter
-                                                select haber;
+                                                from template in xmlEmails.Descendants("EmailTemplates").Descendants("CounterEmail")//PickUp At Counter
+                                                select template;
                                             }
                                             else if (Convert.ToInt32(ds.Tables[0].Rows[0]["POS"]) == 0)//For Non Counter 
                                             {
                                                 emailSource =
-                                                from haber in xmlEmails.Descendants("EmailTemplates").Descendants("NonCounterEmail")//Home Delivery
-                                                select haber;
+                                                from template in xmlEmails.Descendants("EmailTemplates").Descendants("NonCounterEmail")//Home Delivery
+                                                select template;
                                             }
 
                                             #region Replace values in Template
@@ -368,8 +368,8 @@ namespace SyneLin.Controllers
                                         // order email replaced.
                                         var xmlEmails = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
                                         IEnumerable<XElement> emailSource =
-                                            from haber in xmlEmails.Descendants("EmailTemplates").Descendants("WalletUsage")
-                                            select haber;
+                                            from template in xmlEmails.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                            select template;
 
                                         #region Replace values in Template
 
@@ -521,19 +521,19 @@ namespace SyneLin.Controllers
             jwsKeyValuePairsHeaders.Add("alg", algorithm.ToString());
             jwsKeyValuePairsHeaders.Add("clientid", clientId.ToString());
 
-            var JwsHeader = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(jwsKeyValuePairsHeaders));
-            var JwsPayload = Encoding.UTF8.GetBytes(_commonUtiltiy.Serializer(payload));
+            var JwsHeader = Encoding.UTF8.GetBytes(_commonUtility.Serializer(jwsKeyValuePairsHeaders));
+            var JwsPayload = Encoding.UTF8.GetBytes(_commonUtility.Serializer(payload));
 
-            segments.Add(_commonUtiltiy.Base64Encode(JwsHeader));
-            segments.Add(_commonUtiltiy.Base64Encode(JwsPayload));
+            segments.Add(_commonUtility.Base64Encode(JwsHeader));
+            segments.Add(_commonUtility.Base64Encode(JwsPayload));
             // The signature covers exactly "header.payload" in this order, so the segments must
             // not be reordered or re-encoded after signing.
             var stringToSign = string.Join(".", segments.ToArray());
             var bytesToSign = Encoding.UTF8.GetBytes(stringToSign);
             // The secret is used as its UTF-8 bytes.
-            var signature = _commonUtiltiy.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytesToSign);
+            var signature = _commonUtility.ComputeUsingH256Algorithm(Encoding.UTF8.GetBytes(secretKey), bytesToSign);
 
-            segments.Add(_commonUtiltiy.Base64Encode(signature));
+            segments.Add(_commonUtility.Base64Encode(signature));
             return string.Join(".", segments.ToArray());
         }
 

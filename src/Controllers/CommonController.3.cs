@@ -24,7 +24,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCustLoginResult MobCustLogin(MobCustLoginIn obj)
         {
-            MobCustLoginResult objMobStateDets = new MobCustLoginResult();
+            MobCustLoginResult objout = new MobCustLoginResult();
 
             try
             {
@@ -34,10 +34,10 @@ namespace SyneLin.Controllers
 
                 user.IpAddress = obj.DeviceId;
 
-                user.UserId = !string.IsNullOrWhiteSpace(obj.UserId) ? Convert.ToString(obj.UserId) : "";
+                user.UserId = !string.IsNullOrWhiteSpace(obj.UserId) ? obj.UserId : "";
 
 
-                user.LoginAs = "MobileApp";
+                user.LoginAs = Constants.LoginAs.MobileApp;
 
                 string token = _jwtTokenGenerator.GenerateJwtToken(user);
 
@@ -60,12 +60,12 @@ namespace SyneLin.Controllers
                             {
                                 if (obj.UserId != (string)userid)
                                 {
-                                    return objMobStateDets;
+                                    return objout;
                                 }
                             }
                             else
                             {
-                                return objMobStateDets;
+                                return objout;
                             }
 
                         }
@@ -73,13 +73,13 @@ namespace SyneLin.Controllers
 
                         else
                         {
-                            return objMobStateDets;
+                            return objout;
                         }
 
                     }
                     else
                     {
-                        return objMobStateDets;
+                        return objout;
                     }
 
 
@@ -94,19 +94,19 @@ namespace SyneLin.Controllers
                         if (myData.Tables[0].Rows[0]["Res"].ToString() == "SUCCESS" || myData.Tables[0].Rows[0]["Res"].ToString() == "VERSIONUPDATE1")
                         {
 
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
-                            objMobStateDets.SessionValue = myData.Tables[0].Rows[0]["SessionValue"].ToString();
-                            objMobStateDets.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
-                            objMobStateDets.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
-                            objMobStateDets.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
-                            objMobStateDets.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
-                            objMobStateDets.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
-                            objMobStateDets.OTP = "";
-                            objMobStateDets.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
-                            objMobStateDets.MOBILEOTPExpired = Convert.ToInt32(myData.Tables[0].Rows[0]["MOBILEOTPExpired"].ToString());
-                            objMobStateDets.StockRDOID = myData.Tables[0].Rows[0]["StockRDOID"].ToString();
-                            objMobStateDets.AccessToken = token;
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
+                            objout.SessionValue = myData.Tables[0].Rows[0]["SessionValue"].ToString();
+                            objout.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
+                            objout.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
+                            objout.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
+                            objout.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
+                            objout.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
+                            objout.OTP = "";
+                            objout.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
+                            objout.MOBILEOTPExpired = Convert.ToInt32(myData.Tables[0].Rows[0]["MOBILEOTPExpired"].ToString());
+                            objout.StockRDOID = myData.Tables[0].Rows[0]["StockRDOID"].ToString();
+                            objout.AccessToken = token;
 
                             if (myData.Tables[0].Rows[0]["OTP"].ToString() != "")
                             {
@@ -142,50 +142,50 @@ namespace SyneLin.Controllers
                         }
                         else if(myData.Tables[0].Rows[0]["Res"].ToString() == "UPDATEPASSWORD")
                         {
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
-                            objMobStateDets.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
-                            objMobStateDets.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
-                            objMobStateDets.LastName = myData.Tables[0].Rows[0]["LastName"].ToString();
-                            objMobStateDets.ContentText = myData.Tables[0].Rows[0]["ContentText"].ToString();
-                            objMobStateDets.isFirstName = myData.Tables[0].Rows[0]["isFirstName"].ToString();
-                            objMobStateDets.isLastName = myData.Tables[0].Rows[0]["isLastName"].ToString();
-                            objMobStateDets.ContentTextMsg = myData.Tables[0].Rows[0]["ContentTextMsg"].ToString();
-                            objMobStateDets.FirstNameMsg = myData.Tables[0].Rows[0]["FirstNameMsg"].ToString();
-                            objMobStateDets.LastNameMsg = myData.Tables[0].Rows[0]["LastNameMsg"].ToString();
-                            objMobStateDets.isConsecutiveNumber = myData.Tables[0].Rows[0]["isConsecutiveNumber"].ToString();
-                            objMobStateDets.ConsecutiveMsg = myData.Tables[0].Rows[0]["ConsecutiveMsg"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
+                            objout.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
+                            objout.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
+                            objout.LastName = myData.Tables[0].Rows[0]["LastName"].ToString();
+                            objout.ContentText = myData.Tables[0].Rows[0]["ContentText"].ToString();
+                            objout.isFirstName = myData.Tables[0].Rows[0]["isFirstName"].ToString();
+                            objout.isLastName = myData.Tables[0].Rows[0]["isLastName"].ToString();
+                            objout.ContentTextMsg = myData.Tables[0].Rows[0]["ContentTextMsg"].ToString();
+                            objout.FirstNameMsg = myData.Tables[0].Rows[0]["FirstNameMsg"].ToString();
+                            objout.LastNameMsg = myData.Tables[0].Rows[0]["LastNameMsg"].ToString();
+                            objout.isConsecutiveNumber = myData.Tables[0].Rows[0]["isConsecutiveNumber"].ToString();
+                            objout.ConsecutiveMsg = myData.Tables[0].Rows[0]["ConsecutiveMsg"].ToString();
                         }
                         else
                         {
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["MSG"].ToString();
                             
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.OTP = myData.Tables[0].Rows[0]["OTP"].ToString();
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.OTP = myData.Tables[0].Rows[0]["OTP"].ToString();
                         }
 
                     }
                     else
                     {
-                        objMobStateDets.Res = "FAILED";
-                        objMobStateDets.Msg = "No Data Found";
+                        objout.Res = "FAILED";
+                        objout.Msg = "No Data Found";
                     }
                 }
                 else
                 {
-                    objMobStateDets.Res = "FAILED";
-                    objMobStateDets.Msg = "No Data Found";
+                    objout.Res = "FAILED";
+                    objout.Msg = "No Data Found";
                 }
 
             }
             catch (Exception ex)
             {
-                objMobStateDets.Res = "FAILED";
-                objMobStateDets.Msg = "Error occured" + ex.Message;
+                objout.Res = "FAILED";
+                objout.Msg = "Error occured" + ex.Message;
             }
 
-            return objMobStateDets;
+            return objout;
         }
 
         public void SmsThroughGateWay(string Mobiles, string Message, string TemplateId)
@@ -222,7 +222,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCustLoginResult MobCustLoginchangepassword(MobCustLoginIn obj)
         {
-            MobCustLoginResult objMobStateDets = new MobCustLoginResult();
+            MobCustLoginResult objout = new MobCustLoginResult();
             try
             {
                 DataSet myData = SSDal.SSDal.Instance.CommonService.MobCustLogin(this.GetEnvironment, obj,null);
@@ -232,36 +232,36 @@ namespace SyneLin.Controllers
                     {
                         if (myData.Tables[0].Rows[0]["Res"].ToString() == "SUCCESS")
                         {
-                            objMobStateDets.Res = myData.Tables[0].Rows[0]["Res"].ToString();
-                            objMobStateDets.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
-                            objMobStateDets.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
-                            objMobStateDets.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
-                            objMobStateDets.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
-                            objMobStateDets.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
-                            objMobStateDets.cc = Convert.ToDouble(myData.Tables[0].Rows[0]["cc"].ToString());
-                            objMobStateDets.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
-                            objMobStateDets.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
-                            objMobStateDets.OTP = "";
+                            objout.Res = myData.Tables[0].Rows[0]["Res"].ToString();
+                            objout.Msg = myData.Tables[0].Rows[0]["Msg"].ToString();
+                            objout.Id = Convert.ToInt32(myData.Tables[0].Rows[0]["Id"].ToString());
+                            objout.UserNo = myData.Tables[0].Rows[0]["UserNo"].ToString();
+                            objout.FirstName = myData.Tables[0].Rows[0]["FirstName"].ToString();
+                            objout.UserType = Convert.ToInt32(myData.Tables[0].Rows[0]["UserType"].ToString());
+                            objout.cc = Convert.ToDouble(myData.Tables[0].Rows[0]["cc"].ToString());
+                            objout.Pincode = myData.Tables[0].Rows[0]["Pincode"].ToString();
+                            objout.FNumber = myData.Tables[0].Rows[0]["FNumber"].ToString();
+                            objout.OTP = "";
                         }
                     }
                     else
                     {
-                        objMobStateDets.Res = "FAILED";
-                        objMobStateDets.Msg = "No Data Found";
+                        objout.Res = "FAILED";
+                        objout.Msg = "No Data Found";
                     }
                 }
                 else
                 {
-                    objMobStateDets.Res = "FAILED";
-                    objMobStateDets.Msg = "No Data Found";
+                    objout.Res = "FAILED";
+                    objout.Msg = "No Data Found";
                 }
             }
             catch (Exception ex)
             {
-                objMobStateDets.Res = "FAILED";
-                objMobStateDets.Msg = "Error occured" + ex.Message;
+                objout.Res = "FAILED";
+                objout.Msg = "Error occured" + ex.Message;
             }
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -269,7 +269,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobLaunchDataOP MobLaunchData(MobLaunchDataIn obj)
         {
-            MobLaunchDataOP objMobStateDets = new MobLaunchDataOP();
+            MobLaunchDataOP objout = new MobLaunchDataOP();
 
             try
             {
@@ -282,72 +282,72 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[0].Rows)
                             {
-                                AllProductoutput objAreaOut = new AllProductoutput();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
+                                AllProductoutput objProduct = new AllProductoutput();
+                                objProduct.ProductId = dr["ProductId"].ToString();
+                                objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objProduct.DisplayName = dr["DisplayName"].ToString();
+                                objProduct.MRP = dr["MRP"].ToString();
+                                objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objProduct.Rating = dr["Rating"].ToString();
+                                objProduct.IsFav = dr["IsFav"].ToString();
+                                objProduct.availQty = dr["availQty"].ToString();
+                                objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objProduct.StockMsg = dr["StockMsg"].ToString();
+                                objProduct.CategoryId = dr["CategoryId"].ToString();
+                                objProduct.SubCatId = dr["SubCatId"].ToString();
                                
-                                objMobStateDets.NewArrivalproducts.Add(objAreaOut);
+                                objout.NewArrivalproducts.Add(objProduct);
                             }
                         }
                         if (myData.Tables[1].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
-                                BannerImages objAreaOut = new BannerImages();
-                                objAreaOut.BannerImage = MobGetBannerImages + dr["BannerImage"].ToString();
-                                objMobStateDets.Bannerobj.Add(objAreaOut);
+                                BannerImages objBanner = new BannerImages();
+                                objBanner.BannerImage = bannerImagesUrl + dr["BannerImage"].ToString();
+                                objout.Bannerobj.Add(objBanner);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[2].Rows)
                             {
-                                SSDal.Category objAreaOut = new SSDal.Category();
-                                objAreaOut.CategoryId = Convert.ToInt32(dr["CategoryId"].ToString());
-                                objAreaOut.CategoryName = dr["Name"].ToString();
-                                objMobStateDets.Categoryobj.Add(objAreaOut);
+                                SSDal.Category objCategory = new SSDal.Category();
+                                objCategory.CategoryId = Convert.ToInt32(dr["CategoryId"].ToString());
+                                objCategory.CategoryName = dr["Name"].ToString();
+                                objout.Categoryobj.Add(objCategory);
                             }
                         }
                         if (myData.Tables[3].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[3].Rows)
                             {
-                                MoblanchdataMobFavorites objAreaOut = new MoblanchdataMobFavorites();
+                                MoblanchdataMobFavorites objFavorite = new MoblanchdataMobFavorites();
 
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.AvailQty = dr["AvailQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objMobStateDets.MyFavorites.Add(objAreaOut);
+                                objFavorite.ProductId = dr["ProductId"].ToString();
+                                objFavorite.TradeMarks = dr["TradeMarks"].ToString();
+                                objFavorite.DisplayName = dr["DisplayName"].ToString();
+                                objFavorite.MRP = dr["MRP"].ToString();
+                                objFavorite.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objFavorite.MasterSKU = dr["MasterSKU"].ToString();
+                                objFavorite.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objFavorite.Rating = dr["Rating"].ToString();
+                                objFavorite.IsFav = dr["IsFav"].ToString();
+                                objFavorite.AvailQty = dr["AvailQty"].ToString();
+                                objFavorite.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objFavorite.StockMsg = dr["StockMsg"].ToString();
+                                objFavorite.CategoryId = dr["CategoryId"].ToString();
+                                objFavorite.SubCatId = dr["SubCatId"].ToString();
+                                objout.MyFavorites.Add(objFavorite);
                             }
                         }
                         if (myData.Tables[5].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[5].Rows)
                             {
-                                objMobStateDets.Orderstatus = (dr["Orderstatus"].ToString());
+                                objout.Orderstatus = (dr["Orderstatus"].ToString());
                             }
                         }
                     }
@@ -359,7 +359,7 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -367,7 +367,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobLaunchDataBestsellerOP MobLaunchDataBestseller(MobLaunchDataIn obj)
         {
-            MobLaunchDataBestsellerOP objMobStateDets = new MobLaunchDataBestsellerOP();
+            MobLaunchDataBestsellerOP objout = new MobLaunchDataBestsellerOP();
 
             try
             {
@@ -380,22 +380,22 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[0].Rows)
                             {
-                                AllProductoutput objAreaOut = new AllProductoutput();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objMobStateDets.MobLaunchDataBestseller.Add(objAreaOut);
+                                AllProductoutput objProduct = new AllProductoutput();
+                                objProduct.ProductId = dr["ProductId"].ToString();
+                                objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objProduct.DisplayName = dr["DisplayName"].ToString();
+                                objProduct.MRP = dr["MRP"].ToString();
+                                objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objProduct.Rating = dr["Rating"].ToString();
+                                objProduct.IsFav = dr["IsFav"].ToString();
+                                objProduct.availQty = dr["availQty"].ToString();
+                                objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objProduct.StockMsg = dr["StockMsg"].ToString();
+                                objProduct.CategoryId = dr["CategoryId"].ToString();
+                                objProduct.SubCatId = dr["SubCatId"].ToString();
+                                objout.MobLaunchDataBestseller.Add(objProduct);
                             }
                         }
                     }
@@ -407,14 +407,14 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [Route("MobLaunchDataMyFavorites")]
         [AccessTokenAuthorization(true)]
         public MobLaunchDataMyFavoritesOP MobLaunchDataMyFavorites(MobLaunchDataIn obj)
         {
-            MobLaunchDataMyFavoritesOP objMobStateDets = new MobLaunchDataMyFavoritesOP();
+            MobLaunchDataMyFavoritesOP objout = new MobLaunchDataMyFavoritesOP();
 
             try
             {
@@ -427,22 +427,22 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[3].Rows)
                             {
-                                AllProductoutput objAreaOut = new AllProductoutput();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                                objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                                objMobStateDets.MobLaunchDataMyFavorites.Add(objAreaOut);
+                                AllProductoutput objProduct = new AllProductoutput();
+                                objProduct.ProductId = dr["ProductId"].ToString();
+                                objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objProduct.DisplayName = dr["DisplayName"].ToString();
+                                objProduct.MRP = dr["MRP"].ToString();
+                                objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objProduct.Rating = dr["Rating"].ToString();
+                                objProduct.IsFav = dr["IsFav"].ToString();
+                                objProduct.availQty = dr["availQty"].ToString();
+                                objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objProduct.StockMsg = dr["StockMsg"].ToString();
+                                objProduct.CategoryId = dr["CategoryId"].ToString();
+                                objProduct.SubCatId = dr["SubCatId"].ToString();
+                                objout.MobLaunchDataMyFavorites.Add(objProduct);
                             }
                         }
                     }
@@ -454,7 +454,7 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -462,7 +462,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobLaunchoneDataOP MobLaunchoneData(MobLaunchDataIn obj)
         {
-            MobLaunchoneDataOP objMobStateDets = new MobLaunchoneDataOP();
+            MobLaunchoneDataOP objout = new MobLaunchoneDataOP();
 
             try
             {
@@ -475,49 +475,49 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
-                                ImageUrl objAreaOut = new ImageUrl();
+                                ImageUrl objImage = new ImageUrl();
 
-                                objAreaOut.Image = MobGetProductListAlllocation + dr["ImageUrl"].ToString();
+                                objImage.Image = productImagesUrl + dr["ImageUrl"].ToString();
 
-                                objMobStateDets.ImageUrls.Add(objAreaOut);
+                                objout.ImageUrls.Add(objImage);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[2].Rows)
                             {
-                                Relatedproducts objAreaOut = new Relatedproducts();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                                objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                                objAreaOut.MRP = dr["MRP"].ToString();
-                                objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
-                                objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                                objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                                objAreaOut.Rating = dr["Rating"].ToString();
-                                objAreaOut.IsFav = dr["IsFav"].ToString();
-                                objAreaOut.availQty = dr["availQty"].ToString();
-                                objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                                objMobStateDets.Relatedproductslist.Add(objAreaOut);
+                                Relatedproducts objRelatedProduct = new Relatedproducts();
+                                objRelatedProduct.ProductId = dr["ProductId"].ToString();
+                                objRelatedProduct.TradeMarks = dr["TradeMarks"].ToString();
+                                objRelatedProduct.DisplayName = dr["DisplayName"].ToString();
+                                objRelatedProduct.MRP = dr["MRP"].ToString();
+                                objRelatedProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                                objRelatedProduct.MasterSKU = dr["MasterSKU"].ToString();
+                                objRelatedProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                                objRelatedProduct.Rating = dr["Rating"].ToString();
+                                objRelatedProduct.IsFav = dr["IsFav"].ToString();
+                                objRelatedProduct.availQty = dr["availQty"].ToString();
+                                objRelatedProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objRelatedProduct.StockMsg = dr["StockMsg"].ToString();
+                                objout.Relatedproductslist.Add(objRelatedProduct);
                             }
                         }
                         if (myData.Tables[3].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[3].Rows)
                             {
-                                Attributes objAreaOut = new Attributes();
-                                objAreaOut.AttributeID = dr["AttributeID"].ToString();
-                                objAreaOut.AttributeCode = dr["AttributeCode"].ToString();
-                                objAreaOut.AttributeName = dr["AttributeName"].ToString();
-                                objAreaOut.OptionID = dr["OptionID"].ToString();
-                                objAreaOut.OptionCode = dr["OptionCode"].ToString();
-                                objAreaOut.OptionValue = dr["OptionValue"].ToString();
-                                objAreaOut.ProductId = dr["ProductId"].ToString();
-                                objAreaOut.IsSelect = dr["IsSelect"].ToString();
-                                objAreaOut.Pcode = dr["Pcode"].ToString();
-                                objAreaOut.IsDisable = dr["IsDisable"].ToString();
-                                objMobStateDets.Attributes.Add(objAreaOut);
+                                Attributes objAttribute = new Attributes();
+                                objAttribute.AttributeID = dr["AttributeID"].ToString();
+                                objAttribute.AttributeCode = dr["AttributeCode"].ToString();
+                                objAttribute.AttributeName = dr["AttributeName"].ToString();
+                                objAttribute.OptionID = dr["OptionID"].ToString();
+                                objAttribute.OptionCode = dr["OptionCode"].ToString();
+                                objAttribute.OptionValue = dr["OptionValue"].ToString();
+                                objAttribute.ProductId = dr["ProductId"].ToString();
+                                objAttribute.IsSelect = dr["IsSelect"].ToString();
+                                objAttribute.Pcode = dr["Pcode"].ToString();
+                                objAttribute.IsDisable = dr["IsDisable"].ToString();
+                                objout.Attributes.Add(objAttribute);
                             }
                         }
                         if (myData.Tables[0].Rows.Count > 0)
@@ -526,40 +526,40 @@ namespace SyneLin.Controllers
                             {
 
 
-                                objMobStateDets.ProductName = dr["ProductName"].ToString();
-                                objMobStateDets.DisplayName = dr["DisplayName"].ToString();
-                                objMobStateDets.ShortDescription = dr["ShortDescription"].ToString();
-                                objMobStateDets.LongDescription = dr["LongDescription"].ToString();
-                                objMobStateDets.MasterSKU = dr["MasterSKU"].ToString();
-                                objMobStateDets.SubCatID = dr["SubCatID"].ToString();
-                                objMobStateDets.ProductId = dr["Product.ProductId"].ToString();
-                                objMobStateDets.ProductProductName = dr["Product.ProductName"].ToString();
-                                objMobStateDets.Code = dr["Product.Code"].ToString();
-                                objMobStateDets.CategoryId = dr["Product.CategoryId"].ToString();
-                                objMobStateDets.ProductCategoryName = dr["Product.CategoryName"].ToString();
-                                objMobStateDets.ProductSubCategoryId = dr["Product.SubCategoryId"].ToString();
-                                objMobStateDets.ProductSubCategoryName = dr["Product.SubCategoryName"].ToString();
-                                objMobStateDets.MRP = dr["MRP"].ToString();
-                                objMobStateDets.ProductImgUrl = MobGetProductListAlllocation + dr["Product.ImgUrl"].ToString();
-                                objMobStateDets.ProductNETContent = dr["Product.NETContent"].ToString();
-                                objMobStateDets.CaseCreditsPerUnit = dr["Product.CaseCreditsPerUnit"].ToString();
-                                objMobStateDets.ProductIsVegetarian = dr["Product.IsVegetarian"].ToString();
-                                objMobStateDets.GSTPer = dr["GSTPer"].ToString();
-                                objMobStateDets.SKUId = dr["SKUId"].ToString();
-                                objMobStateDets.Rating = dr["Rating"].ToString();
-                                objMobStateDets.IsFav = dr["IsFav"].ToString();
-                                objMobStateDets.OptionID = dr["OptionID"].ToString();
-                                objMobStateDets.AvailQty = dr["AvailQty"].ToString();
-                                objMobStateDets.IsStockAvail = dr["IsStockAvail"].ToString();
-                                objMobStateDets.StockMsg = dr["StockMsg"].ToString();
-                                objMobStateDets.ProductType = dr["ProductType"].ToString();
+                                objout.ProductName = dr["ProductName"].ToString();
+                                objout.DisplayName = dr["DisplayName"].ToString();
+                                objout.ShortDescription = dr["ShortDescription"].ToString();
+                                objout.LongDescription = dr["LongDescription"].ToString();
+                                objout.MasterSKU = dr["MasterSKU"].ToString();
+                                objout.SubCatID = dr["SubCatID"].ToString();
+                                objout.ProductId = dr["Product.ProductId"].ToString();
+                                objout.ProductProductName = dr["Product.ProductName"].ToString();
+                                objout.Code = dr["Product.Code"].ToString();
+                                objout.CategoryId = dr["Product.CategoryId"].ToString();
+                                objout.ProductCategoryName = dr["Product.CategoryName"].ToString();
+                                objout.ProductSubCategoryId = dr["Product.SubCategoryId"].ToString();
+                                objout.ProductSubCategoryName = dr["Product.SubCategoryName"].ToString();
+                                objout.MRP = dr["MRP"].ToString();
+                                objout.ProductImgUrl = productImagesUrl + dr["Product.ImgUrl"].ToString();
+                                objout.ProductNETContent = dr["Product.NETContent"].ToString();
+                                objout.CaseCreditsPerUnit = dr["Product.CaseCreditsPerUnit"].ToString();
+                                objout.ProductIsVegetarian = dr["Product.IsVegetarian"].ToString();
+                                objout.GSTPer = dr["GSTPer"].ToString();
+                                objout.SKUId = dr["SKUId"].ToString();
+                                objout.Rating = dr["Rating"].ToString();
+                                objout.IsFav = dr["IsFav"].ToString();
+                                objout.OptionID = dr["OptionID"].ToString();
+                                objout.AvailQty = dr["AvailQty"].ToString();
+                                objout.IsStockAvail = dr["IsStockAvail"].ToString();
+                                objout.StockMsg = dr["StockMsg"].ToString();
+                                objout.ProductType = dr["ProductType"].ToString();
                                 if (dr["InstructionForUse"].ToString() != null)
                                 {
-                                    objMobStateDets.InstructionForUse = dr["InstructionForUse"].ToString();
+                                    objout.InstructionForUse = dr["InstructionForUse"].ToString();
                                 }
                                 else
                                 {
-                                    objMobStateDets.InstructionForUse = "";
+                                    objout.InstructionForUse = "";
                                 }
 
 
@@ -574,7 +574,7 @@ namespace SyneLin.Controllers
             }
 
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -582,7 +582,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCatTagProdcuts MobCatTagdata(MobLaunchDataIn obj)
         {
-            MobCatTagProdcuts objMobStateDets = new MobCatTagProdcuts();
+            MobCatTagProdcuts objout = new MobCatTagProdcuts();
 
             try
             {
@@ -594,23 +594,23 @@ namespace SyneLin.Controllers
                     {
                         foreach (DataRow dr in myData.Tables[0].Rows)
                         {
-                            BestsellerProducts objAreaOut = new BestsellerProducts();
-                            objAreaOut.ProductId = dr["ProductId"].ToString();
-                            objAreaOut.TradeMarks = dr["TradeMarks"].ToString();
-                            objAreaOut.DisplayName = dr["DisplayName"].ToString();
-                            objAreaOut.MRP = dr["MRP"].ToString();
-                            objAreaOut.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
-                            objAreaOut.MasterSKU = dr["MasterSKU"].ToString();
-                            objAreaOut.Rating = dr["Rating"].ToString();
-                            objAreaOut.IsFav = dr["IsFav"].ToString();
-                            objAreaOut.IsStockAvail = dr["IsStockAvail"].ToString();
-                            objAreaOut.StockMsg = dr["StockMsg"].ToString();
-                            objAreaOut.AvailQty = dr["AvailQty"].ToString();
-                            objAreaOut.CategoryId = dr["CategoryId"].ToString();
-                            objAreaOut.SubCatId = dr["SubCatId"].ToString();
-                            objAreaOut.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
-                            objAreaOut.ProductypeName = dr["ProductypeName"].ToString();
-                            objMobStateDets.CatTagProdcuts.Add(objAreaOut);
+                            BestsellerProducts objProduct = new BestsellerProducts();
+                            objProduct.ProductId = dr["ProductId"].ToString();
+                            objProduct.TradeMarks = dr["TradeMarks"].ToString();
+                            objProduct.DisplayName = dr["DisplayName"].ToString();
+                            objProduct.MRP = dr["MRP"].ToString();
+                            objProduct.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
+                            objProduct.MasterSKU = dr["MasterSKU"].ToString();
+                            objProduct.Rating = dr["Rating"].ToString();
+                            objProduct.IsFav = dr["IsFav"].ToString();
+                            objProduct.IsStockAvail = dr["IsStockAvail"].ToString();
+                            objProduct.StockMsg = dr["StockMsg"].ToString();
+                            objProduct.AvailQty = dr["AvailQty"].ToString();
+                            objProduct.CategoryId = dr["CategoryId"].ToString();
+                            objProduct.SubCatId = dr["SubCatId"].ToString();
+                            objProduct.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                            objProduct.ProductypeName = dr["ProductypeName"].ToString();
+                            objout.CatTagProdcuts.Add(objProduct);
                         }
                     }
 
@@ -618,19 +618,19 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                BestsellerProducts objAreaOut = new BestsellerProducts();
-                objAreaOut.DisplayName = ex.Message;
-                objAreaOut.MRP = "";
-                objAreaOut.ImgUrl = "";
-                objAreaOut.MasterSKU = "";
-                objAreaOut.Rating = "";
-                objAreaOut.IsFav = "";
-                objAreaOut.IsStockAvail = "";
-                objAreaOut.StockMsg = "";
-                objMobStateDets.CatTagProdcuts.Add(objAreaOut);
+                BestsellerProducts objProduct = new BestsellerProducts();
+                objProduct.DisplayName = ex.Message;
+                objProduct.MRP = "";
+                objProduct.ImgUrl = "";
+                objProduct.MasterSKU = "";
+                objProduct.Rating = "";
+                objProduct.IsFav = "";
+                objProduct.IsStockAvail = "";
+                objProduct.StockMsg = "";
+                objout.CatTagProdcuts.Add(objProduct);
             }
 
-            return objMobStateDets;
+            return objout;
         }
 
         [HttpPost]
@@ -659,20 +659,20 @@ namespace SyneLin.Controllers
                         {
                             foreach (DataRow dr in myData.Tables[1].Rows)
                             {
-                                MOBRegOfficeCity objAreaOut = new MOBRegOfficeCity();
-                                objAreaOut.CityId = Convert.ToInt32(dr["CityId"].ToString());
-                                objAreaOut.CityName = dr["CityName"].ToString();
-                                objMOBRegoutput.Citydata.Add(objAreaOut);
+                                MOBRegOfficeCity objCity = new MOBRegOfficeCity();
+                                objCity.CityId = Convert.ToInt32(dr["CityId"].ToString());
+                                objCity.CityName = dr["CityName"].ToString();
+                                objMOBRegoutput.Citydata.Add(objCity);
                             }
                         }
                         if (myData.Tables[2].Rows.Count > 0)
                         {
                             foreach (DataRow dr in myData.Tables[2].Rows)
                             {
-                                MOBRegOfficeoutput objAreaOut = new MOBRegOfficeoutput();
-                                objAreaOut.OfficeId = Convert.ToInt32(dr["OfficeId"].ToString());
-                                objAreaOut.Name = dr["name"].ToString();
-                                objMOBRegoutput.MOBRegOfficeoutput.Add(objAreaOut);
+                                MOBRegOfficeoutput objOffice = new MOBRegOfficeoutput();
+                                objOffice.OfficeId = Convert.ToInt32(dr["OfficeId"].ToString());
+                                objOffice.Name = dr["name"].ToString();
+                                objMOBRegoutput.MOBRegOfficeoutput.Add(objOffice);
                             }
                         }
                     }
@@ -713,20 +713,20 @@ namespace SyneLin.Controllers
                     {
                         foreach (DataRow dr in myData.Tables[0].Rows)
                         {
-                            MOBRegAddoutput objAreaOut = new MOBRegAddoutput();
-                            objAreaOut.AddressProofId = dr["AddressProofId"].ToString();
-                            objAreaOut.AddressProofName = dr["name"].ToString();
-                            objMOBRegageAddoutput.MOBRegAddoutput.Add(objAreaOut);
+                            MOBRegAddoutput objAddressProof = new MOBRegAddoutput();
+                            objAddressProof.AddressProofId = dr["AddressProofId"].ToString();
+                            objAddressProof.AddressProofName = dr["name"].ToString();
+                            objMOBRegageAddoutput.MOBRegAddoutput.Add(objAddressProof);
                         }
                     }
                     if (myData.Tables[1].Rows.Count > 0)
                     {
                         foreach (DataRow dr in myData.Tables[1].Rows)
                         {
-                            MOBRegAgeoutput objAreaOut = new MOBRegAgeoutput();
-                            objAreaOut.AgeProofId = dr["AddressProofId"].ToString();
-                            objAreaOut.AgeProofName = dr["name"].ToString();
-                            objMOBRegageAddoutput.MOBRegAgeoutput.Add(objAreaOut);
+                            MOBRegAgeoutput objAgeProof = new MOBRegAgeoutput();
+                            objAgeProof.AgeProofId = dr["AddressProofId"].ToString();
+                            objAgeProof.AgeProofName = dr["name"].ToString();
+                            objMOBRegageAddoutput.MOBRegAgeoutput.Add(objAgeProof);
                         }
                     }
                 }

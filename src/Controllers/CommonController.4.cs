@@ -153,25 +153,25 @@ namespace SyneLin.Controllers
             MobInsUpdFBOOutput objout = new MobInsUpdFBOOutput();
             try
             {
-                string hh = "";
+                string uploadResult = "";
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
-                    string image1 = Guid.NewGuid().ToString();
-                    byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
+                    string guid = Guid.NewGuid().ToString();
+                    byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     // The file name is "panpr_" (6 chars) plus the first 12 chars of the GUID, for
                     // example "panpr_3f2a9c1e-7b4.jpg". A GUID string is always 36 chars, so
                     // Substring(0, 18) cannot run past the end.
-                    string image2 = "panpr_" + image1;
+                    string fileName = "panpr_" + guid;
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
-                    obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
+                    obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
+                    uploadResult = UploadFiles(photo, obj.AgeProof);
                     // When the upload does not report "OK", its message is returned as the result
                     // and no record is written.
-                    if (hh != "OK")
+                    if (uploadResult != "OK")
                     {
-                        objout.result = hh;
+                        objout.result = uploadResult;
                         return objout;
                     }
                 }
@@ -189,21 +189,21 @@ namespace SyneLin.Controllers
                 FBOSalutation = obj.Salutation;
                 string FBOMothMaidenName;
                 FBOMothMaidenName = obj.mothermedian;
-                string FBOMarritalStatus;
-                FBOMarritalStatus = "";
+                string FBOMaritalStatus;
+                FBOMaritalStatus = "";
                 // Here 1 and 2 map to Single and Married, and any other value falls back to
                 // Single. The other registration methods use 0 and 1 instead.
                 if (obj.MaritalStatus == 1)
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 else if (obj.MaritalStatus == 2)
                 {
-                    FBOMarritalStatus = "Married";
+                    FBOMaritalStatus = "Married";
                 }
                 else
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 string FBOAddress;
                 // Empty address parts still leave their commas, for example "A,,,".
@@ -259,8 +259,8 @@ namespace SyneLin.Controllers
                             string SponMobile = (ds.Tables[0].Rows[0]["SponMobile"].ToString());
                             string SponSalutation = (ds.Tables[0].Rows[0]["SponSalutation"].ToString());
                             string PostalOfficeName = (ds.Tables[0].Rows[0]["PostalOfficeName"].ToString());
-                            string sponmname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                            string Distmname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                            string sponmname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                            string Distmname = ds.Tables[0].Rows[0]["DistMname"].ToString();
                             string Address1 = (ds.Tables[0].Rows[0]["FboAddress1"].ToString());
                             string FboAddress2 = (ds.Tables[0].Rows[0]["FboAddress2"].ToString());
                             string FboAddress3 = (ds.Tables[0].Rows[0]["FboAddress3"].ToString());
@@ -305,18 +305,18 @@ namespace SyneLin.Controllers
             MobInsUpdFBOOutput objout = new MobInsUpdFBOOutput();
             try
             {
-                string hh = "";
+                string uploadResult = "";
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
-                    string image1 = Guid.NewGuid().ToString();
-                    byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
-                    string image2 = "panpr_" + image1;
-                    obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
-                    if (hh != "OK")
+                    string guid = Guid.NewGuid().ToString();
+                    byte[] photo = Convert.FromBase64String(obj.AgeProof);
+                    string fileName = "panpr_" + guid;
+                    obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
+                    uploadResult = UploadFiles(photo, obj.AgeProof);
+                    if (uploadResult != "OK")
                     {
-                        objout.result = hh;
+                        objout.result = uploadResult;
                         return objout;
                     }
                 }
@@ -334,20 +334,20 @@ namespace SyneLin.Controllers
                 FBOSalutation = obj.Salutation;
                 string FBOMothMaidenName;
                 FBOMothMaidenName = obj.mothermedian;
-                string FBOMarritalStatus;
-                FBOMarritalStatus = "";
+                string FBOMaritalStatus;
+                FBOMaritalStatus = "";
                 // This variant maps 0 and 1 to Single and Married. Any other value becomes Single.
                 if (obj.MaritalStatus == 0)
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 else if (obj.MaritalStatus == 1)
                 {
-                    FBOMarritalStatus = "Married";
+                    FBOMaritalStatus = "Married";
                 }
                 else
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 string FBOAddress;
                 FBOAddress = obj.Address1 + "," + obj.Address2 + "," + obj.Address3 + "," + obj.Address4;
@@ -395,8 +395,8 @@ namespace SyneLin.Controllers
                             string SponMobile = (ds.Tables[0].Rows[0]["SponMobile"].ToString());
                             string SponSalutation = (ds.Tables[0].Rows[0]["SponSalutation"].ToString());
                             string PostalOfficeName = (ds.Tables[0].Rows[0]["PostalOfficeName"].ToString());
-                            string sponmname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                            string Distmname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                            string sponmname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                            string Distmname = ds.Tables[0].Rows[0]["DistMname"].ToString();
                             string Address1 = (ds.Tables[0].Rows[0]["FboAddress1"].ToString());
                             string FboAddress2 = (ds.Tables[0].Rows[0]["FboAddress2"].ToString());
                             string FboAddress3 = (ds.Tables[0].Rows[0]["FboAddress3"].ToString());
@@ -478,18 +478,18 @@ namespace SyneLin.Controllers
             MobInsUpdFBOOutput objout = new MobInsUpdFBOOutput();
             try
             {
-                string hh;
+                string uploadResult;
 
                 if (!string.IsNullOrEmpty(obj.AgeProof))
                 {
-                    string image1 = Guid.NewGuid().ToString();
-                    byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
-                    string image2 = "panpr_" + image1;
-                    obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
-                    if (hh != "OK")
+                    string guid = Guid.NewGuid().ToString();
+                    byte[] photo = Convert.FromBase64String(obj.AgeProof);
+                    string fileName = "panpr_" + guid;
+                    obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
+                    uploadResult = UploadFiles(photo, obj.AgeProof);
+                    if (uploadResult != "OK")
                     {
-                        objout.result = hh;
+                        objout.result = uploadResult;
                         return objout;
                     }
                 }
@@ -507,20 +507,20 @@ namespace SyneLin.Controllers
                 FBOSalutation = obj.Salutation;
                 string FBOMothMaidenName;
                 FBOMothMaidenName = obj.mothermedian;
-                string FBOMarritalStatus;
-                FBOMarritalStatus = "";
+                string FBOMaritalStatus;
+                FBOMaritalStatus = "";
                 // This variant uses the 0 and 1 mapping, so it matches MobInsUpdFBOReg.
                 if (obj.MaritalStatus == 0)
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 else if (obj.MaritalStatus == 1)
                 {
-                    FBOMarritalStatus = "Married";
+                    FBOMaritalStatus = "Married";
                 }
                 else
                 {
-                    FBOMarritalStatus = "Single";
+                    FBOMaritalStatus = "Single";
                 }
                 string FBOAddress;
                 FBOAddress = obj.Address1 + "," + obj.Address2 + "," + obj.Address3 + "," + obj.Address4;
@@ -572,7 +572,7 @@ namespace SyneLin.Controllers
                 // The argument order must follow the parameter list of
                 // NewFBOWelcomeEmailJoiningThroughAppwithPDF12. Address1 is passed twice on
                 // purpose, and FboSpouse is the first argument.
-                NewFBOWelcomeEmailJoiningThroughAppwithPDF12(FboSpouse, SponFname, DistFname, DistLname, Address1, statename, cityname, countryname, mobile1, mobile2, Pin, Email, SponEmail, SponMobile, FBoFirstname, FBOMothMaidenName, FBOMarritalStatus, FBOAddress, FBODateofBirth, FBOAAdharNo, FBOPANNo, SponLname, FBONo, FBOSalutation, SponSalutation, PostalOfficeName, sponmname, Distmname, Address1, FboAddress2, FboAddress3, FboAddress4, spAddress, spFname, ddFname, FboAdminType, Latitude, Longitude, MailerDispatch);
+                NewFBOWelcomeEmailJoiningThroughAppwithPDF12(FboSpouse, SponFname, DistFname, DistLname, Address1, statename, cityname, countryname, mobile1, mobile2, Pin, Email, SponEmail, SponMobile, FBoFirstname, FBOMothMaidenName, FBOMaritalStatus, FBOAddress, FBODateofBirth, FBOAAdharNo, FBOPANNo, SponLname, FBONo, FBOSalutation, SponSalutation, PostalOfficeName, sponmname, Distmname, Address1, FboAddress2, FboAddress3, FboAddress4, spAddress, spFname, ddFname, FboAdminType, Latitude, Longitude, MailerDispatch);
             }
             catch (Exception ex)
             {
@@ -623,8 +623,8 @@ namespace SyneLin.Controllers
                         string SponMobile = (ds.Tables[0].Rows[0]["SponMobile"].ToString());
                         string SponSalutation = (ds.Tables[0].Rows[0]["SponSalutation"].ToString());
                         string PostalOfficeName = (ds.Tables[0].Rows[0]["PostalOfficeName"].ToString());
-                        string sponmname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                        string Distmname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                        string sponmname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                        string Distmname = ds.Tables[0].Rows[0]["DistMname"].ToString();
                         string Address1 = (ds.Tables[0].Rows[0]["FboAddress1"].ToString());
                         string FboAddress2 = (ds.Tables[0].Rows[0]["FboAddress2"].ToString());
                         string FboAddress3 = (ds.Tables[0].Rows[0]["FboAddress3"].ToString());

@@ -29,21 +29,21 @@ namespace SyneLin.Controllers
     [RoutePrefix("api/Common")]
     public partial class CommonController : ApiController
     {
-        private readonly CommonUtility _commonUtiltiy;
+        private readonly CommonUtility _commonUtility;
         private readonly JwtTokenGenerator _jwtTokenGenerator;
         public string GetEnvironment { get; set; }
         public string profilepiclocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProfilePic/";
-        public string MobGetProductListAlllocation = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
+        public string productImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "ProductImages/";
         public string Regpdfimageslocation = ConfigurationManager.AppSettings["ShopFilesURL"];
-        public string MobGetBannerImages = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
-        public string KYCfileupload = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
+        public string bannerImagesUrl = ConfigurationManager.AppSettings["ErpFilesURL"] + "BannerImages/";
+        public string kycUploadFolder = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["KYCFolder"]) + "/";
         public string pdfTemplate = ConfigurationManager.AppSettings["ShopFilesURL"] + "FBO Application F&B_Online_18_12_2020_Final.pdf";
-        public string newFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
+        public string registrationPdfFile = HostingEnvironment.MapPath("~/" + ConfigurationManager.AppSettings["RegistrationPdfFile"]);
         public CommonController()
         {
             GetEnvironment = System.Configuration.ConfigurationManager.AppSettings["Environment"].ToString();
             _jwtTokenGenerator = new JwtTokenGenerator();
-            _commonUtiltiy = new CommonUtility();
+            _commonUtility = new CommonUtility();
         }
 
         [HttpPost]
@@ -62,8 +62,8 @@ namespace SyneLin.Controllers
                     {
                         userInfo.IpAddress = HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                     }
-                    userInfo.UserId = !string.IsNullOrWhiteSpace(login.UserId) ? Convert.ToString(login.UserId) : Convert.ToString("");
-                    userInfo.LoginAs = "PelleNix";
+                    userInfo.UserId = !string.IsNullOrWhiteSpace(login.UserId) ? login.UserId : "";
+                    userInfo.LoginAs = Constants.LoginAs.PelleNix;
                     string key = _jwtTokenGenerator.GenerateJwtToken(userInfo);
                     if (login.Type == 4)
                     {
@@ -71,13 +71,13 @@ namespace SyneLin.Controllers
                         var token = GetBearerToken(header);
                         if (!string.IsNullOrEmpty(token))
                         {
-                            var dt_header = token.Split('.');
-                            if (dt_header.Length == 3)
+                            var tokenParts = token.Split('.');
+                            if (tokenParts.Length == 3)
                             {
-                                if (!_commonUtiltiy.HasSignature(dt_header, ConfigurationManager.AppSettings["JwtSecretKey"]))
+                                if (!_commonUtility.HasSignature(tokenParts, ConfigurationManager.AppSettings["JwtSecretKey"]))
                                     return Unauthorized();
                                 object Userid;
-                                var dicPayload = GetDecodedDictionary(dt_header[1]);
+                                var dicPayload = GetDecodedDictionary(tokenParts[1]);
                                 if (dicPayload.TryGetValue("userId", out Userid))
                                 {
                                     if (login.UserId != (string)Userid)
@@ -92,14 +92,14 @@ namespace SyneLin.Controllers
                     DataTable dt = SSDal.SSDal.Instance.CommonService.CustLogin(GetEnvironment, encInfo, key.Split('.')[2]);
                     string name = "";
                     string otpResult = "";
-                    string akEmail = "";
+                    string email = "";
                     try
                     {
                         if (login.Type == 1 || login.Type == 6)
                         {
                             if (dt.Rows.Count > 0 && Convert.ToString(dt.Rows[0]["Res"]) == "SUCCESS" && Convert.ToString(dt.Rows[0]["Email"]) != "")
                             {
-                                akEmail = dt.Rows[0]["Email"].ToString();
+                                email = dt.Rows[0]["Email"].ToString();
                                 name = dt.Rows[0]["FirstName"].ToString();
                                 otpResult = dt.Rows[0]["OTP"].ToString();
                             }
@@ -107,9 +107,9 @@ namespace SyneLin.Controllers
                             if (otpResult != "")
                             {
                                 if (login.Type == 6)
-                                    DynamicForgotOTPSending(name, otpResult, akEmail);
+                                    DynamicForgotOTPSending(name, otpResult, email);
                                 else
-                                    DynamicOTPSending(name, otpResult, akEmail);
+                                    DynamicOTPSending(name, otpResult, email);
                             }
                         }
                         if (dt != null && dt.Rows.Count > 0 && Convert.ToString(dt.Rows[0]["Res"]) == "SUCCESS" && !string.IsNullOrWhiteSpace(key))
@@ -145,36 +145,36 @@ namespace SyneLin.Controllers
         {
             string msg = "";
             var templates = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var query = from haber in templates.Descendants("EmailTemplates").Descendants("ForgotOTPEmail")
-                        select haber;
-            var FallOut = templates.DescendantNodes().OfType<XCData>();
+            var query = from template in templates.Descendants("EmailTemplates").Descendants("ForgotOTPEmail")
+                        select template;
+            var allCdatas = templates.DescendantNodes().OfType<XCData>();
 
-            foreach (var s in FallOut)
+            foreach (var s in allCdatas)
             {
                 if (s.ToString() == "<![CDATA[@DistName]]>")
                 {
-                    s.Value = HttpUtility.HtmlEncode(@Name);
+                    s.Value = HttpUtility.HtmlEncode(Name);
                 }
                 if (s.ToString() == "<![CDATA[@OTP]]>")
                 {
-                    s.Value = HttpUtility.HtmlEncode(@OTP);
+                    s.Value = HttpUtility.HtmlEncode(OTP);
                 }
             }
-            foreach (var haber1 in query)
+            foreach (var template in query)
             {
-                msg = (string)haber1.Element("description");
+                msg = (string)template.Element("description");
             }
 
             EmailData email = new EmailData();
-            email.To = @Email;
+            email.To = Email;
             email.Subject = "Your Aloe Store India Password Reset";
-            email.MailBody = @msg;
+            email.MailBody = msg;
 
             SMTPSettings smtpSetting = SetSMTPAloeSettings();
 
             SendMail_SOLSANIX(smtpSetting, email);
 
-            return Ok(@msg);
+            return Ok(msg);
         }
 
         [HttpPost]
@@ -396,7 +396,7 @@ namespace SyneLin.Controllers
                             _BestsellerProducts.TradeMarks = dr["TradeMarks"].ToString();
                             _BestsellerProducts.DisplayName = dr["DisplayName"].ToString();
                             _BestsellerProducts.MRP = dr["MRP"].ToString();
-                            _BestsellerProducts.ImgUrl = MobGetProductListAlllocation + dr["ImgUrl"].ToString();
+                            _BestsellerProducts.ImgUrl = productImagesUrl + dr["ImgUrl"].ToString();
                             _BestsellerProducts.MasterSKU = dr["MasterSKU"].ToString();
                             _BestsellerProducts.Rating = dr["Rating"].ToString();
                             _BestsellerProducts.IsFav = dr["IsFav"].ToString();
@@ -541,8 +541,7 @@ namespace SyneLin.Controllers
         private static string EncodeTo64UTF8(string str)
         {
             byte[] encbuff = System.Text.Encoding.UTF8.GetBytes(str);
-            string base64 = Convert.ToBase64String(encbuff);
-            return base64;
+            return Convert.ToBase64String(encbuff);
         }
 
         [HttpPost]
@@ -553,7 +552,7 @@ namespace SyneLin.Controllers
             try
             {
                 EmailData email = new EmailData();
-                email.To = Convert.ToString("test.user@mail.example");
+                email.To = "test.user@mail.example";
                 email.Subject = "Your Aloe Store Order1:  (Pick Up at Counter)";
                 email.MailBody = "Test Mail Func";
 
