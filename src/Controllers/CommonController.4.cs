@@ -166,7 +166,7 @@ namespace SyneLin.Controllers
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
+                    hh = SaveToRegDocs(photo3, obj.AgeProof);
                     // When the upload does not report "OK", its message is returned as the result
                     // and no record is written.
                     if (hh != "OK")
@@ -313,7 +313,7 @@ namespace SyneLin.Controllers
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
                     string image2 = "panpr_" + image1;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
+                    hh = SaveToRegDocs(photo3, obj.AgeProof);
                     if (hh != "OK")
                     {
                         objout.result = hh;
@@ -486,7 +486,7 @@ namespace SyneLin.Controllers
                     byte[] photo3 = Convert.FromBase64String(obj.AgeProof);
                     string image2 = "panpr_" + image1;
                     obj.AgeProof = image2.Substring(0, 18) + ".jpg";
-                    hh = UploadFiles(photo3, obj.AgeProof);
+                    hh = SaveToRegDocs(photo3, obj.AgeProof);
                     if (hh != "OK")
                     {
                         objout.result = hh;

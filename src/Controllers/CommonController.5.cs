@@ -291,7 +291,7 @@ namespace SyneLin.Controllers
                     var llaa = "aadpr_" + guidres;
                     obj.AddressProof = llaa.Substring(0,18) + ".jpg";
                      
-                    string addreskyc = UploadFiles(bytes, obj.AddressProof);
+                    string addreskyc = SaveToRegDocs(bytes, obj.AddressProof);
 
                     if (addreskyc != "OK")
                     {
@@ -318,7 +318,7 @@ namespace SyneLin.Controllers
             return result;
         }
 
-        public static string UploadFiles(byte[] f, string filename)
+        public static string SaveToRegDocs(byte[] f, string filename)
         {
             try
             {
