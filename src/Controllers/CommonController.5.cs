@@ -288,8 +288,8 @@ namespace SyneLin.Controllers
                     Guid guid = Guid.NewGuid();
                     var guidres = guid.ToString();
                     byte[] bytes = Convert.FromBase64String(obj.AddressProof);
-                    var llaa = "aadpr_" + guidres;
-                    obj.AddressProof = llaa.Substring(0,18) + ".jpg";
+                    var fileName = "aadpr_" + guidres;
+                    obj.AddressProof = fileName.Substring(0,18) + ".jpg";
                      
                     string addreskyc = SaveToRegDocs(bytes, obj.AddressProof);
 
