@@ -291,16 +291,16 @@ namespace SyneLin.Controllers
                     var fileName = "aadpr_" + guidres;
                     obj.AddressProof = fileName.Substring(0,18) + ".jpg";
                      
-                    string addreskyc = SaveToRegDocs(bytes, obj.AddressProof);
+                    string saveResult = SaveToRegDocs(bytes, obj.AddressProof);
 
-                    if (addreskyc != "OK")
+                    if (saveResult != "OK")
                     {
-                        result.result = addreskyc;
+                        result.result = saveResult;
                         result.AddressProofName = "";
                         return result;
                     }
                     else {
-                        result.result = addreskyc;
+                        result.result = saveResult;
                         result.AddressProofName = obj.AddressProof;
                         return result;
                     }
