@@ -119,21 +119,21 @@ namespace SyneLin.Controllers
                                 stamper.AcroFields.SetFieldProperty("AddressLN2", "textsize", 10f, null);
                                 fields.SetField("AddressLN2", Address2 + Address3);
 
-                                var Zapf52 = BaseFont.CreateFont("ZapfDingbats", BaseFont.CP1252, BaseFont.NOT_EMBEDDED);
+                                var ZapfDingbats = BaseFont.CreateFont("ZapfDingbats", BaseFont.CP1252, BaseFont.NOT_EMBEDDED);
                                 fields.SetFieldProperty("chkEmail", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkEmail", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkEmail", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkEmail");
                                 fields.SetField("chkEmail", "4");
 
                                 fields.SetFieldProperty("chkPAN", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkPAN", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkPAN", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkPAN");
                                 fields.SetField("chkPAN", "4");
 
                                 if (Mobile2 != "")
                                 {
                                     fields.SetFieldProperty("chkAltCnt", "textsize", 7f, null);
-                                    fields.SetFieldProperty("chkAltCnt", "textfont", Zapf52, null);
+                                    fields.SetFieldProperty("chkAltCnt", "textfont", ZapfDingbats, null);
                                     fields.RegenerateField("chkAltCnt");
                                     fields.SetField("chkAltCnt", "4");
                                 }
@@ -142,12 +142,12 @@ namespace SyneLin.Controllers
                                     fields.SetField("chkAltCnt", " ");
                                 }
                                 fields.SetFieldProperty("chkMobile", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkMobile", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkMobile", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkMobile");
                                 fields.SetField("chkMobile", "4");
 
                                 fields.SetFieldProperty("chkConfirm", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkConfirm", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkConfirm", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkConfirm");
                                 fields.SetField("chkConfirm", "4");
 
