@@ -50,8 +50,8 @@ namespace SyneLin.Controllers
                             var SponsorMobile = d.Tables[0].Rows[0]["SponMobile"].ToString();
                             var Salutation = d.Tables[0].Rows[0]["SponSalutation"].ToString();
                             var PostalOffice = d.Tables[0].Rows[0]["PostalOfficeName"].ToString();
-                            var SponsorMname = Convert.ToString(d.Tables[0].Rows[0]["SponMname"].ToString());
-                            var FranchiseeMName = Convert.ToString(d.Tables[0].Rows[0]["DistMname"].ToString());
+                            var SponsorMname = d.Tables[0].Rows[0]["SponMname"].ToString();
+                            var FranchiseeMName = d.Tables[0].Rows[0]["DistMname"].ToString();
                             var Address = d.Tables[0].Rows[0]["FboAddress1"].ToString();
                             var Address1 = d.Tables[0].Rows[0]["FboAddress2"].ToString();
                             var Address2 = d.Tables[0].Rows[0]["FboAddress3"].ToString();
@@ -91,14 +91,14 @@ namespace SyneLin.Controllers
                                 PdfStamper stamper = new PdfStamper(reader, stream);
                                 AcroFields fields = stamper.AcroFields;
 
-                                string subdate = FBoCreatedDate.ToString();
-                                DateTime Regdate = Convert.ToDateTime(subdate.ToString());
+                                string subdate = FBoCreatedDate;
+                                DateTime Regdate = Convert.ToDateTime(subdate);
                                 var CreatedDY = Regdate.Day.ToString();
                                 var CreatedDM = Regdate.Month.ToString();
                                 var CreatedDyear = Regdate.Year.ToString();
 
-                                string dob = GetApplicantDOBY.ToString();
-                                DateTime DOBDate = Convert.ToDateTime(dob.ToString());
+                                string dob = GetApplicantDOBY;
+                                DateTime DOBDate = Convert.ToDateTime(dob);
                                 var DOBdy = DOBDate.Day.ToString();
                                 var DOBM = DOBDate.Month.ToString();
                                 var DOBYr = DOBDate.Year.ToString();
@@ -330,7 +330,7 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
          
