@@ -91,14 +91,12 @@ namespace SyneLin.Controllers
                                 PdfStamper stamper = new PdfStamper(reader, stream);
                                 AcroFields fields = stamper.AcroFields;
 
-                                string subdate = FBoCreatedDate;
-                                DateTime Regdate = Convert.ToDateTime(subdate);
+                                DateTime Regdate = Convert.ToDateTime(FBoCreatedDate);
                                 var CreatedDY = Regdate.Day.ToString();
                                 var CreatedDM = Regdate.Month.ToString();
                                 var CreatedDyear = Regdate.Year.ToString();
 
-                                string dob = GetApplicantDOBY;
-                                DateTime DOBDate = Convert.ToDateTime(dob);
+                                DateTime DOBDate = Convert.ToDateTime(GetApplicantDOBY);
                                 var DOBdy = DOBDate.Day.ToString();
                                 var DOBM = DOBDate.Month.ToString();
                                 var DOBYr = DOBDate.Year.ToString();
@@ -248,9 +246,7 @@ namespace SyneLin.Controllers
                                 bytes = stream.ToArray();
                                 var length = bytes.Length;
 
-                                HttpStatusCode statusCode = HttpStatusCode.OK;
-
-                                result = Request.CreateResponse(statusCode);
+                                result = Request.CreateResponse(HttpStatusCode.OK);
                                 result.Content = new StreamContent(new MemoryStream(bytes));
                                 result.Content.Headers.ContentType = new MediaTypeHeaderValue("application/pdf");
                                 result.Content.Headers.ContentLength = length;
@@ -285,8 +281,7 @@ namespace SyneLin.Controllers
 
                 if (!string.IsNullOrEmpty(obj.AddressProof))
                 {
-                    Guid guid = Guid.NewGuid();
-                    var guidres = guid.ToString();
+                    var guidres = Guid.NewGuid().ToString();
                     byte[] bytes = Convert.FromBase64String(obj.AddressProof);
                     var fileName = "aadpr_" + guidres;
                     obj.AddressProof = fileName.Substring(0,18) + ".jpg";
