@@ -399,7 +399,7 @@ namespace SyneLin.Controllers
                                         // unfilled placeholders, separate from the order email
                                         // above.
                                         XDocument xml = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                        var haber = (from xmlconfig in xml.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                        var template = (from xmlconfig in xml.Descendants("EmailTemplates").Descendants("WalletUsage")
                                                      select xmlconfig);
                                         IEnumerable<XCData> commentsCobnfig = xml.DescendantNodes().OfType<XCData>();
                                         string sTemp = string.Empty;
@@ -458,7 +458,7 @@ namespace SyneLin.Controllers
                                             }
                                         }
                                         //sendmail
-                                        foreach (XElement desc in haber)
+                                        foreach (XElement desc in template)
                                         {
                                             description = (string)desc.Element("description");
                                         }
