@@ -278,10 +278,10 @@ namespace SyneLin.Controllers
                                             // This walks every CDATA node in the file, not only
                                             // those in the chosen template, so placeholders in
                                             // other templates are filled too, without harm.
-                                            IEnumerable<XCData> commentsCobnfig = xml.DescendantNodes().OfType<XCData>();
+                                            IEnumerable<XCData> cdataNodes = xml.DescendantNodes().OfType<XCData>();
                                             string sTemp = string.Empty;
                                             string sTemp1 = string.Empty;
-                                            foreach (XCData xmlc in commentsCobnfig)
+                                            foreach (XCData xmlc in cdataNodes)
                                             {
                                                 sTemp = string.Empty;
                                                 sTemp1 = string.Empty;
@@ -322,10 +322,10 @@ namespace SyneLin.Controllers
                                                           select xmlconfig;
                                             }
 
-                                            IEnumerable<XCData> commentsCobnfig1 = xml.DescendantNodes().OfType<XCData>();
+                                            IEnumerable<XCData> cdataNodes = xml.DescendantNodes().OfType<XCData>();
                                             string sTemp2 = string.Empty;
                                             string sTemp3 = string.Empty;
-                                            foreach (XCData xmlc in commentsCobnfig1)
+                                            foreach (XCData xmlc in cdataNodes)
                                             {
                                                 sTemp2 = string.Empty;
                                                 sTemp3 = string.Empty;
@@ -401,9 +401,9 @@ namespace SyneLin.Controllers
                                         XDocument xml = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
                                         var template = (from xmlconfig in xml.Descendants("EmailTemplates").Descendants("WalletUsage")
                                                      select xmlconfig);
-                                        IEnumerable<XCData> commentsCobnfig = xml.DescendantNodes().OfType<XCData>();
+                                        IEnumerable<XCData> cdataNodes = xml.DescendantNodes().OfType<XCData>();
                                         string sTemp = string.Empty;
-                                        foreach (XCData xmlc in commentsCobnfig)
+                                        foreach (XCData xmlc in cdataNodes)
                                         {
                                             sTemp = string.Empty;
                                             if (xmlc.ToString() == "<![CDATA[@FBOName]]>")
