@@ -226,8 +226,8 @@ namespace SyneLin.Controllers
                                 // least two segments.
                                 dataalloutput = BilldeskIntegration(Convert.ToString(dsGenOrder.Tables[0].Rows[0]["FBONo"]), Convert.ToString(dsGenOrder.Tables[0].Rows[0]["OrderNo"]), Convert.ToString(dsGenOrder.Tables[0].Rows[0]["BalPmtAmt"]), Convert.ToDateTime(dsGenOrder.Tables[0].Rows[0]["OrderDate"]), 2);
 
-                                string[] strIamge1 = dataalloutput.Split('.');
-                                Byte[] item1 = _commonUtiltiy.Base64Decode(strIamge1[1]);
+                                string[] tokenParts = dataalloutput.Split('.');
+                                Byte[] item1 = _commonUtiltiy.Base64Decode(tokenParts[1]);
 
                                 var Billdeskdata = Encoding.UTF8.GetString(item1);
                                 BDOrderResponseDetails objres = JsonConvert.DeserializeObject<BDOrderResponseDetails>(Billdeskdata);
