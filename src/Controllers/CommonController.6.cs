@@ -227,9 +227,9 @@ namespace SyneLin.Controllers
                                 dataalloutput = BilldeskIntegration(Convert.ToString(dsGenOrder.Tables[0].Rows[0]["FBONo"]), Convert.ToString(dsGenOrder.Tables[0].Rows[0]["OrderNo"]), Convert.ToString(dsGenOrder.Tables[0].Rows[0]["BalPmtAmt"]), Convert.ToDateTime(dsGenOrder.Tables[0].Rows[0]["OrderDate"]), 2);
 
                                 string[] tokenParts = dataalloutput.Split('.');
-                                Byte[] item1 = _commonUtiltiy.Base64Decode(tokenParts[1]);
+                                Byte[] payloadBytes = _commonUtiltiy.Base64Decode(tokenParts[1]);
 
-                                var Billdeskdata = Encoding.UTF8.GetString(item1);
+                                var Billdeskdata = Encoding.UTF8.GetString(payloadBytes);
                                 BDOrderResponseDetails objres = JsonConvert.DeserializeObject<BDOrderResponseDetails>(Billdeskdata);
                                 // links[1] must exist. Its authorization header becomes PostMsg,
                                 // which the app passes on to the gateway.
