@@ -234,7 +234,7 @@ namespace SyneLin.Controllers
                                 // links[1] must exist. Its authorization header becomes PostMsg,
                                 // which the app passes on to the gateway.
                                 PostMsg = objres.links[1].headers.authorization;
-                                bdorderid = Convert.ToString(objres.bdorderid);
+                                bdorderid = objres.bdorderid;
                                 var input = new List<PGProcessOrderResult>();
                                 if (Convert.ToString(dsGenOrder.Tables[0].Rows[0]["MopType"]) != "0")
                                 {
