@@ -46,7 +46,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetFiltersCategoryop MobGetFiltersCategory()
         {
-            MobGetFiltersCategoryop ds = new MobGetFiltersCategoryop();
+            MobGetFiltersCategoryop output = new MobGetFiltersCategoryop();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersCategory(GetEnvironment);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -55,14 +55,14 @@ namespace SyneLin.Controllers
                     MobGetFiltersCategory fdms = new MobGetFiltersCategory();
                     fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
                     fdms.Name = fvdr["Name"].ToString();
-                    ds.Category.Add(fdms);
+                    output.Category.Add(fdms);
                 }
                 foreach (DataRow fvdr in dss.Tables[1].Rows)
                 {
                     MobGetFiltersCategoryopSizes fdms = new MobGetFiltersCategoryopSizes();
                     fdms.SizesId = Convert.ToInt32(fvdr["SizesId"].ToString());
                     fdms.SizesName = fvdr["SizesName"].ToString();
-                    ds.Sizes.Add(fdms);
+                    output.Sizes.Add(fdms);
                 }
                 foreach (DataRow fvdr in dss.Tables[2].Rows)
                 {
@@ -71,10 +71,10 @@ namespace SyneLin.Controllers
                     fdms.subcatName = fvdr["Name"].ToString();
                     fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
                     fdms.CatName = fvdr["CatName"].ToString();
-                    ds.CategorysubCategory.Add(fdms);
+                    output.CategorysubCategory.Add(fdms);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -133,7 +133,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetFiltersSubCategoryop MobGetFiltersSubCategory(MobGetFiltersSubCategoryin obj)
         {
-            MobGetFiltersSubCategoryop ds = new MobGetFiltersSubCategoryop();
+            MobGetFiltersSubCategoryop output = new MobGetFiltersSubCategoryop();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersSubCategory(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -144,10 +144,10 @@ namespace SyneLin.Controllers
                     fdms.Name = fvdr["Name"].ToString();
                     fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
                     fdms.CatName = fvdr["CatName"].ToString();
-                    ds.SubCategory.Add(fdms);
+                    output.SubCategory.Add(fdms);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -155,24 +155,24 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobSponsorCheckoutput MobSponsorCheck(MobSponsorCheckInput obj)
         {
-            MobSponsorCheckoutput ds = new MobSponsorCheckoutput();
+            MobSponsorCheckoutput output = new MobSponsorCheckoutput();
             try
             {
                 DataTable dss = SSDal.SSDal.Instance.CommonService.MobSponsorCheck(GetEnvironment, obj);
                 if (dss.Rows.Count > 0)
                 {
-                    ds.Res = dss.Rows[0]["Res"].ToString();
-                    ds.Msg = dss.Rows[0]["Msg"].ToString();
-                    ds.FBOId = Convert.ToInt32(dss.Rows[0]["FBOId"].ToString());
-                    ds.FBONo = dss.Rows[0]["FBONo"].ToString();
-                    ds.Name = dss.Rows[0]["Name"].ToString();
+                    output.Res = dss.Rows[0]["Res"].ToString();
+                    output.Msg = dss.Rows[0]["Msg"].ToString();
+                    output.FBOId = Convert.ToInt32(dss.Rows[0]["FBOId"].ToString());
+                    output.FBONo = dss.Rows[0]["FBONo"].ToString();
+                    output.Name = dss.Rows[0]["Name"].ToString();
                 }
             }
             catch (Exception e)
             {
-                ds.Msg = "Error occured" + e.Message;
+                output.Msg = "Error occured" + e.Message;
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -180,7 +180,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFLPWalletDeskTopoutput MobFLPWalletDeskTop(MobFLPWalletDeskTopInput obj)
         {
-            MobFLPWalletDeskTopoutput ds = new MobFLPWalletDeskTopoutput();
+            MobFLPWalletDeskTopoutput output = new MobFLPWalletDeskTopoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPWalletDeskTop(GetEnvironment, obj);
             if (dss.Tables.Count > 0)
             {
@@ -188,33 +188,33 @@ namespace SyneLin.Controllers
                 {
                     foreach (DataRow item in dss.Tables[0].Rows)
                     {
-                        ds.DId = item["DId"].ToString();
-                        ds.AvlAmount = item["AvlAmount"].ToString();
-                        ds.DFBOId = item["DFBOId"].ToString();
-                        ds.NineMonthsAvl = item["NineMonthsAvl"].ToString();
-                        ds.TotalBal = item["TotalBal"].ToString();
+                        output.DId = item["DId"].ToString();
+                        output.AvlAmount = item["AvlAmount"].ToString();
+                        output.DFBOId = item["DFBOId"].ToString();
+                        output.NineMonthsAvl = item["NineMonthsAvl"].ToString();
+                        output.TotalBal = item["TotalBal"].ToString();
                     }
                 }
                 else
                 {
-                    ds.DId = "";
-                    ds.AvlAmount = "0.00";
-                    ds.OTP = "";
-                    ds.DFBOId = "";
-                    ds.NineMonthsAvl = "";
-                    ds.TotalBal = "0.00";
+                    output.DId = "";
+                    output.AvlAmount = "0.00";
+                    output.OTP = "";
+                    output.DFBOId = "";
+                    output.NineMonthsAvl = "";
+                    output.TotalBal = "0.00";
                 }
             }
             else
             {
-                ds.DId = "";
-                ds.AvlAmount = "0.00";
-                ds.OTP = "";
-                ds.DFBOId = "";
-                ds.NineMonthsAvl = "";
-                ds.TotalBal = "0.00";
+                output.DId = "";
+                output.AvlAmount = "0.00";
+                output.OTP = "";
+                output.DFBOId = "";
+                output.NineMonthsAvl = "";
+                output.TotalBal = "0.00";
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -222,7 +222,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFLPWalletDeskTopROTPoutput MobFLPWalletDeskTopROTP(MobFLPWalletDeskTopROTPInput obj)
         {
-            MobFLPWalletDeskTopROTPoutput ds = new MobFLPWalletDeskTopROTPoutput();
+            MobFLPWalletDeskTopROTPoutput output = new MobFLPWalletDeskTopROTPoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPWalletDeskTopROTP(GetEnvironment, obj);
             if (dss.Tables.Count > 0)
             {
@@ -230,11 +230,11 @@ namespace SyneLin.Controllers
                 {
                     foreach (DataRow row in dss.Tables[0].Rows)
                     {
-                        ds.DId = row["DId"].ToString();
-                        ds.AvlAmount = row["AvlAmount"].ToString();
-                        ds.DFBOId = row["DFBOId"].ToString();
-                        ds.MobileNo = row["MobileNo"].ToString();
-                        ds.SmsSts = row["SmsSts"].ToString();
+                        output.DId = row["DId"].ToString();
+                        output.AvlAmount = row["AvlAmount"].ToString();
+                        output.DFBOId = row["DFBOId"].ToString();
+                        output.MobileNo = row["MobileNo"].ToString();
+                        output.SmsSts = row["SmsSts"].ToString();
 
                         string UserName = dss.Tables[0].Rows[0]["DName"].ToString();
                         string OTP = dss.Tables[0].Rows[0]["OTP"].ToString();
@@ -243,7 +243,7 @@ namespace SyneLin.Controllers
                     }
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -251,7 +251,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public GetPostalCodes MobGetPostalCodes(MobGetPostalCodes_Inputs obj)
         {
-            GetPostalCodes ds = new GetPostalCodes();
+            GetPostalCodes output = new GetPostalCodes();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetPostalCodes(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -261,10 +261,10 @@ namespace SyneLin.Controllers
                     MobGetPostalCodes_output fdms = new MobGetPostalCodes_output();
                     fdms.Text = fvdr["Text"].ToString();
                     fdms.Value = fvdr["Value"].ToString();
-                    ds.MobGetPostalCodesoutput.Add(fdms);
+                    output.MobGetPostalCodesoutput.Add(fdms);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -469,24 +469,24 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFavoritesAddandDeleteoutput MobFavoritesAddandDelete(MobFavoritesAddandDeleteInput obj)
         {
-            MobFavoritesAddandDeleteoutput ds = new MobFavoritesAddandDeleteoutput();
+            MobFavoritesAddandDeleteoutput output = new MobFavoritesAddandDeleteoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
                 foreach (DataRow row in dss.Tables[0].Rows)
                 {
-                    ds.Message = row["Message"].ToString();
-                    ds.Status = row["Status"].ToString();
+                    output.Message = row["Message"].ToString();
+                    output.Status = row["Status"].ToString();
                 }
             }
-            return ds;
+            return output;
         }
         [HttpPost]
         [Route("Mobchecksum")]
         [AccessTokenAuthorization(true)]
         public Mobchecksumout Mobchecksum(MobchecksumIn obj)
         {
-            Mobchecksumout ds = new Mobchecksumout();
+            Mobchecksumout output = new Mobchecksumout();
             Dictionary<string, string> paytmParams = new Dictionary<string, string>();
             string PaytmMerchantid = ConfigurationManager.AppSettings["PaytmMerchantid"].ToString();
             string PaytmMerchantKey = ConfigurationManager.AppSettings["PaytmMerchantKey"].ToString();
@@ -505,8 +505,8 @@ namespace SyneLin.Controllers
             paytmParams.Add("INDUSTRY_TYPE_ID", PaytmINDUSTRY_TYPE_ID);
             paytmParams.Add("WEBSITE", PaytmWEBSITE);
             paytmParams.Add("CALLBACK_URL", paytmCALLBACK_URL);
-            ds.checksum = CheckSum.generateCheckSum(PaytmMerchantKey, paytmParams);
-            return ds;
+            output.checksum = CheckSum.generateCheckSum(PaytmMerchantKey, paytmParams);
+            return output;
         }
 
         [HttpPost]
@@ -514,7 +514,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFavoritesgetall MobFavoritesgetall(MobFavoritesAddandDeleteInput obj)
         {
-            MobFavoritesgetall ds = new MobFavoritesgetall();
+            MobFavoritesgetall output = new MobFavoritesgetall();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -529,10 +529,10 @@ namespace SyneLin.Controllers
                     fdms.CaseCreditsPerUnit = fvdr["CaseCreditsPerUnit"].ToString();
                     fdms.Rating = fvdr["Rating"].ToString();
                     fdms.IsFav = fvdr["IsFav"].ToString();
-                    ds.NewArrivalproducts.Add(fdms);
+                    output.NewArrivalproducts.Add(fdms);
                 }
             }
-            return ds;
+            return output;
         }
 
 
@@ -542,17 +542,17 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFLPReviewoutput MobFLPReview(MobFLPReviewinput obj)
         {
-            MobFLPReviewoutput ds = new MobFLPReviewoutput();
+            MobFLPReviewoutput output = new MobFLPReviewoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPReview(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    ds.result = fvdr["result"].ToString();
-                    ds.status = fvdr["status"].ToString();
+                    output.result = fvdr["result"].ToString();
+                    output.status = fvdr["status"].ToString();
                 }
             }
-            return ds;
+            return output;
         }
 
 
@@ -562,7 +562,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobRatingslistoutput MobRatingslist(MobRatingslistinput obj)
         {
-            MobRatingslistoutput ds = new MobRatingslistoutput();
+            MobRatingslistoutput output = new MobRatingslistoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobRatingslist(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -575,10 +575,10 @@ namespace SyneLin.Controllers
                     fdms.overAllAverage = fvdr["overAllAverage"].ToString();
                     fdms.ReviewDate = fvdr["ReviewDate"].ToString();
                     fdms.FirstName = fvdr["FirstName"].ToString();
-                    ds.MobRatingslist.Add(fdms);
+                    output.MobRatingslist.Add(fdms);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -586,7 +586,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobShippingAddressOutput MobShippingAddress(MobShippingAddressIn obj)
         {
-            MobShippingAddressOutput ds = new MobShippingAddressOutput();
+            MobShippingAddressOutput output = new MobShippingAddressOutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobShippingAddress(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -595,10 +595,10 @@ namespace SyneLin.Controllers
                     MobShippingAddress fdms = new MobShippingAddress();
                     fdms.MSG = fvdr["MSG"].ToString();
                     fdms.ID = fvdr["ID"].ToString();
-                    ds.MobShippingAddin.Add(fdms);
+                    output.MobShippingAddin.Add(fdms);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -606,7 +606,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobgetFBODetailsoutput MobgetFBODetails(MobgetFBODetailsIn obj)
         {
-            MobgetFBODetailsoutput ds = new MobgetFBODetailsoutput();
+            MobgetFBODetailsoutput output = new MobgetFBODetailsoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobgetFBODetails(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
@@ -636,10 +636,10 @@ namespace SyneLin.Controllers
                     svc.KYCStatus = fvdr["KYCStatus"].ToString();
                     svc.ProfPic = fvdr["ProfPic"].ToString();
                     svc.FullAddress = fvdr["FullAddress"].ToString();
-                    ds.getFBODetails.Add(svc);
+                    output.getFBODetails.Add(svc);
                 }
             }
-            return ds;
+            return output;
         }
         [HttpPost]
         [Route("GetFBOInvList")]
