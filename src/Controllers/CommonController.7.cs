@@ -82,7 +82,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCatTagProdcuts MobLaunchDatacattag(MobLaunchDataIn obj)
         {
-            MobCatTagProdcuts svc = new MobCatTagProdcuts();
+            MobCatTagProdcuts output = new MobCatTagProdcuts();
             try
             {
                 var data = SSDal.SSDal.Instance.CommonService.MobLaunchDatacattag(GetEnvironment, obj);
@@ -107,7 +107,7 @@ namespace SyneLin.Controllers
                             bp.CategoryId = row["CategoryId"].ToString();
                             bp.SubCatId = row["SubCatId"].ToString();
 
-                            svc.CatTagProdcuts.Add(bp);
+                            output.CatTagProdcuts.Add(bp);
                         }
                     }
                 }
@@ -123,9 +123,9 @@ namespace SyneLin.Controllers
                 bp.IsFav = "";
                 bp.IsStockAvail = "";
                 bp.StockMsg = "";
-                svc.CatTagProdcuts.Add(bp);
+                output.CatTagProdcuts.Add(bp);
             }
-            return svc;
+            return output;
         }
 
         [HttpPost]
@@ -360,7 +360,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MOBStpPOSGetCommonDropDownsot MOBStpPOSGetCommonDropDowns(MOBStpPOSGetCommonDropDownsin obj)
         {
-            MOBStpPOSGetCommonDropDownsot svc = new MOBStpPOSGetCommonDropDownsot();
+            MOBStpPOSGetCommonDropDownsot output = new MOBStpPOSGetCommonDropDownsot();
             DataSet ds = SSDal.SSDal.Instance.CommonService.MOBStpPOSGetCommonDropDowns(GetEnvironment, obj);
             if (ds.Tables.Count > 0)
             {
@@ -371,18 +371,18 @@ namespace SyneLin.Controllers
                         MOBStpPOSGetCommonDropDown sc = new MOBStpPOSGetCommonDropDown();
                         sc.Value = Resultdr["Value"].ToString();
                         sc.Text = Resultdr["Text"].ToString();
-                        svc.Dropdownoutput.Add(sc);
+                        output.Dropdownoutput.Add(sc);
                     }
                 }
             }
-            return svc;
+            return output;
         }
         [HttpPost]
         [Route("MobGetFBOInvList")]
         [AccessTokenAuthorization(true)]
         public MobGetFBOInvList_output MobGetFBOInvList(MobGetFBOInvList_inputs obj)
         {
-            MobGetFBOInvList_output svc = new MobGetFBOInvList_output();
+            MobGetFBOInvList_output output = new MobGetFBOInvList_output();
             DataSet ds = SSDal.SSDal.Instance.CommonService.MobGetFBOInvList(GetEnvironment, obj);
             if (ds.Tables.Count > 0)
             {
@@ -407,11 +407,11 @@ namespace SyneLin.Controllers
                         sc.TrackNo = Resultdr["ReferenceNo"].ToString();
                         sc.InvId = Resultdr["InvId"].ToString();
                         sc.EncryInvId = Resultdr["EncryInvId"].ToString();            
-                        svc.MobGetFBOInvList.Add(sc);
+                        output.MobGetFBOInvList.Add(sc);
                     }
                 }
             }
-            return svc;
+            return output;
         }
         
         [HttpPost]
@@ -612,31 +612,31 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    MobgetFBODetails svc = new MobgetFBODetails();
-                    svc.FBoId = fvdr["FBoId"].ToString();
-                    svc.FirstName = fvdr["FirstName"].ToString();
-                    svc.Email = fvdr["Email"].ToString();
-                    svc.Mobile1 = fvdr["Mobile1"].ToString();
-                    svc.Mobile2 = fvdr["Mobile2"].ToString();
-                    svc.Address1 = fvdr["Address1"].ToString();
-                    svc.Address2 = fvdr["Address2"].ToString();
-                    svc.Pincode = fvdr["Pincode"].ToString();
-                    svc.StateId = fvdr["StateId"].ToString();
-                    svc.CountryId = fvdr["CountryId"].ToString();
-                    svc.CityId = fvdr["CityId"].ToString();
-                    svc.CountryName = fvdr["CountryName"].ToString();
-                    svc.StateName = fvdr["StateName"].ToString();
-                    svc.CityName = fvdr["CityName"].ToString();
-                    svc.Level = fvdr["Level"].ToString();
-                    svc.PANNo = fvdr["PANNo"].ToString();
-                    svc.DateOfBirth = fvdr["DateOfBirth"].ToString();
-                    svc.DateOfJoin = fvdr["DateOfJoin"].ToString();
-                    svc.FBOAvalBal = fvdr["FBOAvalBal"].ToString();
-                    svc.AAdharCardNo = fvdr["AAdharCardNo"].ToString();
-                    svc.KYCStatus = fvdr["KYCStatus"].ToString();
-                    svc.ProfPic = fvdr["ProfPic"].ToString();
-                    svc.FullAddress = fvdr["FullAddress"].ToString();
-                    output.getFBODetails.Add(svc);
+                    MobgetFBODetails details = new MobgetFBODetails();
+                    details.FBoId = fvdr["FBoId"].ToString();
+                    details.FirstName = fvdr["FirstName"].ToString();
+                    details.Email = fvdr["Email"].ToString();
+                    details.Mobile1 = fvdr["Mobile1"].ToString();
+                    details.Mobile2 = fvdr["Mobile2"].ToString();
+                    details.Address1 = fvdr["Address1"].ToString();
+                    details.Address2 = fvdr["Address2"].ToString();
+                    details.Pincode = fvdr["Pincode"].ToString();
+                    details.StateId = fvdr["StateId"].ToString();
+                    details.CountryId = fvdr["CountryId"].ToString();
+                    details.CityId = fvdr["CityId"].ToString();
+                    details.CountryName = fvdr["CountryName"].ToString();
+                    details.StateName = fvdr["StateName"].ToString();
+                    details.CityName = fvdr["CityName"].ToString();
+                    details.Level = fvdr["Level"].ToString();
+                    details.PANNo = fvdr["PANNo"].ToString();
+                    details.DateOfBirth = fvdr["DateOfBirth"].ToString();
+                    details.DateOfJoin = fvdr["DateOfJoin"].ToString();
+                    details.FBOAvalBal = fvdr["FBOAvalBal"].ToString();
+                    details.AAdharCardNo = fvdr["AAdharCardNo"].ToString();
+                    details.KYCStatus = fvdr["KYCStatus"].ToString();
+                    details.ProfPic = fvdr["ProfPic"].ToString();
+                    details.FullAddress = fvdr["FullAddress"].ToString();
+                    output.getFBODetails.Add(details);
                 }
             }
             return output;
