@@ -52,26 +52,26 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    MobGetFiltersCategory fdms = new MobGetFiltersCategory();
-                    fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
-                    fdms.Name = fvdr["Name"].ToString();
-                    output.Category.Add(fdms);
+                    MobGetFiltersCategory entry = new MobGetFiltersCategory();
+                    entry.Id = Convert.ToInt32(fvdr["Id"].ToString());
+                    entry.Name = fvdr["Name"].ToString();
+                    output.Category.Add(entry);
                 }
                 foreach (DataRow fvdr in dss.Tables[1].Rows)
                 {
-                    MobGetFiltersCategoryopSizes fdms = new MobGetFiltersCategoryopSizes();
-                    fdms.SizesId = Convert.ToInt32(fvdr["SizesId"].ToString());
-                    fdms.SizesName = fvdr["SizesName"].ToString();
-                    output.Sizes.Add(fdms);
+                    MobGetFiltersCategoryopSizes entry = new MobGetFiltersCategoryopSizes();
+                    entry.SizesId = Convert.ToInt32(fvdr["SizesId"].ToString());
+                    entry.SizesName = fvdr["SizesName"].ToString();
+                    output.Sizes.Add(entry);
                 }
                 foreach (DataRow fvdr in dss.Tables[2].Rows)
                 {
-                    MobGetFiltersCat fdms = new MobGetFiltersCat();
-                    fdms.subcatId = Convert.ToInt32(fvdr["Id"].ToString());
-                    fdms.subcatName = fvdr["Name"].ToString();
-                    fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
-                    fdms.CatName = fvdr["CatName"].ToString();
-                    output.CategorysubCategory.Add(fdms);
+                    MobGetFiltersCat entry = new MobGetFiltersCat();
+                    entry.subcatId = Convert.ToInt32(fvdr["Id"].ToString());
+                    entry.subcatName = fvdr["Name"].ToString();
+                    entry.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
+                    entry.CatName = fvdr["CatName"].ToString();
+                    output.CategorysubCategory.Add(entry);
                 }
             }
             return output;
@@ -139,12 +139,12 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    MobGetFiltersSubCategory fdms = new MobGetFiltersSubCategory();
-                    fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
-                    fdms.Name = fvdr["Name"].ToString();
-                    fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
-                    fdms.CatName = fvdr["CatName"].ToString();
-                    output.SubCategory.Add(fdms);
+                    MobGetFiltersSubCategory entry = new MobGetFiltersSubCategory();
+                    entry.Id = Convert.ToInt32(fvdr["Id"].ToString());
+                    entry.Name = fvdr["Name"].ToString();
+                    entry.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
+                    entry.CatName = fvdr["CatName"].ToString();
+                    output.SubCategory.Add(entry);
                 }
             }
             return output;
@@ -258,10 +258,10 @@ namespace SyneLin.Controllers
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
 
-                    MobGetPostalCodes_output fdms = new MobGetPostalCodes_output();
-                    fdms.Text = fvdr["Text"].ToString();
-                    fdms.Value = fvdr["Value"].ToString();
-                    output.MobGetPostalCodesoutput.Add(fdms);
+                    MobGetPostalCodes_output entry = new MobGetPostalCodes_output();
+                    entry.Text = fvdr["Text"].ToString();
+                    entry.Value = fvdr["Value"].ToString();
+                    output.MobGetPostalCodesoutput.Add(entry);
                 }
             }
             return output;
@@ -520,16 +520,16 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    MobFavoritesgetalloutput fdms = new MobFavoritesgetalloutput();
-                    fdms.TradeMarks = fvdr["TradeMarks"].ToString();
-                    fdms.DisplayName = fvdr["DisplayName"].ToString();
-                    fdms.MRP = fvdr["MRP"].ToString();
-                    fdms.ImgUrl = fvdr["ImgUrl"].ToString();
-                    fdms.MasterSKU = fvdr["MasterSKU"].ToString();
-                    fdms.CaseCreditsPerUnit = fvdr["CaseCreditsPerUnit"].ToString();
-                    fdms.Rating = fvdr["Rating"].ToString();
-                    fdms.IsFav = fvdr["IsFav"].ToString();
-                    output.NewArrivalproducts.Add(fdms);
+                    MobFavoritesgetalloutput entry = new MobFavoritesgetalloutput();
+                    entry.TradeMarks = fvdr["TradeMarks"].ToString();
+                    entry.DisplayName = fvdr["DisplayName"].ToString();
+                    entry.MRP = fvdr["MRP"].ToString();
+                    entry.ImgUrl = fvdr["ImgUrl"].ToString();
+                    entry.MasterSKU = fvdr["MasterSKU"].ToString();
+                    entry.CaseCreditsPerUnit = fvdr["CaseCreditsPerUnit"].ToString();
+                    entry.Rating = fvdr["Rating"].ToString();
+                    entry.IsFav = fvdr["IsFav"].ToString();
+                    output.NewArrivalproducts.Add(entry);
                 }
             }
             return output;
@@ -568,14 +568,14 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    MobRatingslist fdms = new MobRatingslist();
-                    fdms.Ratings = fvdr["Ratings"].ToString();
-                    fdms.Reviews = fvdr["Reviews"].ToString();
-                    fdms.Comments = fvdr["Comments"].ToString();
-                    fdms.overAllAverage = fvdr["overAllAverage"].ToString();
-                    fdms.ReviewDate = fvdr["ReviewDate"].ToString();
-                    fdms.FirstName = fvdr["FirstName"].ToString();
-                    output.MobRatingslist.Add(fdms);
+                    MobRatingslist entry = new MobRatingslist();
+                    entry.Ratings = fvdr["Ratings"].ToString();
+                    entry.Reviews = fvdr["Reviews"].ToString();
+                    entry.Comments = fvdr["Comments"].ToString();
+                    entry.overAllAverage = fvdr["overAllAverage"].ToString();
+                    entry.ReviewDate = fvdr["ReviewDate"].ToString();
+                    entry.FirstName = fvdr["FirstName"].ToString();
+                    output.MobRatingslist.Add(entry);
                 }
             }
             return output;
@@ -592,10 +592,10 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow fvdr in dss.Tables[0].Rows)
                 {
-                    MobShippingAddress fdms = new MobShippingAddress();
-                    fdms.MSG = fvdr["MSG"].ToString();
-                    fdms.ID = fvdr["ID"].ToString();
-                    output.MobShippingAddin.Add(fdms);
+                    MobShippingAddress entry = new MobShippingAddress();
+                    entry.MSG = fvdr["MSG"].ToString();
+                    entry.ID = fvdr["ID"].ToString();
+                    output.MobShippingAddin.Add(entry);
                 }
             }
             return output;
