@@ -50,27 +50,27 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersCategory(GetEnvironment);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
                     MobGetFiltersCategory entry = new MobGetFiltersCategory();
-                    entry.Id = Convert.ToInt32(fvdr["Id"].ToString());
-                    entry.Name = fvdr["Name"].ToString();
+                    entry.Id = Convert.ToInt32(dr["Id"].ToString());
+                    entry.Name = dr["Name"].ToString();
                     output.Category.Add(entry);
                 }
-                foreach (DataRow fvdr in dss.Tables[1].Rows)
+                foreach (DataRow dr in dss.Tables[1].Rows)
                 {
                     MobGetFiltersCategoryopSizes entry = new MobGetFiltersCategoryopSizes();
-                    entry.SizesId = Convert.ToInt32(fvdr["SizesId"].ToString());
-                    entry.SizesName = fvdr["SizesName"].ToString();
+                    entry.SizesId = Convert.ToInt32(dr["SizesId"].ToString());
+                    entry.SizesName = dr["SizesName"].ToString();
                     output.Sizes.Add(entry);
                 }
-                foreach (DataRow fvdr in dss.Tables[2].Rows)
+                foreach (DataRow dr in dss.Tables[2].Rows)
                 {
                     MobGetFiltersCat entry = new MobGetFiltersCat();
-                    entry.subcatId = Convert.ToInt32(fvdr["Id"].ToString());
-                    entry.subcatName = fvdr["Name"].ToString();
-                    entry.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
-                    entry.CatName = fvdr["CatName"].ToString();
+                    entry.subcatId = Convert.ToInt32(dr["Id"].ToString());
+                    entry.subcatName = dr["Name"].ToString();
+                    entry.CatId = Convert.ToInt32(dr["CatId"].ToString());
+                    entry.CatName = dr["CatName"].ToString();
                     output.CategorysubCategory.Add(entry);
                 }
             }
@@ -137,13 +137,13 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersSubCategory(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
                     MobGetFiltersSubCategory entry = new MobGetFiltersSubCategory();
-                    entry.Id = Convert.ToInt32(fvdr["Id"].ToString());
-                    entry.Name = fvdr["Name"].ToString();
-                    entry.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
-                    entry.CatName = fvdr["CatName"].ToString();
+                    entry.Id = Convert.ToInt32(dr["Id"].ToString());
+                    entry.Name = dr["Name"].ToString();
+                    entry.CatId = Convert.ToInt32(dr["CatId"].ToString());
+                    entry.CatName = dr["CatName"].ToString();
                     output.SubCategory.Add(entry);
                 }
             }
@@ -255,12 +255,12 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetPostalCodes(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
 
                     MobGetPostalCodes_output entry = new MobGetPostalCodes_output();
-                    entry.Text = fvdr["Text"].ToString();
-                    entry.Value = fvdr["Value"].ToString();
+                    entry.Text = dr["Text"].ToString();
+                    entry.Value = dr["Value"].ToString();
                     output.MobGetPostalCodesoutput.Add(entry);
                 }
             }
@@ -518,17 +518,17 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
                     MobFavoritesgetalloutput entry = new MobFavoritesgetalloutput();
-                    entry.TradeMarks = fvdr["TradeMarks"].ToString();
-                    entry.DisplayName = fvdr["DisplayName"].ToString();
-                    entry.MRP = fvdr["MRP"].ToString();
-                    entry.ImgUrl = fvdr["ImgUrl"].ToString();
-                    entry.MasterSKU = fvdr["MasterSKU"].ToString();
-                    entry.CaseCreditsPerUnit = fvdr["CaseCreditsPerUnit"].ToString();
-                    entry.Rating = fvdr["Rating"].ToString();
-                    entry.IsFav = fvdr["IsFav"].ToString();
+                    entry.TradeMarks = dr["TradeMarks"].ToString();
+                    entry.DisplayName = dr["DisplayName"].ToString();
+                    entry.MRP = dr["MRP"].ToString();
+                    entry.ImgUrl = dr["ImgUrl"].ToString();
+                    entry.MasterSKU = dr["MasterSKU"].ToString();
+                    entry.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                    entry.Rating = dr["Rating"].ToString();
+                    entry.IsFav = dr["IsFav"].ToString();
                     output.NewArrivalproducts.Add(entry);
                 }
             }
@@ -546,10 +546,10 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPReview(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    output.result = fvdr["result"].ToString();
-                    output.status = fvdr["status"].ToString();
+                    output.result = dr["result"].ToString();
+                    output.status = dr["status"].ToString();
                 }
             }
             return output;
@@ -566,15 +566,15 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobRatingslist(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
                     MobRatingslist entry = new MobRatingslist();
-                    entry.Ratings = fvdr["Ratings"].ToString();
-                    entry.Reviews = fvdr["Reviews"].ToString();
-                    entry.Comments = fvdr["Comments"].ToString();
-                    entry.overAllAverage = fvdr["overAllAverage"].ToString();
-                    entry.ReviewDate = fvdr["ReviewDate"].ToString();
-                    entry.FirstName = fvdr["FirstName"].ToString();
+                    entry.Ratings = dr["Ratings"].ToString();
+                    entry.Reviews = dr["Reviews"].ToString();
+                    entry.Comments = dr["Comments"].ToString();
+                    entry.overAllAverage = dr["overAllAverage"].ToString();
+                    entry.ReviewDate = dr["ReviewDate"].ToString();
+                    entry.FirstName = dr["FirstName"].ToString();
                     output.MobRatingslist.Add(entry);
                 }
             }
@@ -590,11 +590,11 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobShippingAddress(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
                     MobShippingAddress entry = new MobShippingAddress();
-                    entry.MSG = fvdr["MSG"].ToString();
-                    entry.ID = fvdr["ID"].ToString();
+                    entry.MSG = dr["MSG"].ToString();
+                    entry.ID = dr["ID"].ToString();
                     output.MobShippingAddin.Add(entry);
                 }
             }
@@ -610,32 +610,32 @@ namespace SyneLin.Controllers
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobgetFBODetails(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
                     MobgetFBODetails details = new MobgetFBODetails();
-                    details.FBoId = fvdr["FBoId"].ToString();
-                    details.FirstName = fvdr["FirstName"].ToString();
-                    details.Email = fvdr["Email"].ToString();
-                    details.Mobile1 = fvdr["Mobile1"].ToString();
-                    details.Mobile2 = fvdr["Mobile2"].ToString();
-                    details.Address1 = fvdr["Address1"].ToString();
-                    details.Address2 = fvdr["Address2"].ToString();
-                    details.Pincode = fvdr["Pincode"].ToString();
-                    details.StateId = fvdr["StateId"].ToString();
-                    details.CountryId = fvdr["CountryId"].ToString();
-                    details.CityId = fvdr["CityId"].ToString();
-                    details.CountryName = fvdr["CountryName"].ToString();
-                    details.StateName = fvdr["StateName"].ToString();
-                    details.CityName = fvdr["CityName"].ToString();
-                    details.Level = fvdr["Level"].ToString();
-                    details.PANNo = fvdr["PANNo"].ToString();
-                    details.DateOfBirth = fvdr["DateOfBirth"].ToString();
-                    details.DateOfJoin = fvdr["DateOfJoin"].ToString();
-                    details.FBOAvalBal = fvdr["FBOAvalBal"].ToString();
-                    details.AAdharCardNo = fvdr["AAdharCardNo"].ToString();
-                    details.KYCStatus = fvdr["KYCStatus"].ToString();
-                    details.ProfPic = fvdr["ProfPic"].ToString();
-                    details.FullAddress = fvdr["FullAddress"].ToString();
+                    details.FBoId = dr["FBoId"].ToString();
+                    details.FirstName = dr["FirstName"].ToString();
+                    details.Email = dr["Email"].ToString();
+                    details.Mobile1 = dr["Mobile1"].ToString();
+                    details.Mobile2 = dr["Mobile2"].ToString();
+                    details.Address1 = dr["Address1"].ToString();
+                    details.Address2 = dr["Address2"].ToString();
+                    details.Pincode = dr["Pincode"].ToString();
+                    details.StateId = dr["StateId"].ToString();
+                    details.CountryId = dr["CountryId"].ToString();
+                    details.CityId = dr["CityId"].ToString();
+                    details.CountryName = dr["CountryName"].ToString();
+                    details.StateName = dr["StateName"].ToString();
+                    details.CityName = dr["CityName"].ToString();
+                    details.Level = dr["Level"].ToString();
+                    details.PANNo = dr["PANNo"].ToString();
+                    details.DateOfBirth = dr["DateOfBirth"].ToString();
+                    details.DateOfJoin = dr["DateOfJoin"].ToString();
+                    details.FBOAvalBal = dr["FBOAvalBal"].ToString();
+                    details.AAdharCardNo = dr["AAdharCardNo"].ToString();
+                    details.KYCStatus = dr["KYCStatus"].ToString();
+                    details.ProfPic = dr["ProfPic"].ToString();
+                    details.FullAddress = dr["FullAddress"].ToString();
                     output.getFBODetails.Add(details);
                 }
             }
