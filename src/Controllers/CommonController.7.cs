@@ -24,8 +24,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.UpdateFBOPaymentGateway(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.UpdateFBOPaymentGateway(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -276,8 +276,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.FLPFavorites(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.FLPFavorites(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -301,8 +301,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.StpPOSGetCommonDropDowns(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.StpPOSGetCommonDropDowns(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -327,19 +327,19 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.FLPWalletDeskTop(GetEnvironment, encInfo);
-                    if (_responseencInfos.Tables.Count > 0)
+                    DataSet result = SSDal.SSDal.Instance.CommonService.FLPWalletDeskTop(GetEnvironment, encInfo);
+                    if (result.Tables.Count > 0)
                     {
-                        if (_responseencInfos.Tables[0].Rows.Count > 0)
+                        if (result.Tables[0].Rows.Count > 0)
                         {
-                            string UserName = _responseencInfos.Tables[0].Rows[0]["DName"].ToString();
-                            string OTP = _responseencInfos.Tables[0].Rows[0]["OTP"].ToString();
-                            string EmailId = _responseencInfos.Tables[0].Rows[0]["Email"].ToString();
+                            string UserName = result.Tables[0].Rows[0]["DName"].ToString();
+                            string OTP = result.Tables[0].Rows[0]["OTP"].ToString();
+                            string EmailId = result.Tables[0].Rows[0]["Email"].ToString();
                             DynamicResendOTP(UserName, OTP, EmailId);
-                            _responseencInfos.Tables[0].Rows[0]["OTP"] = "";
+                            result.Tables[0].Rows[0]["OTP"] = "";
                         }
                     }
-                    return Ok(_responseencInfos);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -423,8 +423,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetRDOAddress(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.GetRDOAddress(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -448,8 +448,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetTorviRioPolicies(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.GetTorviRioPolicies(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -650,8 +650,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.GetFBOInvList(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataSet result = SSDal.SSDal.Instance.CommonService.GetFBOInvList(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -675,8 +675,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.GetBulkApproval(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataSet result = SSDal.SSDal.Instance.CommonService.GetBulkApproval(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -700,8 +700,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetFBOOrders(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.GetFBOOrders(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
