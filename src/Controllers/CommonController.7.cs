@@ -498,8 +498,8 @@ namespace SyneLin.Controllers
             string paytmCALLBACK_URL = apiurl + "PaymentGateway/ReturnResponsePAYTM";
 
             paytmParams.Add("MID", PaytmMerchantid);
-            paytmParams.Add("ORDER_ID", Convert.ToString(obj.OrderNo));
-            paytmParams.Add("CUST_ID", Convert.ToString(obj.CustID));
+            paytmParams.Add("ORDER_ID", obj.OrderNo);
+            paytmParams.Add("CUST_ID", obj.CustID);
             paytmParams.Add("TXN_AMOUNT", Convert.ToString(obj.BalPmtAmt));
             paytmParams.Add("CHANNEL_ID", PaytmCHANNEL_ID);
             paytmParams.Add("INDUSTRY_TYPE_ID", PaytmINDUSTRY_TYPE_ID);
