@@ -315,7 +315,7 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("OTPEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("OTPEmail") select template;
 
             var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
             foreach (XCData theCData in varCdata1)
@@ -351,7 +351,7 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("POSWelcomeEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("POSWelcomeEmail") select template;
 
             var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
             foreach (XCData theCData in varCdata1)
@@ -387,7 +387,7 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("ResendOTPEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("ResendOTPEmail") select template;
 
             var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
             foreach (XCData theCData in varCdata1)
@@ -725,7 +725,7 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("CongratulateSponsorAppEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("CongratulateSponsorAppEmail") select template;
 
             var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
             foreach (XCData theCData in varCdata1)
