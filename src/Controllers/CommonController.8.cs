@@ -317,8 +317,8 @@ namespace SyneLin.Controllers
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("OTPEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@DistName]]>")
                 {
@@ -353,8 +353,8 @@ namespace SyneLin.Controllers
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("POSWelcomeEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@Name]]>")
                 {
@@ -389,8 +389,8 @@ namespace SyneLin.Controllers
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("ResendOTPEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@FBOName]]>")
                 {
@@ -727,8 +727,8 @@ namespace SyneLin.Controllers
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("CongratulateSponsorAppEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@FBONo]]>")
                 {
