@@ -44,9 +44,9 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow DRow in DTab.Tables[0].Rows)
                 {
-                    SSDal.MobGetBulkApproval OsignupDTO = new SSDal.MobGetBulkApproval();
-                    OsignupDTO.BulkApprovalResponse = DRow["BulkApprovalResponse"].ToString();
-                    objPAPDTO.MobGetBulkApproval.Add(OsignupDTO);
+                    SSDal.MobGetBulkApproval objItem = new SSDal.MobGetBulkApproval();
+                    objItem.BulkApprovalResponse = DRow["BulkApprovalResponse"].ToString();
+                    objPAPDTO.MobGetBulkApproval.Add(objItem);
                 }
             }
             return objPAPDTO;
@@ -68,20 +68,20 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow DRow in DTab.Tables[0].Rows)
                 {
-                    SSDal.GetFAILEDInvoices OsignupDTO = new SSDal.GetFAILEDInvoices();
-                    OsignupDTO.BillID = DRow["BillID"].ToString();
-                    OsignupDTO.OrderNo = DRow["OrderNo"].ToString();
-                    OsignupDTO.BillNo = DRow["BillNo"].ToString();
-                    OsignupDTO.BillDate = DRow["BillDate"].ToString();
-                    OsignupDTO.BillStatus = DRow["BillStatus"].ToString();
-                    OsignupDTO.GrossAmount = DRow["GrossAmount"].ToString();
-                    OsignupDTO.BillAmount = DRow["BillAmount"].ToString();
-                    OsignupDTO.Tax_Amt = DRow["Tax_Amt"].ToString();
-                    OsignupDTO.HcAmt = DRow["HcAmt"].ToString();
-                    OsignupDTO.DiscountAmt = DRow["DiscountAmt"].ToString();
-                    OsignupDTO.Status = DRow["Status"].ToString();
+                    SSDal.GetFAILEDInvoices objItem = new SSDal.GetFAILEDInvoices();
+                    objItem.BillID = DRow["BillID"].ToString();
+                    objItem.OrderNo = DRow["OrderNo"].ToString();
+                    objItem.BillNo = DRow["BillNo"].ToString();
+                    objItem.BillDate = DRow["BillDate"].ToString();
+                    objItem.BillStatus = DRow["BillStatus"].ToString();
+                    objItem.GrossAmount = DRow["GrossAmount"].ToString();
+                    objItem.BillAmount = DRow["BillAmount"].ToString();
+                    objItem.Tax_Amt = DRow["Tax_Amt"].ToString();
+                    objItem.HcAmt = DRow["HcAmt"].ToString();
+                    objItem.DiscountAmt = DRow["DiscountAmt"].ToString();
+                    objItem.Status = DRow["Status"].ToString();
                     
-                    objPAPDTO.GetFAILEDInvoices.Add(OsignupDTO);
+                    objPAPDTO.GetFAILEDInvoices.Add(objItem);
                 }
             }
             return objPAPDTO;
@@ -227,10 +227,10 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow DRow in DTab.Rows)
                 {
-                    SSDal.MobGetCommonDropDownsFilter OsignupDTO = new SSDal.MobGetCommonDropDownsFilter();
-                    OsignupDTO.StateName = DRow["Text"].ToString();
-                    OsignupDTO.Value = DRow["Value"].ToString();
-                    objPAPDTO.MobGetCommonDropDownsFilter.Add(OsignupDTO);
+                    SSDal.MobGetCommonDropDownsFilter objItem = new SSDal.MobGetCommonDropDownsFilter();
+                    objItem.StateName = DRow["Text"].ToString();
+                    objItem.Value = DRow["Value"].ToString();
+                    objPAPDTO.MobGetCommonDropDownsFilter.Add(objItem);
                 }
             }
             return objPAPDTO;
@@ -254,12 +254,12 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow DRow in DTab.Rows)
                 {
-                    SSDal.MobGetAleoStrPolicies OsignupDTO = new SSDal.MobGetAleoStrPolicies();
-                    OsignupDTO.Pid = DRow["Pid"].ToString();
-                    OsignupDTO.PolicyTypeName = DRow["PolicyTypeName"].ToString();
-                    OsignupDTO.UserType = DRow["UserType"].ToString();
-                    OsignupDTO.PolicyDescription = DRow["PolicyDescription"].ToString();
-                    objPAPDTO.MobGetAleoStrPolicies.Add(OsignupDTO);
+                    SSDal.MobGetAleoStrPolicies objItem = new SSDal.MobGetAleoStrPolicies();
+                    objItem.Pid = DRow["Pid"].ToString();
+                    objItem.PolicyTypeName = DRow["PolicyTypeName"].ToString();
+                    objItem.UserType = DRow["UserType"].ToString();
+                    objItem.PolicyDescription = DRow["PolicyDescription"].ToString();
+                    objPAPDTO.MobGetAleoStrPolicies.Add(objItem);
                 }
             }
             return objPAPDTO;
