@@ -38,7 +38,7 @@ namespace SyneLin.Controllers
      
         public MobGetBulkApprovaloutput MobGetBulkApproval(MobGetBulkApproval_input obj)
         {
-            MobGetBulkApprovaloutput objPAPDTO = new MobGetBulkApprovaloutput();
+            MobGetBulkApprovaloutput objOutput = new MobGetBulkApprovaloutput();
             var DTab = SSDal.SSDal.Instance.CommonService.MobGetBulkApproval(GetEnvironment, obj);
             if (DTab.Tables.Count > 0 && DTab.Tables[0].Rows.Count > 0)
             {
@@ -46,10 +46,10 @@ namespace SyneLin.Controllers
                 {
                     SSDal.MobGetBulkApproval objItem = new SSDal.MobGetBulkApproval();
                     objItem.BulkApprovalResponse = DRow["BulkApprovalResponse"].ToString();
-                    objPAPDTO.MobGetBulkApproval.Add(objItem);
+                    objOutput.MobGetBulkApproval.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -62,7 +62,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public SSDal.GetFAILEDInvoices_output MobGetFAILEDInvoices(SSDal.GetFAILEDInvoices_input obj)
         {
-            SSDal.GetFAILEDInvoices_output objPAPDTO = new SSDal.GetFAILEDInvoices_output();
+            SSDal.GetFAILEDInvoices_output objOutput = new SSDal.GetFAILEDInvoices_output();
             var DTab = SSDal.SSDal.Instance.CommonService.MobGetFAILEDInvoices(GetEnvironment, obj);
             if (DTab.Tables.Count > 0 && DTab.Tables[0].Rows.Count > 0)
             {
@@ -81,10 +81,10 @@ namespace SyneLin.Controllers
                     objItem.DiscountAmt = DRow["DiscountAmt"].ToString();
                     objItem.Status = DRow["Status"].ToString();
                     
-                    objPAPDTO.GetFAILEDInvoices.Add(objItem);
+                    objOutput.GetFAILEDInvoices.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -221,7 +221,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetCommonDropDownsFilter_Output MobGetCommonDropDownsFilter(SSDal.GetCommonDropDownsFilter_Input obj)
         {
-            SSDal.MobGetCommonDropDownsFilter_Output objPAPDTO = new SSDal.MobGetCommonDropDownsFilter_Output();
+            SSDal.MobGetCommonDropDownsFilter_Output objOutput = new SSDal.MobGetCommonDropDownsFilter_Output();
             var DTab = SSDal.SSDal.Instance.CommonService.MobGetCommonDropDownsFilter(GetEnvironment, obj);
             if (DTab.Rows.Count > 0)
             {
@@ -230,10 +230,10 @@ namespace SyneLin.Controllers
                     SSDal.MobGetCommonDropDownsFilter objItem = new SSDal.MobGetCommonDropDownsFilter();
                     objItem.StateName = DRow["Text"].ToString();
                     objItem.Value = DRow["Value"].ToString();
-                    objPAPDTO.MobGetCommonDropDownsFilter.Add(objItem);
+                    objOutput.MobGetCommonDropDownsFilter.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -248,7 +248,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetAleoStrPolicies_output MobGetAleoStrPolicies(SSDal.GetAleoStrPolicies_input obj)
         {
-            SSDal.MobGetAleoStrPolicies_output objPAPDTO = new SSDal.MobGetAleoStrPolicies_output();
+            SSDal.MobGetAleoStrPolicies_output objOutput = new SSDal.MobGetAleoStrPolicies_output();
             var DTab = SSDal.SSDal.Instance.CommonService.MobGetAleoStrPolicies(GetEnvironment, obj);
             if (DTab.Rows.Count > 0)
             {
@@ -259,10 +259,10 @@ namespace SyneLin.Controllers
                     objItem.PolicyTypeName = DRow["PolicyTypeName"].ToString();
                     objItem.UserType = DRow["UserType"].ToString();
                     objItem.PolicyDescription = DRow["PolicyDescription"].ToString();
-                    objPAPDTO.MobGetAleoStrPolicies.Add(objItem);
+                    objOutput.MobGetAleoStrPolicies.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
