@@ -39,10 +39,10 @@ namespace SyneLin.Controllers
         public MobGetBulkApprovaloutput MobGetBulkApproval(MobGetBulkApproval_input obj)
         {
             MobGetBulkApprovaloutput objOutput = new MobGetBulkApprovaloutput();
-            var DTab = SSDal.SSDal.Instance.CommonService.MobGetBulkApproval(GetEnvironment, obj);
-            if (DTab.Tables.Count > 0 && DTab.Tables[0].Rows.Count > 0)
+            var DSet = SSDal.SSDal.Instance.CommonService.MobGetBulkApproval(GetEnvironment, obj);
+            if (DSet.Tables.Count > 0 && DSet.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow DRow in DTab.Tables[0].Rows)
+                foreach (DataRow DRow in DSet.Tables[0].Rows)
                 {
                     SSDal.MobGetBulkApproval objItem = new SSDal.MobGetBulkApproval();
                     objItem.BulkApprovalResponse = DRow["BulkApprovalResponse"].ToString();
@@ -63,10 +63,10 @@ namespace SyneLin.Controllers
         public SSDal.GetFAILEDInvoices_output MobGetFAILEDInvoices(SSDal.GetFAILEDInvoices_input obj)
         {
             SSDal.GetFAILEDInvoices_output objOutput = new SSDal.GetFAILEDInvoices_output();
-            var DTab = SSDal.SSDal.Instance.CommonService.MobGetFAILEDInvoices(GetEnvironment, obj);
-            if (DTab.Tables.Count > 0 && DTab.Tables[0].Rows.Count > 0)
+            var DSet = SSDal.SSDal.Instance.CommonService.MobGetFAILEDInvoices(GetEnvironment, obj);
+            if (DSet.Tables.Count > 0 && DSet.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow DRow in DTab.Tables[0].Rows)
+                foreach (DataRow DRow in DSet.Tables[0].Rows)
                 {
                     SSDal.GetFAILEDInvoices objItem = new SSDal.GetFAILEDInvoices();
                     objItem.BillID = DRow["BillID"].ToString();
