@@ -166,7 +166,7 @@ namespace SyneLin.Controllers
                     // AgeProof is overwritten with the file name before the data call, so the
                     // database receives the name and not the base64 content.
                     obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
-                    uploadResult = UploadFiles(photo, obj.AgeProof);
+                    uploadResult = SaveToRegDocs(photo, obj.AgeProof);
                     // When the upload does not report "OK", its message is returned as the result
                     // and no record is written.
                     if (uploadResult != "OK")
@@ -313,7 +313,7 @@ namespace SyneLin.Controllers
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     string fileName = "panpr_" + guid;
                     obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
-                    uploadResult = UploadFiles(photo, obj.AgeProof);
+                    uploadResult = SaveToRegDocs(photo, obj.AgeProof);
                     if (uploadResult != "OK")
                     {
                         objout.result = uploadResult;
@@ -486,7 +486,7 @@ namespace SyneLin.Controllers
                     byte[] photo = Convert.FromBase64String(obj.AgeProof);
                     string fileName = "panpr_" + guid;
                     obj.AgeProof = fileName.Substring(0, 18) + ".jpg";
-                    uploadResult = UploadFiles(photo, obj.AgeProof);
+                    uploadResult = SaveToRegDocs(photo, obj.AgeProof);
                     if (uploadResult != "OK")
                     {
                         objout.result = uploadResult;

@@ -50,8 +50,8 @@ namespace SyneLin.Controllers
                             var SponsorMobile = d.Tables[0].Rows[0]["SponMobile"].ToString();
                             var Salutation = d.Tables[0].Rows[0]["SponSalutation"].ToString();
                             var PostalOffice = d.Tables[0].Rows[0]["PostalOfficeName"].ToString();
-                            var SponsorMname = Convert.ToString(d.Tables[0].Rows[0]["SponMname"].ToString());
-                            var FranchiseeMName = Convert.ToString(d.Tables[0].Rows[0]["DistMname"].ToString());
+                            var SponsorMname = d.Tables[0].Rows[0]["SponMname"].ToString();
+                            var FranchiseeMName = d.Tables[0].Rows[0]["DistMname"].ToString();
                             var Address = d.Tables[0].Rows[0]["FboAddress1"].ToString();
                             var Address1 = d.Tables[0].Rows[0]["FboAddress2"].ToString();
                             var Address2 = d.Tables[0].Rows[0]["FboAddress3"].ToString();
@@ -91,14 +91,12 @@ namespace SyneLin.Controllers
                                 PdfStamper stamper = new PdfStamper(reader, stream);
                                 AcroFields fields = stamper.AcroFields;
 
-                                string subdate = FBoCreatedDate.ToString();
-                                DateTime Regdate = Convert.ToDateTime(subdate.ToString());
+                                DateTime Regdate = Convert.ToDateTime(FBoCreatedDate);
                                 var CreatedDY = Regdate.Day.ToString();
                                 var CreatedDM = Regdate.Month.ToString();
                                 var CreatedDyear = Regdate.Year.ToString();
 
-                                string dob = GetApplicantDOBY.ToString();
-                                DateTime DOBDate = Convert.ToDateTime(dob.ToString());
+                                DateTime DOBDate = Convert.ToDateTime(GetApplicantDOBY);
                                 var DOBdy = DOBDate.Day.ToString();
                                 var DOBM = DOBDate.Month.ToString();
                                 var DOBYr = DOBDate.Year.ToString();
@@ -119,21 +117,21 @@ namespace SyneLin.Controllers
                                 stamper.AcroFields.SetFieldProperty("AddressLN2", "textsize", 10f, null);
                                 fields.SetField("AddressLN2", Address2 + Address3);
 
-                                var Zapf52 = BaseFont.CreateFont("ZapfDingbats", BaseFont.CP1252, BaseFont.NOT_EMBEDDED);
+                                var ZapfDingbats = BaseFont.CreateFont("ZapfDingbats", BaseFont.CP1252, BaseFont.NOT_EMBEDDED);
                                 fields.SetFieldProperty("chkEmail", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkEmail", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkEmail", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkEmail");
                                 fields.SetField("chkEmail", "4");
 
                                 fields.SetFieldProperty("chkPAN", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkPAN", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkPAN", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkPAN");
                                 fields.SetField("chkPAN", "4");
 
                                 if (Mobile2 != "")
                                 {
                                     fields.SetFieldProperty("chkAltCnt", "textsize", 7f, null);
-                                    fields.SetFieldProperty("chkAltCnt", "textfont", Zapf52, null);
+                                    fields.SetFieldProperty("chkAltCnt", "textfont", ZapfDingbats, null);
                                     fields.RegenerateField("chkAltCnt");
                                     fields.SetField("chkAltCnt", "4");
                                 }
@@ -142,12 +140,12 @@ namespace SyneLin.Controllers
                                     fields.SetField("chkAltCnt", " ");
                                 }
                                 fields.SetFieldProperty("chkMobile", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkMobile", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkMobile", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkMobile");
                                 fields.SetField("chkMobile", "4");
 
                                 fields.SetFieldProperty("chkConfirm", "textsize", 7f, null);
-                                fields.SetFieldProperty("chkConfirm", "textfont", Zapf52, null);
+                                fields.SetFieldProperty("chkConfirm", "textfont", ZapfDingbats, null);
                                 fields.RegenerateField("chkConfirm");
                                 fields.SetField("chkConfirm", "4");
 
@@ -248,9 +246,7 @@ namespace SyneLin.Controllers
                                 bytes = stream.ToArray();
                                 var length = bytes.Length;
 
-                                HttpStatusCode statusCode = HttpStatusCode.OK;
-
-                                result = Request.CreateResponse(statusCode);
+                                result = Request.CreateResponse(HttpStatusCode.OK);
                                 result.Content = new StreamContent(new MemoryStream(bytes));
                                 result.Content.Headers.ContentType = new MediaTypeHeaderValue("application/pdf");
                                 result.Content.Headers.ContentLength = length;
@@ -285,22 +281,21 @@ namespace SyneLin.Controllers
 
                 if (!string.IsNullOrEmpty(obj.AddressProof))
                 {
-                    Guid guid = Guid.NewGuid();
-                    var guidres = guid.ToString();
+                    var guidres = Guid.NewGuid().ToString();
                     byte[] bytes = Convert.FromBase64String(obj.AddressProof);
-                    var llaa = "aadpr_" + guidres;
-                    obj.AddressProof = llaa.Substring(0,18) + ".jpg";
+                    var fileName = "aadpr_" + guidres;
+                    obj.AddressProof = fileName.Substring(0,18) + ".jpg";
                      
-                    string addreskyc = UploadFiles(bytes, obj.AddressProof);
+                    string saveResult = SaveToRegDocs(bytes, obj.AddressProof);
 
-                    if (addreskyc != "OK")
+                    if (saveResult != "OK")
                     {
-                        result.result = addreskyc;
+                        result.result = saveResult;
                         result.AddressProofName = "";
                         return result;
                     }
                     else {
-                        result.result = addreskyc;
+                        result.result = saveResult;
                         result.AddressProofName = obj.AddressProof;
                         return result;
                     }
@@ -318,7 +313,7 @@ namespace SyneLin.Controllers
             return result;
         }
 
-        public static string UploadFiles(byte[] f, string filename)
+        public static string SaveToRegDocs(byte[] f, string filename)
         {
             try
             {
@@ -330,7 +325,7 @@ namespace SyneLin.Controllers
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
          

@@ -226,15 +226,15 @@ namespace SyneLin.Controllers
                                 // least two segments.
                                 dataalloutput = BilldeskIntegration(Convert.ToString(dsGenOrder.Tables[0].Rows[0]["FBONo"]), Convert.ToString(dsGenOrder.Tables[0].Rows[0]["OrderNo"]), Convert.ToString(dsGenOrder.Tables[0].Rows[0]["BalPmtAmt"]), Convert.ToDateTime(dsGenOrder.Tables[0].Rows[0]["OrderDate"]), 2);
 
-                                string[] strIamge1 = dataalloutput.Split('.');
-                                Byte[] item1 = _commonUtility.Base64Decode(strIamge1[1]);
+                                string[] tokenParts = dataalloutput.Split('.');
+                                Byte[] payloadBytes = _commonUtility.Base64Decode(tokenParts[1]);
 
-                                var Billdeskdata = Encoding.UTF8.GetString(item1);
+                                var Billdeskdata = Encoding.UTF8.GetString(payloadBytes);
                                 BDOrderResponseDetails objres = JsonConvert.DeserializeObject<BDOrderResponseDetails>(Billdeskdata);
                                 // links[1] must exist. Its authorization header becomes PostMsg,
                                 // which the app passes on to the gateway.
                                 PostMsg = objres.links[1].headers.authorization;
-                                bdorderid = Convert.ToString(objres.bdorderid);
+                                bdorderid = objres.bdorderid;
                                 var input = new List<PGProcessOrderResult>();
                                 if (Convert.ToString(dsGenOrder.Tables[0].Rows[0]["MopType"]) != "0")
                                 {
@@ -278,10 +278,10 @@ namespace SyneLin.Controllers
                                             // This walks every CDATA node in the file, not only
                                             // those in the chosen template, so placeholders in
                                             // other templates are filled too, without harm.
-                                            IEnumerable<XCData> commentsCobnfig = xml.DescendantNodes().OfType<XCData>();
+                                            IEnumerable<XCData> cdataNodes = xml.DescendantNodes().OfType<XCData>();
                                             string sTemp = string.Empty;
                                             string sTemp1 = string.Empty;
-                                            foreach (XCData xmlc in commentsCobnfig)
+                                            foreach (XCData xmlc in cdataNodes)
                                             {
                                                 sTemp = string.Empty;
                                                 sTemp1 = string.Empty;
@@ -322,10 +322,10 @@ namespace SyneLin.Controllers
                                                           select xmlconfig;
                                             }
 
-                                            IEnumerable<XCData> commentsCobnfig1 = xml.DescendantNodes().OfType<XCData>();
+                                            IEnumerable<XCData> cdataNodes = xml.DescendantNodes().OfType<XCData>();
                                             string sTemp2 = string.Empty;
                                             string sTemp3 = string.Empty;
-                                            foreach (XCData xmlc in commentsCobnfig1)
+                                            foreach (XCData xmlc in cdataNodes)
                                             {
                                                 sTemp2 = string.Empty;
                                                 sTemp3 = string.Empty;
@@ -399,11 +399,11 @@ namespace SyneLin.Controllers
                                         // unfilled placeholders, separate from the order email
                                         // above.
                                         XDocument xml = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                                        var haber = (from xmlconfig in xml.Descendants("EmailTemplates").Descendants("WalletUsage")
+                                        var template = (from xmlconfig in xml.Descendants("EmailTemplates").Descendants("WalletUsage")
                                                      select xmlconfig);
-                                        IEnumerable<XCData> commentsCobnfig = xml.DescendantNodes().OfType<XCData>();
+                                        IEnumerable<XCData> cdataNodes = xml.DescendantNodes().OfType<XCData>();
                                         string sTemp = string.Empty;
-                                        foreach (XCData xmlc in commentsCobnfig)
+                                        foreach (XCData xmlc in cdataNodes)
                                         {
                                             sTemp = string.Empty;
                                             if (xmlc.ToString() == "<![CDATA[@FBOName]]>")
@@ -458,7 +458,7 @@ namespace SyneLin.Controllers
                                             }
                                         }
                                         //sendmail
-                                        foreach (XElement desc in haber)
+                                        foreach (XElement desc in template)
                                         {
                                             description = (string)desc.Element("description");
                                         }

@@ -24,8 +24,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.UpdateFBOPaymentGateway(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.UpdateFBOPaymentGateway(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -46,35 +46,35 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetFiltersCategoryop MobGetFiltersCategory()
         {
-            MobGetFiltersCategoryop ds = new MobGetFiltersCategoryop();
+            MobGetFiltersCategoryop output = new MobGetFiltersCategoryop();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersCategory(GetEnvironment);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    MobGetFiltersCategory fdms = new MobGetFiltersCategory();
-                    fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
-                    fdms.Name = fvdr["Name"].ToString();
-                    ds.Category.Add(fdms);
+                    MobGetFiltersCategory entry = new MobGetFiltersCategory();
+                    entry.Id = Convert.ToInt32(dr["Id"].ToString());
+                    entry.Name = dr["Name"].ToString();
+                    output.Category.Add(entry);
                 }
-                foreach (DataRow fvdr in dss.Tables[1].Rows)
+                foreach (DataRow dr in dss.Tables[1].Rows)
                 {
-                    MobGetFiltersCategoryopSizes fdms = new MobGetFiltersCategoryopSizes();
-                    fdms.SizesId = Convert.ToInt32(fvdr["SizesId"].ToString());
-                    fdms.SizesName = fvdr["SizesName"].ToString();
-                    ds.Sizes.Add(fdms);
+                    MobGetFiltersCategoryopSizes entry = new MobGetFiltersCategoryopSizes();
+                    entry.SizesId = Convert.ToInt32(dr["SizesId"].ToString());
+                    entry.SizesName = dr["SizesName"].ToString();
+                    output.Sizes.Add(entry);
                 }
-                foreach (DataRow fvdr in dss.Tables[2].Rows)
+                foreach (DataRow dr in dss.Tables[2].Rows)
                 {
-                    MobGetFiltersCat fdms = new MobGetFiltersCat();
-                    fdms.subcatId = Convert.ToInt32(fvdr["Id"].ToString());
-                    fdms.subcatName = fvdr["Name"].ToString();
-                    fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
-                    fdms.CatName = fvdr["CatName"].ToString();
-                    ds.CategorysubCategory.Add(fdms);
+                    MobGetFiltersCat entry = new MobGetFiltersCat();
+                    entry.subcatId = Convert.ToInt32(dr["Id"].ToString());
+                    entry.subcatName = dr["Name"].ToString();
+                    entry.CatId = Convert.ToInt32(dr["CatId"].ToString());
+                    entry.CatName = dr["CatName"].ToString();
+                    output.CategorysubCategory.Add(entry);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -82,7 +82,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobCatTagProdcuts MobLaunchDatacattag(MobLaunchDataIn obj)
         {
-            MobCatTagProdcuts svc = new MobCatTagProdcuts();
+            MobCatTagProdcuts output = new MobCatTagProdcuts();
             try
             {
                 var data = SSDal.SSDal.Instance.CommonService.MobLaunchDatacattag(GetEnvironment, obj);
@@ -107,7 +107,7 @@ namespace SyneLin.Controllers
                             bp.CategoryId = row["CategoryId"].ToString();
                             bp.SubCatId = row["SubCatId"].ToString();
 
-                            svc.CatTagProdcuts.Add(bp);
+                            output.CatTagProdcuts.Add(bp);
                         }
                     }
                 }
@@ -123,9 +123,9 @@ namespace SyneLin.Controllers
                 bp.IsFav = "";
                 bp.IsStockAvail = "";
                 bp.StockMsg = "";
-                svc.CatTagProdcuts.Add(bp);
+                output.CatTagProdcuts.Add(bp);
             }
-            return svc;
+            return output;
         }
 
         [HttpPost]
@@ -133,21 +133,21 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetFiltersSubCategoryop MobGetFiltersSubCategory(MobGetFiltersSubCategoryin obj)
         {
-            MobGetFiltersSubCategoryop ds = new MobGetFiltersSubCategoryop();
+            MobGetFiltersSubCategoryop output = new MobGetFiltersSubCategoryop();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetFiltersSubCategory(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    MobGetFiltersSubCategory fdms = new MobGetFiltersSubCategory();
-                    fdms.Id = Convert.ToInt32(fvdr["Id"].ToString());
-                    fdms.Name = fvdr["Name"].ToString();
-                    fdms.CatId = Convert.ToInt32(fvdr["CatId"].ToString());
-                    fdms.CatName = fvdr["CatName"].ToString();
-                    ds.SubCategory.Add(fdms);
+                    MobGetFiltersSubCategory entry = new MobGetFiltersSubCategory();
+                    entry.Id = Convert.ToInt32(dr["Id"].ToString());
+                    entry.Name = dr["Name"].ToString();
+                    entry.CatId = Convert.ToInt32(dr["CatId"].ToString());
+                    entry.CatName = dr["CatName"].ToString();
+                    output.SubCategory.Add(entry);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -155,24 +155,24 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobSponsorCheckoutput MobSponsorCheck(MobSponsorCheckInput obj)
         {
-            MobSponsorCheckoutput ds = new MobSponsorCheckoutput();
+            MobSponsorCheckoutput output = new MobSponsorCheckoutput();
             try
             {
                 DataTable dss = SSDal.SSDal.Instance.CommonService.MobSponsorCheck(GetEnvironment, obj);
                 if (dss.Rows.Count > 0)
                 {
-                    ds.Res = dss.Rows[0]["Res"].ToString();
-                    ds.Msg = dss.Rows[0]["Msg"].ToString();
-                    ds.FBOId = Convert.ToInt32(dss.Rows[0]["FBOId"].ToString());
-                    ds.FBONo = dss.Rows[0]["FBONo"].ToString();
-                    ds.Name = dss.Rows[0]["Name"].ToString();
+                    output.Res = dss.Rows[0]["Res"].ToString();
+                    output.Msg = dss.Rows[0]["Msg"].ToString();
+                    output.FBOId = Convert.ToInt32(dss.Rows[0]["FBOId"].ToString());
+                    output.FBONo = dss.Rows[0]["FBONo"].ToString();
+                    output.Name = dss.Rows[0]["Name"].ToString();
                 }
             }
             catch (Exception e)
             {
-                ds.Msg = "Error occured" + e.Message;
+                output.Msg = "Error occured" + e.Message;
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -180,7 +180,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFLPWalletDeskTopoutput MobFLPWalletDeskTop(MobFLPWalletDeskTopInput obj)
         {
-            MobFLPWalletDeskTopoutput ds = new MobFLPWalletDeskTopoutput();
+            MobFLPWalletDeskTopoutput output = new MobFLPWalletDeskTopoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPWalletDeskTop(GetEnvironment, obj);
             if (dss.Tables.Count > 0)
             {
@@ -188,33 +188,33 @@ namespace SyneLin.Controllers
                 {
                     foreach (DataRow item in dss.Tables[0].Rows)
                     {
-                        ds.DId = item["DId"].ToString();
-                        ds.AvlAmount = item["AvlAmount"].ToString();
-                        ds.DFBOId = item["DFBOId"].ToString();
-                        ds.NineMonthsAvl = item["NineMonthsAvl"].ToString();
-                        ds.TotalBal = item["TotalBal"].ToString();
+                        output.DId = item["DId"].ToString();
+                        output.AvlAmount = item["AvlAmount"].ToString();
+                        output.DFBOId = item["DFBOId"].ToString();
+                        output.NineMonthsAvl = item["NineMonthsAvl"].ToString();
+                        output.TotalBal = item["TotalBal"].ToString();
                     }
                 }
                 else
                 {
-                    ds.DId = "";
-                    ds.AvlAmount = "0.00";
-                    ds.OTP = "";
-                    ds.DFBOId = "";
-                    ds.NineMonthsAvl = "";
-                    ds.TotalBal = "0.00";
+                    output.DId = "";
+                    output.AvlAmount = "0.00";
+                    output.OTP = "";
+                    output.DFBOId = "";
+                    output.NineMonthsAvl = "";
+                    output.TotalBal = "0.00";
                 }
             }
             else
             {
-                ds.DId = "";
-                ds.AvlAmount = "0.00";
-                ds.OTP = "";
-                ds.DFBOId = "";
-                ds.NineMonthsAvl = "";
-                ds.TotalBal = "0.00";
+                output.DId = "";
+                output.AvlAmount = "0.00";
+                output.OTP = "";
+                output.DFBOId = "";
+                output.NineMonthsAvl = "";
+                output.TotalBal = "0.00";
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -222,7 +222,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFLPWalletDeskTopROTPoutput MobFLPWalletDeskTopROTP(MobFLPWalletDeskTopROTPInput obj)
         {
-            MobFLPWalletDeskTopROTPoutput ds = new MobFLPWalletDeskTopROTPoutput();
+            MobFLPWalletDeskTopROTPoutput output = new MobFLPWalletDeskTopROTPoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPWalletDeskTopROTP(GetEnvironment, obj);
             if (dss.Tables.Count > 0)
             {
@@ -230,11 +230,11 @@ namespace SyneLin.Controllers
                 {
                     foreach (DataRow row in dss.Tables[0].Rows)
                     {
-                        ds.DId = row["DId"].ToString();
-                        ds.AvlAmount = row["AvlAmount"].ToString();
-                        ds.DFBOId = row["DFBOId"].ToString();
-                        ds.MobileNo = row["MobileNo"].ToString();
-                        ds.SmsSts = row["SmsSts"].ToString();
+                        output.DId = row["DId"].ToString();
+                        output.AvlAmount = row["AvlAmount"].ToString();
+                        output.DFBOId = row["DFBOId"].ToString();
+                        output.MobileNo = row["MobileNo"].ToString();
+                        output.SmsSts = row["SmsSts"].ToString();
 
                         string UserName = dss.Tables[0].Rows[0]["DName"].ToString();
                         string OTP = dss.Tables[0].Rows[0]["OTP"].ToString();
@@ -243,7 +243,7 @@ namespace SyneLin.Controllers
                     }
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -251,20 +251,20 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public GetPostalCodes MobGetPostalCodes(MobGetPostalCodes_Inputs obj)
         {
-            GetPostalCodes ds = new GetPostalCodes();
+            GetPostalCodes output = new GetPostalCodes();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobGetPostalCodes(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
 
-                    MobGetPostalCodes_output fdms = new MobGetPostalCodes_output();
-                    fdms.Text = fvdr["Text"].ToString();
-                    fdms.Value = fvdr["Value"].ToString();
-                    ds.MobGetPostalCodesoutput.Add(fdms);
+                    MobGetPostalCodes_output entry = new MobGetPostalCodes_output();
+                    entry.Text = dr["Text"].ToString();
+                    entry.Value = dr["Value"].ToString();
+                    output.MobGetPostalCodesoutput.Add(entry);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -276,8 +276,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.FLPFavorites(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.FLPFavorites(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -301,8 +301,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.StpPOSGetCommonDropDowns(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.StpPOSGetCommonDropDowns(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -327,19 +327,19 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.FLPWalletDeskTop(GetEnvironment, encInfo);
-                    if (_responseencInfos.Tables.Count > 0)
+                    DataSet result = SSDal.SSDal.Instance.CommonService.FLPWalletDeskTop(GetEnvironment, encInfo);
+                    if (result.Tables.Count > 0)
                     {
-                        if (_responseencInfos.Tables[0].Rows.Count > 0)
+                        if (result.Tables[0].Rows.Count > 0)
                         {
-                            string UserName = _responseencInfos.Tables[0].Rows[0]["DName"].ToString();
-                            string OTP = _responseencInfos.Tables[0].Rows[0]["OTP"].ToString();
-                            string EmailId = _responseencInfos.Tables[0].Rows[0]["Email"].ToString();
+                            string UserName = result.Tables[0].Rows[0]["DName"].ToString();
+                            string OTP = result.Tables[0].Rows[0]["OTP"].ToString();
+                            string EmailId = result.Tables[0].Rows[0]["Email"].ToString();
                             DynamicResendOTP(UserName, OTP, EmailId);
-                            _responseencInfos.Tables[0].Rows[0]["OTP"] = "";
+                            result.Tables[0].Rows[0]["OTP"] = "";
                         }
                     }
-                    return Ok(_responseencInfos);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -360,7 +360,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MOBStpPOSGetCommonDropDownsot MOBStpPOSGetCommonDropDowns(MOBStpPOSGetCommonDropDownsin obj)
         {
-            MOBStpPOSGetCommonDropDownsot svc = new MOBStpPOSGetCommonDropDownsot();
+            MOBStpPOSGetCommonDropDownsot output = new MOBStpPOSGetCommonDropDownsot();
             DataSet ds = SSDal.SSDal.Instance.CommonService.MOBStpPOSGetCommonDropDowns(GetEnvironment, obj);
             if (ds.Tables.Count > 0)
             {
@@ -371,18 +371,18 @@ namespace SyneLin.Controllers
                         MOBStpPOSGetCommonDropDown sc = new MOBStpPOSGetCommonDropDown();
                         sc.Value = Resultdr["Value"].ToString();
                         sc.Text = Resultdr["Text"].ToString();
-                        svc.Dropdownoutput.Add(sc);
+                        output.Dropdownoutput.Add(sc);
                     }
                 }
             }
-            return svc;
+            return output;
         }
         [HttpPost]
         [Route("MobGetFBOInvList")]
         [AccessTokenAuthorization(true)]
         public MobGetFBOInvList_output MobGetFBOInvList(MobGetFBOInvList_inputs obj)
         {
-            MobGetFBOInvList_output svc = new MobGetFBOInvList_output();
+            MobGetFBOInvList_output output = new MobGetFBOInvList_output();
             DataSet ds = SSDal.SSDal.Instance.CommonService.MobGetFBOInvList(GetEnvironment, obj);
             if (ds.Tables.Count > 0)
             {
@@ -407,11 +407,11 @@ namespace SyneLin.Controllers
                         sc.TrackNo = Resultdr["ReferenceNo"].ToString();
                         sc.InvId = Resultdr["InvId"].ToString();
                         sc.EncryInvId = Resultdr["EncryInvId"].ToString();            
-                        svc.MobGetFBOInvList.Add(sc);
+                        output.MobGetFBOInvList.Add(sc);
                     }
                 }
             }
-            return svc;
+            return output;
         }
         
         [HttpPost]
@@ -423,8 +423,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetRDOAddress(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.GetRDOAddress(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -448,8 +448,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetTorviRioPolicies(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.GetTorviRioPolicies(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -469,24 +469,24 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFavoritesAddandDeleteoutput MobFavoritesAddandDelete(MobFavoritesAddandDeleteInput obj)
         {
-            MobFavoritesAddandDeleteoutput ds = new MobFavoritesAddandDeleteoutput();
+            MobFavoritesAddandDeleteoutput output = new MobFavoritesAddandDeleteoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
                 foreach (DataRow row in dss.Tables[0].Rows)
                 {
-                    ds.Message = row["Message"].ToString();
-                    ds.Status = row["Status"].ToString();
+                    output.Message = row["Message"].ToString();
+                    output.Status = row["Status"].ToString();
                 }
             }
-            return ds;
+            return output;
         }
         [HttpPost]
         [Route("Mobchecksum")]
         [AccessTokenAuthorization(true)]
         public Mobchecksumout Mobchecksum(MobchecksumIn obj)
         {
-            Mobchecksumout ds = new Mobchecksumout();
+            Mobchecksumout output = new Mobchecksumout();
             Dictionary<string, string> paytmParams = new Dictionary<string, string>();
             string PaytmMerchantid = ConfigurationManager.AppSettings["PaytmMerchantid"].ToString();
             string PaytmMerchantKey = ConfigurationManager.AppSettings["PaytmMerchantKey"].ToString();
@@ -498,15 +498,15 @@ namespace SyneLin.Controllers
             string paytmCALLBACK_URL = apiurl + "PaymentGateway/ReturnResponsePAYTM";
 
             paytmParams.Add("MID", PaytmMerchantid);
-            paytmParams.Add("ORDER_ID", Convert.ToString(obj.OrderNo));
-            paytmParams.Add("CUST_ID", Convert.ToString(obj.CustID));
+            paytmParams.Add("ORDER_ID", obj.OrderNo);
+            paytmParams.Add("CUST_ID", obj.CustID);
             paytmParams.Add("TXN_AMOUNT", Convert.ToString(obj.BalPmtAmt));
             paytmParams.Add("CHANNEL_ID", PaytmCHANNEL_ID);
             paytmParams.Add("INDUSTRY_TYPE_ID", PaytmINDUSTRY_TYPE_ID);
             paytmParams.Add("WEBSITE", PaytmWEBSITE);
             paytmParams.Add("CALLBACK_URL", paytmCALLBACK_URL);
-            ds.checksum = CheckSum.generateCheckSum(PaytmMerchantKey, paytmParams);
-            return ds;
+            output.checksum = CheckSum.generateCheckSum(PaytmMerchantKey, paytmParams);
+            return output;
         }
 
         [HttpPost]
@@ -514,25 +514,25 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFavoritesgetall MobFavoritesgetall(MobFavoritesAddandDeleteInput obj)
         {
-            MobFavoritesgetall ds = new MobFavoritesgetall();
+            MobFavoritesgetall output = new MobFavoritesgetall();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFavoritesAddandDelete(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    MobFavoritesgetalloutput fdms = new MobFavoritesgetalloutput();
-                    fdms.TradeMarks = fvdr["TradeMarks"].ToString();
-                    fdms.DisplayName = fvdr["DisplayName"].ToString();
-                    fdms.MRP = fvdr["MRP"].ToString();
-                    fdms.ImgUrl = fvdr["ImgUrl"].ToString();
-                    fdms.MasterSKU = fvdr["MasterSKU"].ToString();
-                    fdms.CaseCreditsPerUnit = fvdr["CaseCreditsPerUnit"].ToString();
-                    fdms.Rating = fvdr["Rating"].ToString();
-                    fdms.IsFav = fvdr["IsFav"].ToString();
-                    ds.NewArrivalproducts.Add(fdms);
+                    MobFavoritesgetalloutput entry = new MobFavoritesgetalloutput();
+                    entry.TradeMarks = dr["TradeMarks"].ToString();
+                    entry.DisplayName = dr["DisplayName"].ToString();
+                    entry.MRP = dr["MRP"].ToString();
+                    entry.ImgUrl = dr["ImgUrl"].ToString();
+                    entry.MasterSKU = dr["MasterSKU"].ToString();
+                    entry.CaseCreditsPerUnit = dr["CaseCreditsPerUnit"].ToString();
+                    entry.Rating = dr["Rating"].ToString();
+                    entry.IsFav = dr["IsFav"].ToString();
+                    output.NewArrivalproducts.Add(entry);
                 }
             }
-            return ds;
+            return output;
         }
 
 
@@ -542,17 +542,17 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobFLPReviewoutput MobFLPReview(MobFLPReviewinput obj)
         {
-            MobFLPReviewoutput ds = new MobFLPReviewoutput();
+            MobFLPReviewoutput output = new MobFLPReviewoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobFLPReview(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    ds.result = fvdr["result"].ToString();
-                    ds.status = fvdr["status"].ToString();
+                    output.result = dr["result"].ToString();
+                    output.status = dr["status"].ToString();
                 }
             }
-            return ds;
+            return output;
         }
 
 
@@ -562,23 +562,23 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobRatingslistoutput MobRatingslist(MobRatingslistinput obj)
         {
-            MobRatingslistoutput ds = new MobRatingslistoutput();
+            MobRatingslistoutput output = new MobRatingslistoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobRatingslist(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    MobRatingslist fdms = new MobRatingslist();
-                    fdms.Ratings = fvdr["Ratings"].ToString();
-                    fdms.Reviews = fvdr["Reviews"].ToString();
-                    fdms.Comments = fvdr["Comments"].ToString();
-                    fdms.overAllAverage = fvdr["overAllAverage"].ToString();
-                    fdms.ReviewDate = fvdr["ReviewDate"].ToString();
-                    fdms.FirstName = fvdr["FirstName"].ToString();
-                    ds.MobRatingslist.Add(fdms);
+                    MobRatingslist entry = new MobRatingslist();
+                    entry.Ratings = dr["Ratings"].ToString();
+                    entry.Reviews = dr["Reviews"].ToString();
+                    entry.Comments = dr["Comments"].ToString();
+                    entry.overAllAverage = dr["overAllAverage"].ToString();
+                    entry.ReviewDate = dr["ReviewDate"].ToString();
+                    entry.FirstName = dr["FirstName"].ToString();
+                    output.MobRatingslist.Add(entry);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -586,19 +586,19 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobShippingAddressOutput MobShippingAddress(MobShippingAddressIn obj)
         {
-            MobShippingAddressOutput ds = new MobShippingAddressOutput();
+            MobShippingAddressOutput output = new MobShippingAddressOutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobShippingAddress(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    MobShippingAddress fdms = new MobShippingAddress();
-                    fdms.MSG = fvdr["MSG"].ToString();
-                    fdms.ID = fvdr["ID"].ToString();
-                    ds.MobShippingAddin.Add(fdms);
+                    MobShippingAddress entry = new MobShippingAddress();
+                    entry.MSG = dr["MSG"].ToString();
+                    entry.ID = dr["ID"].ToString();
+                    output.MobShippingAddin.Add(entry);
                 }
             }
-            return ds;
+            return output;
         }
 
         [HttpPost]
@@ -606,40 +606,40 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobgetFBODetailsoutput MobgetFBODetails(MobgetFBODetailsIn obj)
         {
-            MobgetFBODetailsoutput ds = new MobgetFBODetailsoutput();
+            MobgetFBODetailsoutput output = new MobgetFBODetailsoutput();
             DataSet dss = SSDal.SSDal.Instance.CommonService.MobgetFBODetails(GetEnvironment, obj);
             if (dss.Tables.Count > 0 && dss.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow fvdr in dss.Tables[0].Rows)
+                foreach (DataRow dr in dss.Tables[0].Rows)
                 {
-                    MobgetFBODetails svc = new MobgetFBODetails();
-                    svc.FBoId = fvdr["FBoId"].ToString();
-                    svc.FirstName = fvdr["FirstName"].ToString();
-                    svc.Email = fvdr["Email"].ToString();
-                    svc.Mobile1 = fvdr["Mobile1"].ToString();
-                    svc.Mobile2 = fvdr["Mobile2"].ToString();
-                    svc.Address1 = fvdr["Address1"].ToString();
-                    svc.Address2 = fvdr["Address2"].ToString();
-                    svc.Pincode = fvdr["Pincode"].ToString();
-                    svc.StateId = fvdr["StateId"].ToString();
-                    svc.CountryId = fvdr["CountryId"].ToString();
-                    svc.CityId = fvdr["CityId"].ToString();
-                    svc.CountryName = fvdr["CountryName"].ToString();
-                    svc.StateName = fvdr["StateName"].ToString();
-                    svc.CityName = fvdr["CityName"].ToString();
-                    svc.Level = fvdr["Level"].ToString();
-                    svc.PANNo = fvdr["PANNo"].ToString();
-                    svc.DateOfBirth = fvdr["DateOfBirth"].ToString();
-                    svc.DateOfJoin = fvdr["DateOfJoin"].ToString();
-                    svc.FBOAvalBal = fvdr["FBOAvalBal"].ToString();
-                    svc.AAdharCardNo = fvdr["AAdharCardNo"].ToString();
-                    svc.KYCStatus = fvdr["KYCStatus"].ToString();
-                    svc.ProfPic = fvdr["ProfPic"].ToString();
-                    svc.FullAddress = fvdr["FullAddress"].ToString();
-                    ds.getFBODetails.Add(svc);
+                    MobgetFBODetails details = new MobgetFBODetails();
+                    details.FBoId = dr["FBoId"].ToString();
+                    details.FirstName = dr["FirstName"].ToString();
+                    details.Email = dr["Email"].ToString();
+                    details.Mobile1 = dr["Mobile1"].ToString();
+                    details.Mobile2 = dr["Mobile2"].ToString();
+                    details.Address1 = dr["Address1"].ToString();
+                    details.Address2 = dr["Address2"].ToString();
+                    details.Pincode = dr["Pincode"].ToString();
+                    details.StateId = dr["StateId"].ToString();
+                    details.CountryId = dr["CountryId"].ToString();
+                    details.CityId = dr["CityId"].ToString();
+                    details.CountryName = dr["CountryName"].ToString();
+                    details.StateName = dr["StateName"].ToString();
+                    details.CityName = dr["CityName"].ToString();
+                    details.Level = dr["Level"].ToString();
+                    details.PANNo = dr["PANNo"].ToString();
+                    details.DateOfBirth = dr["DateOfBirth"].ToString();
+                    details.DateOfJoin = dr["DateOfJoin"].ToString();
+                    details.FBOAvalBal = dr["FBOAvalBal"].ToString();
+                    details.AAdharCardNo = dr["AAdharCardNo"].ToString();
+                    details.KYCStatus = dr["KYCStatus"].ToString();
+                    details.ProfPic = dr["ProfPic"].ToString();
+                    details.FullAddress = dr["FullAddress"].ToString();
+                    output.getFBODetails.Add(details);
                 }
             }
-            return ds;
+            return output;
         }
         [HttpPost]
         [Route("GetFBOInvList")]
@@ -650,8 +650,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.GetFBOInvList(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataSet result = SSDal.SSDal.Instance.CommonService.GetFBOInvList(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -675,8 +675,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataSet _responseencInfos = SSDal.SSDal.Instance.CommonService.GetBulkApproval(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataSet result = SSDal.SSDal.Instance.CommonService.GetBulkApproval(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();
@@ -700,8 +700,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable _responseencInfos = SSDal.SSDal.Instance.CommonService.GetFBOOrders(GetEnvironment, encInfo);
-                    return Ok(_responseencInfos);
+                    DataTable result = SSDal.SSDal.Instance.CommonService.GetFBOOrders(GetEnvironment, encInfo);
+                    return Ok(result);
                 }
                 else
                     return NotFound();

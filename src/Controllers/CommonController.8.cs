@@ -38,18 +38,18 @@ namespace SyneLin.Controllers
      
         public MobGetBulkApprovaloutput MobGetBulkApproval(MobGetBulkApproval_input obj)
         {
-            MobGetBulkApprovaloutput objPAPDTO = new MobGetBulkApprovaloutput();
-            var DTab = SSDal.SSDal.Instance.CommonService.MobGetBulkApproval(GetEnvironment, obj);
-            if (DTab.Tables.Count > 0 && DTab.Tables[0].Rows.Count > 0)
+            MobGetBulkApprovaloutput objOutput = new MobGetBulkApprovaloutput();
+            var DSet = SSDal.SSDal.Instance.CommonService.MobGetBulkApproval(GetEnvironment, obj);
+            if (DSet.Tables.Count > 0 && DSet.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow DRow in DTab.Tables[0].Rows)
+                foreach (DataRow DRow in DSet.Tables[0].Rows)
                 {
-                    SSDal.MobGetBulkApproval OsignupDTO = new SSDal.MobGetBulkApproval();
-                    OsignupDTO.BulkApprovalResponse = DRow["BulkApprovalResponse"].ToString();
-                    objPAPDTO.MobGetBulkApproval.Add(OsignupDTO);
+                    SSDal.MobGetBulkApproval objItem = new SSDal.MobGetBulkApproval();
+                    objItem.BulkApprovalResponse = DRow["BulkApprovalResponse"].ToString();
+                    objOutput.MobGetBulkApproval.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -62,29 +62,29 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public SSDal.GetFAILEDInvoices_output MobGetFAILEDInvoices(SSDal.GetFAILEDInvoices_input obj)
         {
-            SSDal.GetFAILEDInvoices_output objPAPDTO = new SSDal.GetFAILEDInvoices_output();
-            var DTab = SSDal.SSDal.Instance.CommonService.MobGetFAILEDInvoices(GetEnvironment, obj);
-            if (DTab.Tables.Count > 0 && DTab.Tables[0].Rows.Count > 0)
+            SSDal.GetFAILEDInvoices_output objOutput = new SSDal.GetFAILEDInvoices_output();
+            var DSet = SSDal.SSDal.Instance.CommonService.MobGetFAILEDInvoices(GetEnvironment, obj);
+            if (DSet.Tables.Count > 0 && DSet.Tables[0].Rows.Count > 0)
             {
-                foreach (DataRow DRow in DTab.Tables[0].Rows)
+                foreach (DataRow DRow in DSet.Tables[0].Rows)
                 {
-                    SSDal.GetFAILEDInvoices OsignupDTO = new SSDal.GetFAILEDInvoices();
-                    OsignupDTO.BillID = DRow["BillID"].ToString();
-                    OsignupDTO.OrderNo = DRow["OrderNo"].ToString();
-                    OsignupDTO.BillNo = DRow["BillNo"].ToString();
-                    OsignupDTO.BillDate = DRow["BillDate"].ToString();
-                    OsignupDTO.BillStatus = DRow["BillStatus"].ToString();
-                    OsignupDTO.GrossAmount = DRow["GrossAmount"].ToString();
-                    OsignupDTO.BillAmount = DRow["BillAmount"].ToString();
-                    OsignupDTO.Tax_Amt = DRow["Tax_Amt"].ToString();
-                    OsignupDTO.HcAmt = DRow["HcAmt"].ToString();
-                    OsignupDTO.DiscountAmt = DRow["DiscountAmt"].ToString();
-                    OsignupDTO.Status = DRow["Status"].ToString();
+                    SSDal.GetFAILEDInvoices objItem = new SSDal.GetFAILEDInvoices();
+                    objItem.BillID = DRow["BillID"].ToString();
+                    objItem.OrderNo = DRow["OrderNo"].ToString();
+                    objItem.BillNo = DRow["BillNo"].ToString();
+                    objItem.BillDate = DRow["BillDate"].ToString();
+                    objItem.BillStatus = DRow["BillStatus"].ToString();
+                    objItem.GrossAmount = DRow["GrossAmount"].ToString();
+                    objItem.BillAmount = DRow["BillAmount"].ToString();
+                    objItem.Tax_Amt = DRow["Tax_Amt"].ToString();
+                    objItem.HcAmt = DRow["HcAmt"].ToString();
+                    objItem.DiscountAmt = DRow["DiscountAmt"].ToString();
+                    objItem.Status = DRow["Status"].ToString();
                     
-                    objPAPDTO.GetFAILEDInvoices.Add(OsignupDTO);
+                    objOutput.GetFAILEDInvoices.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -221,19 +221,19 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetCommonDropDownsFilter_Output MobGetCommonDropDownsFilter(SSDal.GetCommonDropDownsFilter_Input obj)
         {
-            SSDal.MobGetCommonDropDownsFilter_Output objPAPDTO = new SSDal.MobGetCommonDropDownsFilter_Output();
+            SSDal.MobGetCommonDropDownsFilter_Output objOutput = new SSDal.MobGetCommonDropDownsFilter_Output();
             var DTab = SSDal.SSDal.Instance.CommonService.MobGetCommonDropDownsFilter(GetEnvironment, obj);
             if (DTab.Rows.Count > 0)
             {
                 foreach (DataRow DRow in DTab.Rows)
                 {
-                    SSDal.MobGetCommonDropDownsFilter OsignupDTO = new SSDal.MobGetCommonDropDownsFilter();
-                    OsignupDTO.StateName = DRow["Text"].ToString();
-                    OsignupDTO.Value = DRow["Value"].ToString();
-                    objPAPDTO.MobGetCommonDropDownsFilter.Add(OsignupDTO);
+                    SSDal.MobGetCommonDropDownsFilter objItem = new SSDal.MobGetCommonDropDownsFilter();
+                    objItem.StateName = DRow["Text"].ToString();
+                    objItem.Value = DRow["Value"].ToString();
+                    objOutput.MobGetCommonDropDownsFilter.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -248,21 +248,21 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public MobGetAleoStrPolicies_output MobGetAleoStrPolicies(SSDal.GetAleoStrPolicies_input obj)
         {
-            SSDal.MobGetAleoStrPolicies_output objPAPDTO = new SSDal.MobGetAleoStrPolicies_output();
+            SSDal.MobGetAleoStrPolicies_output objOutput = new SSDal.MobGetAleoStrPolicies_output();
             var DTab = SSDal.SSDal.Instance.CommonService.MobGetAleoStrPolicies(GetEnvironment, obj);
             if (DTab.Rows.Count > 0)
             {
                 foreach (DataRow DRow in DTab.Rows)
                 {
-                    SSDal.MobGetAleoStrPolicies OsignupDTO = new SSDal.MobGetAleoStrPolicies();
-                    OsignupDTO.Pid = DRow["Pid"].ToString();
-                    OsignupDTO.PolicyTypeName = DRow["PolicyTypeName"].ToString();
-                    OsignupDTO.UserType = DRow["UserType"].ToString();
-                    OsignupDTO.PolicyDescription = DRow["PolicyDescription"].ToString();
-                    objPAPDTO.MobGetAleoStrPolicies.Add(OsignupDTO);
+                    SSDal.MobGetAleoStrPolicies objItem = new SSDal.MobGetAleoStrPolicies();
+                    objItem.Pid = DRow["Pid"].ToString();
+                    objItem.PolicyTypeName = DRow["PolicyTypeName"].ToString();
+                    objItem.UserType = DRow["UserType"].ToString();
+                    objItem.PolicyDescription = DRow["PolicyDescription"].ToString();
+                    objOutput.MobGetAleoStrPolicies.Add(objItem);
                 }
             }
-            return objPAPDTO;
+            return objOutput;
         }
 
 
@@ -315,10 +315,10 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("OTPEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("OTPEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@DistName]]>")
                 {
@@ -351,10 +351,10 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("POSWelcomeEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("POSWelcomeEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@Name]]>")
                 {
@@ -387,10 +387,10 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("ResendOTPEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("ResendOTPEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@FBOName]]>")
                 {
@@ -725,10 +725,10 @@ namespace SyneLin.Controllers
         {
             string MailBody = "";
             var xDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var templates = from haber in xDoc.Descendants("EmailTemplates").Descendants("CongratulateSponsorAppEmail") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("CongratulateSponsorAppEmail") select template;
 
-            var varCdata1 = xDoc.DescendantNodes().OfType<XCData>();
-            foreach (XCData theCData in varCdata1)
+            var cdataNodes = xDoc.DescendantNodes().OfType<XCData>();
+            foreach (XCData theCData in cdataNodes)
             {
                 if (theCData.ToString() == "<![CDATA[@FBONo]]>")
                 {
