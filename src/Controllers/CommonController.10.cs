@@ -71,8 +71,8 @@ namespace SyneLin.Controllers
             var xdoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             // Deferred query: it runs in the loop further down, after the CDATA placeholders are
             // filled in, so the description it reads already holds the applicant's values.
-            var email = from haber in xdoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
-                        select haber;
+            var email = from template in xdoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
+                        select template;
             // Every CDATA node in the whole file is scanned, not only those under this template,
             // so a placeholder used in another template is filled in too.
             var cdataNodes = xdoc.DescendantNodes().OfType<XCData>();

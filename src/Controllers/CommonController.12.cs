@@ -212,7 +212,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from haber in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApp") select haber;
+            var forcts = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApp") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -250,7 +250,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from haber in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughAppMobile") select haber;
+            var forcts = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughAppMobile") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -292,7 +292,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from haber in htmlDoc.Descendants("EmailTemplates").Descendants("MobileverificationMailThroughApp") select haber;
+            var forcts = from template in htmlDoc.Descendants("EmailTemplates").Descendants("MobileverificationMailThroughApp") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)

@@ -163,7 +163,7 @@ namespace SyneLin.Controllers
             XDocument xDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
 
             // Select the elements named "EmailverificationMailThroughApptest"
-            var xfe = from haber in xDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApptest") select haber;
+            var xfe = from template in xDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApptest") select template;
 
             // Get all the CDATA nodes
             var cData = xDoc.DescendantNodes().OfType<XCData>();
@@ -395,7 +395,7 @@ namespace SyneLin.Controllers
             XDocument xDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
 
             // Select the elements named "NewFBOWelcomeEmailJoiningThroughApp"
-            var xfe = from haber in xDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select haber;
+            var xfe = from template in xDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
 
             // Get all the CDATA nodes
             var cData = xDoc.DescendantNodes().OfType<XCData>();

@@ -38,8 +38,8 @@ namespace SyneLin.Controllers
             XDocument xmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             // The query is lazy. It runs at the foreach below, after the placeholders have been
             // replaced, so the description it reads already holds the applicant's values.
-            var res1 = from haber in xmlDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
-                       select haber;
+            var res1 = from template in xmlDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
+                       select template;
 
             // Every CDATA node in the whole file is visited, not only those under this template. A
             // marker with the same name in another template is also replaced in this copy, which
