@@ -71,7 +71,7 @@ namespace SyneLin.Controllers
             var xdoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             // Deferred query: it runs in the loop further down, after the CDATA placeholders are
             // filled in, so the description it reads already holds the applicant's values.
-            var email = from template in xdoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
+            var templates = from template in xdoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
                         select template;
             // Every CDATA node in the whole file is scanned, not only those under this template,
             // so a placeholder used in another template is filled in too.
@@ -142,7 +142,7 @@ namespace SyneLin.Controllers
             }
             // If several matching template elements exist, the last one's description wins. If
             // none exist, the body stays an empty string.
-            foreach (var item in email)
+            foreach (var item in templates)
             {
                 EMAildescription = (string)item.Element("description");
             }
