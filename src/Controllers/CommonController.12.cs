@@ -212,7 +212,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApp") select template;
+            var templates = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApp") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -232,7 +232,7 @@ namespace SyneLin.Controllers
                 }
             }
 
-            foreach (var f in forcts)
+            foreach (var f in templates)
             {
                 result = (String)f.Element("description");
             }
@@ -250,7 +250,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughAppMobile") select template;
+            var templates = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughAppMobile") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -274,7 +274,7 @@ namespace SyneLin.Controllers
                 }
             }
 
-            foreach (var f in forcts)
+            foreach (var f in templates)
             {
                 result = (String)f.Element("description");
             }
@@ -292,7 +292,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from template in htmlDoc.Descendants("EmailTemplates").Descendants("MobileverificationMailThroughApp") select template;
+            var templates = from template in htmlDoc.Descendants("EmailTemplates").Descendants("MobileverificationMailThroughApp") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -312,7 +312,7 @@ namespace SyneLin.Controllers
                 }
             }
 
-            foreach (var f in forcts)
+            foreach (var f in templates)
             {
                 result = (String)f.Element("description");
             }
