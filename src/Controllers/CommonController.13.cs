@@ -163,7 +163,7 @@ namespace SyneLin.Controllers
             XDocument xDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
 
             // Select the elements named "EmailverificationMailThroughApptest"
-            var xfe = from template in xDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApptest") select template;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApptest") select template;
 
             // Get all the CDATA nodes
             var cData = xDoc.DescendantNodes().OfType<XCData>();
@@ -239,7 +239,7 @@ namespace SyneLin.Controllers
             }
 
             // Loop through the resulting Interm dataset and build the email
-            foreach (var item in xfe)
+            foreach (var item in templates)
             {
 
                 Email_Body = (string)item.Element("description"); //the value of the description element
@@ -395,7 +395,7 @@ namespace SyneLin.Controllers
             XDocument xDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
 
             // Select the elements named "NewFBOWelcomeEmailJoiningThroughApp"
-            var xfe = from template in xDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
 
             // Get all the CDATA nodes
             var cData = xDoc.DescendantNodes().OfType<XCData>();
@@ -459,7 +459,7 @@ namespace SyneLin.Controllers
             }
 
             // Loop through the resulting Interm dataset and build the email
-            foreach (var item in xfe)
+            foreach (var item in templates)
             {
                 Email_Body = (string)item.Element("description"); //the value of the description element
             }
