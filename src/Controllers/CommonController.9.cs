@@ -38,7 +38,7 @@ namespace SyneLin.Controllers
             XDocument xmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             // The query is lazy. It runs at the foreach below, after the placeholders have been
             // replaced, so the description it reads already holds the applicant's values.
-            var res1 = from template in xmlDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
+            var templates = from template in xmlDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
                        select template;
 
             // Every CDATA node in the whole file is visited, not only those under this template. A
@@ -114,7 +114,7 @@ namespace SyneLin.Controllers
 
             // If several matching templates exist, the last one wins. If none exists, str stays
             // empty and an empty body is mailed and returned.
-            foreach (XElement node in res1)
+            foreach (XElement node in templates)
             {
                 // The cast returns null when the template has no description element, so str can
                 // be null from here on.
