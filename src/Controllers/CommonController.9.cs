@@ -137,7 +137,7 @@ namespace SyneLin.Controllers
                 DataTable dt = new DataTable();
                 string text = string.Empty;
                 Color lColor = new Color(System.Drawing.Color.Black);
-                Color fontWhitColor = new Color(System.Drawing.Color.White);
+                Color fontWhiteColor = new Color(System.Drawing.Color.White);
                 // The same yellow is used for cell borders, highlighted backgrounds and the filler
                 // blocks.
                 Color fontColor = new Color(System.Drawing.ColorTranslator.FromHtml("#ffc107"));
@@ -180,7 +180,7 @@ namespace SyneLin.Controllers
                 Phrase phrase6 = new Phrase();
                 // A white 14pt bar is invisible on the white page but raises the row height to
                 // match the neighbouring boxes. The same trick is repeated in most cells below.
-                phrase6.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase6.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase6.Add(new Chunk("Date of Joining: ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 4 + 3 columns here, plus the 7-column spacers above and below, keep the 7-column
                 // block beside the logo aligned.
@@ -189,7 +189,7 @@ namespace SyneLin.Controllers
                 cell.SetVerticalAlignment("center"); datatableH.AddCell(cell);
 
                 Phrase phrase7 = new Phrase();
-                phrase7.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase7.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase7.Add(new Chunk(todaydate, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase7) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
@@ -223,21 +223,21 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase8 = new Phrase();
-                phrase8.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase8.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase8.Add(new Chunk(" " + Salutations, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase8) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase9 = new Phrase();
-                phrase9.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase9.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase9.Add(new Chunk(" " + DistLname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase9) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase10 = new Phrase();
-                phrase10.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase10.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // DistFirstname goes under the "First Name & Middle Name" caption, so any middle
                 // name has to be part of this argument.
                 phrase10.Add(new Chunk(" " + DistFirstname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
@@ -251,7 +251,7 @@ namespace SyneLin.Controllers
                 // Here that places the yellow block at the far right.
                 Chunk vertical = new Chunk(new VerticalPositionMark());
                 Phrase phrase11 = new Phrase();
-                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase11.Add(new Chunk(" Mobile # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase11.Add(new Chunk(Mobile1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase11.Add(vertical);
@@ -261,7 +261,7 @@ namespace SyneLin.Controllers
                 Chunk underline = new Chunk("||| ", FontFactory.GetFont("Tahoma", 10, Font.BOLD, fontColor));
                 underline.SetBackground(fontColor);
                 phrase11.Add(underline);
-                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // 10 + 1 + 14 = 25. The same split repeats for the Alt Contact, PAN and blank rows
                 // so the right-hand address lines stack in one column.
                 cell = new Cell(phrase11) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
@@ -271,19 +271,19 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase12 = new Phrase();
-                phrase12.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase12.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase12.Add(new Chunk(" Address # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase12.Add(new Chunk(FboAddress1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase12) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 Phrase phrase13 = new Phrase();
-                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase13.Add(new Chunk(" Alt Contact # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase13.Add(new Chunk(Mobile2, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase13.Add(vertical);
                 phrase13.Add(underline);
-                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase13) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
@@ -292,18 +292,18 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase14 = new Phrase();
-                phrase14.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase14.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase14.Add(new Chunk(" " + FboAddress2, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase14) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 Phrase phrase15 = new Phrase();
-                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase15.Add(new Chunk(" PAN # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase15.Add(new Chunk(sPANNo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase15.Add(vertical);
                 phrase15.Add(underline);
-                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase15) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
@@ -312,7 +312,7 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase16 = new Phrase();
-                phrase16.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase16.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // Address lines 3 and 4 share one cell separated by a space. When either is empty,
                 // a double or trailing space remains.
                 phrase16.Add(new Chunk(" "+FboAddress3 +" "+ FboAddress4, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
@@ -332,27 +332,27 @@ namespace SyneLin.Controllers
                 // Office is right-aligned within the cell.
                 Chunk underline1 = new Chunk(new VerticalPositionMark());
                 Phrase phrase17 = new Phrase();
-                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase17.Add(new Chunk(" City : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase17.Add(new Chunk(Cityname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor))); phrase17.Add(underline1);
                 phrase17.Add(new Chunk("   ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor)));
                 phrase17.Add(new Chunk("Postal Office : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // Only PostalOfficeName is coalesced. The other values go in as passed.
                 phrase17.Add(new Chunk(PostalOfficeName ?? "", FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase17) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
 
                 Phrase phrase18 = new Phrase();
-                phrase18.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase18.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase18.Add(new Chunk("Date of Birth : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 6 + 4 + 1 + 14 = 25, keeping State/Postal Code under the City cell.
                 cell = new Cell(phrase18) { Colspan = 6, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
 
                 Phrase phrase19 = new Phrase();
-                phrase19.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase19.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase19.Add(new Chunk(sDateOfBirth, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase19) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
@@ -363,21 +363,21 @@ namespace SyneLin.Controllers
 
 
                 Phrase phrase20 = new Phrase();
-                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase20.Add(new Chunk(" State :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(Statename, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase20.Add(underline1);
                 phrase20.Add(new Chunk("   ", FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase20.Add(new Chunk("Postal Code : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(PinCode, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase20) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
 
                 Phrase phrase21 = new Phrase();
-                phrase21.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase21.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase21.Add(new Chunk("Mother's Maiden Name :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 6 + 4 + 1 + 4 + 2 + 3 + 5 = 25. Marital status gets only 2 columns, so long
                 // values wrap within that narrow cell.
@@ -385,7 +385,7 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase22 = new Phrase();
-                phrase22.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase22.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase22.Add(new Chunk(smothermedian, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase22) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
@@ -395,25 +395,25 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase23 = new Phrase();
-                phrase23.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase23.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase23.Add(new Chunk("Maritial Status : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 cell = new Cell(phrase23) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase24 = new Phrase();
-                phrase24.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase24.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase24.Add(new Chunk(SMaritalStatus, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase24) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase25 = new Phrase();
-                phrase25.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase25.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase25.Add(new Chunk("Nationality :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 cell = new Cell(phrase25) { Colspan = 3, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase26 = new Phrase();
-                phrase26.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase26.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase26.Add(new Chunk(CountryName, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase26) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
@@ -421,14 +421,14 @@ namespace SyneLin.Controllers
                 BlankLine(ref datatableH);
 
                 Phrase phrase40 = new Phrase();
-                phrase40.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase40.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase40.Add(new Chunk("Mailer Dispatch Mode :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 5 + 5 + 1 + 2 + 12 = 25.
                 cell = new Cell(phrase40) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase41 = new Phrase();
-                phrase41.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase41.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase41.Add(new Chunk(MailerDispatch, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase41) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
@@ -437,18 +437,18 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase44 = new Phrase();
-                phrase44.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase44.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase44.Add(new Chunk("Email :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 cell = new Cell(phrase44) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase45 = new Phrase();
-                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase45.Add(new Chunk(Email, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 // The position mark pushes the yellow block to the right end of the e-mail cell.
                 phrase45.Add(underline1);
                 phrase45.Add(underline);
-                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
 
@@ -495,24 +495,24 @@ namespace SyneLin.Controllers
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center"); datatableH.AddCell(cell);
                 
                 Phrase phrase31 = new Phrase();
-                phrase31.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase31.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase31.Add(new Chunk(" Sponsor : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 cell = new Cell(phrase31) { Colspan = 4, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
                 Phrase phrase32 = new Phrase();
-                phrase32.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase32.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase32.Add(new Chunk(SponSalutation, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase32) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
                 Phrase phrase33 = new Phrase();
-                phrase33.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase33.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase33.Add(new Chunk(SponLname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase33) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
                 Phrase phrase34 = new Phrase();
-                phrase34.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase34.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase34.Add(new Chunk(sponfirstname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase34) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center"); datatableH.AddCell(cell);
@@ -524,7 +524,7 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase35 = new Phrase();
-                phrase35.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase35.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase35.Add(new Chunk(" Mobile # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase35.Add(new Chunk(SponMobile, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase35) { Colspan = 7, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
@@ -534,7 +534,7 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase36 = new Phrase();
-                phrase36.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase36.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase36.Add(new Chunk(" Email : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase36.Add(new Chunk(SponEmail, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase36) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
@@ -543,7 +543,7 @@ namespace SyneLin.Controllers
                 BlankLine(ref datatableH);
 
                 Phrase phrase37 = new Phrase();
-                phrase37.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase37.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase37.Add(new Chunk("Sponsor’s Address :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 5 + 20 = 25. The whole sponsor address goes into one wide cell.
                 cell = new Cell(phrase37) { Colspan = 5, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
@@ -551,7 +551,7 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase38 = new Phrase();
-                phrase38.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase38.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase38.Add(new Chunk(SponAddress, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase38) { Colspan = 20, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
@@ -567,10 +567,10 @@ namespace SyneLin.Controllers
                 string todaydateandtime1 = DateTime.Now.ToString("dd-MM-yyyy:HH:mm:ss");
                 Phrase phrase46 = new Phrase();
                 // A 6pt bar keeps this stamp row small, unlike the 14pt bars elsewhere.
-                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase46.Add(new Chunk(" IP :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase46.Add(new Chunk(IpAddress + ",", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
-                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase46.Add(new Chunk("(", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 phrase46.Add(new Chunk(" Latitude :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase46.Add(new Chunk(Latitude, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
@@ -588,7 +588,7 @@ namespace SyneLin.Controllers
                 // above can shift it.
                 BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH);
                 Phrase phrase47 = new Phrase();
-                phrase47.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase47.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase47) { Colspan = 25 };
                 datatableH.AddCell(cell);
                 BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH);
@@ -621,14 +621,14 @@ namespace SyneLin.Controllers
                 // call spans midnight.
                 string todaydate1 = DateTime.Now.ToString("dd-MM-yyyy");
                 Phrase phrase5 = new Phrase();
-                phrase5.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase5.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase5.Add(new Chunk("Date of Joining: ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 cell = new Cell(phrase5) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("Right");
                 cell.SetVerticalAlignment("center"); datatableH.AddCell(cell);
 
                 Phrase phrase51 = new Phrase();
-                phrase51.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase51.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase51.Add(new Chunk(todaydate1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 cell = new Cell(phrase51) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
@@ -650,10 +650,10 @@ namespace SyneLin.Controllers
                 // by the time taken to lay out the page.
                 string todaydateandtime2 = DateTime.Now.ToString("dd-MM-yyyy:HH:mm:ss");
                 Phrase phrase48 = new Phrase();
-                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase48.Add(new Chunk(" IP :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase48.Add(new Chunk(IpAddress + ",", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
-                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase48.Add(new Chunk("(", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 phrase48.Add(new Chunk(" Latitude :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase48.Add(new Chunk(Latitude, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
