@@ -330,11 +330,11 @@ namespace SyneLin.Controllers
 
                 // A second position mark separates the City and Postal Office parts, so Postal
                 // Office is right-aligned within the cell.
-                Chunk underline1 = new Chunk(new VerticalPositionMark());
+                Chunk vertical1 = new Chunk(new VerticalPositionMark());
                 Phrase phrase17 = new Phrase();
                 phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase17.Add(new Chunk(" City : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                phrase17.Add(new Chunk(Cityname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor))); phrase17.Add(underline1);
+                phrase17.Add(new Chunk(Cityname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor))); phrase17.Add(vertical1);
                 phrase17.Add(new Chunk("   ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor)));
                 phrase17.Add(new Chunk("Postal Office : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // Only PostalOfficeName is coalesced. The other values go in as passed.
@@ -366,7 +366,7 @@ namespace SyneLin.Controllers
                 phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase20.Add(new Chunk(" State :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(Statename, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                phrase20.Add(underline1);
+                phrase20.Add(vertical1);
                 phrase20.Add(new Chunk("   ", FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase20.Add(new Chunk("Postal Code : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(PinCode, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
@@ -446,7 +446,7 @@ namespace SyneLin.Controllers
                 phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase45.Add(new Chunk(Email, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 // The position mark pushes the yellow block to the right end of the e-mail cell.
-                phrase45.Add(underline1);
+                phrase45.Add(vertical1);
                 phrase45.Add(underline);
                 phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
