@@ -258,9 +258,9 @@ namespace SyneLin.Controllers
                 // The text colour matches its own background, so the characters render as a solid
                 // yellow marker rather than as text. This one chunk instance is reused in several
                 // phrases below.
-                Chunk underline = new Chunk("||| ", FontFactory.GetFont("Tahoma", 10, Font.BOLD, fontColor));
-                underline.SetBackground(fontColor);
-                phrase11.Add(underline);
+                Chunk yellowBlock = new Chunk("||| ", FontFactory.GetFont("Tahoma", 10, Font.BOLD, fontColor));
+                yellowBlock.SetBackground(fontColor);
+                phrase11.Add(yellowBlock);
                 phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // 10 + 1 + 14 = 25. The same split repeats for the Alt Contact, PAN and blank rows
                 // so the right-hand address lines stack in one column.
@@ -282,7 +282,7 @@ namespace SyneLin.Controllers
                 phrase13.Add(new Chunk(" Alt Contact # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase13.Add(new Chunk(Mobile2, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase13.Add(vertical);
-                phrase13.Add(underline);
+                phrase13.Add(yellowBlock);
                 phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase13) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
@@ -302,7 +302,7 @@ namespace SyneLin.Controllers
                 phrase15.Add(new Chunk(" PAN # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase15.Add(new Chunk(sPANNo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase15.Add(vertical);
-                phrase15.Add(underline);
+                phrase15.Add(yellowBlock);
                 phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase15) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 cell.SetHorizontalAlignment("left");
@@ -447,7 +447,7 @@ namespace SyneLin.Controllers
                 phrase45.Add(new Chunk(Email, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 // The position mark pushes the yellow block to the right end of the e-mail cell.
                 phrase45.Add(vertical1);
-                phrase45.Add(underline);
+                phrase45.Add(yellowBlock);
                 phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
                 datatableH.AddCell(cell);
