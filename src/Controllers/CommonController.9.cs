@@ -146,7 +146,7 @@ namespace SyneLin.Controllers
                 // (row spans included), or later cells shift into the wrong row. The header, for
                 // example, is logo 18 plus a 7-column block.
                 Table datatableH = new Table(25, 50);
-                datatableH.Border = 0; datatableH.Cellpadding = 1; datatableH.Cellspacing = 0; datatableH.DefaultCellBorder = 0; datatableH.Alignment = 5; datatableH.DefaultVerticalAlignment = 5;
+                datatableH.Border = Rectangle.NO_BORDER; datatableH.Cellpadding = 1; datatableH.Cellspacing = 0; datatableH.DefaultCellBorder = Rectangle.NO_BORDER; datatableH.Alignment = Element.ALIGN_MIDDLE; datatableH.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
                 Cell cell;
                 BlankLine(ref datatableH);
                 // The same logo file is added again for the second page header, so renaming it
@@ -167,7 +167,7 @@ namespace SyneLin.Controllers
                 phrase.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontColor)));
                 phrase.Add(new Chunk(" Your FBO ID # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase.Add(new Chunk(FBONo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor,  BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor,  BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -184,14 +184,14 @@ namespace SyneLin.Controllers
                 phrase6.Add(new Chunk("Date of Joining: ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 4 + 3 columns here, plus the 7-column spacers above and below, keep the 7-column
                 // block beside the logo aligned.
-                cell = new Cell(phrase6) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase6) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("Right");
                 cell.SetVerticalAlignment("center"); datatableH.AddCell(cell);
 
                 Phrase phrase7 = new Phrase();
                 phrase7.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase7.Add(new Chunk(todaydate, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase7) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase7) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -219,20 +219,20 @@ namespace SyneLin.Controllers
 
                 // The column widths here must match the caption row above (3, 3, 6, 13) so each
                 // value sits under its caption.
-                cell = new Cell(new Chunk("Applicant :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor))) { Colspan = 3, UseAscender = true, VerticalAlignment = 5 };
+                cell = new Cell(new Chunk("Applicant :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor))) { Colspan = 3, UseAscender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase8 = new Phrase();
                 phrase8.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase8.Add(new Chunk(" " + Salutations, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase8) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase8) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase9 = new Phrase();
                 phrase9.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase9.Add(new Chunk(" " + DistLname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase9) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase9) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
@@ -241,7 +241,7 @@ namespace SyneLin.Controllers
                 // DistFirstname goes under the "First Name & Middle Name" caption, so any middle
                 // name has to be part of this argument.
                 phrase10.Add(new Chunk(" " + DistFirstname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase10) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase10) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("left"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
@@ -264,7 +264,7 @@ namespace SyneLin.Controllers
                 phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // 10 + 1 + 14 = 25. The same split repeats for the Alt Contact, PAN and blank rows
                 // so the right-hand address lines stack in one column.
-                cell = new Cell(phrase11) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase11) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 cell = new Cell(new Chunk(" ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor))) { Colspan = 1 };
@@ -274,7 +274,7 @@ namespace SyneLin.Controllers
                 phrase12.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase12.Add(new Chunk(" Address # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase12.Add(new Chunk(FboAddress1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase12) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase12) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 Phrase phrase13 = new Phrase();
@@ -284,7 +284,7 @@ namespace SyneLin.Controllers
                 phrase13.Add(vertical);
                 phrase13.Add(yellowBlock);
                 phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
-                cell = new Cell(phrase13) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase13) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -294,7 +294,7 @@ namespace SyneLin.Controllers
                 Phrase phrase14 = new Phrase();
                 phrase14.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase14.Add(new Chunk(" " + FboAddress2, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase14) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase14) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 Phrase phrase15 = new Phrase();
@@ -304,7 +304,7 @@ namespace SyneLin.Controllers
                 phrase15.Add(vertical);
                 phrase15.Add(yellowBlock);
                 phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
-                cell = new Cell(phrase15) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase15) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -316,7 +316,7 @@ namespace SyneLin.Controllers
                 // Address lines 3 and 4 share one cell separated by a space. When either is empty,
                 // a double or trailing space remains.
                 phrase16.Add(new Chunk(" "+FboAddress3 +" "+ FboAddress4, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase16) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase16) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 // The left 10 columns are left blank on this row so that City/Postal Office can
@@ -340,7 +340,7 @@ namespace SyneLin.Controllers
                 // Only PostalOfficeName is coalesced. The other values go in as passed.
                 phrase17.Add(new Chunk(PostalOfficeName ?? "", FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
-                cell = new Cell(phrase17) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase17) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
 
@@ -348,13 +348,13 @@ namespace SyneLin.Controllers
                 phrase18.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase18.Add(new Chunk("Date of Birth : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 6 + 4 + 1 + 14 = 25, keeping State/Postal Code under the City cell.
-                cell = new Cell(phrase18) { Colspan = 6, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase18) { Colspan = 6, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
 
                 Phrase phrase19 = new Phrase();
                 phrase19.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase19.Add(new Chunk(sDateOfBirth, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase19) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase19) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -371,7 +371,7 @@ namespace SyneLin.Controllers
                 phrase20.Add(new Chunk("Postal Code : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(PinCode, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
-                cell = new Cell(phrase20) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase20) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -381,13 +381,13 @@ namespace SyneLin.Controllers
                 phrase21.Add(new Chunk("Mother's Maiden Name :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 6 + 4 + 1 + 4 + 2 + 3 + 5 = 25. Marital status gets only 2 columns, so long
                 // values wrap within that narrow cell.
-                cell = new Cell(phrase21) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase21) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase22 = new Phrase();
                 phrase22.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase22.Add(new Chunk(smothermedian, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase22) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase22) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -397,25 +397,25 @@ namespace SyneLin.Controllers
                 Phrase phrase23 = new Phrase();
                 phrase23.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase23.Add(new Chunk("Maritial Status : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase23) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase23) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase24 = new Phrase();
                 phrase24.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase24.Add(new Chunk(SMaritalStatus, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase24) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase24) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase25 = new Phrase();
                 phrase25.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase25.Add(new Chunk("Nationality :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase25) { Colspan = 3, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase25) { Colspan = 3, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase26 = new Phrase();
                 phrase26.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase26.Add(new Chunk(CountryName, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase26) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase26) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -424,13 +424,13 @@ namespace SyneLin.Controllers
                 phrase40.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase40.Add(new Chunk("Mailer Dispatch Mode :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 5 + 5 + 1 + 2 + 12 = 25.
-                cell = new Cell(phrase40) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase40) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase41 = new Phrase();
                 phrase41.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase41.Add(new Chunk(MailerDispatch, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase41) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase41) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 cell = new Cell(new Chunk(" ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor))) { Colspan = 1 };
@@ -439,7 +439,7 @@ namespace SyneLin.Controllers
                 Phrase phrase44 = new Phrase();
                 phrase44.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase44.Add(new Chunk("Email :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase44) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase44) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase45 = new Phrase();
@@ -449,7 +449,7 @@ namespace SyneLin.Controllers
                 phrase45.Add(vertical1);
                 phrase45.Add(yellowBlock);
                 phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
-                cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
 
@@ -475,7 +475,7 @@ namespace SyneLin.Controllers
                 phrase27.Add(new Chunk(FBOSpouseId, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 // The yellow background marks this as the highlighted sponsor ID, the same style
                 // as the applicant's ID box.
-                cell = new Cell(phrase27) { Colspan = 8, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, VerticalAlignment = 5,BackgroundColor=fontColor };
+                cell = new Cell(phrase27) { Colspan = 8, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, VerticalAlignment = Element.ALIGN_MIDDLE,BackgroundColor=fontColor };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -497,24 +497,24 @@ namespace SyneLin.Controllers
                 Phrase phrase31 = new Phrase();
                 phrase31.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase31.Add(new Chunk(" Sponsor : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase31) { Colspan = 4, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase31) { Colspan = 4, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
                 Phrase phrase32 = new Phrase();
                 phrase32.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase32.Add(new Chunk(SponSalutation, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase32) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase32) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
                 Phrase phrase33 = new Phrase();
                 phrase33.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase33.Add(new Chunk(SponLname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase33) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase33) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
                 Phrase phrase34 = new Phrase();
                 phrase34.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase34.Add(new Chunk(sponfirstname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase34) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase34) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -527,7 +527,7 @@ namespace SyneLin.Controllers
                 phrase35.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase35.Add(new Chunk(" Mobile # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase35.Add(new Chunk(SponMobile, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase35) { Colspan = 7, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase35) { Colspan = 7, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 cell = new Cell(new Chunk(" ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor))) { Colspan = 1 };
@@ -537,7 +537,7 @@ namespace SyneLin.Controllers
                 phrase36.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase36.Add(new Chunk(" Email : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase36.Add(new Chunk(SponEmail, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase36) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase36) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -546,14 +546,14 @@ namespace SyneLin.Controllers
                 phrase37.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase37.Add(new Chunk("Sponsor’s Address :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 5 + 20 = 25. The whole sponsor address goes into one wide cell.
-                cell = new Cell(phrase37) { Colspan = 5, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase37) { Colspan = 5, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase38 = new Phrase();
                 phrase38.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase38.Add(new Chunk(SponAddress, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase38) { Colspan = 20, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase38) { Colspan = 20, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -580,7 +580,7 @@ namespace SyneLin.Controllers
                 phrase46.Add(new Chunk(todaydateandtime1, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 // Only BorderColor is set, with no Border, so the cell takes the table's default
                 // cell border of 0.
-                cell = new Cell(phrase46) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase46) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("Right"); cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
 
                 // The blank rows and the single-bar row push the second logo header down, meant to
@@ -609,7 +609,7 @@ namespace SyneLin.Controllers
                 phrase47a.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontColor)));
                 phrase47a.Add(new Chunk(" Your FBO ID # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase47a.Add(new Chunk(FBONo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase47a) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase47a) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -623,14 +623,14 @@ namespace SyneLin.Controllers
                 Phrase phrase5 = new Phrase();
                 phrase5.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase5.Add(new Chunk("Date of Joining: ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase5) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase5) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("Right");
                 cell.SetVerticalAlignment("center"); datatableH.AddCell(cell);
 
                 Phrase phrase51 = new Phrase();
                 phrase51.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase51.Add(new Chunk(todaydate1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase51) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase51) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -661,7 +661,7 @@ namespace SyneLin.Controllers
                 phrase48.Add(new Chunk(Longitude + ")", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 phrase48.Add(new Chunk(" DTS : ", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase48.Add(new Chunk(todaydateandtime2, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
-                cell = new Cell(phrase48) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase48) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("Right"); cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
                 BlankLine(ref datatableH);
 
