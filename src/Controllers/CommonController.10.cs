@@ -65,7 +65,7 @@ namespace SyneLin.Controllers
              string FBoCreatedDate
           )
         {
-            string EMAildescription = "";
+            string emailDescription = "";
             // The template file is loaded again on every call, so the placeholder replacements
             // below only change this request's in-memory copy.
             var xdoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
@@ -144,7 +144,7 @@ namespace SyneLin.Controllers
             // none exist, the body stays an empty string.
             foreach (var item in templates)
             {
-                EMAildescription = (string)item.Element("description");
+                emailDescription = (string)item.Element("description");
             }
 
             byte[] ByteArray;
@@ -308,7 +308,7 @@ namespace SyneLin.Controllers
 
             edata.To = Email;
             edata.Subject = "NEW FBO WELCOME EMAIL - JOINING THROUGH APP";
-            edata.MailBody = EMAildescription;
+            edata.MailBody = emailDescription;
 
             SyneLin.Models.SMTPSettings csmtpsettings = SetSMTPAloeLoginSettings();
             // The filled PDF bytes are passed as the attachment. An exception here is not caught
@@ -316,7 +316,7 @@ namespace SyneLin.Controllers
             SendMail_SOLSANIXAppRegi(csmtpsettings, edata, ByteArray);
 
             // On success the rendered mail body is returned to the caller.
-            return Ok(EMAildescription);
+            return Ok(emailDescription);
         }
 
         [HttpPost]
