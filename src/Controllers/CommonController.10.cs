@@ -160,8 +160,8 @@ namespace SyneLin.Controllers
                 // A null created date throws here. Convert.ToDateTime parses with the server's
                 // current culture, so a string like "03/04/2020" depends on that culture for
                 // day/month order.
-                string bdate1 = FBoCreatedDate.ToString();
-                DateTime dt = Convert.ToDateTime(bdate1.ToString());
+                string createdDate = FBoCreatedDate.ToString();
+                DateTime dt = Convert.ToDateTime(createdDate.ToString());
                 // Join and birth dates are split into separate day, month and year strings because
                 // the form has one field per part. For example, 5 March 2021 gives "5", "3" and
                 // "2021", with no leading zeros.
