@@ -165,7 +165,7 @@ namespace SyneLin.Controllers
                 // Join and birth dates are split into separate day, month and year strings because
                 // the form has one field per part. For example, 5 March 2021 gives "5", "3" and
                 // "2021", with no leading zeros.
-                string joindate = dt.Day.ToString();
+                string jDay = dt.Day.ToString();
                 string jMonth = dt.Month.ToString();
                 string jYear = dt.Year.ToString();
 
@@ -183,7 +183,7 @@ namespace SyneLin.Controllers
                 pdfStamperobj.AcroFields.SetFieldProperty("Dt_Join_YYYY", "textsize", 10f, null);
                 FormFields.SetField("Dt_Join_YYYY", jYear);
                 pdfStamperobj.AcroFields.SetFieldProperty("Dt_Join_DD", "textsize", 10f, null);
-                FormFields.SetField("Dt_Join_DD", joindate);
+                FormFields.SetField("Dt_Join_DD", jDay);
                 pdfStamperobj.AcroFields.SetFieldProperty("SponsorAddress", "textsize", 10f, null);
                 FormFields.SetField("SponsorAddress", SponAddress);
                 pdfStamperobj.AcroFields.SetFieldProperty("AddressLN2", "textsize", 10f, null);
