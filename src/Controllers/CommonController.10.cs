@@ -161,7 +161,7 @@ namespace SyneLin.Controllers
                 // current culture, so a string like "03/04/2020" depends on that culture for
                 // day/month order.
                 string createdDate = FBoCreatedDate.ToString();
-                DateTime dt = Convert.ToDateTime(createdDate.ToString());
+                DateTime dt = Convert.ToDateTime(createdDate);
                 // Join and birth dates are split into separate day, month and year strings because
                 // the form has one field per part. For example, 5 March 2021 gives "5", "3" and
                 // "2021", with no leading zeros.
@@ -170,7 +170,7 @@ namespace SyneLin.Controllers
                 string jYear = dt.Year.ToString();
 
                 string bdate = sDateOfBirth.ToString();
-                DateTime adate = Convert.ToDateTime(bdate.ToString());
+                DateTime adate = Convert.ToDateTime(bdate);
                 string bday = adate.Day.ToString();
                 string bmonth = adate.Month.ToString();
                 string byear = adate.Year.ToString();
