@@ -331,11 +331,7 @@ namespace SyneLin.Controllers
                 // branch.
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable dsData = new DataTable();
-                    // The DataTable returned by the data layer replaces the empty one created
-                    // above.
-                    dsData = SSDal.SSDal.Instance.CommonService.InsofferMissinginsert(GetEnvironment, encInfo);
-                    return Ok(dsData);
+                    return Ok(SSDal.SSDal.Instance.CommonService.InsofferMissinginsert(GetEnvironment, encInfo));
                 }
                 else
                 {
@@ -364,9 +360,7 @@ namespace SyneLin.Controllers
                 // table.
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable dsData = new DataTable();
-                    dsData = SSDal.SSDal.Instance.CommonService.NoticeBoardMessagesSelect(GetEnvironment, encInfo);
-                    return Ok(dsData);
+                    return Ok(SSDal.SSDal.Instance.CommonService.NoticeBoardMessagesSelect(GetEnvironment, encInfo));
                 }
                 else
                 {
@@ -395,9 +389,7 @@ namespace SyneLin.Controllers
         {
             try
             {
-                DataTable dsData = new DataTable();
-                dsData = SSDal.SSDal.Instance.CommonService.PAYMENTSELECT(GetEnvironment);
-                return Ok(dsData);
+                return Ok(SSDal.SSDal.Instance.CommonService.PAYMENTSELECT(GetEnvironment));
             }
             catch (Exception ex)
             {
