@@ -44,8 +44,8 @@ namespace SyneLin.Controllers
            {
                     try
                     {
-                        var guid = new Random();
-                         string txnDtls= "{\"transID\":\""+ Convert.ToString(guid.NextDouble()) + "\",\"docType\":\""+"2"+"\",\"docNumber\":\"" +obj.PANNo+"\"}";
+                        var random = new Random();
+                         string txnDtls= "{\"transID\":\""+ Convert.ToString(random.NextDouble()) + "\",\"docType\":\""+"2"+"\",\"docNumber\":\"" +obj.PANNo+"\"}";
 
                         String key = "TRUTHSCREEN_TOKEN_PLACEHOLDER";
 
