@@ -75,8 +75,8 @@ namespace SyneLin.Controllers
                         {
                             result1 = streamReader.ReadToEnd();
                         }
-                        dynamic url = JObject.Parse(result1);
-                        string decrypt = doDecryption(Convert.ToString(url.responseData), key);
+                        dynamic responseJO = JObject.Parse(result1);
+                        string decrypt = doDecryption(Convert.ToString(responseJO.responseData), key);
                         dynamic resultJO = JObject.Parse(decrypt);
 
 
