@@ -252,19 +252,19 @@ namespace SyneLin.Controllers
         {
             string[] chars = { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0", "!", "@", "#", "$", "%", "^" };
 
-            StringBuilder salt = new StringBuilder();
+            StringBuilder iv = new StringBuilder();
             using (RandomNumberGenerator rnd = RandomNumberGenerator.Create())
             {
                 byte[] buffer = new byte[1];
-                while (salt.Length < 16)
+                while (iv.Length < 16)
                 {
                     rnd.GetBytes(buffer);
                     int index = buffer[0] % chars.Length;
-                    salt.Append(chars[index]);
+                    iv.Append(chars[index]);
                 }
             }
 
-            return salt.ToString();
+            return iv.ToString();
         }
         public string doEncryption(string jsonstring, string token)
         {
