@@ -282,8 +282,8 @@ namespace SyneLin.Controllers
                     var key = hash.Substring(0, 16);
                     var encyptiondata = jsonstring;
 
-                    byte[] ivByte = Encoding.UTF8.GetBytes(key);
-                    rijndaelManaged.Key = ivByte;
+                    byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+                    rijndaelManaged.Key = keyBytes;
                     byte[] ivb = Encoding.UTF8.GetBytes(iv);
                     rijndaelManaged.IV = ivb;
                     rijndaelManaged.Mode = CipherMode.CBC;
