@@ -274,9 +274,9 @@ namespace SyneLin.Controllers
             {
                     RijndaelManaged rijndaelManaged = new RijndaelManaged();
                     SHA512 sha512 = SHA512.Create();
-                    byte[] sha512Bytes1 = Encoding.UTF8.GetBytes(token);
+                    byte[] tokenBytes = Encoding.UTF8.GetBytes(token);
 
-                    byte[] hashBytes = sha512.ComputeHash(sha512Bytes1);
+                    byte[] hashBytes = sha512.ComputeHash(tokenBytes);
                     string hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLower();
 
                     var key = hash.Substring(0, 16);
@@ -304,9 +304,9 @@ namespace SyneLin.Controllers
                 using (RijndaelManaged decryptor = new RijndaelManaged())
                 {
                     SHA512 sha512 = SHA512.Create();
-                    byte[] sha512Bytes1 = Encoding.UTF8.GetBytes(token);
+                    byte[] tokenBytes = Encoding.UTF8.GetBytes(token);
 
-                    byte[] hashBytes = sha512.ComputeHash(sha512Bytes1);
+                    byte[] hashBytes = sha512.ComputeHash(tokenBytes);
                     string hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLower();
 
                     var key = hash.Substring(0, 16);
