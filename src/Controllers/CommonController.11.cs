@@ -280,7 +280,6 @@ namespace SyneLin.Controllers
                     string hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLower();
 
                     var key = hash.Substring(0, 16);
-                    var encyptiondata = jsonstring;
 
                     byte[] keyBytes = Encoding.UTF8.GetBytes(key);
                     rijndaelManaged.Key = keyBytes;
@@ -288,7 +287,7 @@ namespace SyneLin.Controllers
                     rijndaelManaged.IV = ivb;
                     rijndaelManaged.Mode = CipherMode.CBC;
                     System.Security.Cryptography.ICryptoTransform encryptor = rijndaelManaged.CreateEncryptor();
-                    byte[] bytedata = Encoding.UTF8.GetBytes(encyptiondata);
+                    byte[] bytedata = Encoding.UTF8.GetBytes(jsonstring);
                     byte[] encrypted = encryptor.TransformFinalBlock(bytedata, 0, bytedata.Length);
                     var encIvKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(iv));
                     return Convert.ToBase64String(encrypted) + ":" + encIvKey;
