@@ -27,7 +27,7 @@ namespace SyneLin.Controllers
             try
             {
                 string CEmail, CDistName;
-                CEmail = Convert.ToString(obj.Email);CDistName= Convert.ToString(obj.DistName);
+                CEmail = obj.Email;CDistName= obj.DistName;
                 DataSet ds = SSDal.SSDal.Instance.CommonService.MOBRegistationOTP(GetEnvironment, obj);
                 if (ds.Tables.Count > 0)
                 {
@@ -84,7 +84,7 @@ namespace SyneLin.Controllers
             try
             {
                 string CEmail, CDistName;
-                CEmail = Convert.ToString(obj.Email); CDistName = Convert.ToString(obj.DistName);
+                CEmail = obj.Email; CDistName = obj.DistName;
                 DataSet ds = SSDal.SSDal.Instance.CommonService.MOBRegistationOTPEmail(GetEnvironment, obj);
                 if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count>0)
                 {
@@ -97,7 +97,7 @@ namespace SyneLin.Controllers
                         MobileNo = ds.Tables[0].Rows[0]["MobileNo"].ToString();
                         MobOP.DisplayMsg = ds.Tables[0].Rows[0]["Msg"].ToString();
                         EOTP = ds.Tables[0].Rows[0]["EmailOTP"].ToString();
-                        MOTP = Convert.ToString(ds.Tables[0].Rows[0]["OTP"].ToString());
+                        MOTP = ds.Tables[0].Rows[0]["OTP"].ToString();
                     if (obj.Type == "Emailotp")
                     {
                         if (CEmail != "")
@@ -126,7 +126,7 @@ namespace SyneLin.Controllers
                 DataTable dt = SSDal.SSDal.Instance.CommonService.MOBRegCheckInputs(GetEnvironment, obj);
                 if (dt.Rows.Count > 0)
                 {
-                   string result = Convert.ToString(dt.Rows[0]["result"].ToString());
+                   string result = dt.Rows[0]["result"].ToString();
                     if (result == "SUCCESS")
                     {
 
@@ -433,7 +433,7 @@ namespace SyneLin.Controllers
                     {
                     foreach (DataRow dr in dt.Rows)
                     {
-                        if (Convert.ToString(dr["result"].ToString()) == "SUCCESS")
+                        if (dr["result"].ToString() == "SUCCESS")
                         {
                             MobCheckAvailStockOP MCAS1 = new MobCheckAvailStockOP();
                             MCAS1.result = dr["result"].ToString();
@@ -490,7 +490,7 @@ namespace SyneLin.Controllers
                             MCAS1.cessAmt = dr["CESSAmt"].ToString();
                             MCAS.MobCheckAvailStockOP.Add(MCAS1);
                         }
-                        else if (Convert.ToString(dr["result"].ToString()) == "FAILED")
+                        else if (dr["result"].ToString() == "FAILED")
                         {
                             MobCheckAvailStockOP MCAS1 = new MobCheckAvailStockOP();
                             MCAS1.result = dr["result"].ToString();
@@ -675,7 +675,7 @@ namespace SyneLin.Controllers
             catch (Exception ex)
             {
                
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
     }
