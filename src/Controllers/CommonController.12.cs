@@ -339,9 +339,7 @@ namespace SyneLin.Controllers
                 {
 
                     
-                    DataTable dt = SSDal.SSDal.Instance.CommonService.CheckAvailStock(GetEnvironment, encInfo);
-
-                    return dt;
+                    return SSDal.SSDal.Instance.CommonService.CheckAvailStock(GetEnvironment, encInfo);
                 }
                 return null;
 
@@ -564,8 +562,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public IHttpActionResult GenerateOrderTemp(EncParam encInfo)
         {
-            DataTable dt = SSDal.SSDal.Instance.CommonService.GenerateOrderTemp(GetEnvironment, encInfo);
-            return Ok(dt);
+            return Ok(SSDal.SSDal.Instance.CommonService.GenerateOrderTemp(GetEnvironment, encInfo));
 
         }
 
@@ -581,9 +578,7 @@ namespace SyneLin.Controllers
                 if (!String.IsNullOrEmpty(encInfo.Info))
                 {
                    
-                    DataTable dt = SSDal.SSDal.Instance.CommonService.BlockAvailStock(GetEnvironment, encInfo);
-
-                    return dt;
+                    return SSDal.SSDal.Instance.CommonService.BlockAvailStock(GetEnvironment, encInfo);
                 }
                 return null;
 
@@ -602,8 +597,7 @@ namespace SyneLin.Controllers
         {
             try
             {
-                DataTable dt = SSDal.SSDal.Instance.CommonService.MobBlockAvailStock(GetEnvironment, encInfo);
-                return dt;
+                return SSDal.SSDal.Instance.CommonService.MobBlockAvailStock(GetEnvironment, encInfo);
             }
             catch (Exception ex)
             {
@@ -622,9 +616,7 @@ namespace SyneLin.Controllers
                 if (!String.IsNullOrEmpty(encInfo.Info))
                 {
                    
-                    DataTable dt = SSDal.SSDal.Instance.CommonService.BlockAvailStockTemp(GetEnvironment, encInfo);
-
-                    return dt;
+                    return SSDal.SSDal.Instance.CommonService.BlockAvailStockTemp(GetEnvironment, encInfo);
                 }
                 return null;
 
