@@ -27,7 +27,7 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public GetMobFBOKYCOP GetMobFBOKYCNew(GetMobFBOKYCIN obj)
         {
-            GetMobFBOKYCOP logoutresult = new GetMobFBOKYCOP();
+            GetMobFBOKYCOP kycResult = new GetMobFBOKYCOP();
             try
             {
                 string strImagePath = null, strImagePath1 = null, strImagePath2 = null, strImagePath3 = null, strImagePath4 = null;
@@ -41,8 +41,8 @@ namespace SyneLin.Controllers
                     strImagePath = UploadKYCFiles(imageBytes, obj.ImageAddressAliasName);
                     if (strImagePath != "OK")
                     {
-                        logoutresult.result = strImagePath;
-                        return logoutresult;
+                        kycResult.result = strImagePath;
+                        return kycResult;
                     }
                 }
                 else
@@ -60,8 +60,8 @@ namespace SyneLin.Controllers
                     strImagePath1 = UploadKYCFiles(imageBytesback, obj.ImageAddressAliasNameback);
                     if (strImagePath1 != "OK")
                     {
-                        logoutresult.result = strImagePath1;
-                        return logoutresult;
+                        kycResult.result = strImagePath1;
+                        return kycResult;
                     }
                 }
                 else
@@ -78,8 +78,8 @@ namespace SyneLin.Controllers
                     strImagePath2 = UploadKYCFiles(imageBytes2, obj.ImageAgeAliasName);
                     if (strImagePath2 != "OK")
                     {
-                        logoutresult.result = strImagePath2;
-                        return logoutresult;
+                        kycResult.result = strImagePath2;
+                        return kycResult;
                     }
                 }
                 else
@@ -96,8 +96,8 @@ namespace SyneLin.Controllers
                     strImagePath3 = UploadKYCFiles(imageBytesage, obj.ImageAgeAliasNameback);
                     if (strImagePath3 != "OK")
                     {
-                        logoutresult.result = strImagePath3;
-                        return logoutresult;
+                        kycResult.result = strImagePath3;
+                        return kycResult;
                     }
                 }
                 else
@@ -114,8 +114,8 @@ namespace SyneLin.Controllers
                     strImagePath4 = UploadKYCFiles(imageBytesscan, obj.Imagescancopy);
                     if (strImagePath4 != "OK")
                     {
-                        logoutresult.result = strImagePath4;
-                        return logoutresult;
+                        kycResult.result = strImagePath4;
+                        return kycResult;
                     }
                 }
                 else
@@ -132,26 +132,26 @@ namespace SyneLin.Controllers
                     string result = GetMobFBOKYC.Rows[0]["result"].ToString();
                     if (result == "SUCCESS")
                     {
-                        logoutresult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
-                        logoutresult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
-                        logoutresult.FBOId = FBOId;
+                        kycResult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
+                        kycResult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
+                        kycResult.FBOId = FBOId;
 
                     }
                     else
                     {
-                        logoutresult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
-                        logoutresult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
-                        logoutresult.FBOId = "";
+                        kycResult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
+                        kycResult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
+                        kycResult.FBOId = "";
                     }
 
                 }
             }
             catch (Exception)
             {
-                logoutresult.Msg = "Something Went Wrong Please Try Again";
+                kycResult.Msg = "Something Went Wrong Please Try Again";
             }
 
-            return logoutresult;
+            return kycResult;
 
         }
         [Filters.AccessTokenAuthorization(true)]
