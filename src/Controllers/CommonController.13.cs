@@ -762,7 +762,7 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public PaymentPGWResponseOP MobUpdateProfilePic(MobProfilePic obj)
         {
-            PaymentPGWResponseOP logoutresult = new PaymentPGWResponseOP();
+            PaymentPGWResponseOP profilePicResult = new PaymentPGWResponseOP();
             try
             {
                 if (!string.IsNullOrEmpty(obj.FBONo))
@@ -783,53 +783,53 @@ namespace SyneLin.Controllers
                             ms.Close();
                             fs.Close();
                             fs.Dispose();
-                            logoutresult.Status = "OK";
+                            profilePicResult.Status = "OK";
                         }
                         catch (Exception e)
                         {
-                            logoutresult.Status = "FAILED";
-                            logoutresult.Msg = e.Message.ToString();
+                            profilePicResult.Status = "FAILED";
+                            profilePicResult.Msg = e.Message.ToString();
                         }
 
-                        if (logoutresult.Status == "OK")
+                        if (profilePicResult.Status == "OK")
                         {
                             DataTable login = SSDal.SSDal.Instance.CommonService.MobUpdateProfilePic(GetEnvironment, obj);
 
                             if (login.Rows.Count > 0)
                             {
-                                 logoutresult.Status = Convert.ToString(login.Rows[0]["Result"]);
-                                 logoutresult.Msg = Convert.ToString(login.Rows[0]["Message"]);
-                                logoutresult.imagePath = Convert.ToString(profilepiclocation + obj.ImageData);
+                                 profilePicResult.Status = Convert.ToString(login.Rows[0]["Result"]);
+                                 profilePicResult.Msg = Convert.ToString(login.Rows[0]["Message"]);
+                                profilePicResult.imagePath = Convert.ToString(profilepiclocation + obj.ImageData);
                             }
                             else
                             {
-                                logoutresult.Status = "FAILED";
-                                logoutresult.Msg = "Something Went Wrong";
-                                logoutresult.imagePath = "";
+                                profilePicResult.Status = "FAILED";
+                                profilePicResult.Msg = "Something Went Wrong";
+                                profilePicResult.imagePath = "";
                             }
                         }
                     }
                     else
                     {
-                        logoutresult.Status = "FAILED";
-                        logoutresult.Msg = "Invalid Input";
+                        profilePicResult.Status = "FAILED";
+                        profilePicResult.Msg = "Invalid Input";
                     }
                 }
                 else
                 {
-                    logoutresult.Status = "FAILED";
-                    logoutresult.Msg = "Invalid Input";
+                    profilePicResult.Status = "FAILED";
+                    profilePicResult.Msg = "Invalid Input";
                 }
 
 
             }
             catch (Exception ex)
             {
-                logoutresult.Status = "FAILED";
-                logoutresult.Msg = ex.Message;
+                profilePicResult.Status = "FAILED";
+                profilePicResult.Msg = ex.Message;
             }
 
-            return logoutresult;
+            return profilePicResult;
         }
         [HttpPost]
         [Route("MobCustLogout")]
