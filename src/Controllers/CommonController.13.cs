@@ -30,7 +30,7 @@ namespace SyneLin.Controllers
             GetMobFBOKYCOP kycResult = new GetMobFBOKYCOP();
             try
             {
-                string strImagePath = null, strImagePath1 = null, strImagePath2 = null, strImagePath3 = null, strImagePath4 = null;
+                string uploadResult = null, uploadResult1 = null, uploadResult2 = null, uploadResult3 = null, uploadResult4 = null;
 
                 if (obj != null && !string.IsNullOrEmpty(obj.ImageAddressAliasName))
                 {
@@ -38,17 +38,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytes = Convert.FromBase64String(obj.ImageAddressAliasName);
                     string astring = "Addrprf" + guid;
                     obj.ImageAddressAliasName = astring.Substring(0, 18) + ".jpg";
-                    strImagePath = UploadKYCFiles(imageBytes, obj.ImageAddressAliasName);
-                    if (strImagePath != "OK")
+                    uploadResult = UploadKYCFiles(imageBytes, obj.ImageAddressAliasName);
+                    if (uploadResult != "OK")
                     {
-                        kycResult.result = strImagePath;
+                        kycResult.result = uploadResult;
                         return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAddressAliasName = "";
-                    strImagePath = null;
+                    uploadResult = null;
                 }
                 if ((obj != null) && !string.IsNullOrEmpty(obj.ImageAddressAliasNameback))
                 {
@@ -57,17 +57,17 @@ namespace SyneLin.Controllers
 
                     string astring = "AddrprfBack" + guid1;
                     obj.ImageAddressAliasNameback = astring.Substring(0, 18) + ".jpg";
-                    strImagePath1 = UploadKYCFiles(imageBytesback, obj.ImageAddressAliasNameback);
-                    if (strImagePath1 != "OK")
+                    uploadResult1 = UploadKYCFiles(imageBytesback, obj.ImageAddressAliasNameback);
+                    if (uploadResult1 != "OK")
                     {
-                        kycResult.result = strImagePath1;
+                        kycResult.result = uploadResult1;
                         return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAddressAliasNameback = "";
-                    strImagePath1 = null;
+                    uploadResult1 = null;
                 }
                 if (obj != null && !string.IsNullOrEmpty(obj.ImageAgeAliasName))
                 {
@@ -75,17 +75,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytes2 = Convert.FromBase64String(obj.ImageAgeAliasName);
                     string astring = "Ageprf_" + guid2;
                     obj.ImageAgeAliasName = astring.Substring(0, 18) + ".jpg";
-                    strImagePath2 = UploadKYCFiles(imageBytes2, obj.ImageAgeAliasName);
-                    if (strImagePath2 != "OK")
+                    uploadResult2 = UploadKYCFiles(imageBytes2, obj.ImageAgeAliasName);
+                    if (uploadResult2 != "OK")
                     {
-                        kycResult.result = strImagePath2;
+                        kycResult.result = uploadResult2;
                         return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAgeAliasName = "";
-                    strImagePath2 = null;
+                    uploadResult2 = null;
                 }
                 if (obj != null && !string.IsNullOrEmpty(obj.ImageAgeAliasNameback))
                 {
@@ -93,17 +93,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytesage = Convert.FromBase64String(obj.ImageAgeAliasNameback);
                     string astring = "AgeprfBack_" + guid3;
                     obj.ImageAgeAliasNameback = astring.Substring(0, 18) + ".jpg";
-                    strImagePath3 = UploadKYCFiles(imageBytesage, obj.ImageAgeAliasNameback);
-                    if (strImagePath3 != "OK")
+                    uploadResult3 = UploadKYCFiles(imageBytesage, obj.ImageAgeAliasNameback);
+                    if (uploadResult3 != "OK")
                     {
-                        kycResult.result = strImagePath3;
+                        kycResult.result = uploadResult3;
                         return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAgeAliasNameback = "";
-                    strImagePath3 = null;
+                    uploadResult3 = null;
                 }
                 if ((obj != null) && !string.IsNullOrEmpty(obj.Imagescancopy))
                 {
@@ -111,17 +111,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytesscan = Convert.FromBase64String(obj.Imagescancopy);
                     string astring = "Scancopy_" + guid4;
                     obj.Imagescancopy = astring.Substring(0, 18) + ".pdf";
-                    strImagePath4 = UploadKYCFiles(imageBytesscan, obj.Imagescancopy);
-                    if (strImagePath4 != "OK")
+                    uploadResult4 = UploadKYCFiles(imageBytesscan, obj.Imagescancopy);
+                    if (uploadResult4 != "OK")
                     {
-                        kycResult.result = strImagePath4;
+                        kycResult.result = uploadResult4;
                         return kycResult;
                     }
                 }
                 else
                 {
                     obj.Imagescancopy = "";
-                    strImagePath4 = null;
+                    uploadResult4 = null;
                 }
 
                 string FBOId = Convert.ToString(obj.FBOID);
