@@ -486,7 +486,7 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public Getstatecitypostal Getstatecitypostal(GetstatecitypostalIn obj)
         {
-            Getstatecitypostal loginresult = new Getstatecitypostal();
+            Getstatecitypostal output = new Getstatecitypostal();
 
             DataTable login = SSDal.SSDal.Instance.CommonService.Getstatecitypostal(GetEnvironment, obj);
             if (login.Rows.Count > 0)
@@ -500,12 +500,12 @@ namespace SyneLin.Controllers
 
                     list.PostalName = dr["PostalName"].ToString();
 
-                    loginresult.GetstatecitypostalOp.Add(list);
+                    output.GetstatecitypostalOp.Add(list);
                 }
             }
 
 
-            return loginresult;
+            return output;
         }
 
         [HttpPost]
@@ -513,7 +513,7 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public MOBGetAddressAgeProofop MOBGetAddressAgeProof(MOBGetAddressAgeProof obj)
         {
-            MOBGetAddressAgeProofop loginresult = new MOBGetAddressAgeProofop();
+            MOBGetAddressAgeProofop output = new MOBGetAddressAgeProofop();
             MOBGetAddressProofop addr;
             MOBGetAgeProofop age;
             KYCItemsStatus KYCItemsStatus_Info;
@@ -532,7 +532,7 @@ namespace SyneLin.Controllers
 
                         addr.Type = dr["Type"].ToString();
 
-                        loginresult.MOBGetAddressProofop.Add(addr);
+                        output.MOBGetAddressProofop.Add(addr);
                     }
                 }
                 if (login.Tables[1].Rows.Count > 0)
@@ -545,7 +545,7 @@ namespace SyneLin.Controllers
 
                         age.Type = drr["Type"].ToString();
 
-                        loginresult.MOBGetAgeProofop.Add(age);
+                        output.MOBGetAgeProofop.Add(age);
                     }
                 }
 
@@ -562,11 +562,11 @@ namespace SyneLin.Controllers
                         KYCItemsStatus_Info.KYCStatus = dr["KYCStatus"].ToString();
                         KYCItemsStatus_Info.Remarks = dr["Remarks"].ToString();
                         KYCItemsStatus_Info.TypeName = dr["TypeName"].ToString();
-                        loginresult.KYCItemsStatusop.Add(KYCItemsStatus_Info);
+                        output.KYCItemsStatusop.Add(KYCItemsStatus_Info);
                     }
                 }
             }
-            return loginresult;
+            return output;
         }
 
 
@@ -692,7 +692,7 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public MObAleoStrPolicie MObAleoStrPolicie()
         {
-            MObAleoStrPolicie loginresult = new MObAleoStrPolicie();
+            MObAleoStrPolicie output = new MObAleoStrPolicie();
 
             DataTable login = SSDal.SSDal.Instance.CommonService.MObAleoStrPolicie(GetEnvironment);
 
@@ -700,19 +700,19 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow dr in login.Rows)
                 {
-                    loginresult.Terms = dr["PolicyDescription"].ToString();
+                    output.Terms = dr["PolicyDescription"].ToString();
                 }
             }
 
 
-            return loginresult;
+            return output;
         }
         [HttpPost]
         [Route("MobSecuAnswer")]
         [Filters.AccessTokenAuthorization(true)]
         public MobSecuAnswerop MobSecuAnswer(MobSecuAnswer obj)
         {
-            MobSecuAnswerop loginresult = new MobSecuAnswerop();
+            MobSecuAnswerop output = new MobSecuAnswerop();
 
             DataTable login = SSDal.SSDal.Instance.CommonService.MobSecuAnswer(GetEnvironment, obj);
 
@@ -720,15 +720,15 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow dr in login.Rows)
                 {
-                    loginresult.result = dr["result"].ToString();
-                    loginresult.QuestionId = dr["QuestionId"].ToString();
-                    loginresult.Question = dr["Question"].ToString();
-                    loginresult.Answer = dr["Answer"].ToString();
+                    output.result = dr["result"].ToString();
+                    output.QuestionId = dr["QuestionId"].ToString();
+                    output.Question = dr["Question"].ToString();
+                    output.Answer = dr["Answer"].ToString();
                 }
             }
 
 
-            return loginresult;
+            return output;
         }
         [HttpPost]
         [Route("MobUpdateAppNot")]
