@@ -488,10 +488,10 @@ namespace SyneLin.Controllers
         {
             Getstatecitypostal output = new Getstatecitypostal();
 
-            DataTable login = SSDal.SSDal.Instance.CommonService.Getstatecitypostal(GetEnvironment, obj);
-            if (login.Rows.Count > 0)
+            DataTable dt = SSDal.SSDal.Instance.CommonService.Getstatecitypostal(GetEnvironment, obj);
+            if (dt.Rows.Count > 0)
             {
-                foreach (DataRow dr in login.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
                     GetstatecitypostalOp list = new GetstatecitypostalOp();
                     list.StateName = dr["StateName"].ToString();
@@ -518,13 +518,13 @@ namespace SyneLin.Controllers
             MOBGetAgeProofop age;
             KYCItemsStatus KYCItemsStatus_Info;
 
-            DataSet login = SSDal.SSDal.Instance.CommonService.MOBGetAddressAgeProof(GetEnvironment, obj);
+            DataSet ds = SSDal.SSDal.Instance.CommonService.MOBGetAddressAgeProof(GetEnvironment, obj);
 
-            if (login.Tables.Count > 0)
+            if (ds.Tables.Count > 0)
             {
-                if (login.Tables[0].Rows.Count > 0)
+                if (ds.Tables[0].Rows.Count > 0)
                 {
-                    foreach (DataRow dr in login.Tables[0].Rows)
+                    foreach (DataRow dr in ds.Tables[0].Rows)
                     {
                         addr = new MOBGetAddressProofop();
                         addr.AddressProofId = Convert.ToInt32(dr["AddressProofId"].ToString());
@@ -535,9 +535,9 @@ namespace SyneLin.Controllers
                         output.MOBGetAddressProofop.Add(addr);
                     }
                 }
-                if (login.Tables[1].Rows.Count > 0)
+                if (ds.Tables[1].Rows.Count > 0)
                 {
-                    foreach (DataRow drr in login.Tables[1].Rows)
+                    foreach (DataRow drr in ds.Tables[1].Rows)
                     {
                         age = new MOBGetAgeProofop();
                         age.AgeProofId = Convert.ToInt32(drr["AddressProofId"].ToString());
@@ -549,9 +549,9 @@ namespace SyneLin.Controllers
                     }
                 }
 
-                if (login.Tables[2].Rows.Count > 0)
+                if (ds.Tables[2].Rows.Count > 0)
                 {
-                    foreach (DataRow dr in login.Tables[2].Rows)
+                    foreach (DataRow dr in ds.Tables[2].Rows)
                     {
                         KYCItemsStatus_Info = new KYCItemsStatus();
                         KYCItemsStatus_Info.Result = dr["Result"].ToString();
@@ -694,11 +694,11 @@ namespace SyneLin.Controllers
         {
             MObAleoStrPolicie output = new MObAleoStrPolicie();
 
-            DataTable login = SSDal.SSDal.Instance.CommonService.MObAleoStrPolicie(GetEnvironment);
+            DataTable dt = SSDal.SSDal.Instance.CommonService.MObAleoStrPolicie(GetEnvironment);
 
-            if (login.Rows.Count > 0)
+            if (dt.Rows.Count > 0)
             {
-                foreach (DataRow dr in login.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
                     output.Terms = dr["PolicyDescription"].ToString();
                 }
@@ -714,11 +714,11 @@ namespace SyneLin.Controllers
         {
             MobSecuAnswerop output = new MobSecuAnswerop();
 
-            DataTable login = SSDal.SSDal.Instance.CommonService.MobSecuAnswer(GetEnvironment, obj);
+            DataTable dt = SSDal.SSDal.Instance.CommonService.MobSecuAnswer(GetEnvironment, obj);
 
-            if (login.Rows.Count > 0)
+            if (dt.Rows.Count > 0)
             {
-                foreach (DataRow dr in login.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
                     output.result = dr["result"].ToString();
                     output.QuestionId = dr["QuestionId"].ToString();
@@ -793,12 +793,12 @@ namespace SyneLin.Controllers
 
                         if (profilePicResult.Status == "OK")
                         {
-                            DataTable login = SSDal.SSDal.Instance.CommonService.MobUpdateProfilePic(GetEnvironment, obj);
+                            DataTable dt = SSDal.SSDal.Instance.CommonService.MobUpdateProfilePic(GetEnvironment, obj);
 
-                            if (login.Rows.Count > 0)
+                            if (dt.Rows.Count > 0)
                             {
-                                 profilePicResult.Status = Convert.ToString(login.Rows[0]["Result"]);
-                                 profilePicResult.Msg = Convert.ToString(login.Rows[0]["Message"]);
+                                 profilePicResult.Status = Convert.ToString(dt.Rows[0]["Result"]);
+                                 profilePicResult.Msg = Convert.ToString(dt.Rows[0]["Message"]);
                                 profilePicResult.imagePath = Convert.ToString(profilepiclocation + obj.ImageData);
                             }
                             else
