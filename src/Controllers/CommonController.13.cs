@@ -493,14 +493,14 @@ namespace SyneLin.Controllers
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    GetstatecitypostalOp list = new GetstatecitypostalOp();
-                    list.StateName = dr["StateName"].ToString();
+                    GetstatecitypostalOp item = new GetstatecitypostalOp();
+                    item.StateName = dr["StateName"].ToString();
                     
-                    list.CityName = dr["CityName"].ToString();
+                    item.CityName = dr["CityName"].ToString();
 
-                    list.PostalName = dr["PostalName"].ToString();
+                    item.PostalName = dr["PostalName"].ToString();
 
-                    output.GetstatecitypostalOp.Add(list);
+                    output.GetstatecitypostalOp.Add(item);
                 }
             }
 
