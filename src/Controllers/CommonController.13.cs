@@ -358,27 +358,27 @@ namespace SyneLin.Controllers
                 SecurityProtocolType.Tls11 |
                 SecurityProtocolType.Tls12;
 
-            SmtpClient SMTPServer = new SmtpClient();
-            SMTPServer.DeliveryMethod = SmtpDeliveryMethod.Network;
-            SMTPServer.EnableSsl = objEmailSettings.EnableSSL;
-            SMTPServer.Host = objEmailSettings.SMTPServer;
-            SMTPServer.Port = Convert.ToInt32(objEmailSettings.Port);
+            SmtpClient smtpClient = new SmtpClient();
+            smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
+            smtpClient.EnableSsl = objEmailSettings.EnableSSL;
+            smtpClient.Host = objEmailSettings.SMTPServer;
+            smtpClient.Port = Convert.ToInt32(objEmailSettings.Port);
 
 
             if (!string.IsNullOrEmpty(objEmailSettings.FromEmailAddress))
             {
-                SMTPServer.UseDefaultCredentials = false;
+                smtpClient.UseDefaultCredentials = false;
                 NetworkCredential loginInfo = new NetworkCredential(objEmailSettings.Username, objEmailSettings.password);
-                SMTPServer.Credentials = loginInfo;
-                SMTPServer.Timeout = 600000; // 10 minutes
+                smtpClient.Credentials = loginInfo;
+                smtpClient.Timeout = 600000; // 10 minutes
             }
             else //Use Service Account Credentials
             {
-                SMTPServer.UseDefaultCredentials = true;
+                smtpClient.UseDefaultCredentials = true;
             }
             try
             {
-                SMTPServer.Send(mailObj);
+                smtpClient.Send(mailObj);
             }
             catch (Exception)
             {
