@@ -124,7 +124,7 @@ namespace SyneLin.Controllers
                     uploadResult4 = null;
                 }
 
-                string FBOId = Convert.ToString(obj.FBOID);
+                string FBOId = obj.FBOID;
 
                 System.Data.DataTable GetMobFBOKYC = SSDal.SSDal.Instance.CommonService.GetMobFBOKYC(GetEnvironment, obj);
                 if (GetMobFBOKYC.Rows.Count > 0)
@@ -788,7 +788,7 @@ namespace SyneLin.Controllers
                         catch (Exception e)
                         {
                             profilePicResult.Status = "FAILED";
-                            profilePicResult.Msg = e.Message.ToString();
+                            profilePicResult.Msg = e.Message;
                         }
 
                         if (profilePicResult.Status == "OK")
@@ -799,7 +799,7 @@ namespace SyneLin.Controllers
                             {
                                  profilePicResult.Status = Convert.ToString(dt.Rows[0]["Result"]);
                                  profilePicResult.Msg = Convert.ToString(dt.Rows[0]["Message"]);
-                                profilePicResult.imagePath = Convert.ToString(profilepiclocation + obj.ImageData);
+                                profilePicResult.imagePath = profilepiclocation + obj.ImageData;
                             }
                             else
                             {
