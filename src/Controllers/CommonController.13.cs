@@ -624,8 +624,7 @@ namespace SyneLin.Controllers
                 responseData = responseReader.ReadToEnd();
             }
 
-            var json_data = JObject.Parse(responseData);
-            return json_data;
+            return JObject.Parse(responseData);
         }
      
         [AcceptVerbs("POST")]
@@ -683,8 +682,7 @@ namespace SyneLin.Controllers
                 responseData = responseReader.ReadToEnd();
             }
 
-            var json_data = JObject.Parse(responseData);
-            return json_data;
+            return JObject.Parse(responseData);
         }
 
         [HttpPost]
@@ -739,8 +737,7 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.UserId))
                 {
-                    DataTable GetLogin = SSDal.SSDal.Instance.CommonService.MobUpdateAppNot(GetEnvironment, encInfo);
-                    return Ok(GetLogin);
+                    return Ok(SSDal.SSDal.Instance.CommonService.MobUpdateAppNot(GetEnvironment, encInfo));
                 }
                 else
                 {
@@ -839,8 +836,7 @@ namespace SyneLin.Controllers
             
             obj.LoginAs = "MobileApp";
 
-              DataTable GetLog = SSDal.SSDal.Instance.CommonService.MobCustLogout(GetEnvironment, obj);
-            return Ok(GetLog);
+            return Ok(SSDal.SSDal.Instance.CommonService.MobCustLogout(GetEnvironment, obj));
         }
     }
 }
