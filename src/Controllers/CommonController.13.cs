@@ -834,7 +834,7 @@ namespace SyneLin.Controllers
         public IHttpActionResult MobCustLogout(MobCustLogoutIn obj)
         {
             
-            obj.LoginAs = "MobileApp";
+            obj.LoginAs = Constants.LoginAs.MobileApp;
 
             return Ok(SSDal.SSDal.Instance.CommonService.MobCustLogout(GetEnvironment, obj));
         }
