@@ -65,14 +65,14 @@ namespace SyneLin.Controllers
              string FBoCreatedDate
           )
         {
-            string EMAildescription = "";
+            string emailDescription = "";
             // The template file is loaded again on every call, so the placeholder replacements
             // below only change this request's in-memory copy.
             var xdoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             // Deferred query: it runs in the loop further down, after the CDATA placeholders are
             // filled in, so the description it reads already holds the applicant's values.
-            var email = from haber in xdoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
-                        select haber;
+            var templates = from template in xdoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
+                        select template;
             // Every CDATA node in the whole file is scanned, not only those under this template,
             // so a placeholder used in another template is filled in too.
             var cdataNodes = xdoc.DescendantNodes().OfType<XCData>();
@@ -142,9 +142,9 @@ namespace SyneLin.Controllers
             }
             // If several matching template elements exist, the last one's description wins. If
             // none exist, the body stays an empty string.
-            foreach (var item in email)
+            foreach (var item in templates)
             {
-                EMAildescription = (string)item.Element("description");
+                emailDescription = (string)item.Element("description");
             }
 
             byte[] ByteArray;
@@ -160,17 +160,17 @@ namespace SyneLin.Controllers
                 // A null created date throws here. Convert.ToDateTime parses with the server's
                 // current culture, so a string like "03/04/2020" depends on that culture for
                 // day/month order.
-                string bdate1 = FBoCreatedDate.ToString();
-                DateTime dt = Convert.ToDateTime(bdate1.ToString());
+                string createdDate = FBoCreatedDate.ToString();
+                DateTime dt = Convert.ToDateTime(createdDate);
                 // Join and birth dates are split into separate day, month and year strings because
                 // the form has one field per part. For example, 5 March 2021 gives "5", "3" and
                 // "2021", with no leading zeros.
-                string joindate = dt.Day.ToString();
+                string jDay = dt.Day.ToString();
                 string jMonth = dt.Month.ToString();
                 string jYear = dt.Year.ToString();
 
                 string bdate = sDateOfBirth.ToString();
-                DateTime adate = Convert.ToDateTime(bdate.ToString());
+                DateTime adate = Convert.ToDateTime(bdate);
                 string bday = adate.Day.ToString();
                 string bmonth = adate.Month.ToString();
                 string byear = adate.Year.ToString();
@@ -183,7 +183,7 @@ namespace SyneLin.Controllers
                 pdfStamperobj.AcroFields.SetFieldProperty("Dt_Join_YYYY", "textsize", 10f, null);
                 FormFields.SetField("Dt_Join_YYYY", jYear);
                 pdfStamperobj.AcroFields.SetFieldProperty("Dt_Join_DD", "textsize", 10f, null);
-                FormFields.SetField("Dt_Join_DD", joindate);
+                FormFields.SetField("Dt_Join_DD", jDay);
                 pdfStamperobj.AcroFields.SetFieldProperty("SponsorAddress", "textsize", 10f, null);
                 FormFields.SetField("SponsorAddress", SponAddress);
                 pdfStamperobj.AcroFields.SetFieldProperty("AddressLN2", "textsize", 10f, null);
@@ -308,7 +308,7 @@ namespace SyneLin.Controllers
 
             edata.To = Email;
             edata.Subject = "NEW FBO WELCOME EMAIL - JOINING THROUGH APP";
-            edata.MailBody = EMAildescription;
+            edata.MailBody = emailDescription;
 
             SyneLin.Models.SMTPSettings csmtpsettings = SetSMTPAloeLoginSettings();
             // The filled PDF bytes are passed as the attachment. An exception here is not caught
@@ -316,7 +316,7 @@ namespace SyneLin.Controllers
             SendMail_SOLSANIXAppRegi(csmtpsettings, edata, ByteArray);
 
             // On success the rendered mail body is returned to the caller.
-            return Ok(EMAildescription);
+            return Ok(emailDescription);
         }
 
         [HttpPost]
@@ -331,11 +331,7 @@ namespace SyneLin.Controllers
                 // branch.
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable dsData = new DataTable();
-                    // The DataTable returned by the data layer replaces the empty one created
-                    // above.
-                    dsData = SSDal.SSDal.Instance.CommonService.InsofferMissinginsert(GetEnvironment, encInfo);
-                    return Ok(dsData);
+                    return Ok(SSDal.SSDal.Instance.CommonService.InsofferMissinginsert(GetEnvironment, encInfo));
                 }
                 else
                 {
@@ -364,9 +360,7 @@ namespace SyneLin.Controllers
                 // table.
                 if (!string.IsNullOrEmpty(encInfo.Info))
                 {
-                    DataTable dsData = new DataTable();
-                    dsData = SSDal.SSDal.Instance.CommonService.NoticeBoardMessagesSelect(GetEnvironment, encInfo);
-                    return Ok(dsData);
+                    return Ok(SSDal.SSDal.Instance.CommonService.NoticeBoardMessagesSelect(GetEnvironment, encInfo));
                 }
                 else
                 {
@@ -395,9 +389,7 @@ namespace SyneLin.Controllers
         {
             try
             {
-                DataTable dsData = new DataTable();
-                dsData = SSDal.SSDal.Instance.CommonService.PAYMENTSELECT(GetEnvironment);
-                return Ok(dsData);
+                return Ok(SSDal.SSDal.Instance.CommonService.PAYMENTSELECT(GetEnvironment));
             }
             catch (Exception ex)
             {

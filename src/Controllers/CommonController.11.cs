@@ -44,8 +44,8 @@ namespace SyneLin.Controllers
            {
                     try
                     {
-                        var guid = new Random();
-                         string txnDtls= "{\"transID\":\""+ Convert.ToString(guid.NextDouble()) + "\",\"docType\":\""+"2"+"\",\"docNumber\":\"" +obj.PANNo+"\"}";
+                        var random = new Random();
+                         string txnDtls= "{\"transID\":\""+ Convert.ToString(random.NextDouble()) + "\",\"docType\":\""+"2"+"\",\"docNumber\":\"" +obj.PANNo+"\"}";
 
                         String key = "TRUTHSCREEN_TOKEN_PLACEHOLDER";
 
@@ -75,8 +75,8 @@ namespace SyneLin.Controllers
                         {
                             result1 = streamReader.ReadToEnd();
                         }
-                        dynamic url = JObject.Parse(result1);
-                        string decrypt = doDecryption(Convert.ToString(url.responseData), key);
+                        dynamic responseJO = JObject.Parse(result1);
+                        string decrypt = doDecryption(Convert.ToString(responseJO.responseData), key);
                         dynamic resultJO = JObject.Parse(decrypt);
 
 
@@ -252,19 +252,19 @@ namespace SyneLin.Controllers
         {
             string[] chars = { "1", "2", "3", "4", "5", "6", "7", "8", "9", "0", "!", "@", "#", "$", "%", "^" };
 
-            StringBuilder salt = new StringBuilder();
+            StringBuilder iv = new StringBuilder();
             using (RandomNumberGenerator rnd = RandomNumberGenerator.Create())
             {
                 byte[] buffer = new byte[1];
-                while (salt.Length < 16)
+                while (iv.Length < 16)
                 {
                     rnd.GetBytes(buffer);
                     int index = buffer[0] % chars.Length;
-                    salt.Append(chars[index]);
+                    iv.Append(chars[index]);
                 }
             }
 
-            return salt.ToString();
+            return iv.ToString();
         }
         public string doEncryption(string jsonstring, string token)
         {
@@ -274,21 +274,20 @@ namespace SyneLin.Controllers
             {
                     RijndaelManaged rijndaelManaged = new RijndaelManaged();
                     SHA512 sha512 = SHA512.Create();
-                    byte[] sha512Bytes1 = Encoding.UTF8.GetBytes(token);
+                    byte[] tokenBytes = Encoding.UTF8.GetBytes(token);
 
-                    byte[] hashBytes = sha512.ComputeHash(sha512Bytes1);
+                    byte[] hashBytes = sha512.ComputeHash(tokenBytes);
                     string hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLower();
 
                     var key = hash.Substring(0, 16);
-                    var encyptiondata = jsonstring;
 
-                    byte[] ivByte = Encoding.UTF8.GetBytes(key);
-                    rijndaelManaged.Key = ivByte;
+                    byte[] keyBytes = Encoding.UTF8.GetBytes(key);
+                    rijndaelManaged.Key = keyBytes;
                     byte[] ivb = Encoding.UTF8.GetBytes(iv);
                     rijndaelManaged.IV = ivb;
                     rijndaelManaged.Mode = CipherMode.CBC;
                     System.Security.Cryptography.ICryptoTransform encryptor = rijndaelManaged.CreateEncryptor();
-                    byte[] bytedata = Encoding.UTF8.GetBytes(encyptiondata);
+                    byte[] bytedata = Encoding.UTF8.GetBytes(jsonstring);
                     byte[] encrypted = encryptor.TransformFinalBlock(bytedata, 0, bytedata.Length);
                     var encIvKey = Convert.ToBase64String(Encoding.UTF8.GetBytes(iv));
                     return Convert.ToBase64String(encrypted) + ":" + encIvKey;
@@ -304,9 +303,9 @@ namespace SyneLin.Controllers
                 using (RijndaelManaged decryptor = new RijndaelManaged())
                 {
                     SHA512 sha512 = SHA512.Create();
-                    byte[] sha512Bytes1 = Encoding.UTF8.GetBytes(token);
+                    byte[] tokenBytes = Encoding.UTF8.GetBytes(token);
 
-                    byte[] hashBytes = sha512.ComputeHash(sha512Bytes1);
+                    byte[] hashBytes = sha512.ComputeHash(tokenBytes);
                     string hash = BitConverter.ToString(hashBytes).Replace("-", string.Empty).ToLower();
 
                     var key = hash.Substring(0, 16);

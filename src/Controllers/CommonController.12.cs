@@ -27,7 +27,7 @@ namespace SyneLin.Controllers
             try
             {
                 string CEmail, CDistName;
-                CEmail = Convert.ToString(obj.Email);CDistName= Convert.ToString(obj.DistName);
+                CEmail = obj.Email;CDistName= obj.DistName;
                 DataSet ds = SSDal.SSDal.Instance.CommonService.MOBRegistationOTP(GetEnvironment, obj);
                 if (ds.Tables.Count > 0)
                 {
@@ -84,7 +84,7 @@ namespace SyneLin.Controllers
             try
             {
                 string CEmail, CDistName;
-                CEmail = Convert.ToString(obj.Email); CDistName = Convert.ToString(obj.DistName);
+                CEmail = obj.Email; CDistName = obj.DistName;
                 DataSet ds = SSDal.SSDal.Instance.CommonService.MOBRegistationOTPEmail(GetEnvironment, obj);
                 if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count>0)
                 {
@@ -97,7 +97,7 @@ namespace SyneLin.Controllers
                         MobileNo = ds.Tables[0].Rows[0]["MobileNo"].ToString();
                         MobOP.DisplayMsg = ds.Tables[0].Rows[0]["Msg"].ToString();
                         EOTP = ds.Tables[0].Rows[0]["EmailOTP"].ToString();
-                        MOTP = Convert.ToString(ds.Tables[0].Rows[0]["OTP"].ToString());
+                        MOTP = ds.Tables[0].Rows[0]["OTP"].ToString();
                     if (obj.Type == "Emailotp")
                     {
                         if (CEmail != "")
@@ -126,7 +126,7 @@ namespace SyneLin.Controllers
                 DataTable dt = SSDal.SSDal.Instance.CommonService.MOBRegCheckInputs(GetEnvironment, obj);
                 if (dt.Rows.Count > 0)
                 {
-                   string result = Convert.ToString(dt.Rows[0]["result"].ToString());
+                   string result = dt.Rows[0]["result"].ToString();
                     if (result == "SUCCESS")
                     {
 
@@ -212,7 +212,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from haber in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApp") select haber;
+            var templates = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApp") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -232,7 +232,7 @@ namespace SyneLin.Controllers
                 }
             }
 
-            foreach (var f in forcts)
+            foreach (var f in templates)
             {
                 result = (String)f.Element("description");
             }
@@ -250,7 +250,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from haber in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughAppMobile") select haber;
+            var templates = from template in htmlDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughAppMobile") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -274,7 +274,7 @@ namespace SyneLin.Controllers
                 }
             }
 
-            foreach (var f in forcts)
+            foreach (var f in templates)
             {
                 result = (String)f.Element("description");
             }
@@ -292,7 +292,7 @@ namespace SyneLin.Controllers
         {
             string result = "";
             XDocument htmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var forcts = from haber in htmlDoc.Descendants("EmailTemplates").Descendants("MobileverificationMailThroughApp") select haber;
+            var templates = from template in htmlDoc.Descendants("EmailTemplates").Descendants("MobileverificationMailThroughApp") select template;
 
             var cdatas = htmlDoc.DescendantNodes().OfType<XCData>();
             foreach (var cdata in cdatas)
@@ -312,7 +312,7 @@ namespace SyneLin.Controllers
                 }
             }
 
-            foreach (var f in forcts)
+            foreach (var f in templates)
             {
                 result = (String)f.Element("description");
             }
@@ -339,9 +339,7 @@ namespace SyneLin.Controllers
                 {
 
                     
-                    DataTable dt = SSDal.SSDal.Instance.CommonService.CheckAvailStock(GetEnvironment, encInfo);
-
-                    return dt;
+                    return SSDal.SSDal.Instance.CommonService.CheckAvailStock(GetEnvironment, encInfo);
                 }
                 return null;
 
@@ -433,7 +431,7 @@ namespace SyneLin.Controllers
                     {
                     foreach (DataRow dr in dt.Rows)
                     {
-                        if (Convert.ToString(dr["result"].ToString()) == "SUCCESS")
+                        if (dr["result"].ToString() == "SUCCESS")
                         {
                             MobCheckAvailStockOP MCAS1 = new MobCheckAvailStockOP();
                             MCAS1.result = dr["result"].ToString();
@@ -490,7 +488,7 @@ namespace SyneLin.Controllers
                             MCAS1.cessAmt = dr["CESSAmt"].ToString();
                             MCAS.MobCheckAvailStockOP.Add(MCAS1);
                         }
-                        else if (Convert.ToString(dr["result"].ToString()) == "FAILED")
+                        else if (dr["result"].ToString() == "FAILED")
                         {
                             MobCheckAvailStockOP MCAS1 = new MobCheckAvailStockOP();
                             MCAS1.result = dr["result"].ToString();
@@ -564,8 +562,7 @@ namespace SyneLin.Controllers
         [AccessTokenAuthorization(true)]
         public IHttpActionResult GenerateOrderTemp(EncParam encInfo)
         {
-            DataTable dt = SSDal.SSDal.Instance.CommonService.GenerateOrderTemp(GetEnvironment, encInfo);
-            return Ok(dt);
+            return Ok(SSDal.SSDal.Instance.CommonService.GenerateOrderTemp(GetEnvironment, encInfo));
 
         }
 
@@ -581,9 +578,7 @@ namespace SyneLin.Controllers
                 if (!String.IsNullOrEmpty(encInfo.Info))
                 {
                    
-                    DataTable dt = SSDal.SSDal.Instance.CommonService.BlockAvailStock(GetEnvironment, encInfo);
-
-                    return dt;
+                    return SSDal.SSDal.Instance.CommonService.BlockAvailStock(GetEnvironment, encInfo);
                 }
                 return null;
 
@@ -602,8 +597,7 @@ namespace SyneLin.Controllers
         {
             try
             {
-                DataTable dt = SSDal.SSDal.Instance.CommonService.MobBlockAvailStock(GetEnvironment, encInfo);
-                return dt;
+                return SSDal.SSDal.Instance.CommonService.MobBlockAvailStock(GetEnvironment, encInfo);
             }
             catch (Exception ex)
             {
@@ -622,9 +616,7 @@ namespace SyneLin.Controllers
                 if (!String.IsNullOrEmpty(encInfo.Info))
                 {
                    
-                    DataTable dt = SSDal.SSDal.Instance.CommonService.BlockAvailStockTemp(GetEnvironment, encInfo);
-
-                    return dt;
+                    return SSDal.SSDal.Instance.CommonService.BlockAvailStockTemp(GetEnvironment, encInfo);
                 }
                 return null;
 
@@ -675,7 +667,7 @@ namespace SyneLin.Controllers
             catch (Exception ex)
             {
                
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
     }

@@ -27,10 +27,10 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public GetMobFBOKYCOP GetMobFBOKYCNew(GetMobFBOKYCIN obj)
         {
-            GetMobFBOKYCOP logoutresult = new GetMobFBOKYCOP();
+            GetMobFBOKYCOP kycResult = new GetMobFBOKYCOP();
             try
             {
-                string strImagePath = null, strImagePath1 = null, strImagePath2 = null, strImagePath3 = null, strImagePath4 = null;
+                string uploadResult = null, uploadResult1 = null, uploadResult2 = null, uploadResult3 = null, uploadResult4 = null;
 
                 if (obj != null && !string.IsNullOrEmpty(obj.ImageAddressAliasName))
                 {
@@ -38,17 +38,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytes = Convert.FromBase64String(obj.ImageAddressAliasName);
                     string astring = "Addrprf" + guid;
                     obj.ImageAddressAliasName = astring.Substring(0, 18) + ".jpg";
-                    strImagePath = UploadKYCFiles(imageBytes, obj.ImageAddressAliasName);
-                    if (strImagePath != "OK")
+                    uploadResult = UploadKYCFiles(imageBytes, obj.ImageAddressAliasName);
+                    if (uploadResult != "OK")
                     {
-                        logoutresult.result = strImagePath;
-                        return logoutresult;
+                        kycResult.result = uploadResult;
+                        return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAddressAliasName = "";
-                    strImagePath = null;
+                    uploadResult = null;
                 }
                 if ((obj != null) && !string.IsNullOrEmpty(obj.ImageAddressAliasNameback))
                 {
@@ -57,17 +57,17 @@ namespace SyneLin.Controllers
 
                     string astring = "AddrprfBack" + guid1;
                     obj.ImageAddressAliasNameback = astring.Substring(0, 18) + ".jpg";
-                    strImagePath1 = UploadKYCFiles(imageBytesback, obj.ImageAddressAliasNameback);
-                    if (strImagePath1 != "OK")
+                    uploadResult1 = UploadKYCFiles(imageBytesback, obj.ImageAddressAliasNameback);
+                    if (uploadResult1 != "OK")
                     {
-                        logoutresult.result = strImagePath1;
-                        return logoutresult;
+                        kycResult.result = uploadResult1;
+                        return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAddressAliasNameback = "";
-                    strImagePath1 = null;
+                    uploadResult1 = null;
                 }
                 if (obj != null && !string.IsNullOrEmpty(obj.ImageAgeAliasName))
                 {
@@ -75,17 +75,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytes2 = Convert.FromBase64String(obj.ImageAgeAliasName);
                     string astring = "Ageprf_" + guid2;
                     obj.ImageAgeAliasName = astring.Substring(0, 18) + ".jpg";
-                    strImagePath2 = UploadKYCFiles(imageBytes2, obj.ImageAgeAliasName);
-                    if (strImagePath2 != "OK")
+                    uploadResult2 = UploadKYCFiles(imageBytes2, obj.ImageAgeAliasName);
+                    if (uploadResult2 != "OK")
                     {
-                        logoutresult.result = strImagePath2;
-                        return logoutresult;
+                        kycResult.result = uploadResult2;
+                        return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAgeAliasName = "";
-                    strImagePath2 = null;
+                    uploadResult2 = null;
                 }
                 if (obj != null && !string.IsNullOrEmpty(obj.ImageAgeAliasNameback))
                 {
@@ -93,17 +93,17 @@ namespace SyneLin.Controllers
                     byte[] imageBytesage = Convert.FromBase64String(obj.ImageAgeAliasNameback);
                     string astring = "AgeprfBack_" + guid3;
                     obj.ImageAgeAliasNameback = astring.Substring(0, 18) + ".jpg";
-                    strImagePath3 = UploadKYCFiles(imageBytesage, obj.ImageAgeAliasNameback);
-                    if (strImagePath3 != "OK")
+                    uploadResult3 = UploadKYCFiles(imageBytesage, obj.ImageAgeAliasNameback);
+                    if (uploadResult3 != "OK")
                     {
-                        logoutresult.result = strImagePath3;
-                        return logoutresult;
+                        kycResult.result = uploadResult3;
+                        return kycResult;
                     }
                 }
                 else
                 {
                     obj.ImageAgeAliasNameback = "";
-                    strImagePath3 = null;
+                    uploadResult3 = null;
                 }
                 if ((obj != null) && !string.IsNullOrEmpty(obj.Imagescancopy))
                 {
@@ -111,20 +111,20 @@ namespace SyneLin.Controllers
                     byte[] imageBytesscan = Convert.FromBase64String(obj.Imagescancopy);
                     string astring = "Scancopy_" + guid4;
                     obj.Imagescancopy = astring.Substring(0, 18) + ".pdf";
-                    strImagePath4 = UploadKYCFiles(imageBytesscan, obj.Imagescancopy);
-                    if (strImagePath4 != "OK")
+                    uploadResult4 = UploadKYCFiles(imageBytesscan, obj.Imagescancopy);
+                    if (uploadResult4 != "OK")
                     {
-                        logoutresult.result = strImagePath4;
-                        return logoutresult;
+                        kycResult.result = uploadResult4;
+                        return kycResult;
                     }
                 }
                 else
                 {
                     obj.Imagescancopy = "";
-                    strImagePath4 = null;
+                    uploadResult4 = null;
                 }
 
-                string FBOId = Convert.ToString(obj.FBOID);
+                string FBOId = obj.FBOID;
 
                 System.Data.DataTable GetMobFBOKYC = SSDal.SSDal.Instance.CommonService.GetMobFBOKYC(GetEnvironment, obj);
                 if (GetMobFBOKYC.Rows.Count > 0)
@@ -132,26 +132,26 @@ namespace SyneLin.Controllers
                     string result = GetMobFBOKYC.Rows[0]["result"].ToString();
                     if (result == "SUCCESS")
                     {
-                        logoutresult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
-                        logoutresult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
-                        logoutresult.FBOId = FBOId;
+                        kycResult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
+                        kycResult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
+                        kycResult.FBOId = FBOId;
 
                     }
                     else
                     {
-                        logoutresult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
-                        logoutresult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
-                        logoutresult.FBOId = "";
+                        kycResult.Msg = GetMobFBOKYC.Rows[0]["Msg"].ToString();
+                        kycResult.result = GetMobFBOKYC.Rows[0]["result"].ToString();
+                        kycResult.FBOId = "";
                     }
 
                 }
             }
             catch (Exception)
             {
-                logoutresult.Msg = "Something Went Wrong Please Try Again";
+                kycResult.Msg = "Something Went Wrong Please Try Again";
             }
 
-            return logoutresult;
+            return kycResult;
 
         }
         [Filters.AccessTokenAuthorization(true)]
@@ -163,7 +163,7 @@ namespace SyneLin.Controllers
             XDocument xDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
 
             // Select the elements named "EmailverificationMailThroughApptest"
-            var xfe = from haber in xDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApptest") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("EmailverificationMailThroughApptest") select template;
 
             // Get all the CDATA nodes
             var cData = xDoc.DescendantNodes().OfType<XCData>();
@@ -239,7 +239,7 @@ namespace SyneLin.Controllers
             }
 
             // Loop through the resulting Interm dataset and build the email
-            foreach (var item in xfe)
+            foreach (var item in templates)
             {
 
                 Email_Body = (string)item.Element("description"); //the value of the description element
@@ -358,27 +358,27 @@ namespace SyneLin.Controllers
                 SecurityProtocolType.Tls11 |
                 SecurityProtocolType.Tls12;
 
-            SmtpClient SMTPServer = new SmtpClient();
-            SMTPServer.DeliveryMethod = SmtpDeliveryMethod.Network;
-            SMTPServer.EnableSsl = objEmailSettings.EnableSSL;
-            SMTPServer.Host = objEmailSettings.SMTPServer;
-            SMTPServer.Port = Convert.ToInt32(objEmailSettings.Port);
+            SmtpClient smtpClient = new SmtpClient();
+            smtpClient.DeliveryMethod = SmtpDeliveryMethod.Network;
+            smtpClient.EnableSsl = objEmailSettings.EnableSSL;
+            smtpClient.Host = objEmailSettings.SMTPServer;
+            smtpClient.Port = Convert.ToInt32(objEmailSettings.Port);
 
 
             if (!string.IsNullOrEmpty(objEmailSettings.FromEmailAddress))
             {
-                SMTPServer.UseDefaultCredentials = false;
+                smtpClient.UseDefaultCredentials = false;
                 NetworkCredential loginInfo = new NetworkCredential(objEmailSettings.Username, objEmailSettings.password);
-                SMTPServer.Credentials = loginInfo;
-                SMTPServer.Timeout = 600000; // 10 minutes
+                smtpClient.Credentials = loginInfo;
+                smtpClient.Timeout = 600000; // 10 minutes
             }
             else //Use Service Account Credentials
             {
-                SMTPServer.UseDefaultCredentials = true;
+                smtpClient.UseDefaultCredentials = true;
             }
             try
             {
-                SMTPServer.Send(mailObj);
+                smtpClient.Send(mailObj);
             }
             catch (Exception)
             {
@@ -395,7 +395,7 @@ namespace SyneLin.Controllers
             XDocument xDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
 
             // Select the elements named "NewFBOWelcomeEmailJoiningThroughApp"
-            var xfe = from haber in xDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select haber;
+            var templates = from template in xDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
 
             // Get all the CDATA nodes
             var cData = xDoc.DescendantNodes().OfType<XCData>();
@@ -459,7 +459,7 @@ namespace SyneLin.Controllers
             }
 
             // Loop through the resulting Interm dataset and build the email
-            foreach (var item in xfe)
+            foreach (var item in templates)
             {
                 Email_Body = (string)item.Element("description"); //the value of the description element
             }
@@ -486,26 +486,26 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public Getstatecitypostal Getstatecitypostal(GetstatecitypostalIn obj)
         {
-            Getstatecitypostal loginresult = new Getstatecitypostal();
+            Getstatecitypostal output = new Getstatecitypostal();
 
-            DataTable login = SSDal.SSDal.Instance.CommonService.Getstatecitypostal(GetEnvironment, obj);
-            if (login.Rows.Count > 0)
+            DataTable dt = SSDal.SSDal.Instance.CommonService.Getstatecitypostal(GetEnvironment, obj);
+            if (dt.Rows.Count > 0)
             {
-                foreach (DataRow dr in login.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
-                    GetstatecitypostalOp list = new GetstatecitypostalOp();
-                    list.StateName = dr["StateName"].ToString();
+                    GetstatecitypostalOp item = new GetstatecitypostalOp();
+                    item.StateName = dr["StateName"].ToString();
                     
-                    list.CityName = dr["CityName"].ToString();
+                    item.CityName = dr["CityName"].ToString();
 
-                    list.PostalName = dr["PostalName"].ToString();
+                    item.PostalName = dr["PostalName"].ToString();
 
-                    loginresult.GetstatecitypostalOp.Add(list);
+                    output.GetstatecitypostalOp.Add(item);
                 }
             }
 
 
-            return loginresult;
+            return output;
         }
 
         [HttpPost]
@@ -513,18 +513,18 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public MOBGetAddressAgeProofop MOBGetAddressAgeProof(MOBGetAddressAgeProof obj)
         {
-            MOBGetAddressAgeProofop loginresult = new MOBGetAddressAgeProofop();
+            MOBGetAddressAgeProofop output = new MOBGetAddressAgeProofop();
             MOBGetAddressProofop addr;
             MOBGetAgeProofop age;
             KYCItemsStatus KYCItemsStatus_Info;
 
-            DataSet login = SSDal.SSDal.Instance.CommonService.MOBGetAddressAgeProof(GetEnvironment, obj);
+            DataSet ds = SSDal.SSDal.Instance.CommonService.MOBGetAddressAgeProof(GetEnvironment, obj);
 
-            if (login.Tables.Count > 0)
+            if (ds.Tables.Count > 0)
             {
-                if (login.Tables[0].Rows.Count > 0)
+                if (ds.Tables[0].Rows.Count > 0)
                 {
-                    foreach (DataRow dr in login.Tables[0].Rows)
+                    foreach (DataRow dr in ds.Tables[0].Rows)
                     {
                         addr = new MOBGetAddressProofop();
                         addr.AddressProofId = Convert.ToInt32(dr["AddressProofId"].ToString());
@@ -532,12 +532,12 @@ namespace SyneLin.Controllers
 
                         addr.Type = dr["Type"].ToString();
 
-                        loginresult.MOBGetAddressProofop.Add(addr);
+                        output.MOBGetAddressProofop.Add(addr);
                     }
                 }
-                if (login.Tables[1].Rows.Count > 0)
+                if (ds.Tables[1].Rows.Count > 0)
                 {
-                    foreach (DataRow drr in login.Tables[1].Rows)
+                    foreach (DataRow drr in ds.Tables[1].Rows)
                     {
                         age = new MOBGetAgeProofop();
                         age.AgeProofId = Convert.ToInt32(drr["AddressProofId"].ToString());
@@ -545,13 +545,13 @@ namespace SyneLin.Controllers
 
                         age.Type = drr["Type"].ToString();
 
-                        loginresult.MOBGetAgeProofop.Add(age);
+                        output.MOBGetAgeProofop.Add(age);
                     }
                 }
 
-                if (login.Tables[2].Rows.Count > 0)
+                if (ds.Tables[2].Rows.Count > 0)
                 {
-                    foreach (DataRow dr in login.Tables[2].Rows)
+                    foreach (DataRow dr in ds.Tables[2].Rows)
                     {
                         KYCItemsStatus_Info = new KYCItemsStatus();
                         KYCItemsStatus_Info.Result = dr["Result"].ToString();
@@ -562,11 +562,11 @@ namespace SyneLin.Controllers
                         KYCItemsStatus_Info.KYCStatus = dr["KYCStatus"].ToString();
                         KYCItemsStatus_Info.Remarks = dr["Remarks"].ToString();
                         KYCItemsStatus_Info.TypeName = dr["TypeName"].ToString();
-                        loginresult.KYCItemsStatusop.Add(KYCItemsStatus_Info);
+                        output.KYCItemsStatusop.Add(KYCItemsStatus_Info);
                     }
                 }
             }
-            return loginresult;
+            return output;
         }
 
 
@@ -624,8 +624,7 @@ namespace SyneLin.Controllers
                 responseData = responseReader.ReadToEnd();
             }
 
-            var json_data = JObject.Parse(responseData);
-            return json_data;
+            return JObject.Parse(responseData);
         }
      
         [AcceptVerbs("POST")]
@@ -683,8 +682,7 @@ namespace SyneLin.Controllers
                 responseData = responseReader.ReadToEnd();
             }
 
-            var json_data = JObject.Parse(responseData);
-            return json_data;
+            return JObject.Parse(responseData);
         }
 
         [HttpPost]
@@ -692,43 +690,43 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public MObAleoStrPolicie MObAleoStrPolicie()
         {
-            MObAleoStrPolicie loginresult = new MObAleoStrPolicie();
+            MObAleoStrPolicie output = new MObAleoStrPolicie();
 
-            DataTable login = SSDal.SSDal.Instance.CommonService.MObAleoStrPolicie(GetEnvironment);
+            DataTable dt = SSDal.SSDal.Instance.CommonService.MObAleoStrPolicie(GetEnvironment);
 
-            if (login.Rows.Count > 0)
+            if (dt.Rows.Count > 0)
             {
-                foreach (DataRow dr in login.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
-                    loginresult.Terms = dr["PolicyDescription"].ToString();
+                    output.Terms = dr["PolicyDescription"].ToString();
                 }
             }
 
 
-            return loginresult;
+            return output;
         }
         [HttpPost]
         [Route("MobSecuAnswer")]
         [Filters.AccessTokenAuthorization(true)]
         public MobSecuAnswerop MobSecuAnswer(MobSecuAnswer obj)
         {
-            MobSecuAnswerop loginresult = new MobSecuAnswerop();
+            MobSecuAnswerop output = new MobSecuAnswerop();
 
-            DataTable login = SSDal.SSDal.Instance.CommonService.MobSecuAnswer(GetEnvironment, obj);
+            DataTable dt = SSDal.SSDal.Instance.CommonService.MobSecuAnswer(GetEnvironment, obj);
 
-            if (login.Rows.Count > 0)
+            if (dt.Rows.Count > 0)
             {
-                foreach (DataRow dr in login.Rows)
+                foreach (DataRow dr in dt.Rows)
                 {
-                    loginresult.result = dr["result"].ToString();
-                    loginresult.QuestionId = dr["QuestionId"].ToString();
-                    loginresult.Question = dr["Question"].ToString();
-                    loginresult.Answer = dr["Answer"].ToString();
+                    output.result = dr["result"].ToString();
+                    output.QuestionId = dr["QuestionId"].ToString();
+                    output.Question = dr["Question"].ToString();
+                    output.Answer = dr["Answer"].ToString();
                 }
             }
 
 
-            return loginresult;
+            return output;
         }
         [HttpPost]
         [Route("MobUpdateAppNot")]
@@ -739,8 +737,7 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(encInfo.UserId))
                 {
-                    DataTable GetLogin = SSDal.SSDal.Instance.CommonService.MobUpdateAppNot(GetEnvironment, encInfo);
-                    return Ok(GetLogin);
+                    return Ok(SSDal.SSDal.Instance.CommonService.MobUpdateAppNot(GetEnvironment, encInfo));
                 }
                 else
                 {
@@ -762,7 +759,7 @@ namespace SyneLin.Controllers
         [Filters.AccessTokenAuthorization(true)]
         public PaymentPGWResponseOP MobUpdateProfilePic(MobProfilePic obj)
         {
-            PaymentPGWResponseOP logoutresult = new PaymentPGWResponseOP();
+            PaymentPGWResponseOP profilePicResult = new PaymentPGWResponseOP();
             try
             {
                 if (!string.IsNullOrEmpty(obj.FBONo))
@@ -783,53 +780,53 @@ namespace SyneLin.Controllers
                             ms.Close();
                             fs.Close();
                             fs.Dispose();
-                            logoutresult.Status = "OK";
+                            profilePicResult.Status = "OK";
                         }
                         catch (Exception e)
                         {
-                            logoutresult.Status = "FAILED";
-                            logoutresult.Msg = e.Message.ToString();
+                            profilePicResult.Status = "FAILED";
+                            profilePicResult.Msg = e.Message;
                         }
 
-                        if (logoutresult.Status == "OK")
+                        if (profilePicResult.Status == "OK")
                         {
-                            DataTable login = SSDal.SSDal.Instance.CommonService.MobUpdateProfilePic(GetEnvironment, obj);
+                            DataTable dt = SSDal.SSDal.Instance.CommonService.MobUpdateProfilePic(GetEnvironment, obj);
 
-                            if (login.Rows.Count > 0)
+                            if (dt.Rows.Count > 0)
                             {
-                                 logoutresult.Status = Convert.ToString(login.Rows[0]["Result"]);
-                                 logoutresult.Msg = Convert.ToString(login.Rows[0]["Message"]);
-                                logoutresult.imagePath = Convert.ToString(profilepiclocation + obj.ImageData);
+                                 profilePicResult.Status = Convert.ToString(dt.Rows[0]["Result"]);
+                                 profilePicResult.Msg = Convert.ToString(dt.Rows[0]["Message"]);
+                                profilePicResult.imagePath = profilepiclocation + obj.ImageData;
                             }
                             else
                             {
-                                logoutresult.Status = "FAILED";
-                                logoutresult.Msg = "Something Went Wrong";
-                                logoutresult.imagePath = "";
+                                profilePicResult.Status = "FAILED";
+                                profilePicResult.Msg = "Something Went Wrong";
+                                profilePicResult.imagePath = "";
                             }
                         }
                     }
                     else
                     {
-                        logoutresult.Status = "FAILED";
-                        logoutresult.Msg = "Invalid Input";
+                        profilePicResult.Status = "FAILED";
+                        profilePicResult.Msg = "Invalid Input";
                     }
                 }
                 else
                 {
-                    logoutresult.Status = "FAILED";
-                    logoutresult.Msg = "Invalid Input";
+                    profilePicResult.Status = "FAILED";
+                    profilePicResult.Msg = "Invalid Input";
                 }
 
 
             }
             catch (Exception ex)
             {
-                logoutresult.Status = "FAILED";
-                logoutresult.Msg = ex.Message;
+                profilePicResult.Status = "FAILED";
+                profilePicResult.Msg = ex.Message;
             }
 
-            return logoutresult;
+            return profilePicResult;
         }
         [HttpPost]
         [Route("MobCustLogout")]
@@ -837,10 +834,9 @@ namespace SyneLin.Controllers
         public IHttpActionResult MobCustLogout(MobCustLogoutIn obj)
         {
             
-            obj.LoginAs = "MobileApp";
+            obj.LoginAs = Constants.LoginAs.MobileApp;
 
-              DataTable GetLog = SSDal.SSDal.Instance.CommonService.MobCustLogout(GetEnvironment, obj);
-            return Ok(GetLog);
+            return Ok(SSDal.SSDal.Instance.CommonService.MobCustLogout(GetEnvironment, obj));
         }
     }
 }

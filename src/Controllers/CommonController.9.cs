@@ -38,8 +38,8 @@ namespace SyneLin.Controllers
             XDocument xmlDoc = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
             // The query is lazy. It runs at the foreach below, after the placeholders have been
             // replaced, so the description it reads already holds the applicant's values.
-            var res1 = from haber in xmlDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
-                       select haber;
+            var templates = from template in xmlDoc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp")
+                       select template;
 
             // Every CDATA node in the whole file is visited, not only those under this template. A
             // marker with the same name in another template is also replaced in this copy, which
@@ -114,7 +114,7 @@ namespace SyneLin.Controllers
 
             // If several matching templates exist, the last one wins. If none exists, str stays
             // empty and an empty body is mailed and returned.
-            foreach (XElement node in res1)
+            foreach (XElement node in templates)
             {
                 // The cast returns null when the template has no description element, so str can
                 // be null from here on.
@@ -137,7 +137,7 @@ namespace SyneLin.Controllers
                 DataTable dt = new DataTable();
                 string text = string.Empty;
                 Color lColor = new Color(System.Drawing.Color.Black);
-                Color fontWhitColor = new Color(System.Drawing.Color.White);
+                Color fontWhiteColor = new Color(System.Drawing.Color.White);
                 // The same yellow is used for cell borders, highlighted backgrounds and the filler
                 // blocks.
                 Color fontColor = new Color(System.Drawing.ColorTranslator.FromHtml("#ffc107"));
@@ -146,7 +146,7 @@ namespace SyneLin.Controllers
                 // (row spans included), or later cells shift into the wrong row. The header, for
                 // example, is logo 18 plus a 7-column block.
                 Table datatableH = new Table(25, 50);
-                datatableH.Border = 0; datatableH.Cellpadding = 1; datatableH.Cellspacing = 0; datatableH.DefaultCellBorder = 0; datatableH.Alignment = 5; datatableH.DefaultVerticalAlignment = 5;
+                datatableH.Border = Rectangle.NO_BORDER; datatableH.Cellpadding = 1; datatableH.Cellspacing = 0; datatableH.DefaultCellBorder = Rectangle.NO_BORDER; datatableH.Alignment = Element.ALIGN_MIDDLE; datatableH.DefaultVerticalAlignment = Element.ALIGN_MIDDLE;
                 Cell cell;
                 BlankLine(ref datatableH);
                 // The same logo file is added again for the second page header, so renaming it
@@ -167,7 +167,7 @@ namespace SyneLin.Controllers
                 phrase.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontColor)));
                 phrase.Add(new Chunk(" Your FBO ID # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase.Add(new Chunk(FBONo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor,  BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor,  BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -180,18 +180,18 @@ namespace SyneLin.Controllers
                 Phrase phrase6 = new Phrase();
                 // A white 14pt bar is invisible on the white page but raises the row height to
                 // match the neighbouring boxes. The same trick is repeated in most cells below.
-                phrase6.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase6.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase6.Add(new Chunk("Date of Joining: ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 4 + 3 columns here, plus the 7-column spacers above and below, keep the 7-column
                 // block beside the logo aligned.
-                cell = new Cell(phrase6) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase6) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("Right");
                 cell.SetVerticalAlignment("center"); datatableH.AddCell(cell);
 
                 Phrase phrase7 = new Phrase();
-                phrase7.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase7.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase7.Add(new Chunk(todaydate, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase7) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase7) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -219,29 +219,29 @@ namespace SyneLin.Controllers
 
                 // The column widths here must match the caption row above (3, 3, 6, 13) so each
                 // value sits under its caption.
-                cell = new Cell(new Chunk("Applicant :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor))) { Colspan = 3, UseAscender = true, VerticalAlignment = 5 };
+                cell = new Cell(new Chunk("Applicant :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor))) { Colspan = 3, UseAscender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase8 = new Phrase();
-                phrase8.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase8.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase8.Add(new Chunk(" " + Salutations, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase8) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase8) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase9 = new Phrase();
-                phrase9.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase9.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase9.Add(new Chunk(" " + DistLname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase9) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase9) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase10 = new Phrase();
-                phrase10.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase10.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // DistFirstname goes under the "First Name & Middle Name" caption, so any middle
                 // name has to be part of this argument.
                 phrase10.Add(new Chunk(" " + DistFirstname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase10) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase10) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("left"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
@@ -251,40 +251,40 @@ namespace SyneLin.Controllers
                 // Here that places the yellow block at the far right.
                 Chunk vertical = new Chunk(new VerticalPositionMark());
                 Phrase phrase11 = new Phrase();
-                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase11.Add(new Chunk(" Mobile # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase11.Add(new Chunk(Mobile1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase11.Add(vertical);
                 // The text colour matches its own background, so the characters render as a solid
                 // yellow marker rather than as text. This one chunk instance is reused in several
                 // phrases below.
-                Chunk underline = new Chunk("||| ", FontFactory.GetFont("Tahoma", 10, Font.BOLD, fontColor));
-                underline.SetBackground(fontColor);
-                phrase11.Add(underline);
-                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                Chunk yellowBlock = new Chunk("||| ", FontFactory.GetFont("Tahoma", 10, Font.BOLD, fontColor));
+                yellowBlock.SetBackground(fontColor);
+                phrase11.Add(yellowBlock);
+                phrase11.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // 10 + 1 + 14 = 25. The same split repeats for the Alt Contact, PAN and blank rows
                 // so the right-hand address lines stack in one column.
-                cell = new Cell(phrase11) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase11) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 cell = new Cell(new Chunk(" ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor))) { Colspan = 1 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase12 = new Phrase();
-                phrase12.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase12.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase12.Add(new Chunk(" Address # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase12.Add(new Chunk(FboAddress1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase12) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase12) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 Phrase phrase13 = new Phrase();
-                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase13.Add(new Chunk(" Alt Contact # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase13.Add(new Chunk(Mobile2, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase13.Add(vertical);
-                phrase13.Add(underline);
-                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
-                cell = new Cell(phrase13) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                phrase13.Add(yellowBlock);
+                phrase13.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
+                cell = new Cell(phrase13) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -292,19 +292,19 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase14 = new Phrase();
-                phrase14.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase14.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase14.Add(new Chunk(" " + FboAddress2, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase14) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase14) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 Phrase phrase15 = new Phrase();
-                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase15.Add(new Chunk(" PAN # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase15.Add(new Chunk(sPANNo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase15.Add(vertical);
-                phrase15.Add(underline);
-                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
-                cell = new Cell(phrase15) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                phrase15.Add(yellowBlock);
+                phrase15.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
+                cell = new Cell(phrase15) { Colspan = 10, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -312,11 +312,11 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase16 = new Phrase();
-                phrase16.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase16.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 // Address lines 3 and 4 share one cell separated by a space. When either is empty,
                 // a double or trailing space remains.
                 phrase16.Add(new Chunk(" "+FboAddress3 +" "+ FboAddress4, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase16) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase16) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 // The left 10 columns are left blank on this row so that City/Postal Office can
@@ -330,31 +330,31 @@ namespace SyneLin.Controllers
 
                 // A second position mark separates the City and Postal Office parts, so Postal
                 // Office is right-aligned within the cell.
-                Chunk underline1 = new Chunk(new VerticalPositionMark());
+                Chunk vertical1 = new Chunk(new VerticalPositionMark());
                 Phrase phrase17 = new Phrase();
-                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase17.Add(new Chunk(" City : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                phrase17.Add(new Chunk(Cityname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor))); phrase17.Add(underline1);
+                phrase17.Add(new Chunk(Cityname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor))); phrase17.Add(vertical1);
                 phrase17.Add(new Chunk("   ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor)));
                 phrase17.Add(new Chunk("Postal Office : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // Only PostalOfficeName is coalesced. The other values go in as passed.
                 phrase17.Add(new Chunk(PostalOfficeName ?? "", FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
-                cell = new Cell(phrase17) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                phrase17.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
+                cell = new Cell(phrase17) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
 
                 Phrase phrase18 = new Phrase();
-                phrase18.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase18.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase18.Add(new Chunk("Date of Birth : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 6 + 4 + 1 + 14 = 25, keeping State/Postal Code under the City cell.
-                cell = new Cell(phrase18) { Colspan = 6, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase18) { Colspan = 6, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
 
                 Phrase phrase19 = new Phrase();
-                phrase19.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase19.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase19.Add(new Chunk(sDateOfBirth, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase19) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase19) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -363,31 +363,31 @@ namespace SyneLin.Controllers
 
 
                 Phrase phrase20 = new Phrase();
-                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase20.Add(new Chunk(" State :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(Statename, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                phrase20.Add(underline1);
+                phrase20.Add(vertical1);
                 phrase20.Add(new Chunk("   ", FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 phrase20.Add(new Chunk("Postal Code : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase20.Add(new Chunk(PinCode, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
-                cell = new Cell(phrase20) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                phrase20.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
+                cell = new Cell(phrase20) { Colspan = 14, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
 
                 Phrase phrase21 = new Phrase();
-                phrase21.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase21.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase21.Add(new Chunk("Mother's Maiden Name :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 6 + 4 + 1 + 4 + 2 + 3 + 5 = 25. Marital status gets only 2 columns, so long
                 // values wrap within that narrow cell.
-                cell = new Cell(phrase21) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase21) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase22 = new Phrase();
-                phrase22.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase22.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase22.Add(new Chunk(smothermedian, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase22) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase22) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 datatableH.AddCell(cell);
 
@@ -395,61 +395,61 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase23 = new Phrase();
-                phrase23.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase23.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase23.Add(new Chunk("Maritial Status : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase23) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase23) { Colspan = 4, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase24 = new Phrase();
-                phrase24.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase24.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase24.Add(new Chunk(SMaritalStatus, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase24) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase24) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase25 = new Phrase();
-                phrase25.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase25.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase25.Add(new Chunk("Nationality :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase25) { Colspan = 3, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase25) { Colspan = 3, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase26 = new Phrase();
-                phrase26.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase26.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase26.Add(new Chunk(CountryName, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase26) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase26) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
 
                 Phrase phrase40 = new Phrase();
-                phrase40.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase40.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase40.Add(new Chunk("Mailer Dispatch Mode :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 5 + 5 + 1 + 2 + 12 = 25.
-                cell = new Cell(phrase40) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase40) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase41 = new Phrase();
-                phrase41.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase41.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase41.Add(new Chunk(MailerDispatch, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase41) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase41) { Colspan = 5, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 cell = new Cell(new Chunk(" ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor))) { Colspan = 1 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase44 = new Phrase();
-                phrase44.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase44.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase44.Add(new Chunk("Email :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase44) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase44) { Colspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
                 Phrase phrase45 = new Phrase();
-                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase45.Add(new Chunk(Email, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 // The position mark pushes the yellow block to the right end of the e-mail cell.
-                phrase45.Add(underline1);
-                phrase45.Add(underline);
-                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
-                cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                phrase45.Add(vertical1);
+                phrase45.Add(yellowBlock);
+                phrase45.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
+                cell = new Cell(phrase45) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
 
 
@@ -475,7 +475,7 @@ namespace SyneLin.Controllers
                 phrase27.Add(new Chunk(FBOSpouseId, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
                 // The yellow background marks this as the highlighted sponsor ID, the same style
                 // as the applicant's ID box.
-                cell = new Cell(phrase27) { Colspan = 8, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, VerticalAlignment = 5,BackgroundColor=fontColor };
+                cell = new Cell(phrase27) { Colspan = 8, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, VerticalAlignment = Element.ALIGN_MIDDLE,BackgroundColor=fontColor };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -495,26 +495,26 @@ namespace SyneLin.Controllers
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center"); datatableH.AddCell(cell);
                 
                 Phrase phrase31 = new Phrase();
-                phrase31.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase31.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase31.Add(new Chunk(" Sponsor : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase31) { Colspan = 4, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase31) { Colspan = 4, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 datatableH.AddCell(cell);
                 Phrase phrase32 = new Phrase();
-                phrase32.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase32.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase32.Add(new Chunk(SponSalutation, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase32) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase32) { Colspan = 3, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
                 Phrase phrase33 = new Phrase();
-                phrase33.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase33.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase33.Add(new Chunk(SponLname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase33) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase33) { Colspan = 6, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
                 Phrase phrase34 = new Phrase();
-                phrase34.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase34.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase34.Add(new Chunk(sponfirstname, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase34) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase34) { Colspan = 12, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -524,36 +524,36 @@ namespace SyneLin.Controllers
                 datatableH.AddCell(cell);
 
                 Phrase phrase35 = new Phrase();
-                phrase35.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase35.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase35.Add(new Chunk(" Mobile # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase35.Add(new Chunk(SponMobile, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase35) { Colspan = 7, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase35) { Colspan = 7, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 cell = new Cell(new Chunk(" ", FontFactory.GetFont("Tahoma", 10, Font.NORMAL, lColor))) { Colspan = 1 };
                 datatableH.AddCell(cell);
 
                 Phrase phrase36 = new Phrase();
-                phrase36.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase36.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase36.Add(new Chunk(" Email : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase36.Add(new Chunk(SponEmail, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase36) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase36) { Colspan = 13, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
 
                 Phrase phrase37 = new Phrase();
-                phrase37.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase37.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase37.Add(new Chunk("Sponsor’s Address :", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 // 5 + 20 = 25. The whole sponsor address goes into one wide cell.
-                cell = new Cell(phrase37) { Colspan = 5, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase37) { Colspan = 5, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("center");
                 datatableH.AddCell(cell);
 
                 Phrase phrase38 = new Phrase();
-                phrase38.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase38.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase38.Add(new Chunk(SponAddress, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase38) { Colspan = 20, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase38) { Colspan = 20, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("center"); cell.SetHorizontalAlignment("left"); datatableH.AddCell(cell);
 
                 BlankLine(ref datatableH);
@@ -567,10 +567,10 @@ namespace SyneLin.Controllers
                 string todaydateandtime1 = DateTime.Now.ToString("dd-MM-yyyy:HH:mm:ss");
                 Phrase phrase46 = new Phrase();
                 // A 6pt bar keeps this stamp row small, unlike the 14pt bars elsewhere.
-                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase46.Add(new Chunk(" IP :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase46.Add(new Chunk(IpAddress + ",", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
-                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase46.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase46.Add(new Chunk("(", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 phrase46.Add(new Chunk(" Latitude :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase46.Add(new Chunk(Latitude, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
@@ -580,7 +580,7 @@ namespace SyneLin.Controllers
                 phrase46.Add(new Chunk(todaydateandtime1, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 // Only BorderColor is set, with no Border, so the cell takes the table's default
                 // cell border of 0.
-                cell = new Cell(phrase46) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase46) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("Right"); cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
 
                 // The blank rows and the single-bar row push the second logo header down, meant to
@@ -588,7 +588,7 @@ namespace SyneLin.Controllers
                 // above can shift it.
                 BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH);
                 Phrase phrase47 = new Phrase();
-                phrase47.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase47.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 cell = new Cell(phrase47) { Colspan = 25 };
                 datatableH.AddCell(cell);
                 BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH); BlankLine(ref datatableH);
@@ -609,7 +609,7 @@ namespace SyneLin.Controllers
                 phrase47a.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontColor)));
                 phrase47a.Add(new Chunk(" Your FBO ID # : ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
                 phrase47a.Add(new Chunk(FBONo, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase47a) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase47a) { Colspan = 7, Rowspan = 2, Border = Rectangle.BOX, BackgroundColor = fontColor, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -621,16 +621,16 @@ namespace SyneLin.Controllers
                 // call spans midnight.
                 string todaydate1 = DateTime.Now.ToString("dd-MM-yyyy");
                 Phrase phrase5 = new Phrase();
-                phrase5.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase5.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase5.Add(new Chunk("Date of Joining: ", FontFactory.GetFont("Tahoma", 8, Font.BOLD, lColor)));
-                cell = new Cell(phrase5) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase5) { Colspan = 4, Rowspan = 2, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("Right");
                 cell.SetVerticalAlignment("center"); datatableH.AddCell(cell);
 
                 Phrase phrase51 = new Phrase();
-                phrase51.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhitColor)));
+                phrase51.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 14, Font.BOLD, fontWhiteColor)));
                 phrase51.Add(new Chunk(todaydate1, FontFactory.GetFont("Tahoma", 8, Font.NORMAL, lColor)));
-                cell = new Cell(phrase51) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase51) { Colspan = 3, Rowspan = 2, Border = Rectangle.BOX, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetHorizontalAlignment("left");
                 cell.SetVerticalAlignment("center");
                 datatableH.AddCell(cell);
@@ -650,10 +650,10 @@ namespace SyneLin.Controllers
                 // by the time taken to lay out the page.
                 string todaydateandtime2 = DateTime.Now.ToString("dd-MM-yyyy:HH:mm:ss");
                 Phrase phrase48 = new Phrase();
-                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase48.Add(new Chunk(" IP :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase48.Add(new Chunk(IpAddress + ",", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
-                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhitColor)));
+                phrase48.Add(new Chunk("|", FontFactory.GetFont("Tahoma", 6, Font.BOLD, fontWhiteColor)));
                 phrase48.Add(new Chunk("(", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 phrase48.Add(new Chunk(" Latitude :", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase48.Add(new Chunk(Latitude, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
@@ -661,7 +661,7 @@ namespace SyneLin.Controllers
                 phrase48.Add(new Chunk(Longitude + ")", FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
                 phrase48.Add(new Chunk(" DTS : ", FontFactory.GetFont("Tahoma", 6, Font.BOLD, lColor)));
                 phrase48.Add(new Chunk(todaydateandtime2, FontFactory.GetFont("Tahoma", 6, Font.NORMAL, lColor)));
-                cell = new Cell(phrase48) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = 5 };
+                cell = new Cell(phrase48) { Colspan = 25, BorderColor = fontColor, UseAscender = true, UseDescender = true, VerticalAlignment = Element.ALIGN_MIDDLE };
                 cell.SetVerticalAlignment("Right"); cell.SetHorizontalAlignment("Right"); datatableH.AddCell(cell);
                 BlankLine(ref datatableH);
 
