@@ -460,7 +460,7 @@ namespace SyneLin.Controllers
             string MSGBODY = "";
 
             XDocument XDOC = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var df = from haber in XDOC.Descendants("EmailTemplates").Descendants("ContactInfoMail") select haber;
+            var df = from template in XDOC.Descendants("EmailTemplates").Descendants("ContactInfoMail") select template;
 
             var doc = from node in XDOC.DescendantNodes().OfType<XCData>() select node;
 

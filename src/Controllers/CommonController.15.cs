@@ -317,7 +317,7 @@ namespace SyneLin.Controllers
 
             string EmailTextBody = "";
             var doc = System.Xml.Linq.XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var outpt = from haber in doc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select haber;
+            var outpt = from template in doc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
 
 
             var outp = doc.DescendantNodes().OfType<System.Xml.Linq.XCData>();

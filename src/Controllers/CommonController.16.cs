@@ -50,7 +50,7 @@ namespace SyneLin.Controllers
                         string emailBody = "";
                         string sDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                         var emailTemplateDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                        var templateData = from haber in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select haber;
+                        var templateData = from template in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select template;
 
                         var cdataNode = emailTemplateDoc.DescendantNodes().OfType<XCData>();
 
@@ -144,7 +144,7 @@ namespace SyneLin.Controllers
                         string emailBody = "";
                         string sDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                         var emailTemplateDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                        var templateData = from haber in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select haber;
+                        var templateData = from template in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select template;
                         var cdataNode = emailTemplateDoc.DescendantNodes().OfType<XCData>();
                         foreach (var node in cdataNode)
                         {
