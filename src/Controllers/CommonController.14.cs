@@ -460,11 +460,11 @@ namespace SyneLin.Controllers
             string MSGBODY = "";
 
             XDocument XDOC = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var df = from template in XDOC.Descendants("EmailTemplates").Descendants("ContactInfoMail") select template;
+            var templateData = from template in XDOC.Descendants("EmailTemplates").Descendants("ContactInfoMail") select template;
 
-            var doc = from node in XDOC.DescendantNodes().OfType<XCData>() select node;
+            var cdataNodes = from node in XDOC.DescendantNodes().OfType<XCData>() select node;
 
-            foreach (XCData nd in doc)
+            foreach (XCData nd in cdataNodes)
             {
                 if (nd.ToString() == "<![CDATA[@FBONumber]]>")
                 {
@@ -488,7 +488,7 @@ namespace SyneLin.Controllers
                 }
 
             }
-            foreach (XElement xle in df)
+            foreach (XElement xle in templateData)
             {
                 MSGBODY = (string)xle.Element("description");
             }

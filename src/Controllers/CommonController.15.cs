@@ -317,11 +317,11 @@ namespace SyneLin.Controllers
 
             string EmailTextBody = "";
             var doc = System.Xml.Linq.XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var outpt = from template in doc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
+            var templateData = from template in doc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
 
 
-            var outp = doc.DescendantNodes().OfType<System.Xml.Linq.XCData>();
-            foreach (var node in outp)
+            var cdataNodes = doc.DescendantNodes().OfType<System.Xml.Linq.XCData>();
+            foreach (var node in cdataNodes)
             {
                 if (node.ToString() == "<![CDATA[@FBOSpouseId]]>")
                 {
@@ -386,7 +386,7 @@ namespace SyneLin.Controllers
             }
 
 
-            foreach (var ele in outpt)
+            foreach (var ele in templateData)
             {
 
                 EmailTextBody = (string)ele.Element("description");
