@@ -500,10 +500,10 @@ namespace SyneLin.Controllers
             mailData.Subject = info.Rows[0].Field<string>("TicketNumber") +" : " + info.Rows[0].Field<string>("SubQuery");
             mailData.MailBody = MSGBODY;
 
-            var smptFrom = SetSMTPAloeSettings();
-            smptFrom.ReplyTo = info.Rows[0].Field<string>("EmailId");
+            var smtpSettings = SetSMTPAloeSettings();
+            smtpSettings.ReplyTo = info.Rows[0].Field<string>("EmailId");
 
-            SendMail_SOLSANIX(smptFrom, mailData);
+            SendMail_SOLSANIX(smtpSettings, mailData);
 
         }
         [HttpGet]
