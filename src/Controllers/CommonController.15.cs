@@ -39,7 +39,7 @@ namespace SyneLin.Controllers
             try
             {
                 var filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Common.json");
-                JObject jsonObj = JObject.Parse(File.ReadAllText(filePath).ToString());
+                JObject jsonObj = JObject.Parse(File.ReadAllText(filePath));
                 var currStatusArray = JsonConvert.DeserializeObject<List<CurrentStatus>>(jsonObj["currentStatus"].ToString());
                 var unWantedStatuses = JsonConvert.DeserializeObject<List<string>>(jsonObj["TrackingStatusToRemove"].ToString());
                 orderId = Util.GetObject<string>(encInfo);
@@ -239,8 +239,8 @@ namespace SyneLin.Controllers
 
                             string PostalOfficeName = ds.Tables[0].Rows[0]["PostalOfficeName"].ToString();
 
-                            string SponMname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                            string DistMname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                            string SponMname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                            string DistMname = ds.Tables[0].Rows[0]["DistMname"].ToString();
 
 
 
@@ -300,7 +300,7 @@ namespace SyneLin.Controllers
             catch (Exception ex)
             {
                 if (objMobInsUpdFBOOutput.result != "Success")
-                    objMobInsUpdFBOOutput.result = "Error occured" + ex.Message.ToString();
+                    objMobInsUpdFBOOutput.result = "Error occured" + ex.Message;
             }
 
             return (objMobInsUpdFBOOutput);
@@ -404,14 +404,14 @@ namespace SyneLin.Controllers
 
                 string FBoCreated_Date = FBoCreatedDate.ToString();
 
-                DateTime dt1 = Convert.ToDateTime(FBoCreated_Date.ToString());
+                DateTime dt1 = Convert.ToDateTime(FBoCreated_Date);
                 string FBoDateYYYY = dt1.Day.ToString();
                 string FBODateDD = dt1.Month.ToString();
                 string FBODateMM = dt1.Year.ToString();
 
                 string DateofBirth = sDateOfBirth.ToString();
 
-                DateTime dt2 = Convert.ToDateTime(DateofBirth.ToString());
+                DateTime dt2 = Convert.ToDateTime(DateofBirth);
                 string dobdd = dt2.Day.ToString();
                 string dbmm = dt2.Month.ToString();
                 string dbyyyy = dt2.Year.ToString();
@@ -688,7 +688,7 @@ namespace SyneLin.Controllers
                 {
                     userInfo.IpAddress = System.Web.HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                 }
-                userInfo.UserId = !string.IsNullOrWhiteSpace(input.UserId) ? Convert.ToString(input.UserId) : "";
+                userInfo.UserId = !string.IsNullOrWhiteSpace(input.UserId) ? input.UserId : "";
                 userInfo.LoginAs = "PelleNix";
                 var token = _jwtTokenGenerator.GenerateJwtToken(userInfo);
                 var result= SSDal.SSDal.Instance.CommonService.LogOut(GetEnvironment, userInfo.UserId, userInfo.IpAddress, userInfo.LoginAs, token.Split('.')[2]);
