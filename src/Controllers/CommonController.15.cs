@@ -402,16 +402,12 @@ namespace SyneLin.Controllers
 
                 var Fields = Stamper.AcroFields;
 
-                string FBoCreated_Date = FBoCreatedDate.ToString();
-
-                DateTime dt1 = Convert.ToDateTime(FBoCreated_Date);
+                DateTime dt1 = Convert.ToDateTime(FBoCreatedDate.ToString());
                 string FBoDateYYYY = dt1.Day.ToString();
                 string FBODateDD = dt1.Month.ToString();
                 string FBODateMM = dt1.Year.ToString();
 
-                string DateofBirth = sDateOfBirth.ToString();
-
-                DateTime dt2 = Convert.ToDateTime(DateofBirth);
+                DateTime dt2 = Convert.ToDateTime(sDateOfBirth.ToString());
                 string dobdd = dt2.Day.ToString();
                 string dbmm = dt2.Month.ToString();
                 string dbyyyy = dt2.Year.ToString();
