@@ -403,9 +403,9 @@ namespace SyneLin.Controllers
                 var Fields = Stamper.AcroFields;
 
                 DateTime dt1 = Convert.ToDateTime(FBoCreatedDate.ToString());
-                string FBoDateYYYY = dt1.Day.ToString();
-                string FBODateDD = dt1.Month.ToString();
-                string FBODateMM = dt1.Year.ToString();
+                string FBODateDD = dt1.Day.ToString();
+                string FBODateMM = dt1.Month.ToString();
+                string FBODateYYYY = dt1.Year.ToString();
 
                 DateTime dt2 = Convert.ToDateTime(sDateOfBirth.ToString());
                 string dobdd = dt2.Day.ToString();
@@ -421,13 +421,13 @@ namespace SyneLin.Controllers
 
 
                 Stamper.AcroFields.SetFieldProperty("Dt_Join_YYYY", "textsize", 10f, null);
-                Fields.SetField("Dt_Join_YYYY", FBODateMM);
+                Fields.SetField("Dt_Join_YYYY", FBODateYYYY);
 
 
 
 
                 Stamper.AcroFields.SetFieldProperty("Dt_Join_DD", "textsize", 10f, null);
-                Fields.SetField("Dt_Join_DD", FBoDateYYYY);
+                Fields.SetField("Dt_Join_DD", FBODateDD);
 
 
                 Stamper.AcroFields.SetFieldProperty("SponsorAddress", "textsize", 10f, null);
@@ -511,7 +511,7 @@ namespace SyneLin.Controllers
 
 
                 Stamper.AcroFields.SetFieldProperty("Dt_Join_MM", "textsize", 10f, null);
-                Fields.SetField("Dt_Join_MM", FBODateDD);
+                Fields.SetField("Dt_Join_MM", FBODateMM);
 
 
                 Stamper.AcroFields.SetFieldProperty("DOB_MM", "textsize", 10f, null);
