@@ -700,8 +700,7 @@ namespace SyneLin.Controllers
             byte[] dataBytes = _commonUtiltiy.Base64Decode(part);
             string decodedString = System.Text.Encoding.UTF8.GetString(dataBytes);
 
-            var tokens = JsonConvert.DeserializeObject<Dictionary<string, object>>(decodedString);
-            return tokens;
+            return JsonConvert.DeserializeObject<Dictionary<string, object>>(decodedString);
         }
 
         public string GetBearerToken(System.Net.Http.Headers.HttpRequestHeaders headers)
