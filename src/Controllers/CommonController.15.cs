@@ -167,23 +167,23 @@ namespace SyneLin.Controllers
         {
             try
             {
-                ForceUpdate webHooksDet = new ForceUpdate();
+                ForceUpdate systemVersion = new ForceUpdate();
                 DataTable dt = SSDal.SSDal.Instance.CommonService.GetSystemVersion(GetEnvironment);
                 if (dt.Rows.Count > 0)
                 {
                     DataRow objDR = dt.Rows[0];
-                    webHooksDet.RowID = objDR["rowId"].ToString();
-                    webHooksDet.iOS = objDR["iOS"].ToString();
-                    webHooksDet.Android = objDR["android"].ToString();
-                    webHooksDet.PelleNix = objDR["pelleNix"].ToString();
-                    webHooksDet.ERP = objDR["erp"].ToString();
-                    webHooksDet.POS = objDR["pos"].ToString();
-                    webHooksDet.ReleaseDate = objDR["releaseDate"].ToString();
-                    webHooksDet.Status = objDR["status"].ToString();
-                    webHooksDet.iOSVersionUpdateMessage = objDR["iOSVersionUpdateMessage"].ToString();
-                    webHooksDet.AndroidVersionUpdateMessage = objDR["androidVersionUpdateMessage"].ToString();
+                    systemVersion.RowID = objDR["rowId"].ToString();
+                    systemVersion.iOS = objDR["iOS"].ToString();
+                    systemVersion.Android = objDR["android"].ToString();
+                    systemVersion.PelleNix = objDR["pelleNix"].ToString();
+                    systemVersion.ERP = objDR["erp"].ToString();
+                    systemVersion.POS = objDR["pos"].ToString();
+                    systemVersion.ReleaseDate = objDR["releaseDate"].ToString();
+                    systemVersion.Status = objDR["status"].ToString();
+                    systemVersion.iOSVersionUpdateMessage = objDR["iOSVersionUpdateMessage"].ToString();
+                    systemVersion.AndroidVersionUpdateMessage = objDR["androidVersionUpdateMessage"].ToString();
                 }
-                return Ok(webHooksDet);
+                return Ok(systemVersion);
             }
             catch (Exception ex)
             {
