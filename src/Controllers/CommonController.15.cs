@@ -138,7 +138,7 @@ namespace SyneLin.Controllers
                     if (webHooks.hash == password)
                     {
                         string strInputJSON = JsonConvert.SerializeObject(webHooks);
-                        string strOutput = SSDal.SSDal.Instance.CommonService.GetCourierStatusFromWebhooks(GetEnvironment, webHooks, strInputJSON);
+                        SSDal.SSDal.Instance.CommonService.GetCourierStatusFromWebhooks(GetEnvironment, webHooks, strInputJSON);
                         return Ok("Success");
                     }
                     else
@@ -687,7 +687,7 @@ namespace SyneLin.Controllers
                 userInfo.UserId = !string.IsNullOrWhiteSpace(input.UserId) ? input.UserId : "";
                 userInfo.LoginAs = "PelleNix";
                 var token = _jwtTokenGenerator.GenerateJwtToken(userInfo);
-                var result= SSDal.SSDal.Instance.CommonService.LogOut(GetEnvironment, userInfo.UserId, userInfo.IpAddress, userInfo.LoginAs, token.Split('.')[2]);
+                SSDal.SSDal.Instance.CommonService.LogOut(GetEnvironment, userInfo.UserId, userInfo.IpAddress, userInfo.LoginAs, token.Split('.')[2]);
                 return Ok(token);
             }
             catch(Exception ex)

@@ -46,7 +46,7 @@ namespace SyneLin.Controllers
                         string msg = "";
                         string templateId = "YOUR_SMS_TEMPLATE_ID";
                         msg = "Wlt refund will be processed in 10 wrking days on recpt of bank dtls for Rs. " + Convert.ToString(input.RefundAmount) + ", FBO ID " + input.FBONumber + ". Request not raised by you, write support@wallet.example FLPTRADING";
-                        var walletSMS = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", input.FBONumber);
+                        SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", input.FBONumber);
                         string emailBody = "";
                         string sDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                         var emailTemplateDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
@@ -139,7 +139,7 @@ namespace SyneLin.Controllers
                         string msg = "";
                         string templateId = "YOUR_SMS_TEMPLATE_ID";
                         msg = "Wlt refund will be processed in 10 wrking days on recpt of bank dtls for Rs. " + Convert.ToString(obj.RefundAmount) + ", FBO ID " + obj.FBONumber + ". Req not raised by you, write support@wallet.example FLPTRADING";
-                        var walletSMS = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", obj.FBONumber);
+                        SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", obj.FBONumber);
 
                         string emailBody = "";
                         string sDate = System.DateTime.Now.ToString("dd-MM-yyyy");
