@@ -58,11 +58,11 @@ namespace SyneLin.Controllers
                         {
                             if (node.ToString() == "<![CDATA[@FBOName]]>")
                             {
-                                node.Value = Convert.ToString(input.FBOName);
+                                node.Value = input.FBOName;
                             }
                             if (node.ToString() == "<![CDATA[@FBOID]]>")
                             {
-                                node.Value = Convert.ToString(input.FBONumber);
+                                node.Value = input.FBONumber;
                             }
                             if (node.ToString() == "<![CDATA[@RefundAmount]]>")
                             {
@@ -70,7 +70,7 @@ namespace SyneLin.Controllers
                             }                          
                             if (node.ToString() == "<![CDATA[@RequestDate]]>")
                             {
-                                node.Value = Convert.ToString(sDate);
+                                node.Value = sDate;
                             }
                         }
                         foreach (var tData in templateData)
@@ -150,11 +150,11 @@ namespace SyneLin.Controllers
                         {
                             if (node.ToString() == "<![CDATA[@FBOName]]>")
                             {
-                                node.Value = Convert.ToString(obj.FBOName);
+                                node.Value = obj.FBOName;
                             }
                             if (node.ToString() == "<![CDATA[@FBOID]]>")
                             {
-                                node.Value = Convert.ToString(obj.FBONumber);
+                                node.Value = obj.FBONumber;
                             }
                             if (node.ToString() == "<![CDATA[@RefundAmount]]>")
                             {
@@ -162,7 +162,7 @@ namespace SyneLin.Controllers
                             }
                             if (node.ToString() == "<![CDATA[@RequestDate]]>")
                             {
-                                node.Value = Convert.ToString(sDate);
+                                node.Value = sDate;
                             }
                         }
                         foreach (var tData in templateData)
@@ -265,7 +265,7 @@ namespace SyneLin.Controllers
                     string retValue = System.Text.Encoding.UTF8.GetString(data);
                     var bdOrderResDetails = JsonConvert.DeserializeObject<BDOrderResponseDetails>(retValue);
                     txnToken = bdOrderResDetails.links[1].headers.authorization;
-                    result.BDOrderId = Convert.ToString(bdOrderResDetails.bdorderid);
+                    result.BDOrderId = bdOrderResDetails.bdorderid;
                     
                 }
                 result.TxnToken = txnToken;
