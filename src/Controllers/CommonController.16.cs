@@ -203,23 +203,23 @@ namespace SyneLin.Controllers
             DataTable dt = SSDal.SSDal.Instance.CommonService.MobFboWalletDetails(GetEnvironment, obj);
             if (dt.Rows.Count > 0)
             {
-                DataRow Joinei = dt.Rows[0];
-                li.FBOId = Joinei["DFBOId"].ToString();
-                li.AvlAmount = Joinei["AvlAmount"].ToString();
-                li.MaxAmount = Joinei["WalletMaximumValue"].ToString();
-                li.MinAmount = Joinei["WalletMinimumValue"].ToString();                
-                li.FeePrecentage = Joinei["ConvenienceFeePer"].ToString();
-                li.MobileNo = Joinei["MobileNo"].ToString();
-                li.CompanyId = Joinei["CompanyId"].ToString();               
-                li.MaxLimitAlreadyReachedMsg = Joinei["MaxLimitAlreadyReachedMsg"].ToString();
-                li.MaxLimitReachedMsg = Joinei["MaxLimitReachedMsg"].ToString();
-                li.MinLimitMsg = Joinei["MinLimitMsg"].ToString();
-                li.EmptyAmountMsg = Joinei["EmptyAmountMsg"].ToString();
-                li.MaxRefundAmountMsg = Joinei["MaxRefundAmountMsg"].ToString();
-                li.OtpExpiredMsg = Joinei["OtpExpiredMsg"].ToString();
-                li.TimeOutOtpMsg = Joinei["TimeOutOtpMsg"].ToString();
-                li.ReqRefundMsg = Joinei["ReqRefundMsg"].ToString();
-                li.RefundModesMsg = Joinei["RefundModesMsg"].ToString();
+                DataRow dr = dt.Rows[0];
+                li.FBOId = dr["DFBOId"].ToString();
+                li.AvlAmount = dr["AvlAmount"].ToString();
+                li.MaxAmount = dr["WalletMaximumValue"].ToString();
+                li.MinAmount = dr["WalletMinimumValue"].ToString();                
+                li.FeePrecentage = dr["ConvenienceFeePer"].ToString();
+                li.MobileNo = dr["MobileNo"].ToString();
+                li.CompanyId = dr["CompanyId"].ToString();               
+                li.MaxLimitAlreadyReachedMsg = dr["MaxLimitAlreadyReachedMsg"].ToString();
+                li.MaxLimitReachedMsg = dr["MaxLimitReachedMsg"].ToString();
+                li.MinLimitMsg = dr["MinLimitMsg"].ToString();
+                li.EmptyAmountMsg = dr["EmptyAmountMsg"].ToString();
+                li.MaxRefundAmountMsg = dr["MaxRefundAmountMsg"].ToString();
+                li.OtpExpiredMsg = dr["OtpExpiredMsg"].ToString();
+                li.TimeOutOtpMsg = dr["TimeOutOtpMsg"].ToString();
+                li.ReqRefundMsg = dr["ReqRefundMsg"].ToString();
+                li.RefundModesMsg = dr["RefundModesMsg"].ToString();
             }
             else
             {
