@@ -463,10 +463,10 @@ namespace SyneLin.Controllers
                     
                     foreach (DataRow dr in dtShoppingCart.Rows)
                     {
-                        MobFeatures ss1 = new MobFeatures();
-                        ss1.Feature = dr["FeatureName"].ToString();
-                        ss1.StatusId = int.Parse(dr["StatusId"].ToString());
-                        li.Add(ss1);
+                        MobFeatures feature = new MobFeatures();
+                        feature.Feature = dr["FeatureName"].ToString();
+                        feature.StatusId = int.Parse(dr["StatusId"].ToString());
+                        li.Add(feature);
                     }
                 }
                 return li;
