@@ -457,11 +457,11 @@ namespace SyneLin.Controllers
             List<MobFeatures> li = new List<MobFeatures>();
             try
             {
-                DataTable dtShoppingCart = SSDal.SSDal.Instance.CommonService.MobGetFeatureList(GetEnvironment, "GetFeatures",obj);
-                if (dtShoppingCart.Rows.Count > 0)
+                DataTable dtFeatures = SSDal.SSDal.Instance.CommonService.MobGetFeatureList(GetEnvironment, "GetFeatures",obj);
+                if (dtFeatures.Rows.Count > 0)
                 {
                     
-                    foreach (DataRow dr in dtShoppingCart.Rows)
+                    foreach (DataRow dr in dtFeatures.Rows)
                     {
                         MobFeatures feature = new MobFeatures();
                         feature.Feature = dr["FeatureName"].ToString();
