@@ -235,7 +235,7 @@ namespace SyneLin.Controllers
         public IHttpActionResult AddingAmountInWallet([FromBody]FBOPaymentList obj)
         {
             string txnToken = "";
-            string bdReturnUrl = "";
+            string bdOrderResponse = "";
             try
             {
                 FBOWalletDistributors FBOWD = new FBOWalletDistributors();
@@ -259,8 +259,8 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    bdReturnUrl = BilldeskIntegration(obj.DepositedBy, result.OrderId, Convert.ToString(obj.TotalAmount), Convert.ToDateTime(obj.DepositedDate), 3);
-                    string[] responseArray = bdReturnUrl.Split('.');
+                    bdOrderResponse = BilldeskIntegration(obj.DepositedBy, result.OrderId, Convert.ToString(obj.TotalAmount), Convert.ToDateTime(obj.DepositedDate), 3);
+                    string[] responseArray = bdOrderResponse.Split('.');
                     byte[] data = _commonUtiltiy.Base64Decode(responseArray[1]);
                     string retValue = System.Text.Encoding.UTF8.GetString(data);
                     var bdOrderResDetails = JsonConvert.DeserializeObject<BDOrderResponseDetails>(retValue);
