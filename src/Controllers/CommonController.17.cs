@@ -37,18 +37,18 @@ namespace SyneLin.Controllers
                 string PGWConnectionType = System.Configuration.ConfigurationManager.AppSettings["PGWConnectionType"].ToString();
                 string redirect_PGW_API_url = System.Configuration.ConfigurationManager.AppSettings["redirect_PGW_API_url"].ToString();
 
-                BDOrderRequestDetails RootObjectToken = new BDOrderRequestDetails();
+                BDOrderRequestDetails orderRequest = new BDOrderRequestDetails();
                 Device device = new Device();
                 AdditionalInfo additionalInfo = new AdditionalInfo();
 
                 var OrderDate1 = OrderDate;
 
-                RootObjectToken.orderid = OrderNo;
-                RootObjectToken.mercid = BilldeskMerchantid;
-                RootObjectToken.order_date = OrderDate1.ToString("yyyy-MM-ddTHH:mm:sszzz");  //  "yyyy-MM-ddTHH:mm:sszzz"
-                RootObjectToken.currency = "356";
-                RootObjectToken.itemcode = "DIRECT";
-                RootObjectToken.amount = BalPmtAmt;
+                orderRequest.orderid = OrderNo;
+                orderRequest.mercid = BilldeskMerchantid;
+                orderRequest.order_date = OrderDate1.ToString("yyyy-MM-ddTHH:mm:sszzz");  //  "yyyy-MM-ddTHH:mm:sszzz"
+                orderRequest.currency = "356";
+                orderRequest.itemcode = "DIRECT";
+                orderRequest.amount = BalPmtAmt;
 
                 //ReturnCallbackID
                 //1 = Web 
@@ -57,15 +57,15 @@ namespace SyneLin.Controllers
 
                 if (ReturnCallbackID == 1)
                 {
-                    RootObjectToken.ru = redirect_PGW_API_url + "PaymentGateway/ReturnResponseBilldesk";//Response URL
+                    orderRequest.ru = redirect_PGW_API_url + "PaymentGateway/ReturnResponseBilldesk";//Response URL
                 }
                 else if (ReturnCallbackID == 2)
                 {
-                    RootObjectToken.ru = redirect_PGW_API_url + "PaymentGateway/MobileReturnResponseBilldesk";//Response URL
+                    orderRequest.ru = redirect_PGW_API_url + "PaymentGateway/MobileReturnResponseBilldesk";//Response URL
                 }
                 else
                 {
-                    RootObjectToken.ru = redirect_PGW_API_url + "PaymentGateway/MobileReturnResponseWalletBilldesk";//Response URL
+                    orderRequest.ru = redirect_PGW_API_url + "PaymentGateway/MobileReturnResponseWalletBilldesk";//Response URL
                 }
 
                 additionalInfo.additional_info1 = FBONo;
@@ -87,9 +87,9 @@ namespace SyneLin.Controllers
                 device.accept_header = "text/html";
                 device.browser_javascript_enabled = "false";
                 device.browser_language = "en-US";
-                RootObjectToken.device = device;
-                RootObjectToken.additional_info = additionalInfo;
-                strAccessToken = Encode("HS256", RootObjectToken, BilldeskSecretkey, BilldeskClientid);
+                orderRequest.device = device;
+                orderRequest.additional_info = additionalInfo;
+                strAccessToken = Encode("HS256", orderRequest, BilldeskSecretkey, BilldeskClientid);
 
                 if (PGWConnectionType == "Staging")
                 {
