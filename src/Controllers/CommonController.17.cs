@@ -41,11 +41,9 @@ namespace SyneLin.Controllers
                 Device device = new Device();
                 AdditionalInfo additionalInfo = new AdditionalInfo();
 
-                var OrderDate1 = OrderDate;
-
                 orderRequest.orderid = OrderNo;
                 orderRequest.mercid = BilldeskMerchantid;
-                orderRequest.order_date = OrderDate1.ToString("yyyy-MM-ddTHH:mm:sszzz");  //  "yyyy-MM-ddTHH:mm:sszzz"
+                orderRequest.order_date = OrderDate.ToString("yyyy-MM-ddTHH:mm:sszzz");  //  "yyyy-MM-ddTHH:mm:sszzz"
                 orderRequest.currency = "356";
                 orderRequest.itemcode = "DIRECT";
                 orderRequest.amount = BalPmtAmt;
