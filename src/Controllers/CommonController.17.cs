@@ -98,8 +98,8 @@ namespace SyneLin.Controllers
                     requestUrl = ConfigurationManager.AppSettings["BilldeskLiveURL"] + "/payments/ve1_2/orders/create";
                 }
 
-                DateTime dateTimeOffset = DateTime.Parse(DateTime.Now.ToString());
-                string strDate = dateTimeOffset.ToString("yyyyMMddHHmmss");  //yyyyMMddHHmmss
+                DateTime requestTime = DateTime.Parse(DateTime.Now.ToString());
+                string strDate = requestTime.ToString("yyyyMMddHHmmss");  //yyyyMMddHHmmss
                 string strGuid = Guid.NewGuid().ToString();
 
 
