@@ -555,8 +555,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(receiptNumber))
                 {
-                    DataSet datatable = SSDal.Instance.CommonService.GetReceiptDetailsBasedOnReceiptId(GetEnvironment, receiptNumber);
-                    return Ok(datatable);
+                    DataSet ds = SSDal.Instance.CommonService.GetReceiptDetailsBasedOnReceiptId(GetEnvironment, receiptNumber);
+                    return Ok(ds);
                 }
                 else
                 {
