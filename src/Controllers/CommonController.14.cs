@@ -460,11 +460,11 @@ namespace SyneLin.Controllers
             string MSGBODY = "";
 
             XDocument XDOC = XDocument.Load(HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var df = from haber in XDOC.Descendants("EmailTemplates").Descendants("ContactInfoMail") select haber;
+            var templateData = from template in XDOC.Descendants("EmailTemplates").Descendants("ContactInfoMail") select template;
 
-            var doc = from node in XDOC.DescendantNodes().OfType<XCData>() select node;
+            var cdataNodes = from node in XDOC.DescendantNodes().OfType<XCData>() select node;
 
-            foreach (XCData nd in doc)
+            foreach (XCData nd in cdataNodes)
             {
                 if (nd.ToString() == "<![CDATA[@FBONumber]]>")
                 {
@@ -488,7 +488,7 @@ namespace SyneLin.Controllers
                 }
 
             }
-            foreach (XElement xle in df)
+            foreach (XElement xle in templateData)
             {
                 MSGBODY = (string)xle.Element("description");
             }
@@ -500,10 +500,10 @@ namespace SyneLin.Controllers
             mailData.Subject = info.Rows[0].Field<string>("TicketNumber") +" : " + info.Rows[0].Field<string>("SubQuery");
             mailData.MailBody = MSGBODY;
 
-            var smptFrom = SetSMTPAloeSettings();
-            smptFrom.ReplyTo = info.Rows[0].Field<string>("EmailId");
+            var smtpSettings = SetSMTPAloeSettings();
+            smtpSettings.ReplyTo = info.Rows[0].Field<string>("EmailId");
 
-            SendMail_SOLSANIX(smptFrom, mailData);
+            SendMail_SOLSANIX(smtpSettings, mailData);
 
         }
         [HttpGet]
@@ -555,8 +555,8 @@ namespace SyneLin.Controllers
             {
                 if (!string.IsNullOrEmpty(receiptNumber))
                 {
-                    DataSet datatable = SSDal.Instance.CommonService.GetReceiptDetailsBasedOnReceiptId(GetEnvironment, receiptNumber);
-                    return Ok(datatable);
+                    DataSet ds = SSDal.Instance.CommonService.GetReceiptDetailsBasedOnReceiptId(GetEnvironment, receiptNumber);
+                    return Ok(ds);
                 }
                 else
                 {

@@ -39,7 +39,7 @@ namespace SyneLin.Controllers
             try
             {
                 var filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Common.json");
-                JObject jsonObj = JObject.Parse(File.ReadAllText(filePath).ToString());
+                JObject jsonObj = JObject.Parse(File.ReadAllText(filePath));
                 var currStatusArray = JsonConvert.DeserializeObject<List<CurrentStatus>>(jsonObj["currentStatus"].ToString());
                 var unWantedStatuses = JsonConvert.DeserializeObject<List<string>>(jsonObj["TrackingStatusToRemove"].ToString());
                 orderId = Util.GetObject<string>(encInfo);
@@ -138,7 +138,7 @@ namespace SyneLin.Controllers
                     if (webHooks.hash == password)
                     {
                         string strInputJSON = JsonConvert.SerializeObject(webHooks);
-                        string strOutput = SSDal.SSDal.Instance.CommonService.GetCourierStatusFromWebhooks(GetEnvironment, webHooks, strInputJSON);
+                        SSDal.SSDal.Instance.CommonService.GetCourierStatusFromWebhooks(GetEnvironment, webHooks, strInputJSON);
                         return Ok("Success");
                     }
                     else
@@ -167,23 +167,23 @@ namespace SyneLin.Controllers
         {
             try
             {
-                ForceUpdate webHooksDet = new ForceUpdate();
+                ForceUpdate systemVersion = new ForceUpdate();
                 DataTable dt = SSDal.SSDal.Instance.CommonService.GetSystemVersion(GetEnvironment);
                 if (dt.Rows.Count > 0)
                 {
                     DataRow objDR = dt.Rows[0];
-                    webHooksDet.RowID = objDR["rowId"].ToString();
-                    webHooksDet.iOS = objDR["iOS"].ToString();
-                    webHooksDet.Android = objDR["android"].ToString();
-                    webHooksDet.PelleNix = objDR["pelleNix"].ToString();
-                    webHooksDet.ERP = objDR["erp"].ToString();
-                    webHooksDet.POS = objDR["pos"].ToString();
-                    webHooksDet.ReleaseDate = objDR["releaseDate"].ToString();
-                    webHooksDet.Status = objDR["status"].ToString();
-                    webHooksDet.iOSVersionUpdateMessage = objDR["iOSVersionUpdateMessage"].ToString();
-                    webHooksDet.AndroidVersionUpdateMessage = objDR["androidVersionUpdateMessage"].ToString();
+                    systemVersion.RowID = objDR["rowId"].ToString();
+                    systemVersion.iOS = objDR["iOS"].ToString();
+                    systemVersion.Android = objDR["android"].ToString();
+                    systemVersion.PelleNix = objDR["pelleNix"].ToString();
+                    systemVersion.ERP = objDR["erp"].ToString();
+                    systemVersion.POS = objDR["pos"].ToString();
+                    systemVersion.ReleaseDate = objDR["releaseDate"].ToString();
+                    systemVersion.Status = objDR["status"].ToString();
+                    systemVersion.iOSVersionUpdateMessage = objDR["iOSVersionUpdateMessage"].ToString();
+                    systemVersion.AndroidVersionUpdateMessage = objDR["androidVersionUpdateMessage"].ToString();
                 }
-                return Ok(webHooksDet);
+                return Ok(systemVersion);
             }
             catch (Exception ex)
             {
@@ -239,8 +239,8 @@ namespace SyneLin.Controllers
 
                             string PostalOfficeName = ds.Tables[0].Rows[0]["PostalOfficeName"].ToString();
 
-                            string SponMname = Convert.ToString(ds.Tables[0].Rows[0]["SponMname"].ToString());
-                            string DistMname = Convert.ToString(ds.Tables[0].Rows[0]["DistMname"].ToString());
+                            string SponMname = ds.Tables[0].Rows[0]["SponMname"].ToString();
+                            string DistMname = ds.Tables[0].Rows[0]["DistMname"].ToString();
 
 
 
@@ -300,7 +300,7 @@ namespace SyneLin.Controllers
             catch (Exception ex)
             {
                 if (objMobInsUpdFBOOutput.result != "Success")
-                    objMobInsUpdFBOOutput.result = "Error occured" + ex.Message.ToString();
+                    objMobInsUpdFBOOutput.result = "Error occured" + ex.Message;
             }
 
             return (objMobInsUpdFBOOutput);
@@ -317,11 +317,11 @@ namespace SyneLin.Controllers
 
             string EmailTextBody = "";
             var doc = System.Xml.Linq.XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-            var outpt = from haber in doc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select haber;
+            var templateData = from template in doc.Descendants("EmailTemplates").Descendants("NewFBOWelcomeEmailJoiningThroughApp") select template;
 
 
-            var outp = doc.DescendantNodes().OfType<System.Xml.Linq.XCData>();
-            foreach (var node in outp)
+            var cdataNodes = doc.DescendantNodes().OfType<System.Xml.Linq.XCData>();
+            foreach (var node in cdataNodes)
             {
                 if (node.ToString() == "<![CDATA[@FBOSpouseId]]>")
                 {
@@ -386,7 +386,7 @@ namespace SyneLin.Controllers
             }
 
 
-            foreach (var ele in outpt)
+            foreach (var ele in templateData)
             {
 
                 EmailTextBody = (string)ele.Element("description");
@@ -402,16 +402,12 @@ namespace SyneLin.Controllers
 
                 var Fields = Stamper.AcroFields;
 
-                string FBoCreated_Date = FBoCreatedDate.ToString();
+                DateTime dt1 = Convert.ToDateTime(FBoCreatedDate.ToString());
+                string FBODateDD = dt1.Day.ToString();
+                string FBODateMM = dt1.Month.ToString();
+                string FBODateYYYY = dt1.Year.ToString();
 
-                DateTime dt1 = Convert.ToDateTime(FBoCreated_Date.ToString());
-                string FBoDateYYYY = dt1.Day.ToString();
-                string FBODateDD = dt1.Month.ToString();
-                string FBODateMM = dt1.Year.ToString();
-
-                string DateofBirth = sDateOfBirth.ToString();
-
-                DateTime dt2 = Convert.ToDateTime(DateofBirth.ToString());
+                DateTime dt2 = Convert.ToDateTime(sDateOfBirth.ToString());
                 string dobdd = dt2.Day.ToString();
                 string dbmm = dt2.Month.ToString();
                 string dbyyyy = dt2.Year.ToString();
@@ -425,13 +421,13 @@ namespace SyneLin.Controllers
 
 
                 Stamper.AcroFields.SetFieldProperty("Dt_Join_YYYY", "textsize", 10f, null);
-                Fields.SetField("Dt_Join_YYYY", FBODateMM);
+                Fields.SetField("Dt_Join_YYYY", FBODateYYYY);
 
 
 
 
                 Stamper.AcroFields.SetFieldProperty("Dt_Join_DD", "textsize", 10f, null);
-                Fields.SetField("Dt_Join_DD", FBoDateYYYY);
+                Fields.SetField("Dt_Join_DD", FBODateDD);
 
 
                 Stamper.AcroFields.SetFieldProperty("SponsorAddress", "textsize", 10f, null);
@@ -515,7 +511,7 @@ namespace SyneLin.Controllers
 
 
                 Stamper.AcroFields.SetFieldProperty("Dt_Join_MM", "textsize", 10f, null);
-                Fields.SetField("Dt_Join_MM", FBODateDD);
+                Fields.SetField("Dt_Join_MM", FBODateMM);
 
 
                 Stamper.AcroFields.SetFieldProperty("DOB_MM", "textsize", 10f, null);
@@ -688,10 +684,10 @@ namespace SyneLin.Controllers
                 {
                     userInfo.IpAddress = System.Web.HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                 }
-                userInfo.UserId = !string.IsNullOrWhiteSpace(input.UserId) ? Convert.ToString(input.UserId) : "";
+                userInfo.UserId = !string.IsNullOrWhiteSpace(input.UserId) ? input.UserId : "";
                 userInfo.LoginAs = "PelleNix";
                 var token = _jwtTokenGenerator.GenerateJwtToken(userInfo);
-                var result= SSDal.SSDal.Instance.CommonService.LogOut(GetEnvironment, userInfo.UserId, userInfo.IpAddress, userInfo.LoginAs, token.Split('.')[2]);
+                SSDal.SSDal.Instance.CommonService.LogOut(GetEnvironment, userInfo.UserId, userInfo.IpAddress, userInfo.LoginAs, token.Split('.')[2]);
                 return Ok(token);
             }
             catch(Exception ex)
@@ -704,8 +700,7 @@ namespace SyneLin.Controllers
             byte[] dataBytes = _commonUtility.Base64Decode(part);
             string decodedString = System.Text.Encoding.UTF8.GetString(dataBytes);
 
-            var tokens = JsonConvert.DeserializeObject<Dictionary<string, object>>(decodedString);
-            return tokens;
+            return JsonConvert.DeserializeObject<Dictionary<string, object>>(decodedString);
         }
 
         public string GetBearerToken(System.Net.Http.Headers.HttpRequestHeaders headers)

@@ -46,11 +46,11 @@ namespace SyneLin.Controllers
                         string msg = "";
                         string templateId = "YOUR_SMS_TEMPLATE_ID";
                         msg = "Wlt refund will be processed in 10 wrking days on recpt of bank dtls for Rs. " + Convert.ToString(input.RefundAmount) + ", FBO ID " + input.FBONumber + ". Request not raised by you, write support@wallet.example FLPTRADING";
-                        var walletSMS = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", input.FBONumber);
+                        SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", input.FBONumber);
                         string emailBody = "";
                         string sDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                         var emailTemplateDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                        var templateData = from haber in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select haber;
+                        var templateData = from template in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select template;
 
                         var cdataNode = emailTemplateDoc.DescendantNodes().OfType<XCData>();
 
@@ -58,11 +58,11 @@ namespace SyneLin.Controllers
                         {
                             if (node.ToString() == "<![CDATA[@FBOName]]>")
                             {
-                                node.Value = Convert.ToString(input.FBOName);
+                                node.Value = input.FBOName;
                             }
                             if (node.ToString() == "<![CDATA[@FBOID]]>")
                             {
-                                node.Value = Convert.ToString(input.FBONumber);
+                                node.Value = input.FBONumber;
                             }
                             if (node.ToString() == "<![CDATA[@RefundAmount]]>")
                             {
@@ -70,7 +70,7 @@ namespace SyneLin.Controllers
                             }                          
                             if (node.ToString() == "<![CDATA[@RequestDate]]>")
                             {
-                                node.Value = Convert.ToString(sDate);
+                                node.Value = sDate;
                             }
                         }
                         foreach (var tData in templateData)
@@ -139,22 +139,22 @@ namespace SyneLin.Controllers
                         string msg = "";
                         string templateId = "YOUR_SMS_TEMPLATE_ID";
                         msg = "Wlt refund will be processed in 10 wrking days on recpt of bank dtls for Rs. " + Convert.ToString(obj.RefundAmount) + ", FBO ID " + obj.FBONumber + ". Req not raised by you, write support@wallet.example FLPTRADING";
-                        var walletSMS = SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", obj.FBONumber);
+                        SSDal.SSDal.Instance.ShoppingCartService.SendWalletSMS(GetEnvironment, dt.Rows[0]["MobileNumber"].ToString(), msg, 0, "", templateId, "", "", obj.FBONumber);
 
                         string emailBody = "";
                         string sDate = System.DateTime.Now.ToString("dd-MM-yyyy");
                         var emailTemplateDoc = XDocument.Load(System.Web.Hosting.HostingEnvironment.MapPath("~/XmlSource/PelleNixEmailTemplates.config"));
-                        var templateData = from haber in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select haber;
+                        var templateData = from template in emailTemplateDoc.Descendants("EmailTemplates").Descendants("WalletRefundMail") select template;
                         var cdataNode = emailTemplateDoc.DescendantNodes().OfType<XCData>();
                         foreach (var node in cdataNode)
                         {
                             if (node.ToString() == "<![CDATA[@FBOName]]>")
                             {
-                                node.Value = Convert.ToString(obj.FBOName);
+                                node.Value = obj.FBOName;
                             }
                             if (node.ToString() == "<![CDATA[@FBOID]]>")
                             {
-                                node.Value = Convert.ToString(obj.FBONumber);
+                                node.Value = obj.FBONumber;
                             }
                             if (node.ToString() == "<![CDATA[@RefundAmount]]>")
                             {
@@ -162,7 +162,7 @@ namespace SyneLin.Controllers
                             }
                             if (node.ToString() == "<![CDATA[@RequestDate]]>")
                             {
-                                node.Value = Convert.ToString(sDate);
+                                node.Value = sDate;
                             }
                         }
                         foreach (var tData in templateData)
@@ -203,23 +203,23 @@ namespace SyneLin.Controllers
             DataTable dt = SSDal.SSDal.Instance.CommonService.MobFboWalletDetails(GetEnvironment, obj);
             if (dt.Rows.Count > 0)
             {
-                DataRow Joinei = dt.Rows[0];
-                li.FBOId = Joinei["DFBOId"].ToString();
-                li.AvlAmount = Joinei["AvlAmount"].ToString();
-                li.MaxAmount = Joinei["WalletMaximumValue"].ToString();
-                li.MinAmount = Joinei["WalletMinimumValue"].ToString();                
-                li.FeePrecentage = Joinei["ConvenienceFeePer"].ToString();
-                li.MobileNo = Joinei["MobileNo"].ToString();
-                li.CompanyId = Joinei["CompanyId"].ToString();               
-                li.MaxLimitAlreadyReachedMsg = Joinei["MaxLimitAlreadyReachedMsg"].ToString();
-                li.MaxLimitReachedMsg = Joinei["MaxLimitReachedMsg"].ToString();
-                li.MinLimitMsg = Joinei["MinLimitMsg"].ToString();
-                li.EmptyAmountMsg = Joinei["EmptyAmountMsg"].ToString();
-                li.MaxRefundAmountMsg = Joinei["MaxRefundAmountMsg"].ToString();
-                li.OtpExpiredMsg = Joinei["OtpExpiredMsg"].ToString();
-                li.TimeOutOtpMsg = Joinei["TimeOutOtpMsg"].ToString();
-                li.ReqRefundMsg = Joinei["ReqRefundMsg"].ToString();
-                li.RefundModesMsg = Joinei["RefundModesMsg"].ToString();
+                DataRow dr = dt.Rows[0];
+                li.FBOId = dr["DFBOId"].ToString();
+                li.AvlAmount = dr["AvlAmount"].ToString();
+                li.MaxAmount = dr["WalletMaximumValue"].ToString();
+                li.MinAmount = dr["WalletMinimumValue"].ToString();                
+                li.FeePrecentage = dr["ConvenienceFeePer"].ToString();
+                li.MobileNo = dr["MobileNo"].ToString();
+                li.CompanyId = dr["CompanyId"].ToString();               
+                li.MaxLimitAlreadyReachedMsg = dr["MaxLimitAlreadyReachedMsg"].ToString();
+                li.MaxLimitReachedMsg = dr["MaxLimitReachedMsg"].ToString();
+                li.MinLimitMsg = dr["MinLimitMsg"].ToString();
+                li.EmptyAmountMsg = dr["EmptyAmountMsg"].ToString();
+                li.MaxRefundAmountMsg = dr["MaxRefundAmountMsg"].ToString();
+                li.OtpExpiredMsg = dr["OtpExpiredMsg"].ToString();
+                li.TimeOutOtpMsg = dr["TimeOutOtpMsg"].ToString();
+                li.ReqRefundMsg = dr["ReqRefundMsg"].ToString();
+                li.RefundModesMsg = dr["RefundModesMsg"].ToString();
             }
             else
             {
@@ -235,7 +235,7 @@ namespace SyneLin.Controllers
         public IHttpActionResult AddingAmountInWallet([FromBody]FBOPaymentList obj)
         {
             string txnToken = "";
-            string bdReturnUrl = "";
+            string bdOrderResponse = "";
             try
             {
                 FBOWalletDistributors FBOWD = new FBOWalletDistributors();
@@ -259,13 +259,13 @@ namespace SyneLin.Controllers
                 }
                 else
                 {
-                    bdReturnUrl = BilldeskIntegration(obj.DepositedBy, result.OrderId, Convert.ToString(obj.TotalAmount), Convert.ToDateTime(obj.DepositedDate), 3);
-                    string[] responseArray = bdReturnUrl.Split('.');
+                    bdOrderResponse = BilldeskIntegration(obj.DepositedBy, result.OrderId, Convert.ToString(obj.TotalAmount), Convert.ToDateTime(obj.DepositedDate), 3);
+                    string[] responseArray = bdOrderResponse.Split('.');
                     byte[] data = _commonUtility.Base64Decode(responseArray[1]);
                     string retValue = System.Text.Encoding.UTF8.GetString(data);
                     var bdOrderResDetails = JsonConvert.DeserializeObject<BDOrderResponseDetails>(retValue);
                     txnToken = bdOrderResDetails.links[1].headers.authorization;
-                    result.BDOrderId = Convert.ToString(bdOrderResDetails.bdorderid);
+                    result.BDOrderId = bdOrderResDetails.bdorderid;
                     
                 }
                 result.TxnToken = txnToken;
@@ -457,16 +457,16 @@ namespace SyneLin.Controllers
             List<MobFeatures> li = new List<MobFeatures>();
             try
             {
-                DataTable dtShoppingCart = SSDal.SSDal.Instance.CommonService.MobGetFeatureList(GetEnvironment, "GetFeatures",obj);
-                if (dtShoppingCart.Rows.Count > 0)
+                DataTable dtFeatures = SSDal.SSDal.Instance.CommonService.MobGetFeatureList(GetEnvironment, "GetFeatures",obj);
+                if (dtFeatures.Rows.Count > 0)
                 {
                     
-                    foreach (DataRow dr in dtShoppingCart.Rows)
+                    foreach (DataRow dr in dtFeatures.Rows)
                     {
-                        MobFeatures ss1 = new MobFeatures();
-                        ss1.Feature = dr["FeatureName"].ToString();
-                        ss1.StatusId = int.Parse(dr["StatusId"].ToString());
-                        li.Add(ss1);
+                        MobFeatures feature = new MobFeatures();
+                        feature.Feature = dr["FeatureName"].ToString();
+                        feature.StatusId = int.Parse(dr["StatusId"].ToString());
+                        li.Add(feature);
                     }
                 }
                 return li;
