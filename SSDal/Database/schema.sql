@@ -311,7 +311,7 @@ INSERT INTO ShippingAddresses (FBONo, Name, Residence, MobileNo, Email, PinId, I
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptNo) VALUES
     ('910000000041', 20000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000041');
 
--- ===== Mobile login and launch screens (CommonController.3) =====
+-- ===== Mobile login and launch screens (CommonController.MobileLogin) =====
 -- Members' favourite products (also written by the favourites endpoints of CommonController.7).
 CREATE TABLE Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
 CREATE TABLE Banners (BannerId INT PRIMARY KEY, BannerImage VARCHAR(200) NOT NULL, SortOrder INT NOT NULL DEFAULT 0, IsActive TINYINT NOT NULL DEFAULT 1);

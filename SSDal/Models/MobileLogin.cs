@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of CommonController.3.cs: mobile launch screens and registration input.
+    // DTOs of CommonController.MobileLogin.cs: mobile launch screens and registration input.
 
     public class AllProductoutput
     {
