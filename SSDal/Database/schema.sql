@@ -312,7 +312,7 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000041', 20000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000041');
 
 -- ===== Mobile login and launch screens (CommonController.MobileLogin) =====
--- Members' favourite products (also written by the favourites endpoints of CommonController.7).
+-- Members' favourite products (also written by the favourites endpoints of CommonController.MobileLists).
 CREATE TABLE Favorites (FBONo VARCHAR(20) NOT NULL, ProductId INT NOT NULL, PRIMARY KEY (FBONo, ProductId));
 CREATE TABLE Banners (BannerId INT PRIMARY KEY, BannerImage VARCHAR(200) NOT NULL, SortOrder INT NOT NULL DEFAULT 0, IsActive TINYINT NOT NULL DEFAULT 1);
 -- Variants: the products of one GroupId are the options of one attribute (e.g. flavour).
@@ -421,7 +421,7 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('917000000006', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR7000006'),
     ('917000000007', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR7000007');
 
--- ===== Category filters, favourites, reviews, wallet desk, member lists (CommonController.7) =====
+-- ===== Category filters, favourites, reviews, wallet desk, member lists (CommonController.MobileLists) =====
 CREATE TABLE ProductSizes (SizesId INT PRIMARY KEY, SizesName VARCHAR(50) NOT NULL);
 -- One rating (1 to 5) and review per member and product.
 CREATE TABLE ProductReviews (

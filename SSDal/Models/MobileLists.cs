@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of CommonController.7.cs: category filters, wallet desk, favourites, reviews, member lists.
+    // DTOs of CommonController.MobileLists.cs: category filters, wallet desk, favourites, reviews, member lists.
 
     public class MobGetFiltersCategoryop
     {
@@ -233,7 +233,7 @@ namespace SSDal
         public string ID { get; set; }
     }
 
-    /// <summary>What the web pages of .7 send in EncParam: the member and, per page, a gateway, store or user type.</summary>
+    /// <summary>What the web pages of .MobileLists send in EncParam: the member and, per page, a gateway, store or user type.</summary>
     public class FBOInfoIn
     {
         public string FBONo { get; set; }

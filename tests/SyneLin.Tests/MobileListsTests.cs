@@ -9,7 +9,7 @@ using Xunit;
 
 namespace SyneLin.Tests
 {
-    /// <summary>CommonController.7.cs: category filters, favourites, reviews, wallet desk, member and sponsor, lists, checksum.
+    /// <summary>CommonController.MobileLists.cs: category filters, favourites, reviews, wallet desk, member and sponsor, lists, checksum.
     /// Seeded member 910000000801 (Mohan Das, store 1) belongs to these tests.</summary>
     public class MobileListsTests
     {
