@@ -335,7 +335,7 @@ INSERT INTO ProductOptions VALUES (1, 1, 1, 'FLV', 'Flavour', 'ALO', 'Aloe', 1),
 INSERT INTO RegProofTypes VALUES (1, 'Aadhaar Card', 1, 1), (2, 'Passport', 1, 1), (3, 'Voter ID', 1, 1),
     (4, 'Electricity Bill', 1, 0), (5, 'Birth Certificate', 0, 1), (6, 'PAN Card', 0, 1);
 
--- ===== Member registration, dashboard, invoices, addresses (CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf, .10) =====
+-- ===== Member registration, dashboard, invoices, addresses (CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf, .JoiningFormTemplatePdf) =====
 
 -- Registration details the app sends that the core Members table has no column for.
 -- Member numbers given to new registrations.

@@ -1,6 +1,6 @@
 namespace SSDal
 {
-    // DTOs of member registration (CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf, .10).
+    // DTOs of member registration (CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf, .JoiningFormTemplatePdf).
 
     public class MobDashboardIn
     {

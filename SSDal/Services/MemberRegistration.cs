@@ -4,7 +4,7 @@ using System.Globalization;
 
 namespace SSDal
 {
-    // DAL of CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf and .10: member registration from the app, dashboard, invoices, addresses.
+    // DAL of CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf and .JoiningFormTemplatePdf: member registration from the app, dashboard, invoices, addresses.
     public partial class CommonService
     {
         /// <summary>Tables[0]: the member's dashboard figures (no row for an unknown member); Tables[1]: the active notices per app page.</summary>

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace SyneLin.Tests
 {
-    // Member registration from the app (CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf, .10), dashboard, invoices, addresses.
+    // Member registration from the app (CommonController.MemberRegistration, .RegistrationFormAndAddresses, .JoiningFormTablePdf, .JoiningFormTemplatePdf), dashboard, invoices, addresses.
     // Seeded: 910000060001 (orders, invoices, bonuses), 910000060002 (sponsor of the registrations here, neha@shop.test).
     public class MemberRegistrationTests
     {
