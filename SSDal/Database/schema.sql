@@ -446,7 +446,7 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000801', 2000.00, 'TOPUP', 'SEED', 'DONE', 'WR8000001', NOW() - INTERVAL 1 YEAR),
     ('910000000801', 500.00, 'TOPUP', 'SEED', 'DONE', 'WR8000002', NOW());
 
--- ===== PAN check (CommonController.11) =====
+-- ===== PAN check (CommonController.PanCheck) =====
 -- Lists of the registration form that MOBPancheck returns.
 CREATE TABLE FboDispatchModes (Did INT PRIMARY KEY, Name VARCHAR(100) NOT NULL);
 CREATE TABLE FboSecuQuestions (SQId INT PRIMARY KEY, Question VARCHAR(200) NOT NULL);

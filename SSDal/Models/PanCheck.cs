@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of CommonController.11.cs: PAN check and the e-mail test.
+    // DTOs of CommonController.PanCheck.cs: PAN check and the e-mail test.
 
     public class MOBPancheck
     {
