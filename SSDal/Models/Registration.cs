@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of the registration, KYC, stock and member-account pieces (CommonController.12, .13).
+    // DTOs of the registration, KYC, stock and member-account pieces (CommonController.RegistrationOtpAndStock, .13).
 
     public class MOBRegistationOTPInput
     {
