@@ -249,7 +249,7 @@ INSERT INTO OrderLines (OrderNo, ProductId, Qty, Price, Amount, CC) VALUES
     ('ORDF0000001', 1, 1, 1750.00, 1750.00, 0.100), ('ORDF0000001', 2, 1, 1800.00, 1800.00, 0.105),
     ('ORDA0000001', 1, 1, 1750.00, 1750.00, 0.100);
 
--- ===== Registration checks, stock blocking, KYC, account (CommonController.RegistrationOtpAndStock, .13) =====
+-- ===== Registration checks, stock blocking, KYC, account (CommonController.RegistrationOtpAndStock, .MobileKycAndProfile) =====
 -- Documents accepted as proof of address and/or age (Type 'Address', 'Age' or 'Both').
 CREATE TABLE ProofTypes (ProofId INT PRIMARY KEY, Name VARCHAR(100) NOT NULL, Type VARCHAR(10) NOT NULL);
 -- KYC documents an FBO uploaded: TypeId 1 address proof, 2 age proof, 3 scan copy of the signed form;

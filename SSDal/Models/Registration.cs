@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of the registration, KYC, stock and member-account pieces (CommonController.RegistrationOtpAndStock, .13).
+    // DTOs of the registration, KYC, stock and member-account pieces (CommonController.RegistrationOtpAndStock, .MobileKycAndProfile).
 
     public class MOBRegistationOTPInput
     {

@@ -7,7 +7,7 @@ using R = SSDal.RegistrationHelpers;
 
 namespace SSDal
 {
-    // Registration OTPs and checks, stock checks and blocks, KYC, and the app member's account (CommonController.RegistrationOtpAndStock, .13).
+    // Registration OTPs and checks, stock checks and blocks, KYC, and the app member's account (CommonController.RegistrationOtpAndStock, .MobileKycAndProfile).
     public partial class CommonService
     {
         /// <summary>Sends new mobile and e-mail OTPs to an applicant whose mobile and e-mail are not registered yet.</summary>

@@ -11,7 +11,7 @@ using Xunit;
 namespace SyneLin.Tests
 {
     /// <summary>Registration checks, stock, KYC, the app member's account, Paytm tokens and the mail helpers
-    /// (CommonController.RegistrationOtpAndStock, .13). Stock tests use the seeded counter 31, each test its own product.</summary>
+    /// (CommonController.RegistrationOtpAndStock, .MobileKycAndProfile). Stock tests use the seeded counter 31, each test its own product.</summary>
     public class RegistrationTests
     {
         static readonly Random Random = new Random();
