@@ -458,7 +458,7 @@ INSERT INTO FboSecuQuestions VALUES (1, 'What is your mother''s maiden name?'), 
 INSERT INTO Nationalities VALUES ('IN', 'Indian'), ('NP', 'Nepalese'), ('OT', 'Others');
 INSERT INTO NationalityOthers VALUES (1, 'Non-Resident Indian'), (2, 'Overseas Citizen of India'), (3, 'Foreign National');
 
--- ===== Support tickets, seller search, stock limits (CommonController.14) =====
+-- ===== Support tickets, seller search, stock limits (CommonController.Support) =====
 CREATE TABLE QueryTypes (QueryTypeId INT PRIMARY KEY, QueryType VARCHAR(100) NOT NULL, ParentId INT NULL);
 CREATE TABLE DocumentList (DocumentId INT PRIMARY KEY, DocumentName VARCHAR(100) NOT NULL, IsMandatory TINYINT NOT NULL DEFAULT 0);
 CREATE TABLE CustomerTickets (

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of CommonController.14.cs: support tickets, seller search, quantity limits.
+    // DTOs of CommonController.Support.cs: support tickets, seller search, quantity limits.
 
     /// <summary>SearchText matches an FBO number or a name; StateId, CityId and Pincode narrow it down.</summary>
     public class FBOSearch

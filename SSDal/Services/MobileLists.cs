@@ -3,7 +3,7 @@ using System.Data;
 
 namespace SSDal
 {
-    /// <summary>SQL and steps shared by the DAL methods of CommonController.MobileLists.cs and .14.cs.</summary>
+    /// <summary>SQL and steps shared by the DAL methods of CommonController.MobileLists.cs and .Support.cs.</summary>
     static class MobileLists
     {
         /// <summary>Products as the app lists them for member @fbo: rating, favourite flag and stock at the

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace SyneLin.Tests
 {
-    /// <summary>CommonController.14.cs: JSON launch data, password-checked reads, support tickets, seller search, stock
+    /// <summary>CommonController.Support.cs: JSON launch data, password-checked reads, support tickets, seller search, stock
     /// and receipts. Seeded members 910000001001 (Lata Menon, store 2) and 910000001002 belong to these tests.</summary>
     public class SupportTests
     {
