@@ -199,7 +199,7 @@ INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, Status, ReceiptN
     ('910000000001', 5000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000001'),
     ('910000000002', 1000.00, 'TOPUP', 'SEED', 'DONE', 'WR0000002');
 
--- ===== Logins, catalogue, stores, policies, couriers (CommonController.cs, .Mail, .15) =====
+-- ===== Logins, catalogue, stores, policies, couriers (CommonController.cs, .Mail, .TrackingAndTokens) =====
 -- Where a registration was made from (the application form prints it).
 
 -- Requests of FBOs to buy more than the usual limits, with the shop's answer.

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of CommonController.cs, .Mail.cs and .15.cs.
+    // DTOs of CommonController.cs, .Mail.cs and .TrackingAndTokens.cs.
 
     public class CustLogin_Input
     {

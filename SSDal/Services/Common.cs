@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace SSDal
 {
-    // DAL of CommonController.cs, .Mail.cs and .15.cs.
+    // DAL of CommonController.cs, .Mail.cs and .TrackingAndTokens.cs.
     public partial class CommonService
     {
         static object NullIfEmpty(string value) => string.IsNullOrWhiteSpace(value) ? null : value.Trim();
