@@ -381,7 +381,7 @@ INSERT INTO Invoices (InvNo, OrderNo, InvDate, NetAmt) VALUES
 INSERT INTO WalletTransactions (FBONo, Amount, Kind, Reference, CreatedOn) VALUES
     ('910000060001', 800.00, 'BONUS', 'BONUS-OLD', NOW() - INTERVAL 3 MONTH), ('910000060001', 1200.00, 'BONUS', 'BONUS-LAST', NOW() - INTERVAL 1 MONTH);
 
--- ===== Mobile orders, wallet, branch settings (CommonController.MobileOrders, .16) =====
+-- ===== Mobile orders, wallet, branch settings (CommonController.MobileOrders, .Wallet) =====
 
 -- Settings of the shop's branch (wallet limits, fee, the app's wallet messages), by name.
 CREATE TABLE BranchSettings (SettingName VARCHAR(60) PRIMARY KEY, SettingValue VARCHAR(250) NOT NULL);

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace SSDal
 {
-    // DTOs of the app's orders and of the wallet (CommonController.MobileOrders and .16).
+    // DTOs of the app's orders and of the wallet (CommonController.MobileOrders and .Wallet).
 
     public class MobGenerateOrderIn
     {
