@@ -287,7 +287,7 @@ INSERT INTO Members (FBONo, Password, FirstName, LastName, Email, Mobile1, PinId
 INSERT INTO Stores VALUES (31, 'Stock Test Counter', '31 Test Lane, New Delhi', 1, '', '', 0, 0);
 INSERT INTO Stock VALUES (31, 1, 10, 0), (31, 2, 10, 0), (31, 3, 10, 0), (31, 4, 3, 0);
 
--- ===== Web orders, banners, reviews, member details (CommonController.WebOrders, .17) =====
+-- ===== Web orders, banners, reviews, member details (CommonController.WebOrders, .Billdesk) =====
 
 -- Banners of the web shop's pages, shown between FromDate and ToDate.
 CREATE TABLE WebBanners (
