@@ -624,7 +624,7 @@ namespace SyneLin.Controllers
                 {
                     userInfo.IpAddress = System.Web.HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                 }
-                userInfo.UserId = "Guest";
+                userInfo.UserId = Constants.LoginAs.Guest;
                 token = _jwtTokenGenerator.GenerateJwtToken(userInfo);
                 return Ok(token);
             }
@@ -643,7 +643,7 @@ namespace SyneLin.Controllers
             try
             {
                 string ip = string.Empty;
-                if (userInfo.LoginAs == "PelleNix")
+                if (userInfo.LoginAs == Constants.LoginAs.PelleNix)
                 {
                     ip = System.Web.HttpContext.Current.Request.ServerVariables["HTTP_X_FORWARDED_FOR"];
                     if (string.IsNullOrEmpty(ip))
@@ -685,7 +685,7 @@ namespace SyneLin.Controllers
                     userInfo.IpAddress = System.Web.HttpContext.Current.Request.ServerVariables["REMOTE_ADDR"];
                 }
                 userInfo.UserId = !string.IsNullOrWhiteSpace(input.UserId) ? input.UserId : "";
-                userInfo.LoginAs = "PelleNix";
+                userInfo.LoginAs = Constants.LoginAs.PelleNix;
                 var token = _jwtTokenGenerator.GenerateJwtToken(userInfo);
                 SSDal.SSDal.Instance.CommonService.LogOut(GetEnvironment, userInfo.UserId, userInfo.IpAddress, userInfo.LoginAs, token.Split('.')[2]);
                 return Ok(token);
