@@ -87,7 +87,7 @@ namespace SyneLin.Controllers
                 device.browser_language = "en-US";
                 orderRequest.device = device;
                 orderRequest.additional_info = additionalInfo;
-                strAccessToken = Encode("HS256", orderRequest, BilldeskSecretkey, BilldeskClientid);
+                strAccessToken = Encode(Constants.JwtHashAlgorithm.HS256, orderRequest, BilldeskSecretkey, BilldeskClientid);
 
                 if (PGWConnectionType == "Staging")
                 {

@@ -1887,7 +1887,7 @@ namespace SyneLin.Controllers
                 BilldeskTransReq objtoken = new BilldeskTransReq();
                 objtoken.mercid = mercid;
                 objtoken.orderid = orderId;
-                token = Encode("HS256", objtoken, bd_SecretKey, bd_ClientID1);
+                token = Encode(Constants.JwtHashAlgorithm.HS256, objtoken, bd_SecretKey, bd_ClientID1);
 
                 string url = "";
                 if (PGWconnectionType == "Staging")
